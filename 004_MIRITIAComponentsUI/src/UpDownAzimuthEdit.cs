@@ -1,0 +1,274 @@
+using System;
+using Android.Content;
+using Android.Util;
+using Android.Views;
+using Android.Graphics.Drawables;
+using Android.Widget;
+using MIRITIA.Math;
+using MIRITIAComponents;
+
+namespace MIRITIA.Components.UI
+{
+    /// <summary>
+    /// Extension of AzimuthEdit with embedded Up and Down buttons 
+    /// </summary>
+    public class UpDownAzimuthEdit : AzimuthEdit, View.IOnTouchListener
+    {
+        /// <summary>
+        /// Loaded only to size the hit zones. They must be the same images the field displays.
+        /// </summary>
+        protected Drawable m_drawableLeft;
+        protected Drawable m_drawableRight;
+
+        public event EventHandler OnUpButtonClick;
+        public event EventHandler OnDownButtonClick;
+        public event EventHandler OnActionButtonClick;
+
+        private bool m_bActionButton;
+        /// <summary>
+        /// This class keeps its own step size. It is 0 until StepIncrease is set, and until then
+        /// the arrows add or subtract nothing.
+        /// </summary>
+        private double m_StepIncrease;
+
+        public UpDownAzimuthEdit(Context context)
+            : base(context)
+        {
+        }
+
+        public UpDownAzimuthEdit(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+
+        protected override void InitControl()
+        {
+            // Clears handlers and action mode so every init starts with plain up/down arrows.
+            m_bActionButton = false;
+            OnUpButtonClick = null;
+            OnDownButtonClick = null;
+            OnActionButtonClick = null;
+
+            base.InitControl();
+
+            Gravity = Android.Views.GravityFlags.Center | Android.Views.GravityFlags.Right;
+            // The field is its own touch listener. Setting another listener replaces it and the
+            // arrows stop responding.
+            SetOnTouchListener(this);
+
+            if (StyleManager.Application_Style == ApplicationStyle.asLGS)
+            {
+                m_drawableLeft = Resources.GetDrawable(Resource.Drawable.ic_edit_down);
+                m_drawableRight = Resources.GetDrawable(Resource.Drawable.ic_edit_up);
+
+                this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down, 0, Resource.Drawable.ic_edit_up, 0);
+            }
+            else if (StyleManager.Application_Style == ApplicationStyle.asLITE)
+            {
+                m_drawableLeft = Resources.GetDrawable(Resource.Drawable.ic_edit_down_l);
+                m_drawableRight = Resources.GetDrawable(Resource.Drawable.ic_edit_up_l);
+
+                this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_l, 0, Resource.Drawable.ic_edit_up_l, 0);
+
+
+            }
+            else
+            {
+                m_drawableLeft = Resources.GetDrawable(Resource.Drawable.ic_edit_down_b);
+                m_drawableRight = Resources.GetDrawable(Resource.Drawable.ic_edit_up_b);
+
+                this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_b, 0, Resource.Drawable.ic_edit_up_b, 0);
+
+
+            }      
+        }
+
+        /// <summary>
+        /// Changes only the right image, up-only or up-plus-action, for the current style.
+        /// m_drawableRight is reloaded too, so the right hit zone width follows the new image.
+        /// </summary>
+        public bool AllowActionButton
+        {
+            get
+            {
+                return m_bActionButton;
+            }
+            set
+            {
+                m_bActionButton = value;
+                if (m_bActionButton)
+                {
+                    if (StyleManager.Application_Style == ApplicationStyle.asLGS)
+                    {
+                        m_drawableRight = Resources.GetDrawable(Resource.Drawable.ic_edit_up_action);
+
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down, 0, Resource.Drawable.ic_edit_up_action, 0);
+                    }
+                    else if (StyleManager.Application_Style == ApplicationStyle.asLITE)
+                    {
+                        m_drawableRight = Resources.GetDrawable(Resource.Drawable.ic_edit_up_action_l);
+
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_l, 0, Resource.Drawable.ic_edit_up_action_l, 0);
+
+
+                    }
+                    else
+                    {
+                        m_drawableRight = Resources.GetDrawable(Resource.Drawable.ic_edit_up_action_b);
+
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_b, 0, Resource.Drawable.ic_edit_up_action_b, 0);
+
+
+                    }
+
+                }
+                else
+                {
+                    if (StyleManager.Application_Style == ApplicationStyle.asLGS)
+                    {
+                        m_drawableRight = Resources.GetDrawable(Resource.Drawable.ic_edit_up);
+
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down, 0, Resource.Drawable.ic_edit_up, 0);
+                    }
+                    else if (StyleManager.Application_Style == ApplicationStyle.asLITE)
+                    {
+                        m_drawableRight = Resources.GetDrawable(Resource.Drawable.ic_edit_up_l);
+
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_l, 0, Resource.Drawable.ic_edit_up_l, 0);
+
+
+                    }
+                    else
+                    {
+                        m_drawableRight = Resources.GetDrawable(Resource.Drawable.ic_edit_up_b);
+
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_b, 0, Resource.Drawable.ic_edit_up_b, 0);
+
+
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// No range check is made. A negative step makes the up arrow subtract and the down arrow
+        /// add.
+        /// </summary>
+        public double StepIncrease
+        {
+            get
+            {
+                return m_StepIncrease;
+            }
+            set
+            {
+                m_StepIncrease = value;
+            }
+        }
+
+        /// <summary>
+        /// Acts only on Down and Up inside an arrow zone. Down changes nothing and Up acts once, so
+        /// one tap is one step.
+        /// </summary>
+        public bool OnTouch(View v, MotionEvent e)
+        {
+            if ((e.Action == MotionEventActions.Down) || (e.Action == MotionEventActions.Up))
+            {
+                Drawable[] currDrawables = GetCompoundDrawables();
+                int positionX = (int)e.GetX();
+                int positionY = (int)e.GetY();
+
+                // Zones reach 5 px beyond the image and the vertical padding. Example: Height 60
+                // with padding 10 top and bottom accepts y from 5 to 55. The left zone is tested
+                // first and wins any overlap.
+                if ((m_drawableLeft != null) && (currDrawables[0] != null) &&
+                    (positionX >= 0) && (positionX <= m_drawableLeft.IntrinsicWidth + 5) &&
+                    (positionY >= PaddingTop - 5) && (positionY <= (Height - (PaddingBottom) + 5)))
+                {
+                    if (e.Action != MotionEventActions.Down)
+                        if (e.Action == MotionEventActions.Up)
+                        {
+                            Value = Value - m_StepIncrease;
+                            
+                            // Raised after the step, so handlers read the updated value.
+                            if (OnDownButtonClick != null)
+                            {
+                                OnDownButtonClick(this, EventArgs.Empty);
+                            }
+                        }
+                    // Returning false passes the event on to the field's own handling as a
+                    // cancelled gesture, not a tap on the text.
+                    e.Action = MotionEventActions.Cancel;
+                    return false;
+                }
+                else if ((m_drawableRight != null) && (positionX >= (Width - (m_drawableRight.IntrinsicWidth) - 5)) &&
+                    (positionX <= Width) &&
+                    (positionY >= PaddingTop - 5) && (positionY <= (Height - (PaddingBottom) + 5)))
+                {
+                    if (e.Action != MotionEventActions.Down)
+                        if (e.Action == MotionEventActions.Up)
+                        {
+                            if (AllowActionButton)
+                            {
+                                // Up covers the image from 5 px before its left edge to its
+                                // middle, and action covers the rest. Example: Width 300 with a 48
+                                // px image gives up for x 247 to 276 and action for 277 to 300.
+                                if ((positionX >= (Width - (m_drawableRight.IntrinsicWidth) - 5)) &&
+                                    (positionX <= (Width - (m_drawableRight.IntrinsicWidth / 2))) &&
+                                    (positionY >= PaddingTop - 5) && (positionY <= (Height - (PaddingBottom) + 5)))
+                                {
+                                    Value = Value + m_StepIncrease;
+                                    if (OnUpButtonClick != null)
+                                    {
+                                        OnUpButtonClick(this, EventArgs.Empty);
+                                    }
+                                }
+                                else
+                                {
+                                    // The action part leaves Value unchanged and only notifies the
+                                    // host.
+                                    if (OnActionButtonClick != null)
+                                    {
+                                        OnActionButtonClick(this, EventArgs.Empty);
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                Value = Value + m_StepIncrease;
+                            }
+                        }
+                    e.Action = MotionEventActions.Cancel;
+                    return false;
+                }
+            }
+            else
+            {
+                // For any other action, re-applies images matching both the style and the action
+                // mode.
+                if (AllowActionButton)
+                {
+                    if (StyleManager.Application_Style == ApplicationStyle.asLGS)
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down, 0, Resource.Drawable.ic_edit_up_action, 0);
+                    else if (StyleManager.Application_Style == ApplicationStyle.asLITE)
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_l, 0, Resource.Drawable.ic_edit_up_action_l, 0);
+                    else
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_b, 0, Resource.Drawable.ic_edit_up_action_b, 0);
+
+                }
+                else
+                {
+                    if (StyleManager.Application_Style == ApplicationStyle.asLGS)
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down, 0, Resource.Drawable.ic_edit_up, 0);
+                    else if (StyleManager.Application_Style == ApplicationStyle.asLITE)
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_l, 0, Resource.Drawable.ic_edit_up_l, 0);
+                    else
+                        this.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_edit_down_b, 0, Resource.Drawable.ic_edit_up_b, 0);
+                    
+                }
+            }
+
+            return base.OnTouchEvent(e);
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+
+using Android.App;
+using Android.Bluetooth;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.OS;
+using Android.Provider;
+using Android.Views;
+using Android.Views.InputMethods;
+using Android.Media;
+using Android.Support.V4.App;
+using Android.Text;
+using Android.Widget;
+
+using MIRITIA.Core;
+using MIRITIA.CoreAndroid;
+using Uri = Android.Net.Uri;
+
+namespace MIRITIA.CoreAndroid
+{
+    /// <summary>
+    /// Supported controller hardware models. AndroidDevie is the first member and so has the value
+    /// 0. Reordering the members would change the numeric value of every member after the change.
+    /// </summary>
+    public enum ControllerModel
+    {
+        AndroidDevie,
+        NautizX8,
+        GeoTabPro,
+        AlgizRT7,
+        Getac_Z700,
+        Samsung_TabActive1,
+        Mesa2,
+        ZeniusX,
+        Panasonic_FZB2D,
+        Zenius800,
+        HowayGIS_HC1,
+        Mesa3,
+        Panasonic_FZA2A,
+        Spot20,
+        Allegro3,
+        NautizX6,
+    };
+}

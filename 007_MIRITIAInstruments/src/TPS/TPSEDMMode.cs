@@ -1,0 +1,12 @@
+namespace MIRITIA.Instruments.TPS
+{
+	/// <summary>
+	/// Distance measurement modes.
+	/// </summary>
+	public enum TPSEDMMode
+	{
+		Standard,
+		Continuous,
+		Fast
+	}
+}

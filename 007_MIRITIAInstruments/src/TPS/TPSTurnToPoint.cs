@@ -1,0 +1,12 @@
+namespace MIRITIA.Instruments.TPS
+{
+	/// <summary>
+	/// HorizOnly turns only the horizontal axis.
+	/// </summary>
+	public enum TPSTurnToPoint
+	{
+		None,
+		HorizVert,
+		HorizOnly
+	}
+}
