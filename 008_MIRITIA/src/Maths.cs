@@ -1,4 +1,5 @@
 using MIRITIA.Core;
+using MIRITIA.CoreAndroid;
 
 using System;
 using System.Collections.Generic;

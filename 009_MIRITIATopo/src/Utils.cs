@@ -1,5 +1,6 @@
 using MIRITIA.Core;
 using MIRITIA.Geometry;
+using Utility = MIRITIA.Core.Utility;
 
 namespace MIRITIA.Topo
 {

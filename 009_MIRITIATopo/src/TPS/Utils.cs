@@ -1,6 +1,7 @@
 using System;
 using MIRITIA.Core;
 using MIRITIA.Geometry;
+using Utility = MIRITIA.Core.Utility;
 
 namespace MIRITIA.Topo.TPS
 {
@@ -160,7 +161,7 @@ namespace MIRITIA.Topo.TPS
                         // Each offset mode keeps the directly measured point in pAux1 before pPos
                         // is replaced by the offset result.
                         pAux1 = pPos;
-                        Maths.DistSq2XY(pPos.X, pPos.Y, pStation.X, pStation.Y, -dOffsetDist, -dOffsetSq, ref pPos.X, ref pPos.Y, ref pAux2.X, ref pAux2.Y);
+                        Maths.DistSq2XY(pPos.X, pPos.Y, pStation.X, pStation.Y, -dOffsetDist, -dOffsetSq, out pPos.X, out pPos.Y, out pAux2.X, out pAux2.Y);
                         if (pPos.Z.IsValue)
                             pPos.Z.Value += dOffsetVert;
                         pAux2.Z = pPos.Z;
@@ -337,9 +338,9 @@ namespace MIRITIA.Topo.TPS
             {
                 double dUX = 0, dUY = 0;
                 double dDX = 0, dDY = 0, dDAC = 0, dDCP = 0;
-                Maths.Versore(dXA, dYA, dXC, dYC, ref dUX, ref dUY, ref dDX, ref dDY, ref dDAC);
+                Maths.Versore(dXA, dYA, dXC, dYC, out dUX, out dUY, out dDX, out dDY, out dDAC);
                 double dGFi1 = Maths.Versore2Azimut(dUX, dUY);
-                Maths.Versore(dXB, dYB, dXC, dYC, ref dUX, ref dUY, ref dDX, ref dDY, ref dDCP);
+                Maths.Versore(dXB, dYB, dXC, dYC, out dUX, out dUY, out dDX, out dDY, out dDCP);
                 double dGFi2 = Maths.Versore2Azimut(dUX, dUY);
 
                 // Diferencia angular entre ambos versores U
@@ -381,7 +382,7 @@ namespace MIRITIA.Topo.TPS
         {
             double dUX = 0, dUY = 0, dDX = 0, dDY = 0, dHD = 0;
             // calculate the current user angle (Hz and V)
-            Maths.Versore(pStationPos.X, pStationPos.Y, pNextPoint.X, pNextPoint.Y, ref dUX, ref dUY, ref dDX, ref dDY, ref dHD);
+            Maths.Versore(pStationPos.X, pStationPos.Y, pNextPoint.X, pNextPoint.Y, out dUX, out dUY, out dDX, out dDY, out dHD);
             // The horizontal angle is the grid azimuth minus the station orientation correction,
             // and it is not normalised.
             dHA = Maths.Versore2Azimut(dUX, dUY) - dCorrAz;
