@@ -43,7 +43,6 @@ namespace MIRITIA.Topo
             mL = null;
             dXBar = 0.0;
             dYBar = 0.0;
-            // The UseAveragePlane setter writes m_bAveragePlane, not this field.
             m_bUseAveragePlane = true;
 
             lstControlPoints = new List<ControlPoint3D>();
@@ -140,7 +139,7 @@ namespace MIRITIA.Topo
                     m_dElevAdjustment = lstControlPoints[0].dZDest - lstControlPoints[0].dZOr;
                     bRes = true;
                 }
-                else if (lstControlPoints.Count == 2 || !m_bAveragePlane)
+                else if (lstControlPoints.Count == 2 || !m_bUseAveragePlane)
                 {
                     m_dElevAdjustment = 0.0;
                     for (int i = 0; i < lstControlPoints.Count; i++)
@@ -263,7 +262,7 @@ namespace MIRITIA.Topo
 
         public bool UseAveragePlane
         {
-            set { m_bAveragePlane = value; }
+            set { m_bUseAveragePlane = value; }
         }
     }
 }
