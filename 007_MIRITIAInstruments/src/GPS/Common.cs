@@ -17,6 +17,8 @@ using Android.Views;
 
 using MIRITIA.Core;
 using MIRITIA.Topo.GPS;
+using Zenith_Manager_Android.GPS;
+using Zenith_manager_Android.Profile;
 
 
 namespace MIRITIA.Instruments.GPS

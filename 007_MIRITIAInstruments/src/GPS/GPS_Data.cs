@@ -2,8 +2,9 @@ using System;
 using MIRITIA.Geometry;
 using MIRITIA.Core;
 using MIRITIA.Topo.GPS;
-using MIRITIA.Math;
 using MIRITIA.Instruments.GPS;
+using Zenith_Manager_Android.GPS;
+using RTKDeviceType = Zenith_manager_Android.Profile.RTKDevice;
 
 namespace MIRITIA.Instruments.GPS
 {

@@ -5,10 +5,12 @@ using Android.Runtime;
 using Android.OS;
 
 using MIRITIA.Communication;
-using MIRITIA.Communication.Serial;
+using static MIRITIA.Communication.Serial;
 using MIRITIA.Core;
 using MIRITIA.Topo.GPS;
 using MIRITIA.Instruments.GPS;
+using Zenith_Manager_Android.GPS;
+using Zenith_manager_Android.Profile;
 
 namespace MIRITIA.Instruments.GPS
 {

@@ -1,4 +1,7 @@
 using System;
+using MIRITIA.Core;
+using MIRITIA.CoreAndroid;
+using Zenith_Manager_Android.GPS;
 
 namespace MIRITIA.Instruments.GPS
 {

@@ -1,5 +1,6 @@
 using MIRITIA.Core;
 using MIRITIA.Instruments.GPS;
+using Zenith_Manager_Android.GPS;
 
 namespace MIRITIA.Instruments.TPS
 {

@@ -9,12 +9,11 @@ using MIRITIA.Communication;
 using MIRITIA.Topo.TPS;
 using MIRITIA.Core;
 using System.Collections.Generic;
-using MIRITIA.Instruments.Navigator;
-using MIRITIA.Topo.RoverRTK;
-using MIRITIA.Topo.Network;
 using MIRITIA.Instruments;
 using MIRITIA.Instruments.GPS;
 using MIRITIA.Components.UI;
+using MIRITIA.Components;
+using Zenith_Manager_Android.GPS;
 
 namespace MIRITIA.Instruments.TPS
 {

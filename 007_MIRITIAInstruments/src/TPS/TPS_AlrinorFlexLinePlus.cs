@@ -1,5 +1,4 @@
 using MIRITIA.Core;
-using MIRITIA.Math;
 using MIRITIA.Communication;
 
 using Android.Content;

@@ -3,7 +3,6 @@ using System;
 using System.Threading;
 
 using MIRITIA.Core;
-using MIRITIA.Math;
 
 using MIRITIA.Communication;
 

@@ -2,7 +2,6 @@ using System;
 
 
 using MIRITIA.Core;
-using MIRITIA.Math;
 using MIRITIA.Communication;
 
 using Android.Content;

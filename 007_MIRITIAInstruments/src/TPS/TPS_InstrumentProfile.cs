@@ -1,8 +1,8 @@
-using MIRITIA.Communication.Android;
 using System;
 using MIRITIA.Core;
 using Android.Runtime;
 using Java.IO;
+using Zenith_manager_Android.Profile;
 
 namespace MIRITIA.Instruments.TPS
 {

@@ -3,7 +3,6 @@ using System;
 
 using MIRITIA.Core;
 using MIRITIA.CoreAndroid;
-using MIRITIA.Math;
 using MIRITIA.Communication;
 using MIRITIA.Topo;
 

@@ -1,7 +1,6 @@
 using Android.Content;
 
 using MIRITIA.Core;
-using MIRITIA.Math;
 using MIRITIA.Communication;
 using MIRITIA.Topo;
 

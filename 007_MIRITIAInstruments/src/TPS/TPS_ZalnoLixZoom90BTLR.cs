@@ -1,6 +1,5 @@
 using MIRITIA;
 using MIRITIA.Core;
-using MIRITIA.Math;
 using MIRITIA.Communication;
 
 using Android.Content;

@@ -1,6 +1,7 @@
 using System;
 
 using MIRITIA.Core;
+using MIRITIA.Components;
 
 namespace Zenith_Manager_Android.GPS
 {

@@ -1,11 +1,10 @@
 using App.Gps.Settings;
 using MIRITIA.Core;
-using GalleTec.Classes;
-using GalleTec.Classes.Port;
-using MIRITIACore.Classes;
 using System;
 using System.Threading;
 using Zenith_manager_Android.Profile;
+using MIRITIA.Instruments.GPS;
+using MIRITIA.Topo.GPS;
 
 namespace Zenith_Manager_Android.GPS
 {

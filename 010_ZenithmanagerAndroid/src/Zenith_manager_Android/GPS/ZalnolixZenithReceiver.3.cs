@@ -1,13 +1,11 @@
 using System;
 using MIRITIA.Core;
-using MIRITIA.Communication.Serial;
-using MIRITIA.Positioning.Core;
-using MIRITIA.Positioning.GNSS;
-using MIRITIA.Positioning.Device;
+using static MIRITIA.Communication.Serial;
 using System.Collections;
 using Zenith_manager_Android.Profile;
-using System.IO.Ports;
 using System.IO;
+using MIRITIA.Instruments.GPS;
+using TNetworkMode = Zenith_manager_Android.Profile.NetworkMode;
 
 namespace Zenith_Manager_Android.GPS
 {

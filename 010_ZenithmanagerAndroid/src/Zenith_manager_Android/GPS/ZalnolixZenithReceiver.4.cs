@@ -1,9 +1,6 @@
 using System;
 
 using MIRITIA.Core;
-using MIRITIA.Math;
-using MIRITIA.Maths;
-using MIRITIA.Math.Functions;
 
 using Android;
 using Android.Bluetooth;
@@ -17,6 +14,8 @@ using Android.Widget;
 using Java.Util;
 
 using App.Gps.Settings;
+using MIRITIA.Instruments.GPS;
+using MIRITIA.Topo.GPS;
 
 namespace Zenith_Manager_Android.GPS
 {

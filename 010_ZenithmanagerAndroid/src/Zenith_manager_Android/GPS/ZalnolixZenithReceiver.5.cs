@@ -2,13 +2,12 @@ using System;
 using System.Collections;
 
 using MIRITIA.Core;
-using MIRITIA.Language;
 using MIRITIA.Communication;
 using Zenith_manager_Android.Profile;
-using Zenith_manager_Android.Coordinates;
 using Zenith_Manager_Android.Utils;
 using Zenith_Manager_Android.Instruments;
 using App.Gps.Settings;
+using MIRITIA.Instruments.GPS;
 
 
 namespace Zenith_Manager_Android.GPS

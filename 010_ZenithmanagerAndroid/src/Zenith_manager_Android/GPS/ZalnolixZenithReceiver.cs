@@ -1,15 +1,11 @@
 using System.Collections;
 using System.Threading;
-using Zenith_Manager_Android.Controls;
-using Zenith_Manager_Android.GNSS;
 using Zenith_Manager_Android.GPS;
-using Zenith_Manager_Android.Graphics;
 using Zenith_Manager_Android.Instruments;
-using Zenith_Manager_Android.Main;
-using Zenith_Manager_Android.NetPrototype;
 using Zenith_manager_Android.Profile;
 using Zenith_Manager_Android.Utils;
-using GPSReceivers;
+using MIRITIA.Instruments.GPS;
+using GsmNetworkMode = Zenith_manager_Android.Profile.NetworkMode;
 
 namespace Zenith_Manager_Android.GPS
 {

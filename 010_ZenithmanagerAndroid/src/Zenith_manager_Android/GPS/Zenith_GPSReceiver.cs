@@ -18,6 +18,19 @@ namespace Zenith_Manager_Android.GPS
         ZalnolixZenith25PRO,
         ZalnolixZenith40,
         ZalnolixZenith45PRO,
+        ZalnolixZenith03,
+    }
+
+    /// <summary>
+    /// Position update period in milliseconds, as GPSSettings.UpdateFrequency stores it.
+    /// </summary>
+    public enum GPSUpdateFrequency
+    {
+        everySecond = 1000,
+        twoTimesForSecond = 500,
+        fiveTimesForSecond = 200,
+        tenTimesForSecond = 100,
+        twentyTimesForSecond = 50,
     }
 
     /// <summary>
@@ -44,6 +57,8 @@ namespace Zenith_Manager_Android.GPS
         fqDGPS,
         fqAutonomous,
         fqQuickFix,
+        fqStartConvergencePPP,
+        fqEndConvergencePPP,
     }
 
     /// <summary>
@@ -54,6 +69,26 @@ namespace Zenith_Manager_Android.GPS
     public delegate void OnGPSSendMessaggesEventHandler(string sMessage, bool IsAnError);
 
     public delegate void OnGPSReconnectingEventHandler(GPSReceiver GPS);
+
+    public delegate void OnGPSConnectedEventHandler(GPSReceiver GPS, string sMessage);
+
+    public delegate void OnGPSImpossibleToConnectEventHandler(GPSReceiver GPS, string sMessage);
+
+    public delegate void OnGPSEventHandler(GPSReceiver GPS);
+
+    public delegate void OnGPSProgressEventHandler(GPSReceiver GPS, int iProgress);
+
+    public delegate void OnGPSGetBatteryLevelEventHandler(int iLevel);
+
+    public delegate void OnGPSNewEpochEventHandler(short iEpochs);
+
+    public delegate void OnGPSMeasureCompletedEventHandler();
+
+    public delegate void OnGPSCheckQualityChangedEventHandler(bool bQualityOK);
+
+    public delegate void OnChangeAntennaHeight(double dAntennaHeight);
+
+    public delegate bool OnCalculateNEZEventHandler(GPSPosition pos, out MIRITIA.Core.XYZPoint posENZ);
 
     public delegate void OnGPSRTCM1025EventHandler(RTCM1025 rtcm1025);
 

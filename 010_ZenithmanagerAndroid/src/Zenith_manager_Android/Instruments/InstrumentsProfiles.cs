@@ -12,6 +12,8 @@ using Zenith_manager_Android.Profile;
 using Zenith_Manager_Android.GPS;
 using Zenith_Manager_Android.Instruments;
 using Zenith_Manager_Android.Utils;
+using MIRITIA.Instruments.GPS;
+using MIRITIA.Topo.GPS;
 
 namespace Zenith_Manager_Android.Instruments
 {
@@ -177,25 +179,25 @@ namespace Zenith_Manager_Android.Instruments
 													if (item.ChildNodes[j].Name == "GPSSettings")
 												{
 													if (iType == Zenith_manager_Android.Profile.InstrumentType.itGPSRover || iType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-														LoadGPSSettings(item.ChildNodes[j], ref ((Zenith_manager_Android.Profile.InstrumentProfileGPS)instrument).GPSSettings);
+														LoadGPSSettings(item.ChildNodes[j], ref ((InstrumentProfileGPS)instrument).GPSSettings);
 												}
 												else
 													if (item.ChildNodes[j].Name == "RTKSettings")
 												{
 													if (iType == Zenith_manager_Android.Profile.InstrumentType.itGPSRover || iType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-														LoadRTKSettings(item.ChildNodes[j], ref ((Zenith_manager_Android.Profile.InstrumentProfileGPS)instrument).RTKSettings);
+														LoadRTKSettings(item.ChildNodes[j], ref ((InstrumentProfileGPS)instrument).RTKSettings);
 												}
 												else
 													if (item.ChildNodes[j].Name == "GPSAntenna")
 												{
 													if (iType == Zenith_manager_Android.Profile.InstrumentType.itGPSRover || iType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-														LoadGPSAntenna(item.ChildNodes[j], ref ((Zenith_manager_Android.Profile.InstrumentProfileGPS)instrument).AntennaSettings);
+														LoadGPSAntenna(item.ChildNodes[j], ref ((InstrumentProfileGPS)instrument).AntennaSettings);
 												}
 												else
 													if (item.ChildNodes[j].Name == "BaseGPSPosition")
 												{
 													if (iType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-														LoadGPSPosition(item.ChildNodes[j], ref ((Zenith_manager_Android.Profile.InstrumentProfileGPS)instrument).BaseGPSPosition);
+														LoadGPSPosition(item.ChildNodes[j], ref ((InstrumentProfileGPS)instrument).BaseGPSPosition);
 												}
 												j++;
 											}
@@ -303,15 +305,15 @@ namespace Zenith_Manager_Android.Instruments
 								SaveCommSettings(doc, elem, instrument.ComSettings);
 								if (instrument.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSRover ||
 									instrument.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-									SaveGPSSettings(doc, elem, ((Zenith_manager_Android.Profile.InstrumentProfileGPS)instrument).GPSSettings, instrument.IDInstrument == ID_GPS_NMEA_SIMULATION);
+									SaveGPSSettings(doc, elem, ((InstrumentProfileGPS)instrument).GPSSettings, instrument.IDInstrument == ID_GPS_NMEA_SIMULATION);
 								if (instrument.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSRover ||
                                     instrument.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-									SaveRTKSettings(doc, elem, ((Zenith_manager_Android.Profile.InstrumentProfileGPS)instrument).RTKSettings);
+									SaveRTKSettings(doc, elem, ((InstrumentProfileGPS)instrument).RTKSettings);
 								if (instrument.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSRover ||
 									instrument.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-									SaveGPSAntenna(doc, elem, ((Zenith_manager_Android.Profile.InstrumentProfileGPS)instrument).AntennaSettings);
+									SaveGPSAntenna(doc, elem, ((InstrumentProfileGPS)instrument).AntennaSettings);
 								if (instrument.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-									SaveGPSPosition(doc, elem, ((Zenith_manager_Android.Profile.InstrumentProfileGPS)instrument).BaseGPSPosition);
+									SaveGPSPosition(doc, elem, ((InstrumentProfileGPS)instrument).BaseGPSPosition);
 
 								XmlNode newelem = item.AppendChild(elem);
 								j++;
@@ -385,15 +387,15 @@ namespace Zenith_Manager_Android.Instruments
                                                 SaveCommSettings(doc, item, profile.ComSettings);
                                                 if (profile.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSRover ||
                                                     profile.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-                                                    SaveGPSSettings(doc, item, ((Zenith_manager_Android.Profile.InstrumentProfileGPS)profile).GPSSettings, profile.IDInstrument == ID_GPS_NMEA_SIMULATION);
+                                                    SaveGPSSettings(doc, item, ((InstrumentProfileGPS)profile).GPSSettings, profile.IDInstrument == ID_GPS_NMEA_SIMULATION);
                                                 if (profile.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSRover ||
                                                     profile.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-                                                    SaveRTKSettings(doc, item, ((Zenith_manager_Android.Profile.InstrumentProfileGPS)profile).RTKSettings);
+                                                    SaveRTKSettings(doc, item, ((InstrumentProfileGPS)profile).RTKSettings);
                                                 if (profile.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSRover ||
                                                     profile.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-                                                    SaveGPSAntenna(doc, item, ((Zenith_manager_Android.Profile.InstrumentProfileGPS)profile).AntennaSettings);
+                                                    SaveGPSAntenna(doc, item, ((InstrumentProfileGPS)profile).AntennaSettings);
                                                 if (profile.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
-                                                    SaveGPSPosition(doc, item, ((Zenith_manager_Android.Profile.InstrumentProfileGPS)profile).BaseGPSPosition);
+                                                    SaveGPSPosition(doc, item, ((InstrumentProfileGPS)profile).BaseGPSPosition);
 
                                                 // Only the first matching element is updated, then
                                                 // the loop stops.
@@ -419,7 +421,7 @@ namespace Zenith_Manager_Android.Instruments
 		/// optional so older files still load. A missing required attribute throws, and
 		/// LoadProfilesList drops every instrument not yet added.
 		/// </summary>
-		void LoadGPSSettings(XmlNode item, ref Zenith_manager_Android.Profile.GPSSettings settings)
+		void LoadGPSSettings(XmlNode item, ref GPSSettings settings)
 		{
 			settings.UpdateFrequency = (short)StringConverter.StringToInt(item.Attributes.GetNamedItem("UpdateFrequency").Value);
 			settings.CutOffAngle = (short)StringConverter.StringToInt(item.Attributes.GetNamedItem("CutOffAngle").Value);
@@ -580,7 +582,7 @@ namespace Zenith_Manager_Android.Instruments
 			position.Height = StringConverter.StringToDouble(item.Attributes.GetNamedItem("Height").Value);
 		}
 		
-		void SaveGPSSettings(XmlDocument doc, XmlNode root, Zenith_manager_Android.Profile.GPSSettings settings, bool IsNMEASimulation)
+		void SaveGPSSettings(XmlDocument doc, XmlNode root, GPSSettings settings, bool IsNMEASimulation)
 		{
 			XmlElement elem = doc.CreateElement("GPSSettings");
 			XmlAttribute att = doc.CreateAttribute("UpdateFrequency");
@@ -1954,7 +1956,7 @@ namespace Zenith_Manager_Android.Instruments
 		}
         #endregion
 
-        public static string GetSBASValue(Zenith_manager_Android.Profile.InstrumentProfileGPS profile, short SBASValue, GPSFixQuality quality)
+        public static string GetSBASValue(InstrumentProfileGPS profile, short SBASValue, GPSFixQuality quality)
         {
             bool bIsNumericValue = true;
             return GetSBASValue(profile, SBASValue, quality, out bIsNumericValue);
@@ -1965,7 +1967,7 @@ namespace Zenith_Manager_Android.Instruments
         /// FAIL instead of a number. Only RTK float gives FAIL. The out flag tells callers whether
         /// the result is numeric.
         /// </summary>
-        public static string GetSBASValue(Zenith_manager_Android.Profile.InstrumentProfileGPS profile, short SBASValue, GPSFixQuality quality, out bool bIsNumericValue)
+        public static string GetSBASValue(InstrumentProfileGPS profile, short SBASValue, GPSFixQuality quality, out bool bIsNumericValue)
         {
             bIsNumericValue = true;
             if (profile.IDInstrument == InstrumentsProfilesConsts.ID_GPS_ZALNOLIX_ZENITH15 ||

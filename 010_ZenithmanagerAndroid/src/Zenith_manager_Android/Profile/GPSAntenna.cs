@@ -1,5 +1,4 @@
 using System;
-using MIRITIA.Reflection;
 using Java.Lang;
 
 

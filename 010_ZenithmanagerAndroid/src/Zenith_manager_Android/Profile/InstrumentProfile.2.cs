@@ -10,7 +10,8 @@ namespace Zenith_manager_Android.Profile
 
     public enum RTCM31ProcessMode { None, HorizontalVertical, HorizontalOnly, VerticalOnly };
 
-    public enum RTKDevice { rtkNone, rtkGPRSInternal, rtkRadioInternal, rtkRadioExternal, rtkGPRSExternal };
+    public enum RTKDevice { rtkNone, rtkGPRSInternal, rtkRadioInternal, rtkRadioExternal, rtkGPRSExternal,
+                            rtkNotUsed = rtkNone, None = rtkNone, NoRTK = rtkNone, dvGPRS = rtkGPRSInternal };
 
     public enum RTKDeviceModel
     {
@@ -36,7 +37,8 @@ namespace Zenith_manager_Android.Profile
     /// </summary>
     public enum RTKMessageType { RTCM3, RTCM2, RTCA, CMRPLUS, CMR, DGPS, AlrinorProprietary, NovatelX, ZalnoLixX, RTCM3MSM };
 
-    public enum NetworkMode { NTRIP, PPP, CSD, DYNAMICDNS  };
+    public enum NetworkMode { NTRIP, PPP, CSD, DYNAMICDNS, Disabled, nmMultiGSM,
+                             DEFAULT = NTRIP, NETWORK_MODE_NTRIP = NTRIP };
 
     public enum RTKNetworkType { Nearest, IMAX, MAX, VRS, FKP };
 
@@ -53,7 +55,7 @@ namespace Zenith_manager_Android.Profile
                             Prims360_MPR122,
     }
 
-    public enum PPMemoryType { Internal, SDCard };
+    public enum PPMemoryType { Internal, SDCard, InternalMemory = Internal };
 
     #endregion ENUMS
 

@@ -1,5 +1,4 @@
 using System;
-using MIRITIA.Reflection;
 using Java.Lang;
 using MIRITIA.Communication;
 using App.Gps.Settings;
@@ -116,6 +115,7 @@ namespace Zenith_manager_Android.Profile
 
 
 		public InstrumentType InstrumentType;
+		public InstrumentType IntrumentType { get { return InstrumentType; } set { InstrumentType = value; } }
 		public bool Current; //Indica si este Instrumento Fue el último en ser conectado por el sistema
 		public CommSettings ComSettings;
 		public int IDInstrument;

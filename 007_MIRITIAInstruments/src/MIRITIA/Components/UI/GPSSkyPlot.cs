@@ -28,6 +28,7 @@ using MIRITIA.CoreAndroid;
 
 using MIRITIA.Instruments;
 using MIRITIA.Instruments.GPS;
+using Zenith_Manager_Android.GPS;
 
 
 namespace MIRITIA.Components.UI
@@ -397,7 +398,7 @@ namespace MIRITIA.Components.UI
 		/// <param name='satellites'>
 		/// Satellites object.
 		/// </param>
-		public void UpdateSatellite (MIRITIA.Instruments.GPS.Satellites satellites)
+		public void UpdateSatellite (Satellites satellites)
 		{
 			m_satellites = satellites;
 		}
