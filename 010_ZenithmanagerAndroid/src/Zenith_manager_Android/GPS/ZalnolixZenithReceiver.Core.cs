@@ -27,9 +27,14 @@ namespace Zenith_Manager_Android.GPS
         private PortType m_communicationTypeUsed;
         private string m_sPendingCommand = "";
 
-        public ZalnolixZenithReceiver(Context context, InstrumentProfileGPS profile, BubblePosition bubblePos)
-            : base(context, profile, bubblePos, false)
+        /// <summary>
+        /// The model is the one the caller knows (the device name or the last connection) until the
+        /// receiver reports its own.
+        /// </summary>
+        public ZalnolixZenithReceiver(Context context, InstrumentProfileGPS profile, GNSSModel model)
+            : base(context, profile, new BubblePosition(), false)
         {
+            m_GNSSModel = model;
         }
 
         /// <summary>
@@ -203,8 +208,8 @@ namespace Zenith_Manager_Android.GPS
         #region Identity
 
         /// <summary>
-        /// Reads model, serial and firmware: "!OK,!tag,model,serial,firmware". The model name gives
-        /// ModelID (e.g. Zenith40 is ZalnolixZenith40).
+        /// Reads model, serial and firmware: "!OK,!tag,model,serial,firmware". A model name that
+        /// names a GNSSModel (e.g. Zenith40 is ZalnolixZenith40) sets ModelID.
         /// </summary>
         private bool GetModelSerialAndFirmware()
         {
@@ -218,9 +223,8 @@ namespace Zenith_Manager_Android.GPS
                     m_sSerial = v[3];
                     m_sFirmware = v[4];
                     GNSSModel model;
-                    if (!Enum.TryParse("Zalnolix" + m_ModelName, true, out model))
-                        model = GNSSModel.None;
-                    m_GNSSModel = model;
+                    if (Enum.TryParse("Zalnolix" + m_ModelName, true, out model))
+                        m_GNSSModel = model;
                     return true;
                 }
             }
