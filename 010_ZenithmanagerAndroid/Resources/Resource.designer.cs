@@ -2472,730 +2472,787 @@ namespace Zenith_Manager_Android
 			public const int cbPPSave = 2131230766;
 			
 			// aapt resource value: 0x7F08002F
-			public const int cbRadioChannels = 2131230767;
+			public const int cbProfiles = 2131230767;
 			
 			// aapt resource value: 0x7F080030
-			public const int cbRadioPower = 2131230768;
+			public const int cbRadioChannels = 2131230768;
 			
 			// aapt resource value: 0x7F080031
-			public const int cbRadioProtocol = 2131230769;
+			public const int cbRadioPower = 2131230769;
 			
 			// aapt resource value: 0x7F080032
-			public const int cbRadioSpacing = 2131230770;
+			public const int cbRadioProtocol = 2131230770;
 			
 			// aapt resource value: 0x7F080033
-			public const int cbRTKProvider = 2131230771;
+			public const int cbRadioSpacing = 2131230771;
 			
 			// aapt resource value: 0x7F080034
-			public const int cbTime = 2131230772;
+			public const int cbRTKProvider = 2131230772;
 			
 			// aapt resource value: 0x7F080035
-			public const int cbUpdateFreq = 2131230773;
+			public const int cbTime = 2131230773;
 			
 			// aapt resource value: 0x7F080036
-			public const int cellbackground = 2131230774;
+			public const int cbUnitsDistance = 2131230774;
 			
 			// aapt resource value: 0x7F080037
-			public const int chDelete = 2131230775;
+			public const int cbUpdateFreq = 2131230775;
 			
 			// aapt resource value: 0x7F080038
-			public const int checkBox = 2131230776;
+			public const int cellbackground = 2131230776;
 			
 			// aapt resource value: 0x7F080039
-			public const int checkBoxListRowSelect = 2131230777;
+			public const int chDelete = 2131230777;
 			
 			// aapt resource value: 0x7F08003A
-			public const int ciBaudRate = 2131230778;
+			public const int checkBox = 2131230778;
 			
 			// aapt resource value: 0x7F08003B
-			public const int ciGGA = 2131230779;
+			public const int checkBoxListRowSelect = 2131230779;
 			
 			// aapt resource value: 0x7F08003C
-			public const int ciGLL = 2131230780;
+			public const int ciBaudRate = 2131230780;
 			
 			// aapt resource value: 0x7F08003D
-			public const int ciGSA = 2131230781;
+			public const int ciGGA = 2131230781;
 			
 			// aapt resource value: 0x7F08003E
-			public const int ciGST = 2131230782;
+			public const int ciGLL = 2131230782;
 			
 			// aapt resource value: 0x7F08003F
-			public const int ciGSV = 2131230783;
+			public const int ciGSA = 2131230783;
 			
 			// aapt resource value: 0x7F080040
-			public const int ciPort = 2131230784;
+			public const int ciGST = 2131230784;
 			
 			// aapt resource value: 0x7F080041
-			public const int ciRMC = 2131230785;
+			public const int ciGSV = 2131230785;
 			
 			// aapt resource value: 0x7F080042
-			public const int ciVTG = 2131230786;
+			public const int ciPort = 2131230786;
 			
 			// aapt resource value: 0x7F080043
-			public const int ciZDA = 2131230787;
+			public const int ciRMC = 2131230787;
 			
 			// aapt resource value: 0x7F080044
-			public const int cpanAntennaManagement_AntennaHeight = 2131230788;
+			public const int ciVTG = 2131230788;
 			
 			// aapt resource value: 0x7F080045
-			public const int cpanAntennaManagement_AntennaName = 2131230789;
+			public const int ciZDA = 2131230789;
 			
 			// aapt resource value: 0x7F080046
-			public const int cpanAntennaManagement_PhaseCenter = 2131230790;
+			public const int cpanAntennaManagement_AntennaHeight = 2131230790;
 			
 			// aapt resource value: 0x7F080047
-			public const int cpanAntennaManagement_ReferencePoint = 2131230791;
+			public const int cpanAntennaManagement_AntennaName = 2131230791;
 			
 			// aapt resource value: 0x7F080048
-			public const int cpanAntennaManagement_RTKPhaseCenter = 2131230792;
+			public const int cpanAntennaManagement_PhaseCenter = 2131230792;
 			
 			// aapt resource value: 0x7F080049
-			public const int cpanAntennaManagement_RTKReferencePoint = 2131230793;
+			public const int cpanAntennaManagement_ReferencePoint = 2131230793;
 			
 			// aapt resource value: 0x7F08004A
-			public const int cpanAntennaManagement_VerHeight = 2131230794;
+			public const int cpanAntennaManagement_RTKPhaseCenter = 2131230794;
 			
 			// aapt resource value: 0x7F08004B
-			public const int DeviceRadioList = 2131230795;
+			public const int cpanAntennaManagement_RTKReferencePoint = 2131230795;
 			
 			// aapt resource value: 0x7F08004C
-			public const int drawer = 2131230796;
+			public const int cpanAntennaManagement_VerHeight = 2131230796;
 			
 			// aapt resource value: 0x7F08004D
-			public const int Edit_Password = 2131230797;
+			public const int DeviceRadioList = 2131230797;
 			
 			// aapt resource value: 0x7F08004E
-			public const int editCaption = 2131230798;
+			public const int drawer = 2131230798;
 			
 			// aapt resource value: 0x7F08004F
-			public const int edOccupationTime = 2131230799;
+			public const int Edit_Password = 2131230799;
 			
 			// aapt resource value: 0x7F080050
-			public const int edtBaseID = 2131230800;
+			public const int editCaption = 2131230800;
 			
 			// aapt resource value: 0x7F080051
-			public const int edtBaseIDText = 2131230801;
+			public const int edOccupationTime = 2131230801;
 			
 			// aapt resource value: 0x7F080052
-			public const int edtCutOffAngle = 2131230802;
+			public const int edtBaseID = 2131230802;
 			
 			// aapt resource value: 0x7F080053
-			public const int edtFCCCallSignID = 2131230803;
+			public const int edtBaseIDText = 2131230803;
 			
 			// aapt resource value: 0x7F080054
-			public const int edtFCCCallSignInterval = 2131230804;
+			public const int edtCutOffAngle = 2131230804;
 			
 			// aapt resource value: 0x7F080055
-			public const int edtGPUIDJobID = 2131230805;
+			public const int edtDigitsDistance = 2131230805;
 			
 			// aapt resource value: 0x7F080056
-			public const int edtGPUIDUserID = 2131230806;
+			public const int edtDigitsHeight = 2131230806;
 			
 			// aapt resource value: 0x7F080057
-			public const int edtHAntenna = 2131230807;
+			public const int edtFCCCallSignID = 2131230807;
 			
 			// aapt resource value: 0x7F080058
-			public const int edtMountpoint = 2131230808;
+			public const int edtFCCCallSignInterval = 2131230808;
 			
 			// aapt resource value: 0x7F080059
-			public const int edtText = 2131230809;
+			public const int edtGPUIDJobID = 2131230809;
 			
 			// aapt resource value: 0x7F08005A
-			public const int empty_view = 2131230810;
+			public const int edtGPUIDUserID = 2131230810;
 			
 			// aapt resource value: 0x7F08005B
-			public const int firmware_file_date_time = 2131230811;
+			public const int edtHAntenna = 2131230811;
 			
 			// aapt resource value: 0x7F08005C
-			public const int firmware_file_extension = 2131230812;
+			public const int edtMountpoint = 2131230812;
 			
 			// aapt resource value: 0x7F08005D
-			public const int firmware_file_name = 2131230813;
+			public const int edtNMEAFileName = 2131230813;
 			
 			// aapt resource value: 0x7F08005E
-			public const int firmware_file_size = 2131230814;
+			public const int edtProfileName = 2131230814;
 			
 			// aapt resource value: 0x7F08005F
-			public const int footer = 2131230815;
+			public const int edtText = 2131230815;
 			
 			// aapt resource value: 0x7F080060
-			public const int griditem_ico = 2131230816;
+			public const int empty_view = 2131230816;
 			
 			// aapt resource value: 0x7F080061
-			public const int griditem_space = 2131230817;
+			public const int firmware_file_date_time = 2131230817;
 			
 			// aapt resource value: 0x7F080062
-			public const int griditem_text = 2131230818;
+			public const int firmware_file_extension = 2131230818;
 			
 			// aapt resource value: 0x7F080063
-			public const int gridView1 = 2131230819;
+			public const int firmware_file_name = 2131230819;
 			
 			// aapt resource value: 0x7F080064
-			public const int header = 2131230820;
+			public const int firmware_file_size = 2131230820;
 			
 			// aapt resource value: 0x7F080065
-			public const int horizontal = 2131230821;
+			public const int footer = 2131230821;
 			
 			// aapt resource value: 0x7F080066
-			public const int htmlmsg = 2131230822;
+			public const int griditem_ico = 2131230822;
 			
 			// aapt resource value: 0x7F080067
-			public const int icNext = 2131230823;
+			public const int griditem_space = 2131230823;
 			
 			// aapt resource value: 0x7F080068
-			public const int icoWeather = 2131230824;
+			public const int griditem_text = 2131230824;
 			
 			// aapt resource value: 0x7F080069
-			public const int image = 2131230825;
+			public const int gridView1 = 2131230825;
 			
 			// aapt resource value: 0x7F08006A
-			public const int imageViewListRowIcon = 2131230826;
+			public const int header = 2131230826;
 			
 			// aapt resource value: 0x7F08006B
-			public const int imgBG = 2131230827;
+			public const int horizontal = 2131230827;
 			
 			// aapt resource value: 0x7F08006C
-			public const int imgChannelType = 2131230828;
+			public const int htmlmsg = 2131230828;
 			
 			// aapt resource value: 0x7F08006D
-			public const int imgCheck = 2131230829;
+			public const int icNext = 2131230829;
 			
 			// aapt resource value: 0x7F08006E
-			public const int imgIco = 2131230830;
+			public const int icoWeather = 2131230830;
 			
 			// aapt resource value: 0x7F08006F
-			public const int imgMessage = 2131230831;
+			public const int image = 2131230831;
 			
 			// aapt resource value: 0x7F080070
-			public const int imgPhoto = 2131230832;
+			public const int imageViewListRowIcon = 2131230832;
 			
 			// aapt resource value: 0x7F080071
-			public const int imgState = 2131230833;
+			public const int imgBG = 2131230833;
 			
 			// aapt resource value: 0x7F080072
-			public const int imgValue = 2131230834;
+			public const int imgChannelType = 2131230834;
 			
 			// aapt resource value: 0x7F080073
-			public const int inputName = 2131230835;
+			public const int imgCheck = 2131230835;
 			
 			// aapt resource value: 0x7F080074
-			public const int inputPin = 2131230836;
+			public const int imgIco = 2131230836;
 			
 			// aapt resource value: 0x7F080075
-			public const int iv_icon = 2131230837;
+			public const int imgMessage = 2131230837;
 			
 			// aapt resource value: 0x7F080076
-			public const int keyboard = 2131230838;
+			public const int imgPhoto = 2131230838;
 			
 			// aapt resource value: 0x7F080077
-			public const int keyboard_row1 = 2131230839;
+			public const int imgState = 2131230839;
 			
 			// aapt resource value: 0x7F080078
-			public const int keyboard_row2 = 2131230840;
+			public const int imgValue = 2131230840;
 			
 			// aapt resource value: 0x7F080079
-			public const int keyboard_row3 = 2131230841;
+			public const int inputName = 2131230841;
 			
 			// aapt resource value: 0x7F08007A
-			public const int keyboard_row4 = 2131230842;
+			public const int inputPin = 2131230842;
 			
 			// aapt resource value: 0x7F08007B
-			public const int layout_root = 2131230843;
+			public const int iv_icon = 2131230843;
 			
 			// aapt resource value: 0x7F08007C
-			public const int lbCaption = 2131230844;
+			public const int keyboard = 2131230844;
 			
 			// aapt resource value: 0x7F08007D
-			public const int lbCity = 2131230845;
+			public const int keyboard_row1 = 2131230845;
 			
 			// aapt resource value: 0x7F08007E
-			public const int lbcolor = 2131230846;
+			public const int keyboard_row2 = 2131230846;
 			
 			// aapt resource value: 0x7F08007F
-			public const int lbCurrentWeather = 2131230847;
+			public const int keyboard_row3 = 2131230847;
 			
 			// aapt resource value: 0x7F080080
-			public const int lbDT = 2131230848;
+			public const int keyboard_row4 = 2131230848;
 			
 			// aapt resource value: 0x7F080081
-			public const int lblAddress = 2131230849;
+			public const int layout_root = 2131230849;
 			
 			// aapt resource value: 0x7F080082
-			public const int lblHeight = 2131230850;
+			public const int lbCaption = 2131230850;
 			
 			// aapt resource value: 0x7F080083
-			public const int lblInstrument = 2131230851;
+			public const int lbCity = 2131230851;
 			
 			// aapt resource value: 0x7F080084
-			public const int lblRecordPrecisionEmpty = 2131230852;
+			public const int lbcolor = 2131230852;
 			
 			// aapt resource value: 0x7F080085
-			public const int lblTitle = 2131230853;
+			public const int lbCurrentWeather = 2131230853;
 			
 			// aapt resource value: 0x7F080086
-			public const int lblValue = 2131230854;
+			public const int lbDT = 2131230854;
 			
 			// aapt resource value: 0x7F080087
-			public const int lblValueLeft = 2131230855;
+			public const int lblAddress = 2131230855;
 			
 			// aapt resource value: 0x7F080088
-			public const int lblValueRight = 2131230856;
+			public const int lblHeight = 2131230856;
 			
 			// aapt resource value: 0x7F080089
-			public const int lbOra = 2131230857;
+			public const int lblInstrument = 2131230857;
 			
 			// aapt resource value: 0x7F08008A
-			public const int lbTemp = 2131230858;
+			public const int lblLogEmpty = 2131230858;
 			
 			// aapt resource value: 0x7F08008B
-			public const int lbTime = 2131230859;
+			public const int lblMountpointsEmpty = 2131230859;
 			
 			// aapt resource value: 0x7F08008C
-			public const int lbTitle = 2131230860;
+			public const int lblRecordPrecisionEmpty = 2131230860;
 			
 			// aapt resource value: 0x7F08008D
-			public const int lbTitleInput = 2131230861;
+			public const int lblTitle = 2131230861;
 			
 			// aapt resource value: 0x7F08008E
-			public const int lbTitleSignal = 2131230862;
+			public const int lblValue = 2131230862;
 			
 			// aapt resource value: 0x7F08008F
-			public const int lbWeather = 2131230863;
+			public const int lblValueLeft = 2131230863;
 			
 			// aapt resource value: 0x7F080090
-			public const int lbWorkName = 2131230864;
+			public const int lblValueRight = 2131230864;
 			
 			// aapt resource value: 0x7F080091
-			public const int linearLayout1 = 2131230865;
+			public const int lbOra = 2131230865;
 			
 			// aapt resource value: 0x7F080092
-			public const int linearLayout2 = 2131230866;
+			public const int lbTemp = 2131230866;
 			
 			// aapt resource value: 0x7F080093
-			public const int listitem_provider_apn = 2131230867;
+			public const int lbTime = 2131230867;
 			
 			// aapt resource value: 0x7F080094
-			public const int listitem_provider_logo = 2131230868;
+			public const int lbTitle = 2131230868;
 			
 			// aapt resource value: 0x7F080095
-			public const int listitem_provider_name = 2131230869;
+			public const int lbTitleInput = 2131230869;
 			
 			// aapt resource value: 0x7F080096
-			public const int listview_ntrip = 2131230870;
+			public const int lbTitleSignal = 2131230870;
 			
 			// aapt resource value: 0x7F080097
-			public const int listViewFiles = 2131230871;
+			public const int lbWeather = 2131230871;
 			
 			// aapt resource value: 0x7F080098
-			public const int llProgress = 2131230872;
+			public const int lbWorkName = 2131230872;
 			
 			// aapt resource value: 0x7F080099
-			public const int logo = 2131230873;
+			public const int linearLayout1 = 2131230873;
 			
 			// aapt resource value: 0x7F08009A
-			public const int lv_FirmwareFiles = 2131230874;
+			public const int linearLayout2 = 2131230874;
 			
 			// aapt resource value: 0x7F08009B
-			public const int lv_main = 2131230875;
+			public const int listitem_provider_apn = 2131230875;
 			
 			// aapt resource value: 0x7F08009C
-			public const int lvRecordPrecision = 2131230876;
+			public const int listitem_provider_logo = 2131230876;
 			
 			// aapt resource value: 0x7F08009D
-			public const int lwOptions = 2131230877;
+			public const int listitem_provider_name = 2131230877;
 			
 			// aapt resource value: 0x7F08009E
-			public const int lwWeather = 2131230878;
+			public const int listview_ntrip = 2131230878;
 			
 			// aapt resource value: 0x7F08009F
-			public const int lytBtnCaption = 2131230879;
+			public const int listViewFiles = 2131230879;
 			
 			// aapt resource value: 0x7F0800A0
-			public const int lytBtnDetails = 2131230880;
+			public const int llProgress = 2131230880;
 			
 			// aapt resource value: 0x7F0800A1
-			public const int lytSignalContainer = 2131230881;
+			public const int logo = 2131230881;
 			
 			// aapt resource value: 0x7F0800A2
-			public const int lytValues = 2131230882;
+			public const int lv_FirmwareFiles = 2131230882;
 			
 			// aapt resource value: 0x7F0800A3
-			public const int main_layout = 2131230883;
+			public const int lv_main = 2131230883;
 			
 			// aapt resource value: 0x7F0800A4
-			public const int main_row = 2131230884;
+			public const int lvLog = 2131230884;
 			
 			// aapt resource value: 0x7F0800A5
-			public const int menu_ico = 2131230885;
+			public const int lvMountpoints = 2131230885;
 			
 			// aapt resource value: 0x7F0800A6
-			public const int menu_iconext = 2131230886;
+			public const int lvRecordPrecision = 2131230886;
 			
 			// aapt resource value: 0x7F0800A7
-			public const int menu_root = 2131230887;
+			public const int lwOptions = 2131230887;
 			
 			// aapt resource value: 0x7F0800A8
-			public const int menu_subtext1 = 2131230888;
+			public const int lwWeather = 2131230888;
 			
 			// aapt resource value: 0x7F0800A9
-			public const int menu_subtext2 = 2131230889;
+			public const int lytBtnCaption = 2131230889;
 			
 			// aapt resource value: 0x7F0800AA
-			public const int menu_text = 2131230890;
+			public const int lytBtnDetails = 2131230890;
 			
 			// aapt resource value: 0x7F0800AB
-			public const int message = 2131230891;
+			public const int lytSignalContainer = 2131230891;
 			
 			// aapt resource value: 0x7F0800AC
-			public const int message_prompt_caption = 2131230892;
+			public const int lytValues = 2131230892;
 			
 			// aapt resource value: 0x7F0800AD
-			public const int message_prompt_editinput = 2131230893;
+			public const int main_layout = 2131230893;
 			
 			// aapt resource value: 0x7F0800AE
-			public const int navHeaderIcon = 2131230894;
+			public const int main_row = 2131230894;
 			
 			// aapt resource value: 0x7F0800AF
-			public const int navHeaderText1 = 2131230895;
+			public const int menu_ico = 2131230895;
 			
 			// aapt resource value: 0x7F0800B0
-			public const int navHeaderText2 = 2131230896;
+			public const int menu_iconext = 2131230896;
 			
 			// aapt resource value: 0x7F0800B1
-			public const int NavigationView = 2131230897;
+			public const int menu_root = 2131230897;
 			
 			// aapt resource value: 0x7F0800B2
-			public const int navTitleText = 2131230898;
+			public const int menu_subtext1 = 2131230898;
 			
 			// aapt resource value: 0x7F0800B3
-			public const int newprofile_start_buttoncurrentposition = 2131230899;
+			public const int menu_subtext2 = 2131230899;
 			
 			// aapt resource value: 0x7F0800B4
-			public const int newprofile_start_comment = 2131230900;
+			public const int menu_text = 2131230900;
 			
 			// aapt resource value: 0x7F0800B5
-			public const int newprofile_start_freespace = 2131230901;
+			public const int message = 2131230901;
 			
 			// aapt resource value: 0x7F0800B6
-			public const int newprofile_start_gpsbaseheight = 2131230902;
+			public const int message_prompt_caption = 2131230902;
 			
 			// aapt resource value: 0x7F0800B7
-			public const int newprofile_start_latitude = 2131230903;
+			public const int message_prompt_editinput = 2131230903;
 			
 			// aapt resource value: 0x7F0800B8
-			public const int newprofile_start_loggingrate = 2131230904;
+			public const int navHeaderIcon = 2131230904;
 			
 			// aapt resource value: 0x7F0800B9
-			public const int newprofile_start_logPP = 2131230905;
+			public const int navHeaderText1 = 2131230905;
 			
 			// aapt resource value: 0x7F0800BA
-			public const int newprofile_start_longitude = 2131230906;
+			public const int navHeaderText2 = 2131230906;
 			
 			// aapt resource value: 0x7F0800BB
-			public const int newprofile_start_namerawfile = 2131230907;
+			public const int NavigationView = 2131230907;
 			
 			// aapt resource value: 0x7F0800BC
-			public const int newprofile_start_postprocess = 2131230908;
+			public const int navTitleText = 2131230908;
 			
 			// aapt resource value: 0x7F0800BD
-			public const int none = 2131230909;
+			public const int newprofile_start_buttoncurrentposition = 2131230909;
 			
 			// aapt resource value: 0x7F0800BE
-			public const int orizontal = 2131230910;
+			public const int newprofile_start_comment = 2131230910;
 			
 			// aapt resource value: 0x7F0800BF
-			public const int panel_row = 2131230911;
+			public const int newprofile_start_freespace = 2131230911;
 			
 			// aapt resource value: 0x7F0800C0
-			public const int panelButton = 2131230912;
+			public const int newprofile_start_gpsbaseheight = 2131230912;
 			
 			// aapt resource value: 0x7F0800C1
 			public const int listitem_ntrip_logo = 2131230913;
 			
 			// aapt resource value: 0x7F0800C2
-			public const int panelComboInputFileSource = 2131230914;
+			public const int newprofile_start_latitude = 2131230914;
 			
 			// aapt resource value: 0x7F0800C3
-			public const int panelEdit = 2131230915;
+			public const int newprofile_start_loggingrate = 2131230915;
 			
 			// aapt resource value: 0x7F0800C4
-			public const int panelGPSModel = 2131230916;
+			public const int newprofile_start_logPP = 2131230916;
 			
 			// aapt resource value: 0x7F0800C5
-			public const int panelRight = 2131230917;
+			public const int newprofile_start_longitude = 2131230917;
 			
 			// aapt resource value: 0x7F0800C6
-			public const int pb_label = 2131230918;
+			public const int newprofile_start_namerawfile = 2131230918;
 			
 			// aapt resource value: 0x7F0800C7
-			public const int pb_minMax = 2131230919;
+			public const int newprofile_start_postprocess = 2131230919;
 			
 			// aapt resource value: 0x7F0800C8
-			public const int pbStaticTimer = 2131230920;
+			public const int none = 2131230920;
 			
 			// aapt resource value: 0x7F0800C9
-			public const int peHAntenna = 2131230921;
+			public const int ntripip = 2131230921;
 			
 			// aapt resource value: 0x7F0800CA
-			public const int peHeight = 2131230922;
+			public const int ntripname = 2131230922;
 			
 			// aapt resource value: 0x7F0800CB
-			public const int peLSD = 2131230923;
+			public const int ntripport = 2131230923;
 			
 			// aapt resource value: 0x7F0800CC
-			public const int plAvgHeight = 2131230924;
+			public const int ntrippwd = 2131230924;
 			
 			// aapt resource value: 0x7F0800CD
-			public const int plAvgLatitude = 2131230925;
+			public const int ntripuser = 2131230925;
 			
 			// aapt resource value: 0x7F0800CE
-			public const int plAvgLongitude = 2131230926;
+			public const int orizontal = 2131230926;
 			
 			// aapt resource value: 0x7F0800CF
-			public const int pli__categ_GPRS = 2131230927;
+			public const int panel_row = 2131230927;
 			
 			// aapt resource value: 0x7F0800D0
-			public const int plRecepBeidou = 2131230928;
+			public const int panelButton = 2131230928;
 			
 			// aapt resource value: 0x7F0800D1
-			public const int plRecepGalileo = 2131230929;
+			public const int panelComboInputFileSource = 2131230929;
 			
 			// aapt resource value: 0x7F0800D2
-			public const int plRecepGlonass = 2131230930;
+			public const int panelEdit = 2131230930;
 			
 			// aapt resource value: 0x7F0800D3
-			public const int plRecepGPS = 2131230931;
+			public const int panelGPSModel = 2131230931;
 			
 			// aapt resource value: 0x7F0800D4
-			public const int plRecepSBAS = 2131230932;
+			public const int panelRight = 2131230932;
 			
 			// aapt resource value: 0x7F0800D5
-			public const int plTotalRecep = 2131230933;
+			public const int pb_label = 2131230933;
 			
 			// aapt resource value: 0x7F0800D6
-			public const int pltProjectName = 2131230934;
+			public const int pb_minMax = 2131230934;
 			
 			// aapt resource value: 0x7F0800D7
-			public const int pnlBottom = 2131230935;
+			public const int pbStaticTimer = 2131230935;
 			
 			// aapt resource value: 0x7F0800D8
-			public const int pnlCurrentWeather = 2131230936;
+			public const int peHAntenna = 2131230936;
 			
 			// aapt resource value: 0x7F0800D9
-			public const int pnlDraw = 2131230937;
+			public const int peHeight = 2131230937;
 			
 			// aapt resource value: 0x7F0800DA
-			public const int pnlEndUserLanguage = 2131230938;
+			public const int peLSD = 2131230938;
 			
 			// aapt resource value: 0x7F0800DB
-			public const int pnlLeft = 2131230939;
+			public const int plAvgHeight = 2131230939;
 			
 			// aapt resource value: 0x7F0800DC
-			public const int pnlProfileBtn = 2131230940;
+			public const int plAvgLatitude = 2131230940;
 			
 			// aapt resource value: 0x7F0800DD
-			public const int pnlRight = 2131230941;
+			public const int plAvgLongitude = 2131230941;
 			
 			// aapt resource value: 0x7F0800DE
-			public const int pnlText = 2131230942;
+			public const int pli__categ_GPRS = 2131230942;
 			
 			// aapt resource value: 0x7F0800DF
-			public const int pnlTop = 2131230943;
+			public const int plRecepBeidou = 2131230943;
 			
 			// aapt resource value: 0x7F0800E0
-			public const int progress = 2131230944;
+			public const int plRecepGalileo = 2131230944;
 			
 			// aapt resource value: 0x7F0800E1
 			public const int lblStatusEmpty = 2131230945;
 			
 			// aapt resource value: 0x7F0800E2
-			public const int providerapn = 2131230946;
+			public const int plRecepGlonass = 2131230946;
 			
 			// aapt resource value: 0x7F0800E3
-			public const int providerid = 2131230947;
+			public const int plRecepGPS = 2131230947;
 			
 			// aapt resource value: 0x7F0800E4
-			public const int providername = 2131230948;
+			public const int plRecepSBAS = 2131230948;
 			
 			// aapt resource value: 0x7F0800E5
-			public const int providerpin = 2131230949;
+			public const int plTotalRecep = 2131230949;
 			
 			// aapt resource value: 0x7F0800E6
-			public const int providerpwd = 2131230950;
+			public const int pltProjectName = 2131230950;
 			
 			// aapt resource value: 0x7F0800E7
-			public const int providers_list = 2131230951;
+			public const int pnlBottom = 2131230951;
 			
 			// aapt resource value: 0x7F0800E8
-			public const int providers_no_items = 2131230952;
+			public const int pnlCurrentWeather = 2131230952;
 			
 			// aapt resource value: 0x7F0800E9
-			public const int psiSendGPUID = 2131230953;
+			public const int pnlDraw = 2131230953;
 			
 			// aapt resource value: 0x7F0800EA
-			public const int qa_arrow_down = 2131230954;
+			public const int pnlEndUserLanguage = 2131230954;
 			
 			// aapt resource value: 0x7F0800EB
-			public const int qa_arrow_up = 2131230955;
+			public const int pnlLeft = 2131230955;
 			
 			// aapt resource value: 0x7F0800EC
-			public const int qa_footer = 2131230956;
+			public const int pnlProfileBtn = 2131230956;
 			
 			// aapt resource value: 0x7F0800ED
-			public const int qa_header = 2131230957;
+			public const int pnlRight = 2131230957;
 			
 			// aapt resource value: 0x7F0800EE
-			public const int qa_rack = 2131230958;
+			public const int pnlText = 2131230958;
 			
 			// aapt resource value: 0x7F0800EF
-			public const int qa_scroll = 2131230959;
+			public const int pnlTop = 2131230959;
 			
 			// aapt resource value: 0x7F0800F0
-			public const int quick_action_items = 2131230960;
+			public const int progress = 2131230960;
 			
 			// aapt resource value: 0x7F0800F1
-			public const int relativeLayout1 = 2131230961;
+			public const int providerapn = 2131230961;
 			
 			// aapt resource value: 0x7F0800F2
 			public const int listitem_ntrip_detail = 2131230962;
 			
 			// aapt resource value: 0x7F0800F3
-			public const int relativeLayout2 = 2131230963;
+			public const int providerid = 2131230963;
 			
 			// aapt resource value: 0x7F0800F4
-			public const int relativeLayout3 = 2131230964;
+			public const int providername = 2131230964;
 			
 			// aapt resource value: 0x7F0800F5
 			public const int listitem_ntrip_name = 2131230965;
 			
 			// aapt resource value: 0x7F0800F6
-			public const int rgMenu = 2131230966;
+			public const int providerpin = 2131230966;
 			
 			// aapt resource value: 0x7F0800F7
-			public const int root = 2131230967;
+			public const int providerpwd = 2131230967;
 			
 			// aapt resource value: 0x7F0800F8
-			public const int scroller = 2131230968;
+			public const int providers_list = 2131230968;
 			
 			// aapt resource value: 0x7F0800F9
-			public const int scrollView = 2131230969;
+			public const int providers_no_items = 2131230969;
 			
 			// aapt resource value: 0x7F0800FA
-			public const int separator_logo = 2131230970;
+			public const int psiSendGPUID = 2131230970;
 			
 			// aapt resource value: 0x7F0800FB
-			public const int separatorFCC = 2131230971;
+			public const int qa_arrow_down = 2131230971;
 			
 			// aapt resource value: 0x7F0800FC
-			public const int separatorGeneral = 2131230972;
+			public const int qa_arrow_up = 2131230972;
 			
 			// aapt resource value: 0x7F0800FD
-			public const int slidingTabs = 2131230973;
+			public const int qa_footer = 2131230973;
 			
 			// aapt resource value: 0x7F0800FE
-			public const int swFEC = 2131230974;
+			public const int qa_header = 2131230974;
 			
 			// aapt resource value: 0x7F0800FF
-			public const int swSetBaseID = 2131230975;
+			public const int qa_rack = 2131230975;
 			
 			// aapt resource value: 0x7F080100
-			public const int swUseBeiDou = 2131230976;
+			public const int qa_scroll = 2131230976;
 			
 			// aapt resource value: 0x7F080101
-			public const int swUseFCC = 2131230977;
+			public const int quick_action_items = 2131230977;
 			
 			// aapt resource value: 0x7F080102
-			public const int swUseGalileo = 2131230978;
+			public const int relativeLayout1 = 2131230978;
 			
 			// aapt resource value: 0x7F080103
-			public const int swUseGlonass = 2131230979;
+			public const int relativeLayout2 = 2131230979;
 			
 			// aapt resource value: 0x7F080104
-			public const int swUseGPSL2CSignal = 2131230980;
+			public const int relativeLayout3 = 2131230980;
 			
 			// aapt resource value: 0x7F080105
-			public const int swUseSBAS = 2131230981;
+			public const int rgMenu = 2131230981;
 			
 			// aapt resource value: 0x7F080106
-			public const int text_noNTRIPS = 2131230982;
+			public const int root = 2131230982;
 			
 			// aapt resource value: 0x7F080107
-			public const int textMessage = 2131230983;
+			public const int scroller = 2131230983;
 			
 			// aapt resource value: 0x7F080108
-			public const int TextView1 = 2131230984;
+			public const int scrollView = 2131230984;
 			
 			// aapt resource value: 0x7F080109
-			public const int TextView2 = 2131230985;
+			public const int separator_logo = 2131230985;
 			
 			// aapt resource value: 0x7F08010A
-			public const int textViewHint = 2131230986;
+			public const int separatorFCC = 2131230986;
 			
 			// aapt resource value: 0x7F08010B
-			public const int textViewListRowDate = 2131230987;
+			public const int separatorGeneral = 2131230987;
 			
 			// aapt resource value: 0x7F08010C
-			public const int textViewListRowFormat = 2131230988;
+			public const int slidingTabs = 2131230988;
 			
 			// aapt resource value: 0x7F08010D
-			public const int textViewListRowSubTitle = 2131230989;
+			public const int swAutoConnect = 2131230989;
 			
 			// aapt resource value: 0x7F08010E
-			public const int textViewListRowTitle = 2131230990;
+			public const int swFEC = 2131230990;
 			
 			// aapt resource value: 0x7F08010F
-			public const int titlebar = 2131230991;
+			public const int swNMEAFileWrite = 2131230991;
 			
 			// aapt resource value: 0x7F080110
-			public const int toolbar = 2131230992;
+			public const int swSetBaseID = 2131230992;
 			
 			// aapt resource value: 0x7F080111
-			public const int toolbarLeft = 2131230993;
+			public const int swUseBeiDou = 2131230993;
 			
 			// aapt resource value: 0x7F080112
-			public const int tracks = 2131230994;
+			public const int swUseFCC = 2131230994;
 			
 			// aapt resource value: 0x7F080113
-			public const int triangle = 2131230995;
+			public const int swUseGalileo = 2131230995;
 			
 			// aapt resource value: 0x7F080114
-			public const int tv_title = 2131230996;
+			public const int swUseGlonass = 2131230996;
 			
 			// aapt resource value: 0x7F080115
-			public const int tvBaseIDHexNumber = 2131230997;
+			public const int swUseGPSL2CSignal = 2131230997;
 			
 			// aapt resource value: 0x7F080116
-			public const int tvFCCCallSignID = 2131230998;
+			public const int swUseSBAS = 2131230998;
 			
 			// aapt resource value: 0x7F080117
-			public const int tvFreeSpace = 2131230999;
+			public const int tabsNewProfile = 2131230999;
 			
 			// aapt resource value: 0x7F080118
-			public const int tvHeight = 2131231000;
+			public const int text_noNTRIPS = 2131231000;
 			
 			// aapt resource value: 0x7F080119
-			public const int tvLogFile = 2131231001;
+			public const int textMessage = 2131231001;
 			
 			// aapt resource value: 0x7F08011A
 			public const int lvStatus = 2131231002;
 			
 			// aapt resource value: 0x7F08011B
-			public const int tvStaticTimer = 2131231003;
+			public const int TextView1 = 2131231003;
 			
 			// aapt resource value: 0x7F08011C
-			public const int txt_pageTitle = 2131231004;
+			public const int TextView2 = 2131231004;
 			
 			// aapt resource value: 0x7F08011D
-			public const int underline = 2131231005;
+			public const int textViewHint = 2131231005;
 			
 			// aapt resource value: 0x7F08011E
-			public const int vertical = 2131231006;
+			public const int textViewListRowDate = 2131231006;
 			
 			// aapt resource value: 0x7F08011F
-			public const int vpTabControl = 2131231007;
+			public const int textViewListRowFormat = 2131231007;
 			
 			// aapt resource value: 0x7F080120
-			public const int webviewEndUserLicense = 2131231008;
+			public const int textViewListRowSubTitle = 2131231008;
+			
+			// aapt resource value: 0x7F080121
+			public const int textViewListRowTitle = 2131231009;
+			
+			// aapt resource value: 0x7F080122
+			public const int titlebar = 2131231010;
+			
+			// aapt resource value: 0x7F080123
+			public const int toolbar = 2131231011;
+			
+			// aapt resource value: 0x7F080124
+			public const int toolbarLeft = 2131231012;
+			
+			// aapt resource value: 0x7F080125
+			public const int tracks = 2131231013;
+			
+			// aapt resource value: 0x7F080126
+			public const int triangle = 2131231014;
+			
+			// aapt resource value: 0x7F080127
+			public const int tv_title = 2131231015;
+			
+			// aapt resource value: 0x7F080128
+			public const int tvBaseIDHexNumber = 2131231016;
+			
+			// aapt resource value: 0x7F080129
+			public const int tvFCCCallSignID = 2131231017;
+			
+			// aapt resource value: 0x7F08012A
+			public const int tvFreeSpace = 2131231018;
+			
+			// aapt resource value: 0x7F08012B
+			public const int tvHeight = 2131231019;
+			
+			// aapt resource value: 0x7F08012C
+			public const int tvLogFile = 2131231020;
+			
+			// aapt resource value: 0x7F08012D
+			public const int tvStaticTimer = 2131231021;
+			
+			// aapt resource value: 0x7F08012E
+			public const int txt_pageTitle = 2131231022;
+			
+			// aapt resource value: 0x7F08012F
+			public const int underline = 2131231023;
+			
+			// aapt resource value: 0x7F080130
+			public const int vertical = 2131231024;
+			
+			// aapt resource value: 0x7F080131
+			public const int vpNewProfile = 2131231025;
+			
+			// aapt resource value: 0x7F080132
+			public const int vpTabControl = 2131231026;
+			
+			// aapt resource value: 0x7F080133
+			public const int webviewEndUserLicense = 2131231027;
 			
 			static Id()
 			{
@@ -3278,193 +3335,208 @@ namespace Zenith_Manager_Android
 			public const int configuration_password_dialog = 2131361806;
 			
 			// aapt resource value: 0x7F0A000F
-			public const int Content_Precision = 2131361807;
+			public const int Content_Log = 2131361807;
 			
 			// aapt resource value: 0x7F0A0010
-			public const int customAlert = 2131361808;
+			public const int Content_Precision = 2131361808;
 			
 			// aapt resource value: 0x7F0A0011
-			public const int Device_Item_List = 2131361809;
+			public const int customAlert = 2131361809;
 			
 			// aapt resource value: 0x7F0A0012
-			public const int Device_List = 2131361810;
+			public const int Device_Item_List = 2131361810;
 			
 			// aapt resource value: 0x7F0A0013
-			public const int DialogColors = 2131361811;
+			public const int Device_List = 2131361811;
 			
 			// aapt resource value: 0x7F0A0014
-			public const int DialogColorsItem = 2131361812;
+			public const int DialogColors = 2131361812;
 			
 			// aapt resource value: 0x7F0A0015
-			public const int DialogWithCheck = 2131361813;
+			public const int DialogColorsItem = 2131361813;
 			
 			// aapt resource value: 0x7F0A0016
-			public const int dlgFractionalKeyboard = 2131361814;
+			public const int DialogWithCheck = 2131361814;
 			
 			// aapt resource value: 0x7F0A0017
-			public const int dlgKeyboard = 2131361815;
+			public const int dlgFractionalKeyboard = 2131361815;
 			
 			// aapt resource value: 0x7F0A0018
-			public const int dlgStaticSurveyData = 2131361816;
+			public const int dlgKeyboard = 2131361816;
 			
 			// aapt resource value: 0x7F0A0019
-			public const int dlgSurvCodeKeyboard = 2131361817;
+			public const int dlgStaticSurveyData = 2131361817;
 			
 			// aapt resource value: 0x7F0A001A
-			public const int EditButton = 2131361818;
+			public const int dlgSurvCodeKeyboard = 2131361818;
 			
 			// aapt resource value: 0x7F0A001B
-			public const int EndUserLicense = 2131361819;
+			public const int EditButton = 2131361819;
 			
 			// aapt resource value: 0x7F0A001C
-			public const int fragment_NewProfileStart = 2131361820;
+			public const int EndUserLicense = 2131361820;
 			
 			// aapt resource value: 0x7F0A001D
-			public const int GridButtonitem = 2131361821;
+			public const int fragment_NewProfileStart = 2131361821;
 			
 			// aapt resource value: 0x7F0A001E
-			public const int horiz_separator = 2131361822;
+			public const int GridButtonitem = 2131361822;
 			
 			// aapt resource value: 0x7F0A001F
-			public const int ImageDialog = 2131361823;
+			public const int horiz_separator = 2131361823;
 			
 			// aapt resource value: 0x7F0A0020
-			public const int ImageDialog_Linear = 2131361824;
+			public const int ImageDialog = 2131361824;
 			
 			// aapt resource value: 0x7F0A0021
-			public const int ImageTargetView = 2131361825;
+			public const int ImageDialog_Linear = 2131361825;
 			
 			// aapt resource value: 0x7F0A0022
-			public const int InstrumentListItemLayout = 2131361826;
+			public const int ImageTargetView = 2131361826;
 			
 			// aapt resource value: 0x7F0A0023
-			public const int list_adv_context_menu = 2131361827;
+			public const int InstrumentListItemLayout = 2131361827;
 			
 			// aapt resource value: 0x7F0A0024
-			public const int list_context_item = 2131361828;
+			public const int list_adv_context_menu = 2131361828;
 			
 			// aapt resource value: 0x7F0A0025
-			public const int list_firmware_files = 2131361829;
+			public const int list_context_item = 2131361829;
 			
 			// aapt resource value: 0x7F0A0026
-			public const int list_item_provider = 2131361830;
+			public const int list_firmware_files = 2131361830;
 			
 			// aapt resource value: 0x7F0A0027
-			public const int listview_item = 2131361831;
+			public const int list_item_provider = 2131361831;
 			
 			// aapt resource value: 0x7F0A0028
-			public const int Menu_Item = 2131361832;
+			public const int listview_item = 2131361832;
 			
 			// aapt resource value: 0x7F0A0029
-			public const int message_prompt_text = 2131361833;
+			public const int Menu_Item = 2131361833;
 			
 			// aapt resource value: 0x7F0A002A
-			public const int nav_header = 2131361834;
+			public const int message_prompt_text = 2131361834;
 			
 			// aapt resource value: 0x7F0A002B
-			public const int NewProfile_PageParam = 2131361835;
+			public const int mountpoints = 2131361835;
 			
 			// aapt resource value: 0x7F0A002C
-			public const int NewProfilePageRTKGPRSFragmentLayout = 2131361836;
+			public const int nav_header = 2131361836;
 			
 			// aapt resource value: 0x7F0A002D
-			public const int newprovider = 2131361837;
+			public const int newinstrumentprofile = 2131361837;
 			
 			// aapt resource value: 0x7F0A002E
-			public const int news = 2131361838;
+			public const int newntripserver = 2131361838;
 			
 			// aapt resource value: 0x7F0A002F
-			public const int NTRIPServers = 2131361839;
+			public const int NewProfile_PageParam = 2131361839;
 			
 			// aapt resource value: 0x7F0A0030
-			public const int OptionMenu = 2131361840;
+			public const int NewProfilePageRTKGPRSFragmentLayout = 2131361840;
 			
 			// aapt resource value: 0x7F0A0031
-			public const int OptionMenu_Item = 2131361841;
+			public const int newprovider = 2131361841;
 			
 			// aapt resource value: 0x7F0A0032
-			public const int PanelInput = 2131361842;
+			public const int news = 2131361842;
 			
 			// aapt resource value: 0x7F0A0033
-			public const int PanelInput_vertical = 2131361843;
+			public const int NTRIPServers = 2131361843;
 			
 			// aapt resource value: 0x7F0A0034
-			public const int PanelSketch = 2131361844;
+			public const int OptionMenu = 2131361844;
 			
 			// aapt resource value: 0x7F0A0035
-			public const int popup_horizontal = 2131361845;
+			public const int OptionMenu_Item = 2131361845;
 			
 			// aapt resource value: 0x7F0A0036
-			public const int popup_vertical = 2131361846;
+			public const int PanelInput = 2131361846;
 			
 			// aapt resource value: 0x7F0A0037
-			public const int ProgressDialog = 2131361847;
+			public const int PanelInput_vertical = 2131361847;
 			
 			// aapt resource value: 0x7F0A0038
-			public const int ProgressDialogCircular = 2131361848;
+			public const int PanelSketch = 2131361848;
 			
 			// aapt resource value: 0x7F0A0039
-			public const int quick_action_bar = 2131361849;
+			public const int popup_horizontal = 2131361849;
 			
 			// aapt resource value: 0x7F0A003A
-			public const int quick_action_bar_item = 2131361850;
+			public const int popup_vertical = 2131361850;
 			
 			// aapt resource value: 0x7F0A003B
-			public const int quickactionbar_horizontal = 2131361851;
+			public const int ProgressDialog = 2131361851;
 			
 			// aapt resource value: 0x7F0A003C
-			public const int quickactionbar_vertical = 2131361852;
+			public const int ProgressDialogCircular = 2131361852;
 			
 			// aapt resource value: 0x7F0A003D
-			public const int RadioGroupDialog = 2131361853;
+			public const int quick_action_bar = 2131361853;
 			
 			// aapt resource value: 0x7F0A003E
-			public const int RawFiles = 2131361854;
+			public const int quick_action_bar_item = 2131361854;
 			
 			// aapt resource value: 0x7F0A003F
-			public const int simple_list_item_single_choice = 2131361855;
+			public const int quickactionbar_horizontal = 2131361855;
 			
 			// aapt resource value: 0x7F0A0040
-			public const int simple_list_item_single_choice_sx = 2131361856;
+			public const int quickactionbar_vertical = 2131361856;
 			
 			// aapt resource value: 0x7F0A0041
-			public const int StaticSurveyWork = 2131361857;
+			public const int RadioGroupDialog = 2131361857;
 			
 			// aapt resource value: 0x7F0A0042
-			public const int StkArrow = 2131361858;
+			public const int RawFiles = 2131361858;
 			
 			// aapt resource value: 0x7F0A0043
-			public const int StkPanel = 2131361859;
+			public const int settings = 2131361859;
 			
 			// aapt resource value: 0x7F0A0044
 			public const int Content_Status = 2131361860;
 			
 			// aapt resource value: 0x7F0A0045
-			public const int SwitchButton = 2131361861;
+			public const int simple_list_item_single_choice = 2131361861;
 			
 			// aapt resource value: 0x7F0A0046
-			public const int titlebar = 2131361862;
+			public const int simple_list_item_single_choice_sx = 2131361862;
 			
 			// aapt resource value: 0x7F0A0047
-			public const int UpdateFirmware = 2131361863;
+			public const int StaticSurveyWork = 2131361863;
 			
 			// aapt resource value: 0x7F0A0048
-			public const int UpDownEditButton = 2131361864;
+			public const int StkArrow = 2131361864;
 			
 			// aapt resource value: 0x7F0A0049
-			public const int vert_separator = 2131361865;
+			public const int StkPanel = 2131361865;
 			
 			// aapt resource value: 0x7F0A004A
-			public const int vpi__tab = 2131361866;
+			public const int SwitchButton = 2131361866;
 			
 			// aapt resource value: 0x7F0A004B
-			public const int Weather = 2131361867;
+			public const int titlebar = 2131361867;
 			
 			// aapt resource value: 0x7F0A004C
-			public const int WeatherHourlyListRow = 2131361868;
+			public const int UpdateFirmware = 2131361868;
 			
 			// aapt resource value: 0x7F0A004D
-			public const int WeatherListRow = 2131361869;
+			public const int UpDownEditButton = 2131361869;
+			
+			// aapt resource value: 0x7F0A004E
+			public const int vert_separator = 2131361870;
+			
+			// aapt resource value: 0x7F0A004F
+			public const int vpi__tab = 2131361871;
+			
+			// aapt resource value: 0x7F0A0050
+			public const int Weather = 2131361872;
+			
+			// aapt resource value: 0x7F0A0051
+			public const int WeatherHourlyListRow = 2131361873;
+			
+			// aapt resource value: 0x7F0A0052
+			public const int WeatherListRow = 2131361874;
 			
 			static Layout()
 			{

@@ -84,6 +84,30 @@ namespace App.Gps.Settings
             }
         }
                         
+        /// <summary>
+        /// A header row shows its title alone in the cell colour; other rows show title and value.
+        /// </summary>
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            ColorItem item = this[position];
+            LinearLayout row = new LinearLayout(m_Activity);
+            row.Orientation = Orientation.Horizontal;
+            TextView title = new TextView(m_Activity);
+            row.AddView(title, new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1));
+            if (item == null)
+                return row;
+            title.Text = item.Title;
+            if (item.IsHeader)
+            {
+                title.SetTextColor(m_TextColor);
+                return row;
+            }
+            TextView value = new TextView(m_Activity);
+            value.Text = item.Value;
+            row.AddView(value, new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1));
+            return row;
+        }
+
         public override int Count
         {
             get
