@@ -40,6 +40,7 @@ namespace Zenith_Manager_Android
         public static MainActivity AppActivity;
         public static string APPLICATION_NAME = "Zenith30 Assistant";
         public static string APPLICATION_VERSION = "1.2.9.8";
+        public const string LOG_STATIC_PARAMS = "StaticParams_";
         #endregion
 
         #region Constants

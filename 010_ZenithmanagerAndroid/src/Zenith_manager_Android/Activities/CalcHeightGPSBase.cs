@@ -28,6 +28,7 @@ namespace Zenith_Manager_Android.Activities
 		}
 
 		public const String PARAM_HANTENNA = "_hAntenna";
+		public const String PARAM_HEIGHT = PARAM_HANTENNA;
 
 		#endregion
 

@@ -5,6 +5,7 @@ using Android.Content.PM;
 using Android.Widget;
 using Android.Content;
 using MIRITIA.Components.UI;
+using R = Zenith_Manager_Android.Resource;
 
 namespace Zenith_Manager_Android.Activities
 {

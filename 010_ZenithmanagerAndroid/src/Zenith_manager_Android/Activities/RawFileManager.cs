@@ -13,7 +13,6 @@ using Android.Graphics;
 using MIRITIA;
 using MIRITIA.Core;
 using MIRITIA.CoreAndroid;
-using MIRITIA.Math;
 using MIRITIA.Topo.GPS;
 using MIRITIA.Components.UI;
 using MIRITIA.Language;

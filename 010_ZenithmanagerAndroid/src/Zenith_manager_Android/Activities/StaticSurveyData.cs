@@ -12,7 +12,8 @@ using MIRITIA.Core;
 using MIRITIA.Components.UI;
 using Zenith_manager_Android.Profile;
 using Zenith_Manager_Android.GPS;
-using MIRITIA.Components.UI.Dialogs;
+using MIRITIA;
+using MIRITIA.CoreAndroid;
 
 namespace Zenith_Manager_Android.Activities
 {

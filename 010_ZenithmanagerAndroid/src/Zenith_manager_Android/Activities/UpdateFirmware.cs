@@ -12,7 +12,6 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 
-using Zenith_Manager_Android.Devices;
 using Zenith_Manager_Android.GPS;
 
 using App.Gps.Settings;

@@ -8,7 +8,6 @@ using Android.Content;
 using Android.Runtime;
 using Android.Graphics;
 using Android.Support.V4.View;
-using Zenith30_Assistant_Android;
 using MIRITIA.CoreAndroid;
 using MIRITIA.Components.UI;
 

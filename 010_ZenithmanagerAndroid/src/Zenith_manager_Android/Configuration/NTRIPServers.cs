@@ -14,9 +14,8 @@ namespace Zenith_Manager_Android.Configuration
     using AndroidWidget = global::Android.Widget;
 
     using MIRITIA.Components.UI;
-    using MIRITIA.Components.UI.PopupWindows;
+    using static MIRITIA.Components.UI.PopupWindows;
     using MIRITIA.Core;
-    using MIRITIA.Components.UI.OtherWindows;
 
     using PopupMenu = MIRITIA.Components.UI.PopupMenu;
 

@@ -4,7 +4,7 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using MIRITIA.Components.UI;
-using MainActivity;
+using static Zenith_Manager_Android.MainActivity;
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;

@@ -15,7 +15,6 @@ using System.Linq;
 
 using MIRITIA;
 using MIRITIA.Core;
-using MIRITIA.BarCodeEngine;
 using MIRITIA.Components.UI;
 
 using Zenith_Manager_Android.GPS;

@@ -9,7 +9,6 @@ using Android.Net;
 using Android.Runtime;
 using Android.Views;
 using Android.Webkit;
-using MIRITIA.BarCodeReader.Droid;
 using MIRITIA.Components.UI;
 using Zenith_Manager_Android.Utils;
 using Uri = Android.Net.Uri;
