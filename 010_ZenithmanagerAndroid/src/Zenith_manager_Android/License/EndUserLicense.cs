@@ -136,6 +136,11 @@ namespace Zenith_Manager_Android.License
                 source.CopyTo(dest);
         }
 
+        private string GetResString(int resId)
+        {
+            return Resources.GetString(resId);
+        }
+
         private void LoadEndUserWebView(string sLn)
         {
             string sPublicDocs = GNSSUtils.GetPersonalFolderPath();
