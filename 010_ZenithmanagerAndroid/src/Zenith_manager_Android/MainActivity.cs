@@ -1529,7 +1529,11 @@ namespace Zenith_Manager_Android
         {
             Version currentVersion = new Version(APPLICATION_VERSION);
             ISharedPreferences pref = context.GetSharedPreferences("Zenith30Assistant", FileCreationMode.Private);
-            Version savedVersion = new Version(pref.GetString("appVersion", ResourceStrings.ReadPrefixedString(6511)));
+            // The default (no version stored yet) is a hidden string that reads as no version: it
+            // counts as older than any.
+            Version savedVersion;
+            if (!Version.TryParse(pref.GetString("appVersion", ResourceStrings.ReadPrefixedString(6511)), out savedVersion))
+                return true;
             return savedVersion < currentVersion;
         }
         public static void SetEndUserLicense(Context context)
