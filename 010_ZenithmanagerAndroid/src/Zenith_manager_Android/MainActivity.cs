@@ -29,6 +29,8 @@ using Zenith_Manager_Android.Instruments;
 using Zenith_Manager_Android.Utils;
 using Zenith_manager_Android.Profile;
 using Settings = Zenith_Manager_Android.Activities.Settings;
+using MIRITIA.Instruments.GPS;
+using MIRITIA.Topo.GPS;
 
 
 namespace Zenith_Manager_Android

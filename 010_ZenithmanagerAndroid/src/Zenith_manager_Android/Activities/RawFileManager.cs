@@ -20,6 +20,7 @@ using ZXing.Mobile;
 using Zenith_Manager_Android.Activities;
 using Zenith_Manager_Android.GPS;
 using Zenith_Manager_Android.Utils;
+using MIRITIA.Instruments.GPS;
 
 namespace Zenith_Manager_Android.Activities
 {

@@ -14,6 +14,7 @@ using Zenith_manager_Android.Profile;
 using Zenith_Manager_Android.GPS;
 using MIRITIA;
 using MIRITIA.CoreAndroid;
+using MIRITIA.Instruments.GPS;
 
 namespace Zenith_Manager_Android.Activities
 {

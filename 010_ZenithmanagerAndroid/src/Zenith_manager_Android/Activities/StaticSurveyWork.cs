@@ -18,6 +18,8 @@ using Android.Content.Res;
 using App.Gps.Settings;
 using Zenith_Manager_Android.GPS;
 using Zenith_Manager_Android.Utils;
+using MIRITIA.Instruments.GPS;
+using MIRITIA.Topo.GPS;
 
 namespace Zenith_Manager_Android.Activities
 {
@@ -840,7 +842,7 @@ namespace Zenith_Manager_Android.Activities
             if (_showLatLon)
             {
                 bool simulation;
-                Zenith_Manager_Android.GPS.GPSPosition position;
+                GPSPosition position;
                 XYZPoint aux;
 
                 if (_zenithReceiver.GPSData.GetPosition(out position, out simulation, out aux))
@@ -927,7 +929,7 @@ namespace Zenith_Manager_Android.Activities
         private void RefreshStaticGPSData()
         {
             bool simulation;
-            Zenith_Manager_Android.GPS.GPSPosition position;
+            GPSPosition position;
             XYZPoint aux;
 
             if (_zenithReceiver.GPSData.GetPosition(out position, out simulation, out aux))

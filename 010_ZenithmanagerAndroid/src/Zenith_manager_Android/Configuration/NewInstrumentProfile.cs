@@ -11,6 +11,8 @@ using Zenith_Manager_Android.Components;
 using Zenith_Manager_Android.GPS;
 using Zenith_Manager_Android.Instruments;
 using Zenith_manager_Android.Profile;
+using MIRITIA.Instruments.GPS;
+using MIRITIA.Topo.GPS;
 
 namespace Zenith_Manager_Android.Configuration
 {

@@ -10,6 +10,7 @@ using System.Collections;
 using System.Runtime.CompilerServices;
 using Zenith_Manager_Android.GPS;
 using Zenith_manager_Android.Profile;
+using MIRITIA.Instruments.GPS;
 
 namespace Zenith_Manager_Android.Configuration
 {

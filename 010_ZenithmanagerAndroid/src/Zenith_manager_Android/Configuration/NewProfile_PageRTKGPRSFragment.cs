@@ -14,6 +14,7 @@ using MIRITIA.Components.UI;
 using App.Gps.Settings;
 using Zenith_manager_Android.Profile;
 using Zenith_Manager_Android;
+using MIRITIA.Instruments.GPS;
 
 namespace Zenith_Manager_Android.Configuration
 {
@@ -106,7 +107,7 @@ namespace Zenith_Manager_Android.Configuration
 				{
 					try
 					{
-						Zenith_manager_Android.Profile.InstrumentProfileGPS instrumentProfileGPS = new Zenith_manager_Android.Profile.InstrumentProfileGPS(true);
+						InstrumentProfileGPS instrumentProfileGPS = new InstrumentProfileGPS(true);
 						instrumentProfileGPS.ComSettings = newProfile.c963a76353c79905cc42337821e575988.ComSettings;
 						if (newProfile.c96fdb2a83c4fdc16563b7ca7ecad1916)
 						{
@@ -199,19 +200,19 @@ namespace Zenith_Manager_Android.Configuration
 
 		public void FillGPRS()
 		{
-			providerIndex = providerNames.IndexOf(((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.Provider.Name);
-			ntripServerIndex = ntripServerNames.IndexOf(((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.NTRIPServer.Name);
-			mountpoint = ((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.CurrentMountpoint;
-			dataFormatIndex = GetMessageTypeIndex(((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.MessageType);
+			providerIndex = providerNames.IndexOf(((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.Provider.Name);
+			ntripServerIndex = ntripServerNames.IndexOf(((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.NTRIPServer.Name);
+			mountpoint = ((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.CurrentMountpoint;
+			dataFormatIndex = GetMessageTypeIndex(((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.MessageType);
 			// The network type enum is cast straight to a list position, so it relies on the enum
 			// order matching networkTypes: Nearest 0, iMAX 1, MAX 2, VRS 3, FKP 4.
-			networkTypeIndex = (int)((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.NetworkType;
-			useRTCM31 = ((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.RTCM31;
-			if (((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.RTCM31ProcessMode == Zenith_manager_Android.Profile.RTCM31ProcessMode.HorizontalOnly)
+			networkTypeIndex = (int)((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.NetworkType;
+			useRTCM31 = ((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.RTCM31;
+			if (((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.RTCM31ProcessMode == Zenith_manager_Android.Profile.RTCM31ProcessMode.HorizontalOnly)
 			{
 				rtcmProcessModeIndex = 1;
 			}
-			else if (((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.RTCM31ProcessMode == Zenith_manager_Android.Profile.RTCM31ProcessMode.VerticalOnly)
+			else if (((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.RTCM31ProcessMode == Zenith_manager_Android.Profile.RTCM31ProcessMode.VerticalOnly)
 			{
 				rtcmProcessModeIndex = 2;
 			}
@@ -219,10 +220,10 @@ namespace Zenith_Manager_Android.Configuration
 			{
 				rtcmProcessModeIndex = 0;
 			}
-			sendGPUID = ((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.SendGPUID;
-			gpuidJobID = ((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.GPUIDJobID;
-			gpuidUserID = ((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.GPUIDUserID;
-			useRTCM1025 = ((Zenith_manager_Android.Profile.InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.RTCM1025;
+			sendGPUID = ((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.SendGPUID;
+			gpuidJobID = ((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.GPUIDJobID;
+			gpuidUserID = ((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.GPUIDUserID;
+			useRTCM1025 = ((InstrumentProfileGPS)newProfile.c963a76353c79905cc42337821e575988).RTKSettings.RTCM1025;
             // The provider combo is hidden for an external GPRS device, but a provider is still
             // selected below.
             cbProvider.Visibility = newProfile.c4f51fc7c4d16090827fc5e81db3e5215.GetRTKDevice() == Zenith_manager_Android.Profile.RTKDevice.rtkGPRSExternal ? ViewStates.Gone : ViewStates.Visible;

@@ -12,6 +12,7 @@ using Zenith_Manager_Android.GPS;
 using Zenith_manager_Android.Profile;
 using Android.Content;
 using App.Gps.Settings;
+using MIRITIA.Instruments.GPS;
 
 namespace Zenith_Manager_Android.Configuration
 {

@@ -20,6 +20,8 @@ using MIRITIA.Components.UI;
 using Zenith_Manager_Android.GPS;
 using Zenith_manager_Android.Profile;
 using App.Gps.Settings;
+using MIRITIA.Instruments.GPS;
+using MIRITIA.Topo.GPS;
 
 
 namespace Zenith_Manager_Android.Configuration

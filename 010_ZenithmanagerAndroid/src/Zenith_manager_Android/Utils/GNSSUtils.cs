@@ -13,6 +13,7 @@ using Zenith_Manager_Android.Activities;
 using Zenith_Manager_Android.GPS;
 using Zenith_Manager_Android.Instruments;
 using Zenith_manager_Android.Profile;
+using MIRITIA.Instruments.GPS;
 
 namespace Zenith_Manager_Android.Utils
 {

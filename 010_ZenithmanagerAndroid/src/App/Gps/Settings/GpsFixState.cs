@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using MIRITIA.Topo.GPS;
 
 namespace App.Gps.Settings
 {
@@ -13,7 +14,7 @@ namespace App.Gps.Settings
         public bool HasFix;
         public bool HasAltitude;
         public short SatellitesInUse;
-        public Zenith_Manager_Android.GPS.GPSPosition LastPosition;
+        public GPSPosition LastPosition;
         public short MessageCount;
         public short SentenceCount;
         public short ChecksumErrorCount;

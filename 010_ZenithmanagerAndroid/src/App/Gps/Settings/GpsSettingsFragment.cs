@@ -20,6 +20,7 @@ using Zenith_Manager_Android.GPS;
 using Android.Media;
 using Java.Interop;
 using Handler = Android.OS.Handler;
+using MIRITIA.Instruments.GPS;
 
 namespace App.Gps.Settings {
   /// <summary>

@@ -9,6 +9,7 @@ using MIRITIA.Core;
 using Zenith_Manager_Android;
 using Zenith_Manager_Android.GPS;
 using Zenith_Manager_Android.Utils;
+using MIRITIA.Topo.GPS;
 
 namespace App.Gps.Settings
 {

@@ -1,4 +1,5 @@
 using Zenith_Manager_Android.GPS;
+using MIRITIA.Topo.GPS;
 
 namespace App.Gps.Settings
 {
