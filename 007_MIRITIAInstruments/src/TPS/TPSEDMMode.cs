@@ -7,6 +7,10 @@ namespace MIRITIA.Instruments.TPS
 	{
 		Standard,
 		Continuous,
-		Fast
+		Fast,
+		Long,
+		Normal = Standard,
+		Single = Standard,
+		StandardMeasure = Standard
 	}
 }

@@ -14,6 +14,7 @@ using MIRITIA.Instruments.GPS;
 using MIRITIA.Components.UI;
 using MIRITIA.Components;
 using Zenith_Manager_Android.GPS;
+using Utils = MIRITIA.Topo.TPS.Utils;
 
 namespace MIRITIA.Instruments.TPS
 {
@@ -215,7 +216,7 @@ namespace MIRITIA.Instruments.TPS
                 }
                 else
                 {
-                    strList = new string[14]
+                    strList = new string[18]
                     {
                         "Impossible to measure distance.",
                         "Inaccurate aiming or incorrect target.",
@@ -230,7 +231,11 @@ namespace MIRITIA.Instruments.TPS
                         "Target locked",
                         "Manual aiming",
                         "Prism not found.",
-                        "Close the side cover."
+                        "Close the side cover.",
+                        "strList[14]",
+                        "strList[15]",
+                        "strList[16]",
+                        "strList[17]"
                 };
                 }
 
@@ -582,7 +587,7 @@ namespace MIRITIA.Instruments.TPS
                         {
                             // The atmospheric factor scales each reading before the prism constant
                             // is added. With a factor of 0.00002, 250.000 becomes 250.005.
-                            dSlopeDist.Value = dSlopeDist.Value * (1 + Utils.CalcAtmosphereCorrection(m_tpsSettings.TPSSettings.Temperature, m_tpsSettings.TPSSettings.Pressure));
+                            dSlopeDist.Value = dSlopeDist.Value * (1 + Utils.CalcAtmosphereCorrection(m_tpsSettings.TPSSettings.Temperature, m_tpsSettings.TPSSettings.Pressure, 0));
                         }
                         // If the instrument applies its own constant, adding it again here would
                         // count the offset twice. Otherwise it is added after dividing by 1000, so

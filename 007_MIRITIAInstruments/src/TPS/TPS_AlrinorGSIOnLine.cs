@@ -460,7 +460,7 @@ namespace MIRITIA.Instruments.TPS
 			{
 				if (eRes != TPSMeasureResult.OK)
 				{
-					ShowMeasureError(eRes);
+					ShowMeasureError(eRes, 0);
 				}
 			}
 
