@@ -510,9 +510,9 @@ namespace Zenith_Manager_Android.GPS
             return m_GPSData.GDOP;
         }
 
-        public virtual bool GetBatteryLevel(out int iLevel)
+        public virtual bool GetBatteryLevel(out byte iLevel)
         {
-            iLevel = m_GPSData.BatteryALevel;
+            iLevel = (byte)m_GPSData.BatteryALevel;
             return m_bConnected;
         }
 
