@@ -1,0 +1,157 @@
+// Stand-in for Android.App.Activity: a screen on the host's activity stack; the host runs its
+// lifecycle on the main looper (see Host).
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.App
+{
+    public partial class Activity : ContextThemeWrapper, LayoutInflater.IFactory, Window.ICallback, View.IOnCreateContextMenuListener
+    {
+        Window window;
+        LayoutInflater inflater;
+        MenuInflater menuInflater;
+        Intent intent;
+        internal Activity Caller;
+        internal int RequestCode = -1;
+        internal Result ResultCode = Result.Canceled;
+        internal Intent ResultData;
+        internal bool Resumed;
+        internal bool Created;
+        bool finishing;
+        bool destroyed;
+        string title;
+
+        public Activity() { }
+        protected Activity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        // ----- state the app reads
+        public virtual Intent Intent { get { return intent; } set { intent = value; } }
+        public Application Application { get { return Android.App.Application.Context as Application; } }
+        public bool IsFinishing { get { return finishing; } }
+        public bool IsDestroyed { get { return destroyed; } }
+        public virtual Window Window { get { return window ?? (window = new Window(this)); } }
+        public virtual IWindowManager WindowManager { get { return (IWindowManager)GetSystemService(WindowService); } }
+        public virtual LayoutInflater LayoutInflater { get { return inflater ?? (inflater = new LayoutInflater(this)); } }
+        public virtual MenuInflater MenuInflater { get { return menuInflater ?? (menuInflater = new MenuInflater(this)); } }
+        public virtual View CurrentFocus { get { return Window.CurrentFocus; } }
+        public string LocalClassName { get { return GetType().FullName; } }
+        public ComponentName ComponentName { get { return new ComponentName(this, GetType()); } }
+        public ComponentName CallingActivity { get { return Caller == null || RequestCode < 0 ? null : Caller.ComponentName; } }
+        public virtual Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; }
+        public virtual string Title { get { return title; } set { title = value; } }
+        public Java.Lang.ICharSequence TitleFormatted { get { return new Java.Lang.String(title ?? ""); } set { Title = value == null ? null : value.ToString(); } }
+        public void SetTitle(int titleId) { Title = GetString(titleId); }
+        public View.IOnCreateContextMenuListener ContextMenuListener { get { return this; } }
+
+        // ----- content
+        public virtual void SetContentView(int layoutResID) { Window.SetContentView(layoutResID); OnContentChanged(); }
+        public virtual void SetContentView(View view) { Window.SetContentView(view); OnContentChanged(); }
+        public virtual void SetContentView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; SetContentView(view); }
+        public virtual void AddContentView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; Window.AddContentView(view); }
+        public virtual void OnContentChanged() { }
+        public virtual View FindViewById(int id) { return Window.FindViewById(id); }
+        public T FindViewById<T>(int id) where T : View { return FindViewById(id) as T; }
+
+        // ----- threads
+        /// <summary>Runs the action on the main looper: at once when called from it, else posted.</summary>
+        public void RunOnUiThread(Action action) { Host.RunOnUiThread(action); }
+        public void RunOnUiThread(Java.Lang.IRunnable action) { Host.RunOnUiThread(action.Run); }
+
+        // ----- activities
+        public override void StartActivity(Intent intent) { Host.StartActivity(this, intent, -1, null); }
+        public virtual void StartActivityForResult(Intent intent, int requestCode) { Host.StartActivity(this, intent, requestCode, null); }
+        public virtual void StartActivityForResult(Intent intent, int requestCode, Bundle options) { Host.StartActivity(this, intent, requestCode, options); }
+        public void StartActivityForResult(Type activityType, int requestCode) { StartActivityForResult(new Intent(this, activityType), requestCode); }
+        public void SetResult(Result resultCode) { lock (this) { ResultCode = resultCode; ResultData = null; } }
+        public void SetResult(Result resultCode, Intent data) { lock (this) { ResultCode = resultCode; ResultData = data; } }
+        public virtual void Finish() { if (finishing) return; finishing = true; Host.FinishActivity(this); }
+        public virtual void FinishAffinity() { Host.FinishAffinity(this); }
+        public virtual void FinishAndRemoveTask() { FinishAffinity(); }
+        public virtual bool MoveTaskToBack(bool nonRoot) { return true; }
+        public virtual void Recreate() { }
+        public void OverridePendingTransition(int enterAnim, int exitAnim) { }
+        public bool RequestWindowFeature(WindowFeatures featureId) { return true; }
+        public void RequestPermissions(string[] permissions, int requestCode)
+        {
+            var granted = new Android.Content.PM.Permission[permissions.Length];
+            Host.Post(() => OnRequestPermissionsResult(requestCode, permissions, granted));
+        }
+        public virtual bool ShouldShowRequestPermissionRationale(string permission) { return false; }
+        public virtual void InvalidateOptionsMenu() { }
+        public virtual void OpenOptionsMenu() { }
+        public virtual void CloseOptionsMenu() { }
+        public virtual void RegisterForContextMenu(View view) { view.ContextMenuOwner = this; }
+        public virtual void UnregisterForContextMenu(View view) { view.ContextMenuOwner = null; }
+
+        // ----- lifecycle (called by the host on the main looper)
+        protected virtual void OnCreate(Bundle savedInstanceState) { Created = true; }
+        protected virtual void OnPostCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnRestart() { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPostResume() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnNewIntent(Intent intent) { }
+        protected virtual void OnSaveInstanceState(Bundle outState) { }
+        protected virtual void OnRestoreInstanceState(Bundle savedInstanceState) { }
+        protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
+        public virtual void OnBackPressed() { Finish(); }
+        public virtual void OnLowMemory() { }
+        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
+        public virtual void OnAttachedToWindow() { }
+        public virtual void OnDetachedFromWindow() { }
+        public virtual void OnWindowFocusChanged(bool hasFocus) { }
+        public virtual void OnUserInteraction() { }
+        public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
+        {
+            if (keyCode == Keycode.Back) { OnBackPressed(); return true; }
+            return false;
+        }
+        public virtual bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent e) { return false; }
+        public virtual bool DispatchKeyEvent(KeyEvent e)
+        {
+            return e.Action == KeyEventActions.Down ? OnKeyDown(e.KeyCode, e) : OnKeyUp(e.KeyCode, e);
+        }
+        public virtual bool DispatchTouchEvent(MotionEvent ev) { return false; }
+        public virtual bool OnTouchEvent(MotionEvent e) { return false; }
+        public virtual bool OnCreateOptionsMenu(IMenu menu) { return true; }
+        public virtual bool OnPrepareOptionsMenu(IMenu menu) { return true; }
+        public virtual bool OnOptionsItemSelected(IMenuItem item) { return false; }
+        public virtual bool OnMenuItemSelected(int featureId, IMenuItem item) { return OnOptionsItemSelected(item); }
+        public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
+        public virtual bool OnContextItemSelected(IMenuItem item) { return false; }
+        public virtual View OnCreateView(string name, Context context, IAttributeSet attrs) { return null; }
+        public virtual View OnCreateView(View parent, string name, Context context, IAttributeSet attrs) { return OnCreateView(name, context, attrs); }
+        [Obsolete] protected virtual Dialog OnCreateDialog(int id) { return null; }
+        [Obsolete] public void ShowDialog(int id) { Dialog d = OnCreateDialog(id); if (d != null) d.Show(); }
+
+        // ----- entry points for the host (the lifecycle methods are protected)
+        internal void PerformCreate(Bundle b) { OnCreate(b); OnPostCreate(b); Window.Attach(); }
+        internal void PerformStart() { OnStart(); }
+        internal void PerformRestart() { OnRestart(); OnStart(); }
+        internal void PerformResume() { Resumed = true; OnResume(); OnPostResume(); }
+        internal void PerformPause() { Resumed = false; OnPause(); }
+        internal void PerformStop() { OnStop(); }
+        internal void PerformDestroy() { destroyed = true; OnDestroy(); }
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) { OnActivityResult(requestCode, resultCode, data); }
+        internal void PerformNewIntent(Intent i) { OnNewIntent(i); }
+        internal bool PerformOptionsItemSelected(IMenuItem item) { return OnOptionsItemSelected(item); }
+        internal bool PerformCreateOptionsMenu(IMenu menu) { return OnCreateOptionsMenu(menu) && OnPrepareOptionsMenu(menu); }
+        internal bool PerformContextItemSelected(IMenuItem item) { return OnContextItemSelected(item); }
+        internal void PerformCreateContextMenu(IContextMenu menu, View v) { OnCreateContextMenu(menu, v, null); }
+        internal void MarkFinishing() { finishing = true; }
+
+        public const int ResultOk = -1;
+        public const int ResultCanceled = 0;
+    }
+
+    public enum WindowFeatures { NoTitle = 1, ActionBar = 8, IndeterminateProgress = 5, ActionBarOverlay = 9 }
+}

@@ -1,0 +1,136 @@
+// Stand-in for Android.Content.Context/ContextWrapper: every folder lies under the host's device
+// root, system services are created on first use, broadcasts go through the host.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.Content
+{
+    public abstract partial class Context : Java.Lang.Object
+    {
+        public const string AccessibilityService = "accessibility";
+        public const string ActivityService = "activity";
+        public const string AlarmService = "alarm";
+        public const string AudioService = "audio";
+        public const string BluetoothService = "bluetooth";
+        public const string ClipboardService = "clipboard";
+        public const string ConnectivityService = "connectivity";
+        public const string DownloadService = "download";
+        public const string InputMethodService = "input_method";
+        public const string KeyguardService = "keyguard";
+        public const string LayoutInflaterService = "layout_inflater";
+        public const string LocationService = "location";
+        public const string NotificationService = "notification";
+        public const string PowerService = "power";
+        public const string SensorService = "sensor";
+        public const string StorageService = "storage";
+        public const string TelephonyService = "phone";
+        public const string UsbService = "usb";
+        public const string VibratorService = "vibrator";
+        public const string WifiService = "wifi";
+        public const string WindowService = "window";
+
+        protected Context() { }
+        protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public virtual Context ApplicationContext { get { return Android.App.Application.Context; } }
+        public virtual Context BaseContext { get { return this; } }
+        public virtual string PackageName { get { return Host.PackageName; } }
+        public virtual Android.Content.PM.PackageManager PackageManager { get { return Android.Content.PM.PackageManager.Instance; } }
+        public virtual Android.Content.Res.Resources Resources { get { return Android.Content.Res.Resources.System; } }
+        public virtual Android.Content.Res.AssetManager Assets { get { return Android.Content.Res.AssetManager.Instance; } }
+        public virtual Android.Content.Res.Resources.Theme Theme { get { return Resources.NewTheme(); } }
+        public virtual ContentResolver ContentResolver { get { return ContentResolver.Instance; } }
+        public virtual Android.Content.PM.ApplicationInfo ApplicationInfo { get { return new Android.Content.PM.ApplicationInfo { PackageName = PackageName, DataDir = Host.DataDir }; } }
+        public virtual Looper MainLooper { get { return Looper.MainLooper; } }
+        public virtual Java.Lang.ClassLoader ClassLoader { get { return new Java.Lang.ClassLoader(); } }
+
+        // ----- files: all under the device root
+        public virtual Java.IO.File FilesDir { get { return Host.Dir("files"); } }
+        public virtual Java.IO.File CacheDir { get { return Host.Dir("cache"); } }
+        public virtual Java.IO.File ExternalCacheDir { get { return Host.Dir("external/Android/data/" + PackageName + "/cache"); } }
+        public virtual Java.IO.File DataDir { get { return new Java.IO.File(Host.DataDir); } }
+        public virtual Java.IO.File GetExternalFilesDir(string type)
+        {
+            return Host.Dir("external/Android/data/" + PackageName + "/files" + (string.IsNullOrEmpty(type) ? "" : "/" + type));
+        }
+        public virtual Java.IO.File[] GetExternalFilesDirs(string type) { return new[] { GetExternalFilesDir(type) }; }
+        public virtual Java.IO.File GetDir(string name, FileCreationMode mode) { return Host.Dir("app_" + name); }
+        public virtual Java.IO.File GetFileStreamPath(string name) { return new Java.IO.File(FilesDir, name); }
+        public virtual Java.IO.File GetDatabasePath(string name) { return new Java.IO.File(Host.Dir("databases"), name); }
+        public virtual System.IO.Stream OpenFileInput(string name) { return System.IO.File.OpenRead(GetFileStreamPath(name).AbsolutePath); }
+        public virtual System.IO.Stream OpenFileOutput(string name, FileCreationMode mode)
+        {
+            string p = GetFileStreamPath(name).AbsolutePath;
+            return (mode & FileCreationMode.Append) != 0 ? new System.IO.FileStream(p, System.IO.FileMode.Append) : System.IO.File.Create(p);
+        }
+        public virtual bool DeleteFile(string name) { var f = GetFileStreamPath(name); return f.Delete(); }
+        public virtual string[] FileList() { return FilesDir.List(); }
+
+        public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) { return SharedPreferences.Open(name); }
+
+        // ----- services
+        /// <summary>The system service of that name: one instance per name, created on first use.</summary>
+        public virtual Java.Lang.Object GetSystemService(string name) { return Host.GetSystemService(name, this); }
+        public virtual Java.Lang.Object GetSystemService(Java.Lang.Class serviceClass) { return null; }
+
+        // ----- broadcasts
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { return Host.RegisterReceiver(this, receiver, filter); }
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, [GeneratedEnum] ReceiverFlags flags) { return Host.RegisterReceiver(this, receiver, filter); }
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) { Host.UnregisterReceiver(receiver); }
+        public virtual void SendBroadcast(Intent intent) { Host.SendBroadcast(this, intent); }
+        public virtual void SendBroadcast(Intent intent, string receiverPermission) { Host.SendBroadcast(this, intent); }
+
+        // ----- activities and services
+        public virtual void StartActivity(Intent intent) { Host.StartActivity(this, intent, -1, null); }
+        public virtual void StartActivity(Intent intent, Bundle options) { Host.StartActivity(this, intent, -1, options); }
+        public void StartActivity(Type type) { StartActivity(new Intent(this, type)); }
+        public virtual ComponentName StartService(Intent service) { return Host.StartService(this, service); }
+        public virtual bool StopService(Intent service) { return Host.StopService(service); }
+
+        // ----- resources
+        public string GetString(int resId) { return Resources.GetString(resId); }
+        public string GetString(int resId, params Java.Lang.Object[] formatArgs) { return Resources.GetString(resId, formatArgs); }
+        public Java.Lang.ICharSequence GetText(int resId) { return new Java.Lang.String(Resources.GetString(resId)); }
+        public Android.Content.Res.TypedArray ObtainStyledAttributes(int[] attrs) { return Theme.ObtainStyledAttributes(attrs); }
+        public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) { return Theme.ObtainStyledAttributes(set, attrs, 0, 0); }
+        public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) { return Theme.ObtainStyledAttributes(set, attrs, defStyleAttr, defStyleRes); }
+        public Android.Content.Res.TypedArray ObtainStyledAttributes(int resid, int[] attrs) { return Theme.ObtainStyledAttributes(attrs); }
+        public virtual void SetTheme(int resid) { }
+
+        public virtual Android.Content.PM.Permission CheckSelfPermission(string permission) { return Android.Content.PM.Permission.Granted; }
+        public virtual Android.Content.PM.Permission CheckCallingOrSelfPermission(string permission) { return Android.Content.PM.Permission.Granted; }
+    }
+
+    public partial class ContextWrapper : Context
+    {
+        Context baseContext;
+        public ContextWrapper() { }
+        public ContextWrapper(Context @base) { baseContext = @base; }
+        protected ContextWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        protected virtual void AttachBaseContext(Context @base) { baseContext = @base; }
+        internal void AttachBase(Context @base) { AttachBaseContext(@base); }
+        public override Context BaseContext { get { return baseContext ?? this; } }
+    }
+
+    public partial class ComponentName : Java.Lang.Object
+    {
+        public ComponentName(string pkg, string cls) { PackageName = pkg; ClassName = cls; }
+        public ComponentName(Context pkg, Type cls) { PackageName = pkg == null ? Host.PackageName : pkg.PackageName; ClassName = cls.FullName; }
+        public string PackageName { get; private set; }
+        public string ClassName { get; private set; }
+        public string ShortClassName { get { return ClassName; } }
+    }
+
+    public partial class ContentResolver : Java.Lang.Object
+    {
+        internal static readonly ContentResolver Instance = new ContentResolver();
+        /// <summary>content:// and file:// URIs both read the file that the URI's path names.</summary>
+        public System.IO.Stream OpenInputStream(Android.Net.Uri uri) { return System.IO.File.OpenRead(Host.PathOf(uri)); }
+        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri) { return System.IO.File.Create(Host.PathOf(uri)); }
+        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri, string mode) { return mode != null && mode.Contains("a") ? new System.IO.FileStream(Host.PathOf(uri), System.IO.FileMode.Append) : OpenOutputStream(uri); }
+        public string GetType(Android.Net.Uri uri) { return null; }
+    }
+}

@@ -1,0 +1,183 @@
+// Stand-in for Android.Content Intent/IntentFilter/BroadcastReceiver: intents carry an action,
+// a target activity type and extras; broadcasts reach registered receivers on the main looper.
+using System;
+using System.Collections.Generic;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.Content
+{
+    public partial class Intent : Java.Lang.Object, IParcelable
+    {
+        public const string ActionMain = "android.intent.action.MAIN";
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionSend = "android.intent.action.SEND";
+        public const string ActionSendto = "android.intent.action.SENDTO";
+        public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
+        public const string ActionTimeTick = "android.intent.action.TIME_TICK";
+        public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
+        public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
+        public const string ActionCall = "android.intent.action.CALL";
+        public const string ActionDial = "android.intent.action.DIAL";
+        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryOpenable = "android.intent.category.OPENABLE";
+        public const string CategoryHome = "android.intent.category.HOME";
+        public const string ExtraSubject = "android.intent.extra.SUBJECT";
+        public const string ExtraText = "android.intent.extra.TEXT";
+        public const string ExtraStream = "android.intent.extra.STREAM";
+        public const string ExtraEmail = "android.intent.extra.EMAIL";
+        public const string ExtraTitle = "android.intent.extra.TITLE";
+        public const string ExtraIntent = "android.intent.extra.INTENT";
+
+        Bundle extras;
+        readonly List<string> categories = new List<string>();
+
+        public Intent() { }
+        public Intent(string action) { Action = action; }
+        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
+        public Intent(Context packageContext, global::System.Type type) { Component = type; }
+        public Intent(Context packageContext, Java.Lang.Class type) : this(packageContext, global::System.Type.GetType(type.Name)) { }
+        public Intent(Intent o)
+        {
+            Action = o.Action; Data = o.Data; Component = o.Component; Flags = o.Flags; MimeType = o.MimeType;
+            if (o.extras != null) extras = new Bundle(o.extras);
+            categories.AddRange(o.categories);
+        }
+
+        public string Action { get; set; }
+        public Android.Net.Uri Data { get; set; }
+        /// <summary>The activity (or service) class the intent names, if any.</summary>
+        public global::System.Type Component { get; set; }
+        public ActivityFlags Flags { get; set; }
+        public string MimeType { get; set; }
+        public string Type { get { return MimeType; } set { MimeType = value; } }
+        public Bundle Extras { get { return extras == null ? null : new Bundle(extras); } }
+        public ICollection<string> Categories { get { return categories; } }
+        public string Package { get; set; }
+
+        public Intent SetAction(string action) { Action = action; return this; }
+        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
+        public Intent SetType(string type) { MimeType = type; return this; }
+        public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; MimeType = type; return this; }
+        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent AddCategory(string category) { categories.Add(category); return this; }
+        public Intent SetClass(Context packageContext, global::System.Type type) { Component = type; return this; }
+        public Intent SetPackage(string packageName) { Package = packageName; return this; }
+
+        public static Intent CreateChooser(Intent target, string title)
+        {
+            var i = new Intent(ActionChooser);
+            i.PutExtra(ExtraIntent, target);
+            i.PutExtra(ExtraTitle, title);
+            return i;
+        }
+        public static Intent CreateChooser(Intent target, Java.Lang.ICharSequence title) { return CreateChooser(target, title == null ? null : title.ToString()); }
+
+        Bundle X { get { return extras ?? (extras = new Bundle()); } }
+
+        public bool HasExtra(string name) { return extras != null && extras.ContainsKey(name); }
+        public Intent PutExtras(Bundle b) { X.PutAll(b); return this; }
+        public Intent PutExtras(Intent src) { if (src.extras != null) X.PutAll(src.extras); return this; }
+        public void RemoveExtra(string name) { if (extras != null) extras.Remove(name); }
+
+        public Intent PutExtra(string name, string value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, bool value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, int value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, short value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, long value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, float value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, double value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, byte[] value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, string[] value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, int[] value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, double[] value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, Bundle value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, IParcelable value) { X.Put(name, value); return this; }
+        public Intent PutExtra(string name, Java.IO.ISerializable value) { X.Put(name, value); return this; }
+        public Intent PutStringArrayListExtra(string name, IList<string> value) { X.PutStringArrayList(name, value); return this; }
+
+        public string GetStringExtra(string name) { return extras == null ? null : extras.Get(name) as string; }
+        public bool GetBooleanExtra(string name, bool defaultValue) { return extras == null ? defaultValue : extras.GetBoolean(name, defaultValue); }
+        public int GetIntExtra(string name, int defaultValue) { return extras == null ? defaultValue : extras.GetInt(name, defaultValue); }
+        public short GetShortExtra(string name, short defaultValue) { return extras == null ? defaultValue : extras.GetShort(name, defaultValue); }
+        public long GetLongExtra(string name, long defaultValue) { return extras == null ? defaultValue : extras.GetLong(name, defaultValue); }
+        public float GetFloatExtra(string name, float defaultValue) { return extras == null ? defaultValue : extras.GetFloat(name, defaultValue); }
+        public double GetDoubleExtra(string name, double defaultValue) { return extras == null ? defaultValue : extras.GetDouble(name, defaultValue); }
+        public byte[] GetByteArrayExtra(string name) { return extras == null ? null : extras.GetByteArray(name); }
+        public string[] GetStringArrayExtra(string name) { return extras == null ? null : extras.GetStringArray(name); }
+        public int[] GetIntArrayExtra(string name) { return extras == null ? null : extras.GetIntArray(name); }
+        public double[] GetDoubleArrayExtra(string name) { return extras == null ? null : extras.Get(name) as double[]; }
+        public IList<string> GetStringArrayListExtra(string name) { return extras == null ? null : extras.GetStringArrayList(name); }
+        public Bundle GetBundleExtra(string name) { return extras == null ? null : extras.GetBundle(name); }
+        public Java.Lang.Object GetParcelableExtra(string name) { return extras == null ? null : extras.Get(name) as Java.Lang.Object; }
+        public Java.IO.ISerializable GetSerializableExtra(string name) { return extras == null ? null : extras.Get(name) as Java.IO.ISerializable; }
+
+        public int DescribeContents() { return 0; }
+        public void WriteToParcel(Parcel dest, [GeneratedEnum] ParcelableWriteFlags flags) { dest.WriteParcelable(this, 0); }
+
+        public override string ToString() { return "Intent { act=" + Action + (Component != null ? " cmp=" + Component.FullName : "") + " }"; }
+    }
+
+    [Flags]
+    public enum ActivityFlags
+    {
+        NoHistory = 0x40000000,
+        SingleTop = 0x20000000,
+        NewTask = 0x10000000,
+        MultipleTask = 0x08000000,
+        ClearTop = 0x04000000,
+        ForwardResult = 0x02000000,
+        NoAnimation = 0x00010000,
+        ReorderToFront = 0x00020000,
+        ClearTask = 0x00008000,
+        GrantReadUriPermission = 0x00000001,
+        GrantWriteUriPermission = 0x00000002,
+    }
+
+    public partial class IntentFilter : Java.Lang.Object
+    {
+        readonly List<string> actions = new List<string>();
+        readonly List<string> categories = new List<string>();
+        public IntentFilter() { }
+        public IntentFilter(string action) { actions.Add(action); }
+        public void AddAction(string action) { if (!actions.Contains(action)) actions.Add(action); }
+        public void AddCategory(string category) { categories.Add(category); }
+        public bool HasAction(string action) { return actions.Contains(action); }
+        public int CountActions() { return actions.Count; }
+        public string GetAction(int index) { return actions[index]; }
+        public int Priority { get; set; }
+        public bool Matches(Intent intent) { return intent != null && intent.Action != null && actions.Contains(intent.Action); }
+    }
+
+    public abstract partial class BroadcastReceiver : Java.Lang.Object
+    {
+        protected BroadcastReceiver() { }
+        protected BroadcastReceiver(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public abstract void OnReceive(Context context, Intent intent);
+        public bool IsOrderedBroadcast { get { return false; } }
+        public bool IsInitialStickyBroadcast { get; internal set; }
+        public void AbortBroadcast() { }
+        public PendingResult GoAsync() { return new PendingResult(); }
+
+        public partial class PendingResult : Java.Lang.Object { public void Finish() { } }
+    }
+
+    [Flags]
+    public enum FileCreationMode
+    {
+        Private = 0,
+        WorldReadable = 1,
+        WorldWriteable = 2,
+        Append = 32768,
+        MultiProcess = 4,
+        EnableWriteAheadLogging = 8,
+    }
+
+    [Flags]
+
+    public enum ReceiverFlags { Exported = 2, NotExported = 4, VisibleToInstantApps = 1 }
+}

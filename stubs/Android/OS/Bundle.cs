@@ -1,0 +1,106 @@
+// Stand-in for Android.OS Bundle/Parcel/IParcelable: a keyed store of values kept in memory.
+using System;
+using System.Collections.Generic;
+using Android.Runtime;
+
+namespace Android.OS
+{
+    public partial interface IParcelable : IJavaObject
+    {
+        int DescribeContents();
+        void WriteToParcel(Parcel dest, [GeneratedEnum] ParcelableWriteFlags flags);
+    }
+
+    public partial interface IParcelableCreator : IJavaObject { }
+
+    [Flags]
+    public enum ParcelableWriteFlags { None = 0, ReturnValue = 1 }
+
+    /// <summary>A parcel: values written in order and read back in the same order.</summary>
+    public sealed partial class Parcel : Java.Lang.Object
+    {
+        readonly List<object> items = new List<object>();
+        int pos;
+        public static Parcel Obtain() { return new Parcel(); }
+        public void WriteInt(int v) { items.Add(v); }
+        public int ReadInt() { return (int)items[pos++]; }
+        public void WriteString(string v) { items.Add(v); }
+        public string ReadString() { return (string)items[pos++]; }
+        public void WriteParcelable(IParcelable p, int flags) { items.Add(p); }
+        public Java.Lang.Object ReadParcelable(Java.Lang.ClassLoader loader) { return (Java.Lang.Object)items[pos++]; }
+        public int DataPosition() { return pos; }
+        public void SetDataPosition(int p) { pos = p; }
+        public void Recycle() { }
+    }
+
+    public sealed partial class Bundle : Java.Lang.Object
+    {
+        readonly Dictionary<string, object> map = new Dictionary<string, object>();
+
+        public Bundle() { }
+        public Bundle(Bundle b) { if (b != null) PutAll(b); }
+
+        public bool IsEmpty { get { return map.Count == 0; } }
+        public int Size() { return map.Count; }
+        public ICollection<string> KeySet() { return map.Keys; }
+        public bool ContainsKey(string key) { return key != null && map.ContainsKey(key); }
+        public void Remove(string key) { map.Remove(key); }
+        public void Clear() { map.Clear(); }
+        public void PutAll(Bundle b) { foreach (var kv in b.map) map[kv.Key] = kv.Value; }
+
+        internal void Put(string key, object value) { map[key] = value; }
+        internal object Get(string key) { object v; return key != null && map.TryGetValue(key, out v) ? v : null; }
+        public Java.Lang.Object Get(string key, bool boxed) { return Get(key) as Java.Lang.Object; }
+
+        T Read<T>(string key, T def)
+        {
+            object v = Get(key);
+            if (v is T) return (T)v;
+            if (v != null && !(v is string) && v is IConvertible && typeof(T).IsPrimitive)
+                try { return (T)Convert.ChangeType(v, typeof(T)); } catch (InvalidCastException) { }
+            return def;
+        }
+
+        public void PutString(string key, string value) { Put(key, value); }
+        public void PutInt(string key, int value) { Put(key, value); }
+        public void PutLong(string key, long value) { Put(key, value); }
+        public void PutShort(string key, short value) { Put(key, value); }
+        public void PutBoolean(string key, bool value) { Put(key, value); }
+        public void PutDouble(string key, double value) { Put(key, value); }
+        public void PutFloat(string key, float value) { Put(key, value); }
+        public void PutByteArray(string key, byte[] value) { Put(key, value); }
+        public void PutStringArray(string key, string[] value) { Put(key, value); }
+        public void PutIntArray(string key, int[] value) { Put(key, value); }
+        public void PutStringArrayList(string key, IList<string> value) { Put(key, value == null ? null : new List<string>(value)); }
+        public void PutSerializable(string key, Java.IO.ISerializable value) { Put(key, value); }
+        public void PutParcelable(string key, IParcelable value) { Put(key, value); }
+        public void PutBundle(string key, Bundle value) { Put(key, value); }
+
+        public string GetString(string key) { return Get(key) as string; }
+        public string GetString(string key, string defaultValue) { return Get(key) as string ?? defaultValue; }
+        public int GetInt(string key) { return Read(key, 0); }
+        public int GetInt(string key, int defaultValue) { return Read(key, defaultValue); }
+        public long GetLong(string key) { return Read(key, 0L); }
+        public long GetLong(string key, long defaultValue) { return Read(key, defaultValue); }
+        public short GetShort(string key) { return Read(key, (short)0); }
+        public short GetShort(string key, short defaultValue) { return Read(key, defaultValue); }
+        public bool GetBoolean(string key) { return Read(key, false); }
+        public bool GetBoolean(string key, bool defaultValue) { return Read(key, defaultValue); }
+        public double GetDouble(string key) { return Read(key, 0.0); }
+        public double GetDouble(string key, double defaultValue) { return Read(key, defaultValue); }
+        public float GetFloat(string key) { return Read(key, 0f); }
+        public float GetFloat(string key, float defaultValue) { return Read(key, defaultValue); }
+        public byte[] GetByteArray(string key) { return Get(key) as byte[]; }
+        public string[] GetStringArray(string key) { return Get(key) as string[]; }
+        public int[] GetIntArray(string key) { return Get(key) as int[]; }
+        public IList<string> GetStringArrayList(string key) { return Get(key) as IList<string>; }
+        public Java.IO.ISerializable GetSerializable(string key) { return Get(key) as Java.IO.ISerializable; }
+        public Java.Lang.Object GetParcelable(string key) { return Get(key) as Java.Lang.Object; }
+        public Bundle GetBundle(string key) { return Get(key) as Bundle; }
+    }
+}
+
+namespace Java.Lang
+{
+    public partial class ClassLoader : Object { }
+}

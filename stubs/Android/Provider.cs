@@ -1,0 +1,19 @@
+// Stand-in for Android.Provider.Settings: the system settings screens' intent actions.
+namespace Android.Provider
+{
+    public sealed partial class Settings
+    {
+        public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
+        public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
+        public const string ActionBluetoothSettings = "android.settings.BLUETOOTH_SETTINGS";
+        public const string ActionWifiSettings = "android.settings.WIFI_SETTINGS";
+        public const string ActionSettings = "android.settings.SETTINGS";
+        public const string ActionWirelessSettings = "android.settings.WIRELESS_SETTINGS";
+
+        public sealed partial class Secure
+        {
+            public const string AndroidId = "android_id";
+            public static string GetString(Android.Content.ContentResolver resolver, string name) { return name == AndroidId ? "0123456789abcdef" : null; }
+        }
+    }
+}

@@ -1,0 +1,336 @@
+// Stand-in for the Java.Lang binding types: plain .NET classes, no Java VM behind them.
+using System;
+using System.Collections.Generic;
+using Android.Runtime;
+
+namespace Java.Lang
+{
+    public partial interface ICharSequence : IJavaObject, IEnumerable<char>
+    {
+        char CharAt(int index);
+        int Length();
+        string ToString();
+    }
+
+    public partial interface IRunnable : IJavaObject
+    {
+        void Run();
+    }
+
+    public partial interface ICloneable : IJavaObject { }
+    public partial interface IComparable : IJavaObject { int CompareTo(Java.Lang.Object o); }
+    public partial interface IIterable : IJavaObject { }
+
+    /// <summary>Base of every bound Java type; here a plain object that keeps a (zero) handle.</summary>
+    public partial class Object : IJavaObject, IDisposable
+    {
+        static readonly Dictionary<IntPtr, Object> peers = new Dictionary<IntPtr, Object>();
+        static long nextHandle = 0x1000;
+        IntPtr handle;
+
+        public Object() { }
+        public Object(IntPtr handle, JniHandleOwnership transfer) { SetHandle(handle, transfer); }
+
+        public IntPtr Handle { get { return handle; } }
+        public virtual IntPtr ThresholdClass { get { return IntPtr.Zero; } }
+        public virtual Type ThresholdType { get { return GetType(); } }
+        public Java.Lang.Class Class { get { return new Java.Lang.Class(GetType()); } }
+
+        protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
+        {
+            handle = value;
+            if (value != IntPtr.Zero)
+                lock (peers) peers[value] = this;
+        }
+
+        /// <summary>Gives this object a handle of its own, so that GetObject finds it again.</summary>
+        internal IntPtr EnsureHandle()
+        {
+            if (handle == IntPtr.Zero)
+                SetHandle(new IntPtr(System.Threading.Interlocked.Increment(ref nextHandle)), JniHandleOwnership.DoNotTransfer);
+            return handle;
+        }
+
+        public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class
+        {
+            if (handle == IntPtr.Zero) return null;
+            lock (peers)
+            {
+                Object o;
+                return peers.TryGetValue(handle, out o) ? o as T : null;
+            }
+        }
+
+        public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class
+        {
+            return GetObject<T>(handle, transfer);
+        }
+
+        public T JavaCast<T>() where T : class { return this as T; }
+
+        public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
+        protected virtual void Dispose(bool disposing)
+        {
+            if (handle != IntPtr.Zero)
+                lock (peers) peers.Remove(handle);
+        }
+
+        public static implicit operator Object(string value) { return value == null ? null : new Java.Lang.String(value); }
+        public static implicit operator Object(int value) { return new Java.Lang.Integer(value); }
+        public static implicit operator Object(bool value) { return new Java.Lang.Boolean(value); }
+        public static implicit operator Object(double value) { return new Java.Lang.Double(value); }
+        public static implicit operator Object(float value) { return new Java.Lang.Float(value); }
+        public static implicit operator Object(long value) { return new Java.Lang.Long(value); }
+        public static explicit operator string(Object value) { return value == null ? null : value.ToString(); }
+        public static explicit operator int(Object value) { return Convert.ToInt32(((Java.Lang.Number)value).DoubleValue()); }
+        public static explicit operator bool(Object value) { return ((Java.Lang.Boolean)value).BooleanValue(); }
+        public static explicit operator double(Object value) { return ((Java.Lang.Number)value).DoubleValue(); }
+        public static explicit operator long(Object value) { return ((Java.Lang.Number)value).LongValue(); }
+        public static explicit operator float(Object value) { return (float)((Java.Lang.Number)value).DoubleValue(); }
+    }
+
+    public partial class Class : Object
+    {
+        readonly Type type;
+        public Class(Type type) { this.type = type; }
+        public string Name { get { return type.FullName; } }
+        public string SimpleName { get { return type.Name; } }
+        public static Class FromType(Type type) { return new Class(type); }
+        public override string ToString() { return "class " + Name; }
+    }
+
+    public sealed partial class String : Object, ICharSequence
+    {
+        readonly string value;
+        public String() { value = ""; }
+        public String(string value) { this.value = value ?? ""; }
+        public char CharAt(int index) { return value[index]; }
+        public int Length() { return value.Length; }
+        public override string ToString() { return value; }
+        public override bool Equals(object obj) { return obj != null && obj.ToString() == value; }
+        public override int GetHashCode() { return value.GetHashCode(); }
+        public IEnumerator<char> GetEnumerator() { return value.GetEnumerator(); }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return value.GetEnumerator(); }
+        public static implicit operator String(string value) { return value == null ? null : new String(value); }
+        public static implicit operator string(String value) { return value == null ? null : value.value; }
+    }
+
+    public abstract partial class Number : Object
+    {
+        public abstract double DoubleValue();
+        public virtual long LongValue() { return (long)DoubleValue(); }
+        public virtual int IntValue() { return (int)DoubleValue(); }
+        public virtual float FloatValue() { return (float)DoubleValue(); }
+    }
+
+    public sealed partial class Integer : Number
+    {
+        readonly int value;
+        public Integer(int value) { this.value = value; }
+        public override double DoubleValue() { return value; }
+        public override int IntValue() { return value; }
+        public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+        public override bool Equals(object obj) { return obj is Integer && ((Integer)obj).value == value; }
+        public override int GetHashCode() { return value; }
+        public static int ParseInt(string s) { return int.Parse(s.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
+        public static string ToHexString(int i) { return i.ToString("x"); }
+        public const int MaxValue = int.MaxValue;
+        public const int MinValue = int.MinValue;
+    }
+
+    public sealed partial class Long : Number
+    {
+        readonly long value;
+        public Long(long value) { this.value = value; }
+        public override double DoubleValue() { return value; }
+        public override long LongValue() { return value; }
+        public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+        public override bool Equals(object obj) { return obj is Long && ((Long)obj).value == value; }
+        public override int GetHashCode() { return value.GetHashCode(); }
+    }
+
+    public sealed partial class Float : Number
+    {
+        readonly float value;
+        public Float(float value) { this.value = value; }
+        public override double DoubleValue() { return value; }
+        public override float FloatValue() { return value; }
+        public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+        public override bool Equals(object obj) { return obj is Float && ((Float)obj).value.Equals(value); }
+        public override int GetHashCode() { return value.GetHashCode(); }
+        public static float ParseFloat(string s) { return float.Parse(s.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
+        public static bool IsNaN(float f) { return float.IsNaN(f); }
+        public const float MaxValue = float.MaxValue;
+        public const float MinValue = float.Epsilon;
+    }
+
+    public sealed partial class Double : Number
+    {
+        readonly double value;
+        public Double(double value) { this.value = value; }
+        public override double DoubleValue() { return value; }
+        public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+        public override bool Equals(object obj) { return obj is Double && ((Double)obj).value.Equals(value); }
+        public override int GetHashCode() { return value.GetHashCode(); }
+        public static double ParseDouble(string s) { return double.Parse(s.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
+    }
+
+    public sealed partial class Boolean : Object
+    {
+        readonly bool value;
+        public Boolean(bool value) { this.value = value; }
+        public bool BooleanValue() { return value; }
+        public override string ToString() { return value ? "true" : "false"; }
+        public override bool Equals(object obj) { return obj is Boolean && ((Boolean)obj).value == value; }
+        public override int GetHashCode() { return value ? 1 : 0; }
+    }
+
+    public sealed partial class StringBuilder : Object, ICharSequence
+    {
+        readonly System.Text.StringBuilder sb;
+        public StringBuilder() { sb = new System.Text.StringBuilder(); }
+        public StringBuilder(string s) { sb = new System.Text.StringBuilder(s); }
+        public StringBuilder Append(string s) { sb.Append(s); return this; }
+        public StringBuilder Append(char c) { sb.Append(c); return this; }
+        public StringBuilder Append(int i) { sb.Append(i); return this; }
+        public StringBuilder Append(object o) { sb.Append(o); return this; }
+        public StringBuilder Insert(int offset, string s) { sb.Insert(offset, s); return this; }
+        public StringBuilder Delete(int start, int end) { if (end > sb.Length) end = sb.Length; sb.Remove(start, end - start); return this; }
+        public StringBuilder DeleteCharAt(int index) { sb.Remove(index, 1); return this; }
+        public int IndexOf(string s) { return sb.ToString().IndexOf(s, StringComparison.Ordinal); }
+        public string Substring(int start, int end) { return sb.ToString(start, end - start); }
+        public StringBuilder Reverse() { var a = sb.ToString().ToCharArray(); Array.Reverse(a); sb.Clear().Append(a); return this; }
+        public char CharAt(int index) { return sb[index]; }
+        public int Length() { return sb.Length; }
+        public void SetLength(int len) { sb.Length = len; }
+        public override string ToString() { return sb.ToString(); }
+        public IEnumerator<char> GetEnumerator() { return sb.ToString().GetEnumerator(); }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public partial class Runnable : Object, IRunnable
+    {
+        readonly Action action;
+        public Runnable(Action action) { this.action = action; }
+        public virtual void Run() { if (action != null) action(); }
+    }
+
+    public static partial class JavaSystem
+    {
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        public static long NanoTime() { return (long)(clock.ElapsedTicks * (1e9 / System.Diagnostics.Stopwatch.Frequency)); }
+        public static long CurrentTimeMillis() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+        public static string GetProperty(string key) { return key == "line.separator" ? "\n" : null; }
+        public static string LineSeparator() { return "\n"; }
+        public static void Gc() { GC.Collect(); }
+        public static void Exit(int status) { System.Environment.Exit(status); }
+        public static void Arraycopy(Array src, int srcPos, Array dest, int destPos, int length) { Array.Copy(src, srcPos, dest, destPos, length); }
+    }
+
+    public static partial class Math
+    {
+        public static double Abs(double a) { return System.Math.Abs(a); }
+        public static double Sqrt(double a) { return System.Math.Sqrt(a); }
+        public static double Sin(double a) { return System.Math.Sin(a); }
+        public static double Cos(double a) { return System.Math.Cos(a); }
+        public static double Atan2(double y, double x) { return System.Math.Atan2(y, x); }
+        public static double Pow(double a, double b) { return System.Math.Pow(a, b); }
+        public static double ToDegrees(double r) { return r * 180.0 / System.Math.PI; }
+        public static double ToRadians(double d) { return d * System.Math.PI / 180.0; }
+        public static long Round(double a) { return (long)System.Math.Floor(a + 0.5); }
+        public static int Round(float a) { return (int)System.Math.Floor(a + 0.5f); }
+        public static double Floor(double a) { return System.Math.Floor(a); }
+        public static double Ceil(double a) { return System.Math.Ceiling(a); }
+        public static int Max(int a, int b) { return System.Math.Max(a, b); }
+        public static int Min(int a, int b) { return System.Math.Min(a, b); }
+        public static double Max(double a, double b) { return System.Math.Max(a, b); }
+        public static double Min(double a, double b) { return System.Math.Min(a, b); }
+        public const double Pi = System.Math.PI;
+    }
+
+    public partial class StackTraceElement : Object
+    {
+        readonly string text;
+        public StackTraceElement(string text) { this.text = text; }
+        public override string ToString() { return text; }
+    }
+
+    public partial class Throwable : System.Exception, IJavaObject
+    {
+        public Throwable() { }
+        public Throwable(string message) : base(message) { }
+        public Throwable(string message, System.Exception cause) : base(message, cause) { }
+        public Throwable(IntPtr handle, JniHandleOwnership transfer) { }
+        public IntPtr Handle { get { return IntPtr.Zero; } }
+        public Throwable Cause { get { return InnerException as Throwable; } }
+        public virtual string LocalizedMessage { get { return Message; } }
+        public StackTraceElement[] GetStackTrace()
+        {
+            var list = new List<StackTraceElement>();
+            foreach (string line in (StackTrace ?? "").Split('\n'))
+                if (line.Trim().Length > 0) list.Add(new StackTraceElement(line.Trim()));
+            return list.ToArray();
+        }
+        public void PrintStackTrace() { Console.Error.WriteLine(ToString()); }
+        public static Throwable FromException(System.Exception e) { return e as Throwable ?? new Throwable(e.Message, e); }
+        public void Dispose() { }
+    }
+
+    public partial class Exception : Throwable
+    {
+        public Exception() { }
+        public Exception(string message) : base(message) { }
+        public Exception(string message, System.Exception cause) : base(message, cause) { }
+    }
+    public partial class Error : Throwable
+    {
+        public Error() { }
+        public Error(string message) : base(message) { }
+    }
+    public partial class RuntimeException : Exception
+    {
+        public RuntimeException() { }
+        public RuntimeException(string message) : base(message) { }
+        public RuntimeException(string message, System.Exception cause) : base(message, cause) { }
+    }
+    public partial class IllegalStateException : RuntimeException
+    {
+        public IllegalStateException() { }
+        public IllegalStateException(string message) : base(message) { }
+    }
+    public partial class IllegalArgumentException : RuntimeException
+    {
+        public IllegalArgumentException() { }
+        public IllegalArgumentException(string message) : base(message) { }
+    }
+    public partial class NullPointerException : RuntimeException
+    {
+        public NullPointerException() { }
+        public NullPointerException(string message) : base(message) { }
+    }
+    public partial class NumberFormatException : IllegalArgumentException
+    {
+        public NumberFormatException() { }
+        public NumberFormatException(string message) : base(message) { }
+    }
+    public partial class SecurityException : RuntimeException
+    {
+        public SecurityException() { }
+        public SecurityException(string message) : base(message) { }
+    }
+    public partial class ClassNotFoundException : Exception
+    {
+        public ClassNotFoundException() { }
+        public ClassNotFoundException(string message) : base(message) { }
+    }
+    public partial class InterruptedException : Exception
+    {
+        public InterruptedException() { }
+        public InterruptedException(string message) : base(message) { }
+    }
+    public partial class OutOfMemoryError : Error
+    {
+        public OutOfMemoryError() { }
+        public OutOfMemoryError(string message) : base(message) { }
+    }
+}
