@@ -68,6 +68,21 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void LevellingNetwork_WeightsLinesByTheInverseOfTheirVariance()
+        {
+            // Same lines with variances 1 and 4: P = (105.010 * 1 + 105.000 * 0.25) / 1.25 = 105.008.
+            VerticalNetAdj net = new VerticalNetAdj();
+            VerticalNetAdjNode p = net.AddNode(3, 0);
+            net.AddControlNode(1, 100.0);
+            net.AddControlNode(2, 110.0);
+            net.AddObservation(1, 3, 5.010, 1);
+            net.AddObservation(3, 2, 5.000, 4);
+
+            Assert.True(net.Solve(true));
+            Assert.Equal(105.008, p.m_dElevationAdjusted, 6);
+        }
+
+        [Fact]
         public void Helmert2D_FindsShiftRotationAndScale()
         {
             // x' = 1.2x - 1.6y + 100, y' = 1.2y + 1.6x + 200: scale 2, rotation atan2(1.6, 1.2).
