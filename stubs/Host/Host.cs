@@ -10,465 +10,528 @@ using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Android.Content.Res;
 using Android.Views;
 
-public static partial class Host
+namespace Android.App
 {
-    static readonly object sync = new object();
-    static string deviceRoot;
-    static Assembly app;
-    static string packageName;
-    static readonly List<Activity> stack = new List<Activity>();
-    static readonly List<object> windows = new List<object>();
-    static readonly List<string> toasts = new List<string>();
-    static readonly List<Exception> crashes = new List<Exception>();
-    static readonly List<Intent> outside = new List<Intent>();
-    static readonly List<(Context, BroadcastReceiver, IntentFilter)> receivers = new List<(Context, BroadcastReceiver, IntentFilter)>();
-    static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
-
-    // ================= device and app =================
-
-    /// <summary>The folder the whole device lives in: files, caches, prefs, external storage.
-    /// Setting it resets the device (no activities, receivers, services, windows, toasts).</summary>
-    public static string DeviceRoot
+    public static partial class Host
     {
-        get
+        static readonly object sync = new object();
+        static string deviceRoot;
+        static Assembly app;
+        static string packageName;
+        static readonly List<Activity> stack = new List<Activity>();
+        static readonly List<object> windows = new List<object>();
+    static readonly Dictionary<object, (View, Action)> windowParts = new Dictionary<object, (View, Action)>();
+        static readonly List<string> toasts = new List<string>();
+        static readonly List<Exception> crashes = new List<Exception>();
+        static readonly List<Intent> outside = new List<Intent>();
+        static readonly List<(Context, BroadcastReceiver, IntentFilter)> receivers = new List<(Context, BroadcastReceiver, IntentFilter)>();
+        static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
+
+        // ================= device and app =================
+
+        /// <summary>The folder the whole device lives in: files, caches, prefs, external storage.
+        /// Setting it resets the device (no activities, receivers, services, windows, toasts).</summary>
+        public static string DeviceRoot
         {
-            lock (sync)
+            get
             {
-                if (deviceRoot == null) DeviceRoot = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-device-" + System.Diagnostics.Process.GetCurrentProcess().Id);
-                return deviceRoot;
+                lock (sync)
+                {
+                    if (deviceRoot == null) DeviceRoot = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-device-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+                    return deviceRoot;
+                }
+            }
+            set
+            {
+                lock (sync)
+                {
+                    deviceRoot = System.IO.Path.GetFullPath(value);
+                    Directory.CreateDirectory(deviceRoot);
+                    stack.Clear(); windows.Clear(); windowParts.Clear(); toasts.Clear(); crashes.Clear(); outside.Clear(); receivers.Clear(); services.Clear();
+                    Android.Content.SharedPreferences.ForgetAll();
+                    // the personal folder of .NET (Environment.SpecialFolder.Personal) is the app's files dir
+                    System.Environment.SetEnvironmentVariable("HOME", Dir("files").AbsolutePath);
+                }
             }
         }
-        set
+
+        /// <summary>The app's private data folder (files, shared_prefs, cache... lie in it).</summary>
+        public static string DataDir { get { return System.IO.Path.Combine(DeviceRoot, "data"); } }
+
+        /// <summary>The shared external storage ("sdcard").</summary>
+        public static string ExternalStorage { get { string p = System.IO.Path.Combine(DeviceRoot, "sdcard"); Directory.CreateDirectory(p); return p; } }
+
+        /// <summary>A folder of the app's data dir (or of external storage for "external/..."), created on demand.</summary>
+        public static Java.IO.File Dir(string relative)
         {
-            lock (sync)
+            string p = relative.StartsWith("external/") ? System.IO.Path.Combine(ExternalStorage, relative.Substring(9)) : System.IO.Path.Combine(DataDir, relative);
+            Directory.CreateDirectory(p);
+            return new Java.IO.File(p);
+        }
+
+        /// <summary>The app assembly: its embedded resources (layouts, values, assets, manifest) and its designer.</summary>
+        public static Assembly App
+        {
+            get
             {
-                deviceRoot = System.IO.Path.GetFullPath(value);
-                Directory.CreateDirectory(deviceRoot);
-                stack.Clear(); windows.Clear(); toasts.Clear(); crashes.Clear(); outside.Clear(); receivers.Clear(); services.Clear();
-                Android.Content.SharedPreferences.ForgetAll();
-                // the personal folder of .NET (Environment.SpecialFolder.Personal) is the app's files dir
-                System.Environment.SetEnvironmentVariable("HOME", Dir("files").AbsolutePath);
+                if (app == null)
+                {
+                    Type designer = Android.Runtime.ResourceIdManager.FindApplicationDesigner();
+                    if (designer != null) app = designer.Assembly;
+                }
+                return app;
             }
         }
-    }
 
-    /// <summary>The app's private data folder (files, shared_prefs, cache... lie in it).</summary>
-    public static string DataDir { get { return System.IO.Path.Combine(DeviceRoot, "data"); } }
+        public static void RegisterApp(Assembly assembly) { app = assembly; packageName = null; }
 
-    /// <summary>The shared external storage ("sdcard").</summary>
-    public static string ExternalStorage { get { string p = System.IO.Path.Combine(DeviceRoot, "sdcard"); Directory.CreateDirectory(p); return p; } }
-
-    /// <summary>A folder of the app's data dir (or of external storage for "external/..."), created on demand.</summary>
-    public static Java.IO.File Dir(string relative)
-    {
-        string p = relative.StartsWith("external/") ? System.IO.Path.Combine(ExternalStorage, relative.Substring(9)) : System.IO.Path.Combine(DataDir, relative);
-        Directory.CreateDirectory(p);
-        return new Java.IO.File(p);
-    }
-
-    /// <summary>The app assembly: its embedded resources (layouts, values, assets, manifest) and its designer.</summary>
-    public static Assembly App
-    {
-        get
+        /// <summary>The embedded resource of the app under that logical name, or null.</summary>
+        public static Stream OpenResource(string logicalName)
         {
-            if (app == null)
+            Assembly a = App;
+            return a == null ? null : a.GetManifestResourceStream(logicalName);
+        }
+
+        public static XDocument Manifest
+        {
+            get
             {
-                Type designer = Android.Runtime.ResourceIdManager.FindApplicationDesigner();
-                if (designer != null) app = designer.Assembly;
+                using (Stream s = OpenResource("AndroidManifest.xml"))
+                    return s == null ? null : XDocument.Load(s);
             }
-            return app;
         }
-    }
 
-    public static void RegisterApp(Assembly assembly) { app = assembly; packageName = null; }
+        static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
 
-    /// <summary>The embedded resource of the app under that logical name, or null.</summary>
-    public static Stream OpenResource(string logicalName)
-    {
-        Assembly a = App;
-        return a == null ? null : a.GetManifestResourceStream(logicalName);
-    }
-
-    public static XDocument Manifest
-    {
-        get
+        public static string PackageName
         {
-            using (Stream s = OpenResource("AndroidManifest.xml"))
-                return s == null ? null : XDocument.Load(s);
+            get
+            {
+                if (packageName == null)
+                {
+                    XDocument m = Manifest;
+                    packageName = m == null ? "app" : (string)m.Root.Attribute("package") ?? "app";
+                }
+                return packageName;
+            }
         }
-    }
 
-    static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
-
-    public static string PackageName
-    {
-        get
+        /// <summary>The activity type the manifest names as MAIN/LAUNCHER (else the [Activity(MainLauncher = true)] one).</summary>
+        public static Type LauncherActivity
         {
-            if (packageName == null)
+            get
             {
                 XDocument m = Manifest;
-                packageName = m == null ? "app" : (string)m.Root.Attribute("package") ?? "app";
+                if (m != null)
+                    foreach (XElement a in m.Descendants("activity"))
+                    {
+                        bool launcher = a.Descendants("intent-filter").Any(f =>
+                            f.Elements("action").Any(x => (string)x.Attribute(android + "name") == Intent.ActionMain) &&
+                            f.Elements("category").Any(x => (string)x.Attribute(android + "name") == Intent.CategoryLauncher));
+                        if (launcher) return ResolveActivity((string)a.Attribute(android + "name"));
+                    }
+                if (App != null)
+                    foreach (Type t in App.GetTypes())
+                    {
+                        var at = t.GetCustomAttribute<ActivityAttribute>();
+                        if (at != null && at.MainLauncher) return t;
+                    }
+                return null;
             }
-            return packageName;
         }
-    }
 
-    /// <summary>The activity type the manifest names as MAIN/LAUNCHER (else the [Activity(MainLauncher = true)] one).</summary>
-    public static Type LauncherActivity
-    {
-        get
+        static Type ResolveActivity(string name)
         {
-            XDocument m = Manifest;
-            if (m != null)
-                foreach (XElement a in m.Descendants("activity"))
-                {
-                    bool launcher = a.Descendants("intent-filter").Any(f =>
-                        f.Elements("action").Any(x => (string)x.Attribute(android + "name") == Intent.ActionMain) &&
-                        f.Elements("category").Any(x => (string)x.Attribute(android + "name") == Intent.CategoryLauncher));
-                    if (launcher) return ResolveActivity((string)a.Attribute(android + "name"));
-                }
-            if (App != null)
-                foreach (Type t in App.GetTypes())
-                {
-                    var at = t.GetCustomAttribute<ActivityAttribute>();
-                    if (at != null && at.MainLauncher) return t;
-                }
-            return null;
+            if (name == null) return null;
+            if (name.StartsWith(".")) name = PackageName + name;
+            Type[] types = App.GetTypes();
+            return types.FirstOrDefault(t => t.FullName == name)
+                ?? types.FirstOrDefault(t => string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase))
+                ?? types.FirstOrDefault(t => t.Name == name.Substring(name.LastIndexOf('.') + 1) && typeof(Activity).IsAssignableFrom(t));
         }
-    }
 
-    static Type ResolveActivity(string name)
-    {
-        if (name == null) return null;
-        if (name.StartsWith(".")) name = PackageName + name;
-        Type[] types = App.GetTypes();
-        return types.FirstOrDefault(t => t.FullName == name)
-            ?? types.FirstOrDefault(t => string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase))
-            ?? types.FirstOrDefault(t => t.Name == name.Substring(name.LastIndexOf('.') + 1) && typeof(Activity).IsAssignableFrom(t));
-    }
-
-    /// <summary>Starts the manifest's launcher activity, waits until the looper is idle and returns it.</summary>
-    public static Activity StartLauncher(int timeoutMillis = 10000)
-    {
-        Type t = LauncherActivity;
-        if (t == null) throw new InvalidOperationException("No launcher activity in the app's AndroidManifest.xml");
-        return Launch(new Intent(Application.Context, t), timeoutMillis);
-    }
-
-    /// <summary>Starts an activity from the launcher (no caller), waits for idle, returns the top activity.</summary>
-    public static Activity Launch(Intent intent, int timeoutMillis = 10000)
-    {
-        StartActivity(null, intent, -1, null);
-        WaitIdle(timeoutMillis);
-        return Top;
-    }
-
-    // ================= the main looper =================
-
-    public static Looper MainLooper { get { return Looper.MainLooper; } }
-    public static bool OnMainThread { get { return Looper.MainLooper.IsCurrentThread; } }
-
-    public static void Post(Action action) { Looper.MainLooper.Enqueue(action, SystemClock.UptimeMillis()); }
-
-    public static void RunOnUiThread(Action action)
-    {
-        if (OnMainThread) action();
-        else Post(action);
-    }
-
-    /// <summary>Runs the action on the main looper and waits for it; rethrows what it threw.</summary>
-    public static void Invoke(Action action, int timeoutMillis = 30000)
-    {
-        if (OnMainThread) { action(); return; }
-        Exception error = null;
-        var done = new System.Threading.ManualResetEventSlim();
-        Post(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
-        if (!done.Wait(timeoutMillis)) throw new TimeoutException("The main looper did not run the action in time");
-        if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
-    }
-
-    public static T Invoke<T>(Func<T> func, int timeoutMillis = 30000)
-    {
-        T result = default(T);
-        Invoke(() => { result = func(); }, timeoutMillis);
-        return result;
-    }
-
-    /// <summary>Waits until the main looper runs nothing and has nothing due now (timed posts for later
-    /// don't count). False on timeout.</summary>
-    public static bool WaitIdle(int timeoutMillis = 10000)
-    {
-        if (OnMainThread) return true;
-        // twice: a message may post another one just as the first wait ends
-        return Looper.MainLooper.WaitIdle(timeoutMillis) && Looper.MainLooper.WaitIdle(timeoutMillis);
-    }
-
-    /// <summary>Lets the device run for a while (timed posts, threads), then waits for idle.</summary>
-    public static void Run(int millis)
-    {
-        System.Threading.Thread.Sleep(millis);
-        WaitIdle();
-    }
-
-    /// <summary>Exceptions that reached the looper and no handler took (a device would crash).</summary>
-    public static IList<Exception> Crashes { get { lock (sync) return crashes.ToList(); } }
-
-    public static event Action<Exception> Crashed;
-
-    internal static void ReportUnhandled(Exception e)
-    {
-        if (e is System.Reflection.TargetInvocationException && e.InnerException != null) e = e.InnerException;
-        bool handled = false;
-        try { handled = Android.Runtime.AndroidEnvironment.RaiseUnhandled(e); }
-        catch (Exception again) { Console.Error.WriteLine("Unhandled exception handler failed: " + again); }
-        if (handled) return;
-        lock (sync) crashes.Add(e);
-        Console.Error.WriteLine("Unhandled exception on the main looper: " + e);
-        var c = Crashed;
-        if (c != null) c(e);
-    }
-
-    // ================= activities =================
-
-    public static Activity Top { get { lock (sync) return stack.Count == 0 ? null : stack[stack.Count - 1]; } }
-    public static IList<Activity> Activities { get { lock (sync) return stack.ToList(); } }
-
-    /// <summary>Intents that named no activity of the app (a browser, a share sheet...).</summary>
-    public static IList<Intent> OutsideIntents { get { lock (sync) return outside.ToList(); } }
-
-    internal static void StartActivity(Context from, Intent intent, int requestCode, Bundle options)
-    {
-        Activity caller = from as Activity;
-        Post(() =>
+        /// <summary>Starts the manifest's launcher activity, waits until the looper is idle and returns it.</summary>
+        public static Activity StartLauncher(int timeoutMillis = 10000)
         {
-            Type type = intent.Component;
-            if (type == null || !typeof(Activity).IsAssignableFrom(type))
-            {
-                lock (sync) outside.Add(intent);
-                if (caller != null && requestCode >= 0) caller.PerformActivityResult(requestCode, Result.Canceled, null);
-                return;
-            }
-            Activity top = Top;
-            if ((intent.Flags & ActivityFlags.ClearTop) != 0)
-            {
-                Activity existing = Activities.LastOrDefault(a => a.GetType() == type);
-                if (existing != null)
-                {
-                    foreach (Activity a in Activities.SkipWhile(a => a != existing).Skip(1).Reverse()) Destroy(a);
-                    existing.Intent = intent;
-                    existing.PerformNewIntent(intent);
-                    if (!existing.Resumed) existing.PerformResume();
-                    return;
-                }
-            }
-            var act = (Activity)Activator.CreateInstance(type);
-            act.Intent = intent;
-            act.AttachBase(Application.Context);
-            act.Caller = caller;
-            act.RequestCode = requestCode;
-            if (top != null && top.Resumed) top.PerformPause();
-            lock (sync) stack.Add(act);
-            act.PerformCreate(null);
-            act.PerformStart();
-            act.PerformResume();
-        });
-    }
-
-    internal static void FinishActivity(Activity act)
-    {
-        Post(() =>
-        {
-            bool wasTop;
-            lock (sync)
-            {
-                if (!stack.Contains(act)) return;
-                wasTop = stack[stack.Count - 1] == act;
-            }
-            Destroy(act);
-            Activity caller = act.Caller;
-            if (caller != null && act.RequestCode >= 0 && Activities.Contains(caller))
-            {
-                Result code; Intent data;
-                lock (act) { code = act.ResultCode; data = act.ResultData; }
-                caller.PerformActivityResult(act.RequestCode, code, data);
-            }
-            Activity top = Top;
-            if (wasTop && top != null && !top.Resumed && !top.IsFinishing) top.PerformResume();
-        });
-    }
-
-    internal static void FinishAffinity(Activity act)
-    {
-        foreach (Activity a in Activities) { a.MarkFinishing(); }
-        Post(() => { foreach (Activity a in Activities.AsEnumerable().Reverse()) Destroy(a); });
-    }
-
-    static void Destroy(Activity act)
-    {
-        act.MarkFinishing();
-        if (act.Resumed) act.PerformPause();
-        act.PerformStop();
-        act.PerformDestroy();
-        lock (sync)
-        {
-            stack.Remove(act);
-            windows.RemoveAll(w => w is Dialog && ((Dialog)w).Context == act);
-            receivers.RemoveAll(r => r.Item1 == act);
+            Type t = LauncherActivity;
+            if (t == null) throw new InvalidOperationException("No launcher activity in the app's AndroidManifest.xml");
+            return Launch(new Intent(Application.Context, t), timeoutMillis);
         }
-    }
 
-    /// <summary>The device's back key: cancels the top dialog, else goes to the top activity.</summary>
-    public static void Back()
-    {
-        Invoke(() =>
+        /// <summary>Starts an activity from the launcher (no caller), waits for idle, returns the top activity.</summary>
+        public static Activity Launch(Intent intent, int timeoutMillis = 10000)
         {
-            Dialog d = Dialogs.LastOrDefault();
-            if (d != null) { d.OnBackPressed(); return; }
-            Activity top = Top;
-            if (top == null) return;
-            var down = new KeyEvent(KeyEventActions.Down, Keycode.Back);
-            if (!top.DispatchKeyEvent(down)) top.OnBackPressed();
-        });
-        WaitIdle();
-    }
-
-    // ================= services, receivers =================
-
-    static readonly Dictionary<string, string> serviceTypes = new Dictionary<string, string>
-    {
-        { Context.LayoutInflaterService, "Android.Views.LayoutInflater" },
-        { Context.WindowService, "Android.Views.WindowManagerImpl" },
-        { Context.InputMethodService, "Android.Views.InputMethods.InputMethodManager" },
-        { Context.LocationService, "Android.Locations.LocationManager" },
-        { Context.UsbService, "Android.Hardware.Usb.UsbManager" },
-        { Context.AudioService, "Android.Media.AudioManager" },
-        { Context.SensorService, "Android.Hardware.SensorManager" },
-        { Context.BluetoothService, "Android.Bluetooth.BluetoothManager" },
-        { Context.ConnectivityService, "Android.Net.ConnectivityManager" },
-        { Context.WifiService, "Android.Net.Wifi.WifiManager" },
-        { Context.PowerService, "Android.OS.PowerManager" },
-        { Context.VibratorService, "Android.OS.Vibrator" },
-        { Context.ActivityService, "Android.App.ActivityManager" },
-        { Context.NotificationService, "Android.App.NotificationManager" },
-        { Context.ClipboardService, "Android.Content.ClipboardManager" },
-        { Context.TelephonyService, "Android.Telephony.TelephonyManager" },
-        { Context.KeyguardService, "Android.App.KeyguardManager" },
-        { Context.AlarmService, "Android.App.AlarmManager" },
-        { Context.StorageService, "Android.OS.Storage.StorageManager" },
-        { Context.DownloadService, "Android.App.DownloadManager" },
-    };
-
-    /// <summary>Lets a stand-in (or a test) give the service of that name.</summary>
-    public static void RegisterSystemService(string name, Java.Lang.Object service) { lock (sync) services[name] = service; }
-
-    internal static Java.Lang.Object GetSystemService(string name, Context context)
-    {
-        if (name == Context.LayoutInflaterService) return new LayoutInflater(context);
-        lock (sync)
-        {
-            Java.Lang.Object s;
-            if (services.TryGetValue(name, out s)) return s;
-            string typeName;
-            if (!serviceTypes.TryGetValue(name, out typeName)) return null;
-            Type t = typeof(Host).Assembly.GetType(typeName);
-            if (t == null) return null;
-            ConstructorInfo ctx = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Context) }, null);
-            ConstructorInfo none = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            if (ctx != null) s = (Java.Lang.Object)ctx.Invoke(new object[] { Application.Context });
-            else if (none != null) s = (Java.Lang.Object)none.Invoke(null);
-            else return null;
-            services[name] = s;
-            return s;
+            StartActivity(null, intent, -1, null);
+            WaitIdle(timeoutMillis);
+            return Top;
         }
-    }
 
-    static readonly Dictionary<string, Intent> sticky = new Dictionary<string, Intent>();
+        // ================= the main looper =================
 
-    /// <summary>A sticky broadcast (like ACTION_BATTERY_CHANGED): given to receivers at registration.</summary>
-    public static void SetSticky(Intent intent) { lock (sync) sticky[intent.Action] = intent; SendBroadcast(Application.Context, intent); }
+        public static Looper MainLooper { get { return Looper.MainLooper; } }
+        public static bool OnMainThread { get { return Looper.MainLooper.IsCurrentThread; } }
 
-    internal static Intent RegisterReceiver(Context context, BroadcastReceiver receiver, IntentFilter filter)
-    {
-        Intent last = null;
-        lock (sync)
+        public static void Post(Action action) { Looper.MainLooper.Enqueue(action, SystemClock.UptimeMillis()); }
+
+        public static void RunOnUiThread(Action action)
         {
-            if (receiver != null) receivers.Add((context, receiver, filter));
-            foreach (var kv in sticky) if (filter.HasAction(kv.Key)) last = kv.Value;
+            if (OnMainThread) action();
+            else Post(action);
         }
-        if (last != null && receiver != null)
-        {
-            Intent i = last;
-            Post(() => { receiver.IsInitialStickyBroadcast = true; receiver.OnReceive(context, i); receiver.IsInitialStickyBroadcast = false; });
-        }
-        return last;
-    }
 
-    internal static void UnregisterReceiver(BroadcastReceiver receiver)
-    {
-        lock (sync)
+        /// <summary>Runs the action on the main looper and waits for it; rethrows what it threw.</summary>
+        public static void Invoke(Action action, int timeoutMillis = 30000)
         {
-            if (receivers.RemoveAll(r => r.Item2 == receiver) == 0)
-                throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+            if (OnMainThread) { action(); return; }
+            Exception error = null;
+            var done = new System.Threading.ManualResetEventSlim();
+            Post(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+            if (!done.Wait(timeoutMillis)) throw new TimeoutException("The main looper did not run the action in time");
+            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
         }
-    }
 
-    /// <summary>Delivers the intent to each receiver whose filter has its action, on the main looper.</summary>
-    public static void SendBroadcast(Context from, Intent intent)
-    {
-        List<(Context, BroadcastReceiver, IntentFilter)> targets;
-        lock (sync) targets = receivers.Where(r => r.Item3.Matches(intent)).ToList();
-        foreach (var r in targets)
+        public static T Invoke<T>(Func<T> func, int timeoutMillis = 30000)
         {
-            var t = r;
+            T result = default(T);
+            Invoke(() => { result = func(); }, timeoutMillis);
+            return result;
+        }
+
+        /// <summary>Waits until the main looper runs nothing and has nothing due now (timed posts for later
+        /// don't count). False on timeout.</summary>
+        public static bool WaitIdle(int timeoutMillis = 10000)
+        {
+            if (OnMainThread) return true;
+            // twice: a message may post another one just as the first wait ends
+            return Looper.MainLooper.WaitIdle(timeoutMillis) && Looper.MainLooper.WaitIdle(timeoutMillis);
+        }
+
+        /// <summary>Lets the device run for a while (timed posts, threads), then waits for idle.</summary>
+        public static void Run(int millis)
+        {
+            System.Threading.Thread.Sleep(millis);
+            WaitIdle();
+        }
+
+        /// <summary>Exceptions that reached the looper and no handler took (a device would crash).</summary>
+        public static IList<Exception> Crashes { get { lock (sync) return crashes.ToList(); } }
+
+        public static event Action<Exception> Crashed;
+
+        internal static void ReportUnhandled(Exception e)
+        {
+            if (e is System.Reflection.TargetInvocationException && e.InnerException != null) e = e.InnerException;
+            bool handled = false;
+            try { handled = Android.Runtime.AndroidEnvironment.RaiseUnhandled(e); }
+            catch (Exception again) { Console.Error.WriteLine("Unhandled exception handler failed: " + again); }
+            if (handled) return;
+            lock (sync) crashes.Add(e);
+            Console.Error.WriteLine("Unhandled exception on the main looper: " + e);
+            var c = Crashed;
+            if (c != null) c(e);
+        }
+
+        // ================= activities =================
+
+        public static Activity Top { get { lock (sync) return stack.Count == 0 ? null : stack[stack.Count - 1]; } }
+        public static IList<Activity> Activities { get { lock (sync) return stack.ToList(); } }
+
+        /// <summary>Intents that named no activity of the app (a browser, a share sheet...).</summary>
+        public static IList<Intent> OutsideIntents { get { lock (sync) return outside.ToList(); } }
+
+        internal static void StartActivity(Context from, Intent intent, int requestCode, Bundle options)
+        {
+            Activity caller = from as Activity;
             Post(() =>
             {
-                bool still;
-                lock (sync) still = receivers.Contains(t);
-                if (still) t.Item2.OnReceive(t.Item1, intent);
+                Type type = intent.Component;
+                if (type == null || !typeof(Activity).IsAssignableFrom(type))
+                {
+                    lock (sync) outside.Add(intent);
+                    if (caller != null && requestCode >= 0) caller.PerformActivityResult(requestCode, Result.Canceled, null);
+                    return;
+                }
+                Activity top = Top;
+                if ((intent.Flags & ActivityFlags.ClearTop) != 0)
+                {
+                    Activity existing = Activities.LastOrDefault(a => a.GetType() == type);
+                    if (existing != null)
+                    {
+                        foreach (Activity a in Activities.SkipWhile(a => a != existing).Skip(1).Reverse()) Destroy(a);
+                        existing.Intent = intent;
+                        existing.PerformNewIntent(intent);
+                        if (!existing.Resumed) existing.PerformResume();
+                        return;
+                    }
+                }
+                var act = (Activity)Activator.CreateInstance(type);
+                act.Intent = intent;
+                act.AttachBase(Application.Context);
+                act.Caller = caller;
+                act.RequestCode = requestCode;
+                if (top != null && top.Resumed) top.PerformPause();
+                lock (sync) stack.Add(act);
+                act.PerformCreate(null);
+                act.PerformStart();
+                act.PerformResume();
             });
         }
-    }
 
-    static readonly List<Intent> runningServices = new List<Intent>();
-    internal static ComponentName StartService(Context from, Intent intent)
-    {
-        lock (sync) runningServices.Add(intent);
-        return intent.Component == null ? null : new ComponentName(from, intent.Component);
-    }
-    internal static bool StopService(Intent intent)
-    {
-        lock (sync) return runningServices.RemoveAll(i => i.Component == intent.Component && i.Action == intent.Action) > 0;
-    }
-
-    // ================= windows, toasts =================
-
-    /// <summary>Windows over the current activity (dialogs, popups), oldest first.</summary>
-    public static IList<object> Windows { get { lock (sync) return windows.ToList(); } }
-    public static IList<Dialog> Dialogs { get { lock (sync) return windows.OfType<Dialog>().ToList(); } }
-
-    public static void ShowWindow(object window) { lock (sync) { windows.Remove(window); windows.Add(window); } }
-    public static void CloseWindow(object window) { lock (sync) windows.Remove(window); }
-
-    /// <summary>Called by Toast.Show: the host keeps the text for the phone to print.</summary>
-    public static void RecordToast(string text) { lock (sync) toasts.Add(text ?? ""); }
-    public static IList<string> Toasts { get { lock (sync) return toasts.ToList(); } }
-    /// <summary>The toasts shown since the last call.</summary>
-    public static IList<string> TakeToasts() { lock (sync) { var t = toasts.ToList(); toasts.Clear(); return t; } }
-
-    // ================= paths =================
-
-    /// <summary>The file path a file:// or content:// URI stands for.</summary>
-    public static string PathOf(Android.Net.Uri uri)
-    {
-        string p = uri.Path;
-        if (uri.Scheme == "content")
+        internal static void FinishActivity(Activity act)
         {
-            // content://<authority>/<root name>/<relative path> as FileProvider builds it
-            string[] parts = p.TrimStart('/').Split(new[] { '/' }, 2);
-            return parts.Length == 2 ? System.IO.Path.Combine(DeviceRoot, parts[1]) : System.IO.Path.Combine(DeviceRoot, p.TrimStart('/'));
+            Post(() =>
+            {
+                bool wasTop;
+                lock (sync)
+                {
+                    if (!stack.Contains(act)) return;
+                    wasTop = stack[stack.Count - 1] == act;
+                }
+                Destroy(act);
+                Activity caller = act.Caller;
+                if (caller != null && act.RequestCode >= 0 && Activities.Contains(caller))
+                {
+                    Result code; Intent data;
+                    lock (act) { code = act.ResultCode; data = act.ResultData; }
+                    caller.PerformActivityResult(act.RequestCode, code, data);
+                }
+                Activity top = Top;
+                if (wasTop && top != null && !top.Resumed && !top.IsFinishing) top.PerformResume();
+            });
         }
-        return p;
+
+        internal static void FinishAffinity(Activity act)
+        {
+            foreach (Activity a in Activities) { a.MarkFinishing(); }
+            Post(() => { foreach (Activity a in Activities.AsEnumerable().Reverse()) Destroy(a); });
+        }
+
+        static void Destroy(Activity act)
+        {
+            act.MarkFinishing();
+            if (act.Resumed) act.PerformPause();
+            act.PerformStop();
+            act.PerformDestroy();
+            lock (sync)
+            {
+                stack.Remove(act);
+                windows.RemoveAll(w => w is Dialog && ((Dialog)w).Context == act);
+                    foreach (object k in windowParts.Keys.Where(k => !windows.Contains(k)).ToList()) windowParts.Remove(k);
+                receivers.RemoveAll(r => r.Item1 == act);
+            }
+        }
+
+        /// <summary>The device's back key: closes the top window (a dialog is cancelled if it may be),
+        /// else goes to the top activity.</summary>
+        public static void Back()
+        {
+            Invoke(() =>
+            {
+                object w = TopWindow;
+                if (w != null) { DismissWindow(w); return; }
+                Activity top = Top;
+                if (top == null) return;
+                var down = new KeyEvent(KeyEventActions.Down, Keycode.Back);
+                if (!top.DispatchKeyEvent(down)) top.OnBackPressed();
+            });
+            WaitIdle();
+        }
+
+        // ================= services, receivers =================
+
+        static readonly Dictionary<string, string> serviceTypes = new Dictionary<string, string>
+        {
+            { Context.LayoutInflaterService, "Android.Views.LayoutInflater" },
+            { Context.WindowService, "Android.Views.WindowManagerImpl" },
+            { Context.InputMethodService, "Android.Views.InputMethods.InputMethodManager" },
+            { Context.LocationService, "Android.Locations.LocationManager" },
+            { Context.UsbService, "Android.Hardware.Usb.UsbManager" },
+            { Context.AudioService, "Android.Media.AudioManager" },
+            { Context.SensorService, "Android.Hardware.SensorManager" },
+            { Context.BluetoothService, "Android.Bluetooth.BluetoothManager" },
+            { Context.ConnectivityService, "Android.Net.ConnectivityManager" },
+            { Context.WifiService, "Android.Net.Wifi.WifiManager" },
+            { Context.PowerService, "Android.OS.PowerManager" },
+            { Context.VibratorService, "Android.OS.Vibrator" },
+            { Context.ActivityService, "Android.App.ActivityManager" },
+            { Context.NotificationService, "Android.App.NotificationManager" },
+            { Context.ClipboardService, "Android.Content.ClipboardManager" },
+            { Context.TelephonyService, "Android.Telephony.TelephonyManager" },
+            { Context.KeyguardService, "Android.App.KeyguardManager" },
+            { Context.AlarmService, "Android.App.AlarmManager" },
+            { Context.StorageService, "Android.OS.Storage.StorageManager" },
+            { Context.DownloadService, "Android.App.DownloadManager" },
+        };
+
+        /// <summary>Lets a stand-in (or a test) give the service of that name.</summary>
+        public static void RegisterSystemService(string name, Java.Lang.Object service) { lock (sync) services[name] = service; }
+
+        internal static Java.Lang.Object GetSystemService(string name, Context context)
+        {
+            if (name == Context.LayoutInflaterService) return new LayoutInflater(context);
+            lock (sync)
+            {
+                Java.Lang.Object s;
+                if (services.TryGetValue(name, out s)) return s;
+                string typeName;
+                if (!serviceTypes.TryGetValue(name, out typeName)) return null;
+                Type t = typeof(Host).Assembly.GetType(typeName);
+                if (t == null) return null;
+                ConstructorInfo ctx = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Context) }, null);
+                ConstructorInfo none = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (ctx != null) s = (Java.Lang.Object)ctx.Invoke(new object[] { Application.Context });
+                else if (none != null) s = (Java.Lang.Object)none.Invoke(null);
+                else return null;
+                services[name] = s;
+                return s;
+            }
+        }
+
+        static readonly Dictionary<string, Intent> sticky = new Dictionary<string, Intent>();
+
+        /// <summary>A sticky broadcast (like ACTION_BATTERY_CHANGED): given to receivers at registration.</summary>
+        public static void SetSticky(Intent intent) { lock (sync) sticky[intent.Action] = intent; SendBroadcast(Application.Context, intent); }
+
+        internal static Intent RegisterReceiver(Context context, BroadcastReceiver receiver, IntentFilter filter)
+        {
+            Intent last = null;
+            lock (sync)
+            {
+                if (receiver != null) receivers.Add((context, receiver, filter));
+                foreach (var kv in sticky) if (filter.HasAction(kv.Key)) last = kv.Value;
+            }
+            if (last != null && receiver != null)
+            {
+                Intent i = last;
+                Post(() => { receiver.IsInitialStickyBroadcast = true; receiver.OnReceive(context, i); receiver.IsInitialStickyBroadcast = false; });
+            }
+            return last;
+        }
+
+        internal static void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (sync)
+            {
+                if (receivers.RemoveAll(r => r.Item2 == receiver) == 0)
+                    throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+            }
+        }
+
+        /// <summary>Delivers the intent to each receiver whose filter has its action, on the main looper.</summary>
+        public static void SendBroadcast(Context from, Intent intent)
+        {
+            List<(Context, BroadcastReceiver, IntentFilter)> targets;
+            lock (sync) targets = receivers.Where(r => r.Item3.Matches(intent)).ToList();
+            foreach (var r in targets)
+            {
+                var t = r;
+                Post(() =>
+                {
+                    bool still;
+                    lock (sync) still = receivers.Contains(t);
+                    if (still) t.Item2.OnReceive(t.Item1, intent);
+                });
+            }
+        }
+
+        static readonly List<Intent> runningServices = new List<Intent>();
+        internal static ComponentName StartService(Context from, Intent intent)
+        {
+            lock (sync) runningServices.Add(intent);
+            return intent.Component == null ? null : new ComponentName(from, intent.Component);
+        }
+        internal static bool StopService(Intent intent)
+        {
+            lock (sync) return runningServices.RemoveAll(i => i.Component == intent.Component && i.Action == intent.Action) > 0;
+        }
+
+        // ================= windows, toasts =================
+
+        /// <summary>Windows over the current activity (dialogs, popups), oldest first.</summary>
+        public static IList<object> Windows { get { lock (sync) return windows.ToList(); } }
+        public static IList<Dialog> Dialogs { get { lock (sync) return windows.OfType<Dialog>().ToList(); } }
+
+        public static void ShowWindow(object window) { ShowWindow(window, null, null); }
+
+        /// <summary>A window (dialog, popup, menu) over the current activity: its content view and how
+        /// to dismiss it (used by Back).</summary>
+        public static void ShowWindow(object window, View content, Action dismiss)
+        {
+            lock (sync)
+            {
+                windows.Remove(window);
+                windows.Add(window);
+                windowParts[window] = (content, dismiss);
+            }
+        }
+
+        public static void CloseWindow(object window) { lock (sync) { windows.Remove(window); windowParts.Remove(window); } }
+
+        /// <summary>The top open window, or null.</summary>
+        public static object TopWindow { get { lock (sync) return windows.Count == 0 ? null : windows[windows.Count - 1]; } }
+
+        /// <summary>The content view of a window: a dialog's window content, a popup's content view.</summary>
+        public static View WindowContent(object window)
+        {
+            var d = window as Dialog;
+            if (d != null) return d.Window.ContentView;
+            lock (sync)
+            {
+                (View, Action) parts;
+                if (windowParts.TryGetValue(window, out parts) && parts.Item1 != null) return parts.Item1;
+            }
+            return window as View;
+        }
+
+        /// <summary>Dismisses a window the way the device's back key does.</summary>
+        static void DismissWindow(object window)
+        {
+            var d = window as Dialog;
+            if (d != null) { d.OnBackPressed(); return; }
+            Action dismiss = null;
+            lock (sync)
+            {
+                (View, Action) parts;
+                if (windowParts.TryGetValue(window, out parts)) dismiss = parts.Item2;
+            }
+            if (dismiss != null) dismiss();
+            else CloseWindow(window);
+        }
+
+        /// <summary>Called by Toast.Show: the host keeps the text for the phone to print.</summary>
+        public static void RecordToast(string text) { lock (sync) toasts.Add(text ?? ""); }
+        public static IList<string> Toasts { get { lock (sync) return toasts.ToList(); } }
+        /// <summary>The toasts shown since the last call.</summary>
+        public static IList<string> TakeToasts() { lock (sync) { var t = toasts.ToList(); toasts.Clear(); return t; } }
+
+        // ================= network =================
+
+        /// <summary>Whether the device has a network (default: online over Wi-Fi at 54 Mbps).</summary>
+        public static bool NetworkConnected { get; private set; } = true;
+        public static Android.Net.ConnectivityType NetworkType { get; private set; } = Android.Net.ConnectivityType.Wifi;
+        public static int WifiLinkSpeed { get; private set; } = 54;
+
+        public static void SetNetwork(bool connected, Android.Net.ConnectivityType type = Android.Net.ConnectivityType.Wifi, int wifiLinkSpeedMbps = 54)
+        {
+            NetworkConnected = connected; NetworkType = type; WifiLinkSpeed = wifiLinkSpeedMbps;
+        }
+
+        // ================= paths =================
+
+        /// <summary>The file path a file:// or content:// URI stands for.</summary>
+        public static string PathOf(Android.Net.Uri uri)
+        {
+            string p = uri.Path;
+            if (uri.Scheme == "content")
+            {
+                // content://<authority>/<root name>/<relative path> as FileProvider builds it
+                string[] parts = p.TrimStart('/').Split(new[] { '/' }, 2);
+                return parts.Length == 2 ? System.IO.Path.Combine(DeviceRoot, parts[1]) : System.IO.Path.Combine(DeviceRoot, p.TrimStart('/'));
+            }
+            return p;
+        }
     }
 }

@@ -81,12 +81,23 @@ namespace Java.Lang
         public static implicit operator Object(double value) { return new Java.Lang.Double(value); }
         public static implicit operator Object(float value) { return new Java.Lang.Float(value); }
         public static implicit operator Object(long value) { return new Java.Lang.Long(value); }
+        public static implicit operator Object(byte[] value) { return value == null ? null : new JavaArray<byte>(value); }
+        public static explicit operator byte[](Object value) { return value == null ? null : ((JavaArray<byte>)value).Copy(); }
         public static explicit operator string(Object value) { return value == null ? null : value.ToString(); }
         public static explicit operator int(Object value) { return Convert.ToInt32(((Java.Lang.Number)value).DoubleValue()); }
         public static explicit operator bool(Object value) { return ((Java.Lang.Boolean)value).BooleanValue(); }
         public static explicit operator double(Object value) { return ((Java.Lang.Number)value).DoubleValue(); }
         public static explicit operator long(Object value) { return ((Java.Lang.Number)value).LongValue(); }
         public static explicit operator float(Object value) { return (float)((Java.Lang.Number)value).DoubleValue(); }
+    }
+
+    /// <summary>An array passed as a Java object: a copy of the managed array, copied again when read back.</summary>
+    public sealed partial class JavaArray<T> : Object
+    {
+        readonly T[] items;
+        public JavaArray(T[] items) { this.items = (T[])items.Clone(); }
+        public T[] Copy() { return (T[])items.Clone(); }
+        public int Length { get { return items.Length; } }
     }
 
     public partial class Class : Object
@@ -104,6 +115,12 @@ namespace Java.Lang
         readonly string value;
         public String() { value = ""; }
         public String(string value) { this.value = value ?? ""; }
+        public String(byte[] data) : this(data, 0, data.Length) { }
+        public String(byte[] data, int offset, int byteCount) { value = System.Text.Encoding.UTF8.GetString(data, offset, byteCount); }
+        public String(byte[] data, string charsetName) { value = System.Text.Encoding.GetEncoding(charsetName).GetString(data); }
+        public String(char[] data) { value = new string(data); }
+        public String(char[] data, int offset, int charCount) { value = new string(data, offset, charCount); }
+        public byte[] GetBytes() { return System.Text.Encoding.UTF8.GetBytes(value); }
         public char CharAt(int index) { return value[index]; }
         public int Length() { return value.Length; }
         public override string ToString() { return value; }

@@ -37,29 +37,29 @@ namespace Android.Content
 
         public virtual Context ApplicationContext { get { return Android.App.Application.Context; } }
         public virtual Context BaseContext { get { return this; } }
-        public virtual string PackageName { get { return Host.PackageName; } }
+        public virtual string PackageName { get { return Android.App.Host.PackageName; } }
         public virtual Android.Content.PM.PackageManager PackageManager { get { return Android.Content.PM.PackageManager.Instance; } }
         public virtual Android.Content.Res.Resources Resources { get { return Android.Content.Res.Resources.System; } }
         public virtual Android.Content.Res.AssetManager Assets { get { return Android.Content.Res.AssetManager.Instance; } }
         public virtual Android.Content.Res.Resources.Theme Theme { get { return Resources.NewTheme(); } }
         public virtual ContentResolver ContentResolver { get { return ContentResolver.Instance; } }
-        public virtual Android.Content.PM.ApplicationInfo ApplicationInfo { get { return new Android.Content.PM.ApplicationInfo { PackageName = PackageName, DataDir = Host.DataDir }; } }
+        public virtual Android.Content.PM.ApplicationInfo ApplicationInfo { get { return new Android.Content.PM.ApplicationInfo { PackageName = PackageName, DataDir = Android.App.Host.DataDir }; } }
         public virtual Looper MainLooper { get { return Looper.MainLooper; } }
         public virtual Java.Lang.ClassLoader ClassLoader { get { return new Java.Lang.ClassLoader(); } }
 
         // ----- files: all under the device root
-        public virtual Java.IO.File FilesDir { get { return Host.Dir("files"); } }
-        public virtual Java.IO.File CacheDir { get { return Host.Dir("cache"); } }
-        public virtual Java.IO.File ExternalCacheDir { get { return Host.Dir("external/Android/data/" + PackageName + "/cache"); } }
-        public virtual Java.IO.File DataDir { get { return new Java.IO.File(Host.DataDir); } }
+        public virtual Java.IO.File FilesDir { get { return Android.App.Host.Dir("files"); } }
+        public virtual Java.IO.File CacheDir { get { return Android.App.Host.Dir("cache"); } }
+        public virtual Java.IO.File ExternalCacheDir { get { return Android.App.Host.Dir("external/Android/data/" + PackageName + "/cache"); } }
+        public virtual Java.IO.File DataDir { get { return new Java.IO.File(Android.App.Host.DataDir); } }
         public virtual Java.IO.File GetExternalFilesDir(string type)
         {
-            return Host.Dir("external/Android/data/" + PackageName + "/files" + (string.IsNullOrEmpty(type) ? "" : "/" + type));
+            return Android.App.Host.Dir("external/Android/data/" + PackageName + "/files" + (string.IsNullOrEmpty(type) ? "" : "/" + type));
         }
         public virtual Java.IO.File[] GetExternalFilesDirs(string type) { return new[] { GetExternalFilesDir(type) }; }
-        public virtual Java.IO.File GetDir(string name, FileCreationMode mode) { return Host.Dir("app_" + name); }
+        public virtual Java.IO.File GetDir(string name, FileCreationMode mode) { return Android.App.Host.Dir("app_" + name); }
         public virtual Java.IO.File GetFileStreamPath(string name) { return new Java.IO.File(FilesDir, name); }
-        public virtual Java.IO.File GetDatabasePath(string name) { return new Java.IO.File(Host.Dir("databases"), name); }
+        public virtual Java.IO.File GetDatabasePath(string name) { return new Java.IO.File(Android.App.Host.Dir("databases"), name); }
         public virtual System.IO.Stream OpenFileInput(string name) { return System.IO.File.OpenRead(GetFileStreamPath(name).AbsolutePath); }
         public virtual System.IO.Stream OpenFileOutput(string name, FileCreationMode mode)
         {
@@ -73,22 +73,22 @@ namespace Android.Content
 
         // ----- services
         /// <summary>The system service of that name: one instance per name, created on first use.</summary>
-        public virtual Java.Lang.Object GetSystemService(string name) { return Host.GetSystemService(name, this); }
+        public virtual Java.Lang.Object GetSystemService(string name) { return Android.App.Host.GetSystemService(name, this); }
         public virtual Java.Lang.Object GetSystemService(Java.Lang.Class serviceClass) { return null; }
 
         // ----- broadcasts
-        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { return Host.RegisterReceiver(this, receiver, filter); }
-        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, [GeneratedEnum] ReceiverFlags flags) { return Host.RegisterReceiver(this, receiver, filter); }
-        public virtual void UnregisterReceiver(BroadcastReceiver receiver) { Host.UnregisterReceiver(receiver); }
-        public virtual void SendBroadcast(Intent intent) { Host.SendBroadcast(this, intent); }
-        public virtual void SendBroadcast(Intent intent, string receiverPermission) { Host.SendBroadcast(this, intent); }
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { return Android.App.Host.RegisterReceiver(this, receiver, filter); }
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, [GeneratedEnum] ReceiverFlags flags) { return Android.App.Host.RegisterReceiver(this, receiver, filter); }
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) { Android.App.Host.UnregisterReceiver(receiver); }
+        public virtual void SendBroadcast(Intent intent) { Android.App.Host.SendBroadcast(this, intent); }
+        public virtual void SendBroadcast(Intent intent, string receiverPermission) { Android.App.Host.SendBroadcast(this, intent); }
 
         // ----- activities and services
-        public virtual void StartActivity(Intent intent) { Host.StartActivity(this, intent, -1, null); }
-        public virtual void StartActivity(Intent intent, Bundle options) { Host.StartActivity(this, intent, -1, options); }
+        public virtual void StartActivity(Intent intent) { Android.App.Host.StartActivity(this, intent, -1, null); }
+        public virtual void StartActivity(Intent intent, Bundle options) { Android.App.Host.StartActivity(this, intent, -1, options); }
         public void StartActivity(Type type) { StartActivity(new Intent(this, type)); }
-        public virtual ComponentName StartService(Intent service) { return Host.StartService(this, service); }
-        public virtual bool StopService(Intent service) { return Host.StopService(service); }
+        public virtual ComponentName StartService(Intent service) { return Android.App.Host.StartService(this, service); }
+        public virtual bool StopService(Intent service) { return Android.App.Host.StopService(service); }
 
         // ----- resources
         public string GetString(int resId) { return Resources.GetString(resId); }
@@ -118,7 +118,7 @@ namespace Android.Content
     public partial class ComponentName : Java.Lang.Object
     {
         public ComponentName(string pkg, string cls) { PackageName = pkg; ClassName = cls; }
-        public ComponentName(Context pkg, Type cls) { PackageName = pkg == null ? Host.PackageName : pkg.PackageName; ClassName = cls.FullName; }
+        public ComponentName(Context pkg, Type cls) { PackageName = pkg == null ? Android.App.Host.PackageName : pkg.PackageName; ClassName = cls.FullName; }
         public string PackageName { get; private set; }
         public string ClassName { get; private set; }
         public string ShortClassName { get { return ClassName; } }
@@ -128,9 +128,9 @@ namespace Android.Content
     {
         internal static readonly ContentResolver Instance = new ContentResolver();
         /// <summary>content:// and file:// URIs both read the file that the URI's path names.</summary>
-        public System.IO.Stream OpenInputStream(Android.Net.Uri uri) { return System.IO.File.OpenRead(Host.PathOf(uri)); }
-        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri) { return System.IO.File.Create(Host.PathOf(uri)); }
-        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri, string mode) { return mode != null && mode.Contains("a") ? new System.IO.FileStream(Host.PathOf(uri), System.IO.FileMode.Append) : OpenOutputStream(uri); }
+        public System.IO.Stream OpenInputStream(Android.Net.Uri uri) { return System.IO.File.OpenRead(Android.App.Host.PathOf(uri)); }
+        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri) { return System.IO.File.Create(Android.App.Host.PathOf(uri)); }
+        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri, string mode) { return mode != null && mode.Contains("a") ? new System.IO.FileStream(Android.App.Host.PathOf(uri), System.IO.FileMode.Append) : OpenOutputStream(uri); }
         public string GetType(Android.Net.Uri uri) { return null; }
     }
 }

@@ -48,7 +48,7 @@ namespace Android.Content
 
         internal static SharedPreferences Open(string name)
         {
-            string path = System.IO.Path.Combine(Host.Dir("shared_prefs").AbsolutePath, name + ".xml");
+            string path = System.IO.Path.Combine(Android.App.Host.Dir("shared_prefs").AbsolutePath, name + ".xml");
             lock (open)
             {
                 SharedPreferences p;

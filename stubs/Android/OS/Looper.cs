@@ -94,7 +94,7 @@ namespace Android.OS
                     }
                 }
                 try { next(); }
-                catch (System.Exception e) { Host.ReportUnhandled(e); }
+                catch (System.Exception e) { Android.App.Host.ReportUnhandled(e); }
                 finally { lock (sync) { busy = false; Monitor.PulseAll(sync); } }
             }
         }

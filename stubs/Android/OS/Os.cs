@@ -61,12 +61,12 @@ namespace Android.OS
         public static string DirectoryMovies = "Movies";
 
         /// <summary>The shared storage ("sdcard") under the host's device root.</summary>
-        public static Java.IO.File ExternalStorageDirectory { get { return new Java.IO.File(global::Host.ExternalStorage); } }
+        public static Java.IO.File ExternalStorageDirectory { get { return new Java.IO.File(Android.App.Host.ExternalStorage); } }
         public static string ExternalStorageState { get; set; } = MediaMounted;
-        public static Java.IO.File DataDirectory { get { return new Java.IO.File(global::Host.DataDir); } }
-        public static Java.IO.File RootDirectory { get { return new Java.IO.File(global::Host.DeviceRoot); } }
-        public static Java.IO.File DownloadCacheDirectory { get { return global::Host.Dir("cache"); } }
-        public static Java.IO.File GetExternalStoragePublicDirectory(string type) { return global::Host.Dir("external/" + type); }
+        public static Java.IO.File DataDirectory { get { return new Java.IO.File(Android.App.Host.DataDir); } }
+        public static Java.IO.File RootDirectory { get { return new Java.IO.File(Android.App.Host.DeviceRoot); } }
+        public static Java.IO.File DownloadCacheDirectory { get { return Android.App.Host.Dir("cache"); } }
+        public static Java.IO.File GetExternalStoragePublicDirectory(string type) { return Android.App.Host.Dir("external/" + type); }
         public static string GetExternalStorageState(Java.IO.File path) { return ExternalStorageState; }
         public static bool IsExternalStorageRemovable { get { return false; } }
         public static bool IsExternalStorageEmulated { get { return true; } }
@@ -122,7 +122,7 @@ namespace Android.OS
 
         internal void End(Action post)
         {
-            Host.Post(() =>
+            Android.App.Host.Post(() =>
             {
                 Status = AsyncTaskStatus.Finished;
                 if (cancelled) OnCancelled(); else post();
@@ -152,7 +152,7 @@ namespace Android.OS
                 }
                 catch (Exception e)
                 {
-                    Host.Post(() => { throw new Java.Lang.RuntimeException("An error occurred while executing doInBackground(): " + e.Message, e); });
+                    Android.App.Host.Post(() => { throw new Java.Lang.RuntimeException("An error occurred while executing doInBackground(): " + e.Message, e); });
                     return;
                 }
                 TResult r = result;
@@ -163,7 +163,7 @@ namespace Android.OS
 
         protected void PublishProgress(params TProgress[] values)
         {
-            if (!IsCancelled) Host.Post(() => OnProgressUpdate(values));
+            if (!IsCancelled) Android.App.Host.Post(() => OnProgressUpdate(values));
         }
 
         public TResult Get() { throw new NotSupportedException("AsyncTask.Get is not used by the app"); }

@@ -176,7 +176,7 @@ namespace Android.Views
         internal static XElement LoadLayout(int resource)
         {
             string name = Android.Content.Res.Resources.System.GetResourceEntryName(resource);
-            using (Stream s = Host.OpenResource("layout/" + name + ".xml"))
+            using (Stream s = Android.App.Host.OpenResource("layout/" + name + ".xml"))
             {
                 if (s == null) throw new Android.Content.Res.Resources.NotFoundException("Layout resource " + name + " (#0x" + resource.ToString("x") + ") is not embedded as layout/" + name + ".xml");
                 return XDocument.Load(s).Root;

@@ -125,7 +125,7 @@ namespace Android.Views
         }
         public ISubMenu AddSubMenu(Java.Lang.ICharSequence title) { return AddSubMenu(0, 0, 0, title); }
         public void Clear() { items.Clear(); }
-        public void Close() { Host.CloseWindow(this); }
+        public void Close() { Android.App.Host.CloseWindow(this); }
         public IMenuItem FindItem(int id)
         {
             foreach (HostMenuItem i in items)
@@ -156,9 +156,9 @@ namespace Android.Views
         public bool Perform(HostMenuItem item)
         {
             if (!item.IsEnabled) return false;
-            Host.CloseWindow(this);
+            Android.App.Host.CloseWindow(this);
             if (item.Listener != null && item.Listener.OnMenuItemClick(item)) return true;
-            if (item.Sub != null) { item.Sub.Owner = Owner; Host.ShowWindow(item.Sub); return true; }
+            if (item.Sub != null) { item.Sub.Owner = Owner; Android.App.Host.ShowWindow(item.Sub); return true; }
             if (Owner == null) return false;
             return IsContextMenu ? Owner.PerformContextItemSelected(item) : Owner.PerformOptionsItemSelected(item);
         }
@@ -222,7 +222,7 @@ namespace Android.Views
         public void Inflate(int menuRes, IMenu menu)
         {
             string name = Android.Content.Res.Resources.System.GetResourceEntryName(menuRes);
-            using (Stream s = Host.OpenResource("menu/" + name + ".xml"))
+            using (Stream s = Android.App.Host.OpenResource("menu/" + name + ".xml"))
             {
                 if (s == null) throw new Android.Content.Res.Resources.NotFoundException("Menu resource " + name + " is not embedded as menu/" + name + ".xml");
                 AddItems(XDocument.Load(s).Root, menu, 0);

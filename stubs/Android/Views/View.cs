@@ -179,6 +179,9 @@ namespace Android.Views
         public virtual int PaddingEnd { get { return paddingRight; } }
         public virtual int ScrollX { get; set; }
         public virtual int ScrollY { get; set; }
+        public virtual void ScrollTo(int x, int y) { int ox = ScrollX, oy = ScrollY; ScrollX = x; ScrollY = y; OnScrollChanged(x, y, ox, oy); }
+        public virtual void ScrollBy(int x, int y) { ScrollTo(ScrollX + x, ScrollY + y); }
+        protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt) { }
         public virtual void SetPadding(int left, int top, int right, int bottom) { paddingLeft = left; paddingTop = top; paddingRight = right; paddingBottom = bottom; }
         public virtual void SetPaddingRelative(int start, int top, int end, int bottom) { SetPadding(start, top, end, bottom); }
         public void SetMinimumHeight(int h) { MinimumHeight = h; }
@@ -277,7 +280,7 @@ namespace Android.Views
             ContextMenuOwner.PerformCreateContextMenu(menu, this);
             if (menu.Size() == 0) return false;
             menu.Owner = ContextMenuOwner;
-            Host.ShowWindow(menu);
+            Android.App.Host.ShowWindow(menu);
             return true;
         }
 

@@ -113,8 +113,8 @@ namespace Android.Views
     {
         readonly Display display = new Display();
         public Display DefaultDisplay { get { return display; } }
-        public void AddView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; Host.ShowWindow(view); }
-        public void RemoveView(View view) { Host.CloseWindow(view); }
+        public void AddView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; Android.App.Host.ShowWindow(view); }
+        public void RemoveView(View view) { Android.App.Host.CloseWindow(view); }
         public void UpdateViewLayout(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; }
     }
 

@@ -26,16 +26,16 @@ namespace Android.Content.PM
 
         public PackageInfo GetPackageInfo(string packageName, [GeneratedEnum] PackageInfoFlags flags)
         {
-            if (packageName != Host.PackageName) throw new NameNotFoundException(packageName);
-            var m = Host.Manifest;
+            if (packageName != Android.App.Host.PackageName) throw new NameNotFoundException(packageName);
+            var m = Android.App.Host.Manifest;
             XNamespaceHolder.Read(m, out string versionName, out int versionCode);
-            return new PackageInfo { PackageName = packageName, VersionName = versionName, VersionCode = versionCode, ApplicationInfo = new ApplicationInfo { PackageName = packageName, DataDir = Host.DataDir } };
+            return new PackageInfo { PackageName = packageName, VersionName = versionName, VersionCode = versionCode, ApplicationInfo = new ApplicationInfo { PackageName = packageName, DataDir = Android.App.Host.DataDir } };
         }
         public PackageInfo GetPackageInfo(string packageName, int flags) { return GetPackageInfo(packageName, (PackageInfoFlags)flags); }
         public ApplicationInfo GetApplicationInfo(string packageName, [GeneratedEnum] PackageInfoFlags flags) { return GetPackageInfo(packageName, flags).ApplicationInfo; }
         public Intent GetLaunchIntentForPackage(string packageName)
         {
-            Type t = packageName == Host.PackageName ? Host.LauncherActivity : null;
+            Type t = packageName == Android.App.Host.PackageName ? Android.App.Host.LauncherActivity : null;
             return t == null ? null : new Intent(Android.App.Application.Context, t);
         }
         public Permission CheckPermission(string permName, string pkgName) { return Permission.Granted; }

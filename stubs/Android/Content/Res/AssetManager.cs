@@ -14,7 +14,7 @@ namespace Android.Content.Res
         public Stream Open(string fileName) { return Open(fileName, Access.Streaming); }
         public Stream Open(string fileName, Access accessMode)
         {
-            Stream s = Host.OpenResource("assets/" + fileName.TrimStart('/'));
+            Stream s = Android.App.Host.OpenResource("assets/" + fileName.TrimStart('/'));
             if (s == null) throw new Java.IO.FileNotFoundException(fileName);
             return s;
         }
@@ -22,7 +22,7 @@ namespace Android.Content.Res
         /// <summary>The names directly inside the assets folder (or a sub folder of it).</summary>
         public string[] List(string path)
         {
-            var app = Host.App;
+            var app = Android.App.Host.App;
             if (app == null) return new string[0];
             string prefix = "assets/" + (string.IsNullOrEmpty(path) ? "" : path.Trim('/') + "/");
             return app.GetManifestResourceNames().Where(n => n.StartsWith(prefix))

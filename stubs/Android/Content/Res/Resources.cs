@@ -74,7 +74,7 @@ namespace Android.Content.Res
         {
             lock (tableSync)
             {
-                Assembly app = Host.App;
+                Assembly app = Android.App.Host.App;
                 if (byId != null && loadedFor == app) return;
                 loadedFor = app;
                 byId = new Dictionary<int, KeyValuePair<string, string>>();
@@ -200,7 +200,7 @@ namespace Android.Content.Res
             return kn.Value;
         }
         public string GetResourceTypeName(int resid) { EnsureTable(); KeyValuePair<string, string> kn; if (!byId.TryGetValue(resid, out kn)) throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x")); return kn.Key.Replace("android:", ""); }
-        public string GetResourceName(int resid) { EnsureTable(); KeyValuePair<string, string> kn; if (!byId.TryGetValue(resid, out kn)) throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x")); return (kn.Key.StartsWith("android:") ? "android:" + kn.Key.Substring(8) : Host.PackageName + ":" + kn.Key) + "/" + kn.Value; }
+        public string GetResourceName(int resid) { EnsureTable(); KeyValuePair<string, string> kn; if (!byId.TryGetValue(resid, out kn)) throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x")); return (kn.Key.StartsWith("android:") ? "android:" + kn.Key.Substring(8) : Android.App.Host.PackageName + ":" + kn.Key) + "/" + kn.Value; }
         public int GetIdentifier(string name, string defType, string defPackage) { return ResolveReference("@" + (defPackage == "android" ? "android:" : "") + (name.Contains("/") ? name : defType + "/" + name)); }
 
         internal bool TryName(int resid, out string kind, out string name)
@@ -251,7 +251,7 @@ namespace Android.Content.Res
         /// <summary>A colour resource as 0xAARRGGBB (the Graphics part of Resources wraps it in a Color).</summary>
         public int GetColorValue(int id) { return ParseColor(Value(id, "color")); }
         public float GetFraction(int id, int @base, int pbase) { string v = Value(id, "fraction"); return float.Parse(v.TrimEnd('%', 'p'), CultureInfo.InvariantCulture) / 100f * (v.EndsWith("%p") ? pbase : @base); }
-        public System.IO.Stream OpenRawResource(int id) { return Host.OpenResource("raw/" + GetResourceEntryName(id)); }
+        public System.IO.Stream OpenRawResource(int id) { return Android.App.Host.OpenResource("raw/" + GetResourceEntryName(id)); }
 
         /// <summary>"#RGB", "#ARGB", "#RRGGBB", "#AARRGGBB" to 0xAARRGGBB.</summary>
         public static int ParseColor(string v)
