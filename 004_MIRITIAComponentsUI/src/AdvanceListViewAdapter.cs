@@ -18,7 +18,8 @@ namespace MIRITIA.Components.UI
     public class AdvanceListViewAdapter : BaseAdapter
     {
         
-        public enum AdapterState { Normal, Delete, MultiDelete, MultiSelect }
+        public enum AdapterState { Normal, Delete, MultiDelete, MultiSelect,
+            NORMAL = Normal, abNormal = Normal, SEL_MULTI = MultiDelete, abOptionMulti = MultiDelete, abOptionSelect = MultiSelect, Selecting = MultiSelect, Selected = Delete }
         public delegate void EventHandler_ContextButtonClick(object sender, EventArgs e);
         public delegate void EventHandler_DeleteButtonClick(object sender, EventArgs e);
         public delegate void EventHandler_Swipe(int position, ref bool cancel);

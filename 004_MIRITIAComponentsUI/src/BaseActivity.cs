@@ -19,8 +19,6 @@ using Resource = MIRITIAComponents.Resource;
 
 namespace MIRITIA.Components.UI
 {
-	public delegate void BatteryDeviceInfoProc();
-
 	/// <summary>
 	/// Shared base for screens: applies density overrides on create, resume and configuration
 	/// change, installs crash logging, builds the app-bar notify items and routes activity results

@@ -9,8 +9,6 @@ namespace MIRITIA.Components.UI
 	using Android.Graphics;
 	using Android.Graphics.Drawables;
 	using Android.Widget;
-	using Messages = MIRITIA.Application.Application.Managers.Messages;
-	using ApplicationStyle = MIRITIA.Application.Application.Managers.StyleManager.ApplicationStyle;
 
 	/// <summary>
 	/// Read-only drop-down field: a tap opens a single-choice list, and only picks from that list
@@ -47,10 +45,10 @@ namespace MIRITIA.Components.UI
 			InputType = InputTypes.Null;
 			m_drawableRight = Resources.GetDrawable(MIRITIAComponents.Resource.Drawable.ic_next_b);
 			
-			if (MIRITIA.Application.Application.Managers.StyleManager.Application_Style == ApplicationStyle.asCLASSIC)
+			if (StyleManager.Application_Style == ApplicationStyle.asCLASSIC)
 				SetCompoundDrawablesWithIntrinsicBounds(0, 0, MIRITIAComponents.Resource.Drawable.ic_combo, 0);
 			else
-			if (MIRITIA.Application.Application.Managers.StyleManager.Application_Style == ApplicationStyle.asLITE)
+			if (StyleManager.Application_Style == ApplicationStyle.asLITE)
 				SetCompoundDrawablesWithIntrinsicBounds(0, 0, MIRITIAComponents.Resource.Drawable.ic_combo_l, 0);
 			else
 				SetCompoundDrawablesWithIntrinsicBounds(0, 0, MIRITIAComponents.Resource.Drawable.ic_combo_b, 0);
@@ -65,7 +63,7 @@ namespace MIRITIA.Components.UI
 			Clickable = true;
 			m_Caption = "";
 			m_Values = new string[0];
-			m_DialogStyle = MIRITIA.Application.Application.Managers.StyleManager.Dialog_Style;
+			m_DialogStyle = StyleManager.Dialog_Style;
 		}
 
 		public void SetDialogStyle(int style)

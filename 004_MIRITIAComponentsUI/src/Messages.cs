@@ -1438,6 +1438,7 @@ namespace MIRITIA.Components.UI
             Cancel = 4,
             Overwrite = 5,
             Rename = 6,
+            Positive = Yes, POS = Yes, btYes = Yes, yesButton = Yes
         }
 
         /// <summary>

@@ -35,6 +35,8 @@ namespace MIRITIA.Components.UI
 
         protected PanelInputLayout m_layouttype;
 
+        public static class InputLayoutType { public const PanelInputLayout itHorizontal = PanelInputLayout.horizontal; }
+
         private bool m_ShowCaption = true;
         private string m_Caption = "";
         protected string m_EditWidth = "0dp";

@@ -52,7 +52,9 @@ namespace MIRITIA.Components.UI
       {
          anchorNone = 0,
          anchorleft = 1,
-         anchorRight = 2
+         anchorRight = 2,
+         Bottom = 3,
+         Auto = anchorNone, Right = anchorRight
       }
 
       private PopupAnchor m_anchor;

@@ -27,7 +27,8 @@ namespace MIRITIA.Components.UI
         {
             None = 0,
             Before = 1,
-            After = 2
+            After = 2,
+            stLeft = Before
         }
 
         protected List<View> m_Items;

@@ -21,7 +21,8 @@ namespace MIRITIA.Components
         Rain,
         Thunderstorm,
         Snow,
-        Fog
+        Fog,
+        Unknown = Anvailable
     };
 }
 
@@ -62,14 +63,20 @@ namespace MIRITIA.Components.UI
         DeviceBattery = 0x00000002,
         Weather = 0x00000004,
         BluetoothRSSI = 0x00000008,
-        VoiceCommand = 0x00000010
+        VoiceCommand = 0x00000010,
+        // Bar layout choices the screens name; none is a notify feature of BaseActivity.
+        AppBar = None, BottomBar = None, ShowBottomBar = None, Show = None, Title = None, OnlyText = None,
+        BackButton = None, ActionBackBtn = None, SaveButton = None, NeedMenu = None, HomeAsRootParent = None,
+        InViewScroll = None, aoMenu = None, aoLogo = None, menuBackHelp = None
     };
 
     public enum ApplicationStyle
     {
         asSurvey,
         asConstruction,
-        asLITE
+        asLITE,
+        asCLASSIC, asDARK, asDESKTOP, asGIS, asLGS, asPARADO,
+        Default = asSurvey
     };
 
     public delegate void BatteryDeviceInfoProc();
@@ -100,7 +107,14 @@ namespace MIRITIA.Components.UI
         Photo,
         OK_Circle,
         Add_Circle,
-        Tools
+        Tools,
+        Help, Info, Files, Expanded, SECURITY, bbExtract,
+        Ok = OK, ACCEPT = OK, Accept = OK, ConfirmTransparent = OK, bbOk = OK,
+        BACK = Back, ActionBack = Back, BackArrow = Back, BackTransparent = Back, bbBack = Back, Exit = Back,
+        CANCEL = Cancel, Close = Cancel, bbCancel = Cancel,
+        DELETE = Delete, ActionDelete = Delete, bbDelete = Delete,
+        EDIT = Edit, ActionAdd = Add, ActionSelectAll = Select, bbOptions = Option, Start = Play,
+        Separator = Space, Empty = None, Text = None
     }
 
     public enum ButtonGridType
@@ -112,7 +126,8 @@ namespace MIRITIA.Components.UI
     public enum ChartType
     {
         ctLinear,
-        ctBar
+        ctBar,
+        Line = ctLinear
     };
 
     public enum CircularMenuItemType
@@ -135,7 +150,8 @@ namespace MIRITIA.Components.UI
     {
         Both,
         Action,
-        Combo
+        Combo,
+        ComboBox = Combo, EditText = Both, Textual = Action
     };
 
     public delegate void EventHandler_BarItemDoubleClicked(ToolBar sender, int position);
@@ -211,7 +227,8 @@ namespace MIRITIA.Components.UI
     public enum PanelInputLayout
     {
         horizontal,
-        vertical
+        vertical,
+        Horizontal = horizontal
     };
 
     public delegate void ProgressDialogTaskCancelProc();
@@ -291,7 +308,8 @@ namespace MIRITIA.Components.UI
         NorthBack,
         SunBack,
         TPSBack,
-        Point
+        Point,
+        None
     }
 
     public enum StakeoutSlope

@@ -6,6 +6,9 @@ namespace MIRITIA.Components
 {
     public class Components
     {
+        /// <summary>Indices in strList of the adapter's texts.</summary>
+        public enum delalistviewadapter { Delete = 6 }
+
         /// <summary>
         /// Array of Strings to use into Components
         /// </summary>

@@ -1,0 +1,213 @@
+// Stand-in for Android.Widget buttons (Button, CompoundButton, CheckBox, Switch, RadioButton,
+// RadioGroup, ImageView, ImageButton): keep their state; a click (PerformClick, as the host taps)
+// toggles a compound button and raises CheckedChange.
+using System;
+using Android.Content;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+	public partial class Button : TextView
+	{
+		public Button(Context context) : base(context) { Clickable = true; }
+		public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
+		public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
+		public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr) { Clickable = true; }
+		protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+	}
+
+	public abstract partial class CompoundButton : Button
+	{
+		public partial class CheckedChangeEventArgs : EventArgs
+		{
+			public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
+			public bool IsChecked { get; private set; }
+		}
+
+		public partial interface IOnCheckedChangeListener : IJavaObject
+		{
+			void OnCheckedChanged(CompoundButton buttonView, bool isChecked);
+		}
+
+		private bool m_checked;
+		private IOnCheckedChangeListener m_listener;
+
+		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+		protected CompoundButton(Context context) : base(context) { }
+		protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			if (attrs != null && attrs.GetAttributeValue(AndroidNs, "checked") == "true")
+				m_checked = true;
+		}
+		protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+		protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		public virtual bool Checked
+		{
+			get { return m_checked; }
+			set
+			{
+				if (m_checked == value)
+					return;
+				m_checked = value;
+				if (CheckedChange != null)
+					CheckedChange(this, new CheckedChangeEventArgs(value));
+				if (m_listener != null)
+					m_listener.OnCheckedChanged(this, value);
+			}
+		}
+
+		public virtual void Toggle() { Checked = !Checked; }
+
+		public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener) { m_listener = listener; }
+
+		public override bool PerformClick()
+		{
+			Toggle();
+			return base.PerformClick();
+		}
+	}
+
+	public partial class CheckBox : CompoundButton
+	{
+		public CheckBox(Context context) : base(context) { }
+		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+	}
+
+	public partial class Switch : CompoundButton
+	{
+		public Switch(Context context) : base(context) { }
+		public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		public string TextOn { get; set; }
+		public string TextOff { get; set; }
+	}
+
+	public partial class ToggleButton : CompoundButton
+	{
+		public ToggleButton(Context context) : base(context) { }
+		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		protected ToggleButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+	}
+
+	public partial class RadioButton : CompoundButton
+	{
+		public RadioButton(Context context) : base(context) { }
+		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		/// <summary>A radio button is only checked by a tap, never unchecked.</summary>
+		public override void Toggle()
+		{
+			if (!Checked)
+				Checked = true;
+		}
+
+		public override bool Checked
+		{
+			get { return base.Checked; }
+			set
+			{
+				base.Checked = value;
+				RadioGroup group = Parent as RadioGroup;
+				if (value && group != null)
+					group.OnChildChecked(this);
+			}
+		}
+	}
+
+	/// <summary>Keeps one of its radio buttons checked.</summary>
+	public partial class RadioGroup : LinearLayout
+	{
+		public partial class CheckedChangeEventArgs : EventArgs
+		{
+			public CheckedChangeEventArgs(int checkedId) { CheckedId = checkedId; }
+			public int CheckedId { get; private set; }
+		}
+
+		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+		public RadioGroup(Context context) : base(context) { Orientation = Orientation.Vertical; }
+		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		protected RadioGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		public int CheckedRadioButtonId { get; private set; } = -1;
+
+		internal void OnChildChecked(RadioButton button)
+		{
+			for (int i = 0; i < ChildCount; i++)
+			{
+				RadioButton other = GetChildAt(i) as RadioButton;
+				if (other != null && other != button)
+					other.Checked = false;
+			}
+			if (CheckedRadioButtonId != button.Id)
+			{
+				CheckedRadioButtonId = button.Id;
+				if (CheckedChange != null)
+					CheckedChange(this, new CheckedChangeEventArgs(button.Id));
+			}
+		}
+
+		public void Check(int id)
+		{
+			RadioButton b = FindViewById(id) as RadioButton;
+			if (b != null)
+				b.Checked = true;
+		}
+
+		public void ClearCheck()
+		{
+			for (int i = 0; i < ChildCount; i++)
+			{
+				RadioButton b = GetChildAt(i) as RadioButton;
+				if (b != null)
+					b.Checked = false;
+			}
+			CheckedRadioButtonId = -1;
+		}
+	}
+
+	public partial class ImageView : View
+	{
+		public enum ScaleType { Center, CenterCrop, CenterInside, FitCenter, FitEnd, FitStart, FitXY, Matrix }
+
+		public ImageView(Context context) : base(context) { }
+		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		/// <summary>The picture shown: a blank drawable that remembers its resource id.</summary>
+		public Drawable Drawable { get; private set; }
+		public int ImageResource { get { return Drawable == null ? 0 : Drawable.ResourceId; } }
+		public Android.Net.Uri ImageUri { get; private set; }
+
+		public void SetImageResource(int resId) { Drawable = resId == 0 ? null : new Drawable { ResourceId = resId }; }
+		public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; }
+		public void SetImageBitmap(Bitmap bm) { Drawable = bm == null ? null : new BitmapDrawable(bm); }
+		public void SetImageURI(Android.Net.Uri uri) { ImageUri = uri; Drawable = uri == null ? null : new Drawable(); }
+		private ScaleType m_scaleType;
+		public void SetScaleType(ScaleType scaleType) { m_scaleType = scaleType; }
+		public ScaleType GetScaleType() { return m_scaleType; }
+		public void SetColorFilter(Color color) { }
+		public void SetAdjustViewBounds(bool adjust) { }
+	}
+
+	public partial class ImageButton : ImageView
+	{
+		public ImageButton(Context context) : base(context) { Clickable = true; Focusable = true; }
+		public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; Focusable = true; }
+		public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; Focusable = true; }
+		protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+	}
+}
