@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using Android.Runtime;
 using Java.Lang;
 
 namespace Android.Text
@@ -121,6 +122,8 @@ namespace Android.Text
 
 namespace Android.Text.Method
 {
+	using Android.Runtime;
+
 	public partial interface ITransformationMethod : IJavaObject { }
 	public partial interface IMovementMethod : IJavaObject { }
 

@@ -211,3 +211,16 @@ namespace Android.Widget
 		protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 	}
 }
+
+namespace Android.Widget
+{
+	public partial class CheckedTextView : TextView
+	{
+		public CheckedTextView(Android.Content.Context context) : base(context) { }
+		public CheckedTextView(Android.Content.Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+		protected CheckedTextView(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		public bool Checked { get; set; }
+		public void Toggle() { Checked = !Checked; }
+	}
+}
