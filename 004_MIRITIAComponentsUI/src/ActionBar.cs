@@ -11,11 +11,9 @@ using Android.Views;
 using Android.Widget;
 using Android.Util;
 using Java.Lang;
-using Android.Graphics.Drawables.Shapes;
 
 using MIRITIA.CoreAndroid;
 using MIRITIA.Components.UI;
-using MIRITIA.UI.Animation.Effects;
 
 namespace MIRITIA.Components.UI
 {

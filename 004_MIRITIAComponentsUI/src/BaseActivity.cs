@@ -8,6 +8,7 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 using Android.Support.V4.View;
+using Android.Support.V4.App;
 using Java.Lang;
 using Android.Bluetooth;
 using Android.Speech;

@@ -13,7 +13,6 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Text;
 using Android.Text.Method;
-using Android.Text.Style;
 using Android.Views.InputMethods;
 
 using Java.IO;

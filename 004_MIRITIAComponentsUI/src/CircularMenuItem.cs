@@ -5,7 +5,6 @@ using Android.Graphics.Drawables;
 using Android.Support.Design.Widget;
 using Android.Support.V4.Content;
 using Android.Support.V7.Widget;
-using Android.Support.V7.Widget.Helper;
 
 namespace MIRITIA.Components.UI
 {

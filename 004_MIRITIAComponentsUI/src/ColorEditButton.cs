@@ -6,7 +6,6 @@ using Android.Text;
 using Android.Views;
 using Android.Util;
 using Android.App;
-using Android.Text.Style;
 using Android.Graphics;
 using Android.Content.PM;
 using MIRITIAComponents;

@@ -8,7 +8,6 @@ using Android.Database;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Webkit;
 using Android.Widget;
 
 using MIRITIAComponents;

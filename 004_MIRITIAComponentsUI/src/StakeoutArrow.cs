@@ -7,7 +7,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;
-using MIRITIA.Stakeout;
 using MIRITIA.CoreAndroid;
 namespace MIRITIA.Components.UI
 {

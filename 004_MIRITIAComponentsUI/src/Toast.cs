@@ -7,10 +7,8 @@ using Android.App;
 using Android.OS;
 using Android.Support.V4.Content;
 using Android.Support.V4.App;
-using Android.Icu.Util;
 using Android.Speech.Tts;
 using Java.Util;
-using MIRITIA.Components.Helpers;
 
 
 namespace MIRITIA.Components.UI

@@ -4,7 +4,6 @@ using Android.Util;
 using Android.Views;
 using Android.Graphics.Drawables;
 using Android.Widget;
-using MIRITIA.Math;
 using MIRITIAComponents;
 
 namespace MIRITIA.Components.UI

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Views;
 using Android.Util;
 using Android.Graphics;
-using MIRITIA.Math;
 using MIRITIA.CoreAndroid;
 
 namespace MIRITIA.Components.UI

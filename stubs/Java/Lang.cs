@@ -32,8 +32,8 @@ namespace Java.Lang
         public Object(IntPtr handle, JniHandleOwnership transfer) { SetHandle(handle, transfer); }
 
         public IntPtr Handle { get { return handle; } }
-        public virtual IntPtr ThresholdClass { get { return IntPtr.Zero; } }
-        public virtual Type ThresholdType { get { return GetType(); } }
+        protected virtual IntPtr ThresholdClass { get { return IntPtr.Zero; } }
+        protected virtual Type ThresholdType { get { return GetType(); } }
         public Java.Lang.Class Class { get { return new Java.Lang.Class(GetType()); } }
 
         protected void SetHandle(IntPtr value, JniHandleOwnership transfer)

@@ -126,6 +126,6 @@ namespace Android.Support.V4.View
 
 	public static partial class ViewConfigurationCompat
 	{
-		public static int GetScaledPagingTouchSlop(ViewConfiguration config) { return 16; }
+		public static int GetScaledPagingTouchSlop(ViewConfiguration config) { return config.ScaledPagingTouchSlop; }
 	}
 }

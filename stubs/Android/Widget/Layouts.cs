@@ -25,7 +25,11 @@ namespace Android.Widget
 			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-			public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
+			public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
+			{
+				if (attrs != null)
+					Weight = attrs.GetAttributeFloatValue(TextView.AndroidNs, "layout_weight", 0f);
+			}
 
 			public float Weight { get; set; }
 			public GravityFlags Gravity { get; set; } = GravityFlags.NoGravity;
@@ -42,6 +46,9 @@ namespace Android.Widget
 			if (attrs != null && attrs.GetAttributeValue(TextView.AndroidNs, "orientation") == "vertical")
 				Orientation = Orientation.Vertical;
 		}
+
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() { return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); }
+		public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) { return new LayoutParams(Context, attrs); }
 
 		public Orientation Orientation { get; set; }
 		public float WeightSum { get; set; }
@@ -80,6 +87,9 @@ namespace Android.Widget
 		public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() { return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); }
+		public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) { return new LayoutParams(Context, attrs); }
+
 		public GravityFlags Gravity { get; private set; }
 		public void SetGravity(GravityFlags gravity) { Gravity = gravity; }
 	}
@@ -99,6 +109,9 @@ namespace Android.Widget
 		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() { return new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent); }
+		public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) { return new LayoutParams(Context, attrs); }
 	}
 
 	public partial class ScrollView : FrameLayout
@@ -109,6 +122,7 @@ namespace Android.Widget
 		protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public bool FullScroll(FocusSearchDirection direction) { return true; }
+		public void ScrollTo(int x, int y) { ScrollX = x; ScrollY = y; }
 		public void SmoothScrollTo(int x, int y) { ScrollTo(x, y); }
 	}
 
@@ -120,6 +134,7 @@ namespace Android.Widget
 		protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public bool FullScroll(FocusSearchDirection direction) { return true; }
+		public void ScrollTo(int x, int y) { ScrollX = x; ScrollY = y; }
 		public void SmoothScrollTo(int x, int y) { ScrollTo(x, y); }
 	}
 }
