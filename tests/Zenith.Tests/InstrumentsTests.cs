@@ -91,7 +91,9 @@ namespace Zenith.Tests
             var profile = new InstrumentProfileGPS(true);
             profile.ComSettings.PortType = PortType.File;
             profile.ComSettings.FileSimulator = "track.nmea";
-            var receiver = new GPS_Nmea(new AssetContext(root, "track.nmea", string.Join("\r\n", lines) + "\r\n"), profile, new BubblePosition(), true);
+            System.Reflection.Assembly app = Host.App;
+            Host.RegisterApp(new AssetOverlay(app, "track.nmea", string.Join("\r\n", lines) + "\r\n"));
+            var receiver = new GPS_Nmea(Application.Context, profile, new BubblePosition(), true);
             string connected = null;
             receiver.OnGPSConnected += (r, msg) => connected = msg;
             receiver.ConnectDevice();
@@ -114,6 +116,7 @@ namespace Zenith.Tests
             {
                 receiver.DisconnectDevice(false);
                 receiver.DisposeDevice(true);
+                Host.RegisterApp(app);
             }
         }
 
@@ -420,27 +423,32 @@ namespace Zenith.Tests
             }
         }
 
-        /// <summary>A test context whose assets are files the test writes.</summary>
-        class AssetContext : Android.Content.ContextWrapper
+        /// <summary>
+        /// The app assembly as the device reads it, with one more asset the test makes.
+        /// </summary>
+        class AssetOverlay : System.Reflection.Assembly
         {
-            readonly Android.Content.Res.AssetManager assets;
+            readonly System.Reflection.Assembly app;
+            readonly string name;
+            readonly byte[] content;
 
-            public AssetContext(string folder, string name, string text) : base(Application.Context)
+            public AssetOverlay(System.Reflection.Assembly app, string name, string text)
             {
-                string dir = Path.Combine(folder, "assets");
-                Directory.CreateDirectory(dir);
-                File.WriteAllText(Path.Combine(dir, name), text);
-                assets = new FolderAssets(dir);
+                this.app = app;
+                this.name = "assets/" + name;
+                content = Encoding.ASCII.GetBytes(text);
             }
 
-            public override Android.Content.Res.AssetManager Assets { get { return assets; } }
-        }
+            public override Stream GetManifestResourceStream(string resourceName)
+            {
+                return resourceName == name ? new MemoryStream(content) : app.GetManifestResourceStream(resourceName);
+            }
 
-        class FolderAssets : Android.Content.Res.AssetManager
-        {
-            readonly string dir;
-            public FolderAssets(string dir) { this.dir = dir; }
-            public override Stream Open(string name) { return File.OpenRead(Path.Combine(dir, name)); }
+            public override string[] GetManifestResourceNames()
+            {
+                var names = new List<string>(app.GetManifestResourceNames()) { name };
+                return names.ToArray();
+            }
         }
 
         /// <summary>
