@@ -91,7 +91,7 @@ namespace Zenith_Manager_Android.GPS
             m_sPendingCommand = sCommand;
             SendMessagge(sCommand, false);
             string sReceived;
-            bool bOk = m_Port.SendCommand(sCommand + Common.CR + "\n", out sReceived, out data);
+            bool bOk = m_Port.SendCommand(sCommand + Common.CR, out sReceived, out data);
             if (bOk)
             {
                 int iStart = FindAnswerLine(sReceived);
