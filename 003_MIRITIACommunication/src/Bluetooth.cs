@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Util;
 
-using Mimerex_MIRITIA;
 
 namespace MIRITIA.Communication
 {

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using Android.Content;
 
 using MIRITIA.Core;
+using StringConverter = MIRITIA.Core.StringConverter;
 
 namespace MIRITIA.Communication
 {

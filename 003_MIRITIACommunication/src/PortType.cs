@@ -18,5 +18,21 @@ namespace MIRITIA.Communication
         BlueToothLE = 6,
         Usb_Serial = 7,
         Usb_Bluetooth = 8,
+        // TCP/IP link to a receiver (no port class handles it yet).
+        ptALRINOR_TCP = 9,
+
+        // Other names the parts use for the same ports; aliases keep the stored numbers.
+        PortNone = None,
+        PORT_TYPE_UNKNOWN = None,
+        PortBT = BlueTooth,
+        PORT_TYPE_BLUETOOTH = BlueTooth,
+        ptGPS = GPSHardware,
+        PORT_TYPE_GPS = GPSHardware,
+        PORT_TYPE_COMPASS = Compass,
+        PORT_TYPE_FILE = File,
+        PORT_TYPE_MIRITIA = Serial,
+        Internal = Serial,
+        PORT_TYPE_USB = Usb_Serial,
+        PORT_TYPE_USB_OTGTOPCONHIPER = Usb_Bluetooth,
     }
 }

@@ -9,6 +9,7 @@ using Android.OS;
 using Java.Lang;
 
 using MIRITIA.Core;
+using StringConverter = MIRITIA.Core.StringConverter;
 using MIRITIA.CoreAndroid;
 
 namespace MIRITIA.Communication

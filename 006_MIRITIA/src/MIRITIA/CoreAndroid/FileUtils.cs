@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.Database;
 using Android.Hardware.Usb;
 using Android.Media;
-using Android.Mtp;
 using Android.OS;
 using Android.Provider;
 using Android.Runtime;
@@ -337,6 +336,47 @@ namespace MIRITIA.CoreAndroid
                 return FileProvider.GetUriForFile(context, context.PackageName + ".fileprovider", new File(fileName));
 
             return Android.Net.Uri.Parse("file:///" + fileName);
+        }
+
+        /// <summary>
+        /// The external storage root, with a trailing "/" when bTrailingSlash is true.
+        /// </summary>
+        public static string GetExternalPath(bool bTrailingSlash)
+        {
+            return Android.OS.Environment.ExternalStorageDirectory.Path + (bTrailingSlash ? "/" : "");
+        }
+
+        /// <summary>
+        /// A size in bytes as text in the largest unit that keeps it at least 1, with up to two
+        /// decimals: 1536 gives "1.5 KB", 3221225472 gives "3 GB".
+        /// </summary>
+        public static string FileLengthToString(long length)
+        {
+            string[] units = { "B", "KB", "MB", "GB", "TB" };
+            double value = length;
+            int unit = 0;
+            while (System.Math.Abs(value) >= 1024 && unit < units.Length - 1)
+            {
+                value /= 1024;
+                unit++;
+            }
+            return value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + " " + units[unit];
+        }
+
+        /// <summary>
+        /// True when the name can be a file name: not empty or blank, not "." or "..", and without
+        /// path separators or the characters \ / : * ? " < > | and control characters.
+        /// </summary>
+        public static bool ValidFileName(string sName)
+        {
+            if (sName == null || sName.Trim().Length == 0 || sName == "." || sName == "..")
+                return false;
+            foreach (char c in sName)
+            {
+                if (c < ' ' || "\\/:*?\"<>|".IndexOf(c) >= 0)
+                    return false;
+            }
+            return true;
         }
 
         public class UsbStorage
