@@ -245,6 +245,7 @@ namespace Android.App
         internal static void StartActivity(Context from, Intent intent, int requestCode, Bundle options)
         {
             Activity caller = from as Activity;
+            intent = intent.ForDelivery();
             Post(() =>
             {
                 Type type = intent.Component;

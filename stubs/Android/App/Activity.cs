@@ -69,7 +69,13 @@ namespace Android.App
         public void StartActivityForResult(Type activityType, int requestCode) { StartActivityForResult(new Intent(this, activityType), requestCode); }
         public void SetResult(Result resultCode) { lock (this) { ResultCode = resultCode; ResultData = null; } }
         public void SetResult(Result resultCode, Intent data) { lock (this) { ResultCode = resultCode; ResultData = data; } }
-        public virtual void Finish() { if (finishing) return; finishing = true; Host.FinishActivity(this); }
+        public virtual void Finish()
+        {
+            if (finishing) return;
+            lock (this) if (ResultData != null) ResultData = ResultData.ForDelivery();
+            finishing = true;
+            Host.FinishActivity(this);
+        }
         public virtual void FinishAffinity() { Host.FinishAffinity(this); }
         public virtual void FinishAndRemoveTask() { FinishAffinity(); }
         public virtual bool MoveTaskToBack(bool nonRoot) { return true; }

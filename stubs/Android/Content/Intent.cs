@@ -116,6 +116,20 @@ namespace Android.Content
         public Java.Lang.Object GetParcelableExtra(string name) { return extras == null ? null : extras.Get(name) as Java.Lang.Object; }
         public Java.IO.ISerializable GetSerializableExtra(string name) { return extras == null ? null : extras.Get(name) as Java.IO.ISerializable; }
 
+        /// <summary>The intent as the receiving side gets it: serializable extras go through their
+        /// writeObject/readObject, so the receiver holds copies (as after parceling on a device).</summary>
+        internal Intent ForDelivery()
+        {
+            var copy = new Intent(this);
+            if (extras != null)
+                foreach (string key in new List<string>(extras.KeySet()))
+                {
+                    object v = extras.Get(key);
+                    if (v is Java.IO.ISerializable) copy.extras.Put(key, Java.IO.Serialization.Copy(v));
+                }
+            return copy;
+        }
+
         public int DescribeContents() { return 0; }
         public void WriteToParcel(Parcel dest, [GeneratedEnum] ParcelableWriteFlags flags) { dest.WriteParcelable(this, 0); }
 
