@@ -1,0 +1,174 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Android.App;
+using Android.Content;
+using MIRITIA.Communication;
+using MIRITIA.CoreAndroid;
+using Stubs.Devices;
+using Xunit;
+
+namespace Zenith.Tests
+{
+    [CollectionDefinition("Communication", DisableParallelization = true)]
+    public class CommunicationCollection { }
+
+    // Issue 3: the ports of 003 and the CoreAndroid helpers of 006, through their public calls.
+    [Collection("Communication")]
+    public class CommunicationTests : IDisposable
+    {
+        const string Address = "00:80:25:3A:11:7C";
+        readonly string root;
+
+        public CommunicationTests()
+        {
+            root = Path.Combine(Path.GetTempPath(), "zenith-comm-" + Guid.NewGuid().ToString("N"));
+            Host.DeviceRoot = root;
+            BluetoothRadio.Reset();
+        }
+
+        public void Dispose()
+        {
+            BluetoothRadio.Reset();
+            try { Directory.Delete(root, true); } catch { }
+        }
+
+        static bool WaitFor(Func<bool> condition, int millis)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (sw.ElapsedMilliseconds > millis) return false;
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        static Bluetooth OpenBluetooth(ZenithReceiver rx)
+        {
+            BluetoothRadio.Pair("Zenith30 0042", Address, rx);
+            var port = new Bluetooth(Application.Context);
+            var comm = new CommSettings { PortType = PortType.PortBT, BTAddress = Address };
+            Assert.True(port.Open(comm));
+            return port;
+        }
+
+        [Fact]
+        public void Bluetooth_CommandAnswerStreamAndLoss()
+        {
+            var rx = new ZenithReceiver();
+            rx.SetReply("GET,DEVICE.SN", "@GNSS,GET,DEVICE.SN,OK,Z30-0042");
+            Bluetooth port = OpenBluetooth(rx);
+            try
+            {
+                string answer;
+                Assert.True(port.SendCommand("GET,DEVICE.SN\r\n", out answer));
+                Assert.Equal("@GNSS,GET,DEVICE.SN,OK,Z30-0042\r\n", answer);
+                Assert.Equal(new[] { "GET,DEVICE.SN" }, rx.ReceivedCommands);
+
+                // Unasked lines go to OnReceivedData: 45.5 N, 11.25 E is 4530.000000,N and 01115.000000,E.
+                var text = new StringBuilder();
+                port.OnReceivedData += (data, len) => { lock (text) text.Append(Encoding.ASCII.GetString(data, 0, len)); };
+                rx.SetPosition(45.5, 11.25, 100, new[] { new ZenithSatellite { Prn = 5, Elevation = 40, Azimuth = 120, Snr = 44 } });
+                Assert.True(WaitFor(() => { lock (text) return text.ToString().Contains("*") && text.ToString().Contains("$GPRMC"); }, 5000));
+                string gga;
+                lock (text) gga = text.ToString().Split('\n').First(l => l.StartsWith("$GPGGA"));
+                Assert.Contains(",4530.000000,N,01115.000000,E,1,01,", gga);
+
+                // The receiver goes away: with auto reconnect the port reports the loss.
+                int lost = 0;
+                port.AutoReconnect = true;
+                port.OnConnectionLost += (s, e) => Interlocked.Increment(ref lost);
+                BluetoothRadio.Remove(Address);
+                Assert.True(WaitFor(() => lost == 1, 5000));
+            }
+            finally
+            {
+                port.AbortReconnect();
+                port.Close();
+            }
+        }
+
+        [Fact]
+        public void Serial_NoAnswer_TimesOut()
+        {
+            var rx = new ZenithReceiver { Silent = true };
+            Bluetooth port = OpenBluetooth(rx);
+            try
+            {
+                int timeouts = 0;
+                port.OnTimeout += () => Interlocked.Increment(ref timeouts);
+                port.TimeoutLength = 1;
+                var sw = Stopwatch.StartNew();
+                string answer;
+                Assert.False(port.SendCommand("GET,GPS.STATUS\r\n", out answer));
+                Assert.Equal("", answer);
+                Assert.InRange(sw.ElapsedMilliseconds, 900, 3000);
+                Assert.True(timeouts >= 1);
+                Assert.Equal(new[] { "GET,GPS.STATUS" }, rx.ReceivedCommands);
+            }
+            finally
+            {
+                port.Close();
+            }
+        }
+
+        [Fact]
+        public void FileSimulation_ReplaysTheAssetLineByLineAndStartsOver()
+        {
+            // The test assembly carries assets/replay.txt ("A", "B", "C"); the app's assets are read
+            // the same way from the app's assembly.
+            Host.RegisterApp(typeof(CommunicationTests).Assembly);
+            var sim = new FileSimulation(Application.Context);
+            try
+            {
+                var lines = new List<string>();
+                sim.OnReceivedData += (data, len) => { lock (lines) lines.Add(Encoding.ASCII.GetString(data, 0, len)); };
+                Assert.True(sim.Open(new CommSettings { PortType = PortType.PORT_TYPE_FILE, FileSimulator = "replay.txt" }));
+                Assert.True(WaitFor(() => { lock (lines) return lines.Count >= 5; }, 5000));
+                lock (lines)
+                    Assert.Equal(new[] { "A\r\n", "B\r\n", "C\r\n", "A\r\n", "B\r\n" }, lines.Take(5).ToArray());
+            }
+            finally
+            {
+                sim.Close();
+                Host.RegisterApp(null);
+            }
+        }
+
+        [Fact]
+        public void FileUtils_ZipFile_PacksTheFilesThatExist()
+        {
+            string dir = Path.Combine(root, "zip");
+            Directory.CreateDirectory(dir);
+            string a = Path.Combine(dir, "a.txt"), b = Path.Combine(dir, "b.log");
+            File.WriteAllText(a, "first");
+            File.WriteAllBytes(b, Enumerable.Range(0, 3000).Select(i => (byte)(i % 251)).ToArray());
+            string zip = Path.Combine(dir, "out.zip");
+
+            Assert.True(FileUtils.ZipFile(new ArrayList { a, Path.Combine(dir, "missing.txt"), b }, zip));
+
+            using (var z = System.IO.Compression.ZipFile.OpenRead(zip))
+            {
+                Assert.Equal(new[] { "a.txt", "b.log" }, z.Entries.Select(e => e.FullName).ToArray());
+                using (var r = new StreamReader(z.Entries[0].Open())) Assert.Equal("first", r.ReadToEnd());
+                var ms = new MemoryStream();
+                using (var s = z.Entries[1].Open()) s.CopyTo(ms);
+                Assert.Equal(File.ReadAllBytes(b), ms.ToArray());
+            }
+        }
+
+        [Theory]
+        [InlineData("Zenith30 00:80:25:39:ab:01", "00:80:25:39:AB:01")]
+        [InlineData("0080253aab01", "00:80:25:3A:AB:01")]
+        public void ExtractBTAddressFromQRCode_TakesTheLastWordOrColonsTheHexDigits(string qr, string address)
+        {
+            Assert.Equal(address, BluetoothManager.ExtractBTAddressFromQRCode(qr));
+        }
+    }
+}
