@@ -1,7 +1,9 @@
+extern alias Vendor;
 using Android.Content;
 using Android.OS;
-using Device.Service;
-using Device.Utils.Serial;
+using Vendor::Device.Service;
+using Vendor::Device.Utils.Serial;
+using Device = Vendor::Device;
 using Java.IO;
 using Java.Lang;
 using MIRITIA.Core;

@@ -20,7 +20,8 @@ namespace Stubs.Devices
         /// <summary>Called on a thread of the radio when a phone socket connects; the device serves the link.</summary>
         protected abstract void Serve(Link link);
 
-        internal Link Connect()
+        /// <summary>Opens a link to the device (a socket, a USB adapter or a serial file reaching it).</summary>
+        public Link Connect()
         {
             var link = new Link();
             lock (links) links.Add(link);
