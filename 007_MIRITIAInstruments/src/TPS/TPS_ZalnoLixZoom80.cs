@@ -1,6 +1,6 @@
 using System;
 using MIRITIA.Core;
-using MIRITIA.Instruments.Communication;
+
 using Android.Content;
 using System.Collections.Generic;
 using Com.Leicageosystems.Authenticationlibrary;
