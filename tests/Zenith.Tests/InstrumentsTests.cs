@@ -194,7 +194,7 @@ namespace Zenith.Tests
         {
             var rx = new ZenithReceiver();
             // GetModelSerialAndFirmware reads "!OK,!tag,model,serial,firmware".
-            rx.SetReply(Utils.GetPlatformLanguageTag(TLngTags.lngQueryReceiverInfo), "!OK,!INFO,Zenith40,1234567,5.2");
+            rx.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(TLngTags.lngQueryReceiverInfo), "!OK,!INFO,Zenith40,1234567,5.2");
             rx.SetPosition(45.5, 11.25, 100, new[]
             {
                 new ZenithSatellite { Prn = 5, Elevation = 40, Azimuth = 120, Snr = 44 },
