@@ -201,12 +201,25 @@ namespace Android.App
         }
 
         /// <summary>Waits until the main looper runs nothing and has nothing due now (timed posts for later
-        /// don't count). False on timeout.</summary>
+        /// don't count) and no AsyncTask work is left. False on timeout.</summary>
         public static bool WaitIdle(int timeoutMillis = 10000)
         {
             if (OnMainThread) return true;
-            // twice: a message may post another one just as the first wait ends
-            return Looper.MainLooper.WaitIdle(timeoutMillis) && Looper.MainLooper.WaitIdle(timeoutMillis);
+            DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMillis);
+            while (true)
+            {
+                int left = Math.Max(0, (int)(end - DateTime.UtcNow).TotalMilliseconds);
+                if (!Looper.MainLooper.WaitIdle(left)) return false;
+                // background work of AsyncTasks posts its results to the looper when it ends
+                if (AsyncTask.Busy)
+                {
+                    if (DateTime.UtcNow >= end) return false;
+                    System.Threading.Thread.Sleep(5);
+                    continue;
+                }
+                // again: a message may post another one just as the wait ends
+                if (Looper.MainLooper.WaitIdle(left) && !AsyncTask.Busy) return true;
+            }
         }
 
         /// <summary>Lets the device run for a while (timed posts, threads), then waits for idle.</summary>

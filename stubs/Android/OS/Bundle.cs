@@ -11,7 +11,11 @@ namespace Android.OS
         void WriteToParcel(Parcel dest, [GeneratedEnum] ParcelableWriteFlags flags);
     }
 
-    public partial interface IParcelableCreator : IJavaObject { }
+    public partial interface IParcelableCreator : IJavaObject
+    {
+        Java.Lang.Object CreateFromParcel(Parcel source);
+        Java.Lang.Object[] NewArray(int size);
+    }
 
     [Flags]
     public enum ParcelableWriteFlags { None = 0, ReturnValue = 1 }

@@ -266,6 +266,7 @@ namespace Android.OS
         static readonly System.Diagnostics.Stopwatch boot = System.Diagnostics.Stopwatch.StartNew();
         public static long UptimeMillis() { return boot.ElapsedMilliseconds; }
         public static long ElapsedRealtime() { return boot.ElapsedMilliseconds; }
+        public static long ElapsedRealtimeNanos() { return (long)(boot.ElapsedTicks * (1e9 / System.Diagnostics.Stopwatch.Frequency)); }
         public static long CurrentThreadTimeMillis() { return boot.ElapsedMilliseconds; }
         public static void Sleep(long ms) { System.Threading.Thread.Sleep((int)ms); }
     }

@@ -72,6 +72,25 @@ namespace Android.OS
         public static bool IsExternalStorageEmulated { get { return true; } }
     }
 
+    /// <summary>Developer checks for disk and network use on the main thread: kept, never enforced here.</summary>
+    public sealed partial class StrictMode : Java.Lang.Object
+    {
+        public static VmPolicy CurrentVmPolicy { get; private set; }
+        public static void SetVmPolicy(VmPolicy policy) { CurrentVmPolicy = policy; }
+
+        public sealed partial class VmPolicy : Java.Lang.Object
+        {
+            public static readonly VmPolicy Lax = new VmPolicy();
+            public sealed partial class Builder : Java.Lang.Object
+            {
+                public Builder() { }
+                public Builder DetectAll() { return this; }
+                public Builder PenaltyLog() { return this; }
+                public VmPolicy Build() { return new VmPolicy(); }
+            }
+        }
+    }
+
     public enum AsyncTaskStatus { Pending = 0, Running = 1, Finished = 2 }
 
     /// <summary>Runs RunInBackground on one worker thread (tasks one after another, as execute() does);
@@ -99,8 +118,15 @@ namespace Android.OS
         protected virtual void OnPreExecute() { }
         protected virtual void OnCancelled() { }
 
+        static int pending;
+
+        /// <summary>Whether background work of AsyncTasks is queued or running.</summary>
+        internal static bool Busy { get { return System.Threading.Volatile.Read(ref pending) > 0; } }
+
         internal static void Enqueue(Action work)
         {
+            Interlocked.Increment(ref pending);
+            Action counted = () => { try { work(); } finally { Interlocked.Decrement(ref pending); } };
             lock (workerSync)
             {
                 if (worker == null)
@@ -109,7 +135,7 @@ namespace Android.OS
                     worker.Start();
                 }
             }
-            serial.Add(work);
+            serial.Add(counted);
         }
 
         internal void Begin()

@@ -376,10 +376,10 @@ namespace Android.Views
     {
         readonly IParcelable superState;
         protected AbsSavedState(IParcelable superState) { this.superState = superState; }
-        protected AbsSavedState(Parcel source) { }
+        protected AbsSavedState(Parcel source) { superState = source.ReadParcelable(null) as IParcelable; }
         public IParcelable SuperState { get { return superState; } }
         public int DescribeContents() { return 0; }
-        public virtual void WriteToParcel(Parcel dest, [GeneratedEnum] ParcelableWriteFlags flags) { }
+        public virtual void WriteToParcel(Parcel dest, [GeneratedEnum] ParcelableWriteFlags flags) { dest.WriteParcelable(superState, 0); }
     }
 
     public partial interface IViewParent : IJavaObject
