@@ -165,16 +165,10 @@ namespace Android.App
             Act(() => d.PressItem(index));
         }
 
-        /// <summary>The top activity's options menu as the app builds it (OnCreateOptionsMenu).</summary>
+        /// <summary>The top activity's options menu as the app built it (OnCreateOptionsMenu), or null.</summary>
         public static HostMenu OptionsMenu()
         {
-            return Invoke(() =>
-            {
-                Activity top = Top;
-                if (top == null) return null;
-                var menu = new HostMenu(top) { Owner = top };
-                return top.PerformCreateOptionsMenu(menu) ? menu : null;
-            });
+            return Invoke(() => Top == null ? null : Top.OptionsMenu);
         }
 
         /// <summary>Presses a menu item (from OptionsMenu, an open context menu or a submenu).</summary>

@@ -34,6 +34,10 @@ namespace Android.App
         public Application Application { get { return Android.App.Application.Context as Application; } }
         public bool IsFinishing { get { return finishing; } }
         public bool IsDestroyed { get { return destroyed; } }
+        /// <summary>Whether this activity is the first of the task (the bottom of the host's stack).</summary>
+        public bool IsTaskRoot { get { var all = Host.Activities; return all.Count > 0 && all[0] == this; } }
+        public int TaskId { get { return 1; } }
+        public bool IsChangingConfigurations { get { return false; } }
         public virtual Window Window { get { return window ?? (window = new Window(this)); } }
         public virtual IWindowManager WindowManager { get { return (IWindowManager)GetSystemService(WindowService); } }
         public virtual LayoutInflater LayoutInflater { get { return inflater ?? (inflater = new LayoutInflater(this)); } }
@@ -88,7 +92,7 @@ namespace Android.App
             Host.Post(() => OnRequestPermissionsResult(requestCode, permissions, granted));
         }
         public virtual bool ShouldShowRequestPermissionRationale(string permission) { return false; }
-        public virtual void InvalidateOptionsMenu() { }
+        public virtual void InvalidateOptionsMenu() { Host.Post(() => { if (!destroyed && Window.DecorView.IsAttachedToWindow) BuildOptionsMenu(); }); }
         public virtual void OpenOptionsMenu() { }
         public virtual void CloseOptionsMenu() { }
         public virtual void RegisterForContextMenu(View view) { view.ContextMenuOwner = this; }
@@ -140,17 +144,41 @@ namespace Android.App
         [Obsolete] public void ShowDialog(int id) { Dialog d = OnCreateDialog(id); if (d != null) d.Show(); }
 
         // ----- entry points for the host (the lifecycle methods are protected)
-        internal void PerformCreate(Bundle b) { OnCreate(b); OnPostCreate(b); Window.Attach(); }
+        internal void PerformCreate(Bundle b) { OnCreate(b); OnPostCreate(b); }
         internal void PerformStart() { OnStart(); }
         internal void PerformRestart() { OnRestart(); OnStart(); }
-        internal void PerformResume() { Resumed = true; OnResume(); OnPostResume(); }
-        internal void PerformPause() { Resumed = false; OnPause(); }
+
+        /// <summary>Resumes; the first time, the window is shown (views attached, OnAttachedToWindow)
+        /// and the options menu is built.</summary>
+        internal void PerformResume()
+        {
+            Resumed = true;
+            OnResume();
+            OnPostResume();
+            if (Window.Attach())
+            {
+                OnAttachedToWindow();
+                BuildOptionsMenu();
+            }
+            OnWindowFocusChanged(true);
+        }
+        internal void PerformPause() { Resumed = false; OnPause(); OnWindowFocusChanged(false); }
         internal void PerformStop() { OnStop(); }
-        internal void PerformDestroy() { destroyed = true; OnDestroy(); }
+        internal void PerformDestroy() { destroyed = true; OnDestroy(); Window.Detach(); OnDetachedFromWindow(); }
+
+        HostMenu optionsMenu;
+
+        /// <summary>The options menu as the activity last built it (null before it is first shown).</summary>
+        public HostMenu OptionsMenu { get { return optionsMenu; } }
+
+        void BuildOptionsMenu()
+        {
+            var menu = new HostMenu(this) { Owner = this };
+            optionsMenu = OnCreateOptionsMenu(menu) && OnPrepareOptionsMenu(menu) ? menu : null;
+        }
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) { OnActivityResult(requestCode, resultCode, data); }
         internal void PerformNewIntent(Intent i) { OnNewIntent(i); }
         internal bool PerformOptionsItemSelected(IMenuItem item) { return OnOptionsItemSelected(item); }
-        internal bool PerformCreateOptionsMenu(IMenu menu) { return OnCreateOptionsMenu(menu) && OnPrepareOptionsMenu(menu); }
         internal bool PerformContextItemSelected(IMenuItem item) { return OnContextItemSelected(item); }
         internal void PerformCreateContextMenu(IContextMenu menu, View v) { OnCreateContextMenu(menu, v, null); }
         internal void MarkFinishing() { finishing = true; }

@@ -99,6 +99,7 @@ namespace Android.App
             showing = true;
             OnStart();
             Host.ShowWindow(this);
+            if (Window.Attach()) OnAttachedToWindow();
             if (showListener != null) showListener.OnShow(this);
             var s = ShowEvent;
             if (s != null) s(this, EventArgs.Empty);
@@ -111,6 +112,8 @@ namespace Android.App
             if (!showing) return;
             showing = false;
             Host.CloseWindow(this);
+            Window.Detach();
+            OnDetachedFromWindow();
             OnStop();
             if (dismissListener != null) Host.Post(() => dismissListener.OnDismiss(this));
             var d = DismissEvent;

@@ -156,7 +156,7 @@ namespace Android.Views
         public IBinder WindowToken { get { return RootView is DecorView ? ((DecorView)RootView).Token : null; } }
         public IBinder ApplicationWindowToken { get { return WindowToken; } }
         public Handler Handler { get { return new Handler(Looper.MainLooper); } }
-        public bool IsAttachedToWindow { get { return RootView is DecorView; } }
+        public bool IsAttachedToWindow { get { var d = RootView as DecorView; return d != null && d.Attached; } }
         public virtual bool IsInEditMode { get { return false; } }
         public virtual bool IsInTouchMode { get { return true; } }
 
@@ -356,7 +356,8 @@ namespace Android.Views
         internal void FinishInflate() { OnFinishInflate(); }
         protected virtual void OnAttachedToWindow() { }
         protected virtual void OnDetachedFromWindow() { }
-        internal void DispatchAttached() { OnAttachedToWindow(); var g = this as ViewGroup; if (g != null) foreach (View c in g.Children) c.DispatchAttached(); }
+        internal void DispatchAttached() { OnAttachedToWindow(); var g = this as ViewGroup; if (g != null) foreach (View c in new List<View>(g.Children)) c.DispatchAttached(); }
+        internal void DispatchDetached() { var g = this as ViewGroup; if (g != null) foreach (View c in new List<View>(g.Children)) c.DispatchDetached(); OnDetachedFromWindow(); }
         protected virtual IParcelable OnSaveInstanceState() { return null; }
         protected virtual void OnRestoreInstanceState(IParcelable state) { }
         protected virtual void OnVisibilityChanged(View changedView, [GeneratedEnum] ViewStates visibility) { }

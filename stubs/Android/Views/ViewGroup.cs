@@ -50,7 +50,13 @@ namespace Android.Views
 
         public virtual void RemoveView(View view)
         {
-            if (children.Remove(view)) { view.ParentGroup = null; OnViewRemoved(view); }
+            if (children.Remove(view))
+            {
+                bool attached = IsAttachedToWindow;
+                view.ParentGroup = null;
+                OnViewRemoved(view);
+                if (attached) view.DispatchDetached();
+            }
         }
         public virtual void RemoveViewAt(int index) { RemoveView(children[index]); }
         public virtual void RemoveViews(int start, int count) { for (int i = 0; i < count; i++) RemoveViewAt(start); }
@@ -165,6 +171,7 @@ namespace Android.Views
     public sealed partial class DecorView : ViewGroup
     {
         internal View Focused;
+        internal bool Attached;
         internal readonly Android.OS.IBinder Token = new WindowBinder();
         public DecorView(Context context) : base(context) { }
     }

@@ -67,7 +67,21 @@ namespace Android.Views
         public void AddContentView(View view) { decor.AddView(view); }
         public View FindViewById(int id) { return decor.FindViewById(id); }
         public T FindViewById<T>(int id) where T : View { return decor.FindViewById(id) as T; }
-        internal void Attach() { }
+        /// <summary>The window is first shown: its views learn they are attached. True the first time.</summary>
+        internal bool Attach()
+        {
+            if (decor.Attached) return false;
+            decor.Attached = true;
+            decor.DispatchAttached();
+            return true;
+        }
+
+        internal void Detach()
+        {
+            if (!decor.Attached) return;
+            decor.DispatchDetached();
+            decor.Attached = false;
+        }
     }
 
     public partial class WindowManagerLayoutParams : ViewGroup.LayoutParams

@@ -361,13 +361,20 @@ namespace Android.Content.Res
             public void ApplyStyle(int resId, bool force) { }
 
             public TypedArray ObtainStyledAttributes(int[] attrs) { return new TypedArray(owner, attrs, null, null); }
-            public TypedArray ObtainStyledAttributes(int resid, int[] attrs) { return new TypedArray(owner, attrs, null, Style(owner.GetResourceEntryName(resid))); }
+            public TypedArray ObtainStyledAttributes(int resid, int[] attrs) { return new TypedArray(owner, attrs, null, StyleOf(resid)); }
             public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes)
             {
                 Dictionary<string, string> style = null;
-                if (set != null && set.StyleAttribute != 0) style = Style(owner.GetResourceEntryName(set.StyleAttribute));
-                else if (defStyleRes != 0) style = Style(owner.GetResourceEntryName(defStyleRes));
+                if (set != null && set.StyleAttribute != 0) style = StyleOf(set.StyleAttribute);
+                else if (defStyleRes != 0) style = StyleOf(defStyleRes);
                 return new TypedArray(owner, attrs, set, style);
+            }
+
+            /// <summary>The items of a style resource (with its parents'); none for a platform or unknown style.</summary>
+            Dictionary<string, string> StyleOf(int resid)
+            {
+                string kind, name;
+                return owner.TryName(resid, out kind, out name) && kind == "style" ? Style(name) : null;
             }
             public bool ResolveAttribute(int resid, TypedValue outValue, bool resolveRefs) { return false; }
         }
