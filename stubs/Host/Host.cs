@@ -52,6 +52,9 @@ namespace Android.App
                     Directory.CreateDirectory(deviceRoot);
                     stack.Clear(); windows.Clear(); windowParts.Clear(); toasts.Clear(); crashes.Clear(); outside.Clear(); receivers.Clear(); services.Clear();
                     Android.Content.SharedPreferences.ForgetAll();
+                    sticky.Clear();
+                    SetBatteryLevel(100);
+                    StartClock();
                     // the personal folder of .NET (Environment.SpecialFolder.Personal) is the app's files dir
                     System.Environment.SetEnvironmentVariable("HOME", Dir("files").AbsolutePath);
                 }
@@ -229,7 +232,8 @@ namespace Android.App
             WaitIdle();
         }
 
-        /// <summary>Exceptions that reached the looper and no handler took (a device would crash).</summary>
+        /// <summary>Exceptions that reached the main looper or ended a Java thread and no handler took
+        /// (a device would crash).</summary>
         public static IList<Exception> Crashes { get { lock (sync) return crashes.ToList(); } }
 
         public static event Action<Exception> Crashed;
@@ -242,7 +246,7 @@ namespace Android.App
             catch (Exception again) { Console.Error.WriteLine("Unhandled exception handler failed: " + again); }
             if (handled) return;
             lock (sync) crashes.Add(e);
-            Console.Error.WriteLine("Unhandled exception on the main looper: " + e);
+            Console.Error.WriteLine("Unhandled exception (the app would crash) on thread " + (System.Threading.Thread.CurrentThread.Name ?? "#" + System.Threading.Thread.CurrentThread.ManagedThreadId) + ": " + e);
             var c = Crashed;
             if (c != null) c(e);
         }
@@ -405,6 +409,31 @@ namespace Android.App
         }
 
         static readonly Dictionary<string, Intent> sticky = new Dictionary<string, Intent>();
+        static System.Threading.Timer clock;
+
+        /// <summary>The device battery (the sticky ACTION_BATTERY_CHANGED broadcast): level of 100, not plugged.</summary>
+        public static void SetBatteryLevel(int level, bool plugged = false)
+        {
+            var i = new Intent(Intent.ActionBatteryChanged);
+            i.PutExtra("level", level);
+            i.PutExtra("scale", 100);
+            i.PutExtra("plugged", plugged ? 1 : 0);
+            i.PutExtra("status", plugged ? (level >= 100 ? 5 : 2) : 3);
+            i.PutExtra("present", true);
+            lock (sync) sticky[i.Action] = i;
+            SendBroadcast(null, i);
+        }
+
+        /// <summary>The system clock's ACTION_TIME_TICK broadcast at the start of every minute.</summary>
+        static void StartClock()
+        {
+            if (clock != null) return;
+            clock = new System.Threading.Timer(_ =>
+            {
+                SendBroadcast(null, new Intent(Intent.ActionTimeTick));
+                clock.Change(60000 - (int)(DateTime.Now.TimeOfDay.TotalMilliseconds % 60000), System.Threading.Timeout.Infinite);
+            }, null, 60000 - (int)(DateTime.Now.TimeOfDay.TotalMilliseconds % 60000), System.Threading.Timeout.Infinite);
+        }
 
         /// <summary>A sticky broadcast (like ACTION_BATTERY_CHANGED): given to receivers at registration.</summary>
         public static void SetSticky(Intent intent) { lock (sync) sticky[intent.Action] = intent; SendBroadcast(Application.Context, intent); }

@@ -66,8 +66,10 @@ namespace Java.Lang
                 catch (System.Threading.ThreadInterruptedException) { }
                 catch (System.Exception e)
                 {
-                    if (defaultHandler == null) throw;
-                    defaultHandler.UncaughtException(this, Throwable.FromException(e));
+                    // an uncaught exception ends the app on a device: the handler set for the process
+                    // gets it, else the host records it as a crash
+                    if (defaultHandler != null) defaultHandler.UncaughtException(this, Throwable.FromException(e));
+                    else Android.App.Host.ReportUnhandled(e);
                 }
             });
             thread.IsBackground = true;
