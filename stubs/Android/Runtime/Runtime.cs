@@ -51,9 +51,10 @@ namespace Android.Runtime
             lock (sync)
             {
                 if (done) return;
-                done = true;
                 Type designer = FindApplicationDesigner();
+                // no application assembly loaded yet: a later call does the work
                 if (designer == null) return;
+                done = true;
                 MethodInfo update = designer.GetMethod("UpdateIdValues", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
                 if (update != null) update.Invoke(null, null);
             }
