@@ -9,6 +9,7 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using Orientation = Android.Widget.Orientation;
 using MIRITIAComponents;
 namespace MIRITIA.Components.UI
 {

@@ -15,6 +15,7 @@ using Math = Java.Lang.Math;
 
 namespace MIRITIA.Components.UI
 {
+	using Matrix = Android.Graphics.Matrix;
 
 
     /// <summary>

@@ -127,13 +127,13 @@ namespace MIRITIA.Components.UI
     private static void DoDialogOptionMenuList(Context context, string title, List<QuickAction> items, int flags,
       bool centerMenuItem, bool showIcon, int menuItemHeight, DialogOptionMenuListItemClick proc, int iButtonText = 5)
     {
-      MIRITIA.Components.UI.Components.SetStrings();
-      DoDialogOptionMenuList(context, title, items, flags, centerMenuItem, showIcon, menuItemHeight, proc, MIRITIA.Components.UI.Components.strList[iButtonText], "");
+      MIRITIA.Components.Components.SetStrings();
+      DoDialogOptionMenuList(context, title, items, flags, centerMenuItem, showIcon, menuItemHeight, proc, MIRITIA.Components.Components.strList[iButtonText], "");
     }
     private static void DoDialogOptionMenuList(Context context, string title, List<QuickAction> items, int flags,
       bool centerMenuItem, bool showIcon, int menuItemHeight, DialogOptionMenuListItemClick proc, string sTxtButton1, string sTxtButton2)
     {
-      MIRITIA.Components.UI.Components.SetStrings();
+      MIRITIA.Components.Components.SetStrings();
 			m_CheckIdState = new SparseBooleanArray();
 
 			AlertDialog.Builder msgBuilder = new AlertDialog.Builder(context);

@@ -11,6 +11,7 @@ using Android.Content.Res;
 
 namespace MIRITIA.Components.UI
 {
+	using Device = MIRITIA.CoreAndroid.Device;
     /// <summary>PanelComboInputButton</summary>
     public class PanelComboInputButton : PanelInput
     {

@@ -14,6 +14,7 @@ using System.Linq;
 
 namespace MIRITIA.Components.UI
 {
+	using Device = MIRITIA.CoreAndroid.Device;
     public class PanelSketch : LinearLayout
     {
         private const string IMG_PATHSUFFIX = "_Img";

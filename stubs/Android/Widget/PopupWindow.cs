@@ -55,7 +55,7 @@ namespace Android.Widget
 			if (IsShowing)
 				return;
 			IsShowing = true;
-			global::Host.ShowWindow(this);
+			Android.App.Host.ShowWindow(this, ContentView, Dismiss);
 		}
 
 		public virtual void Dismiss()
@@ -63,7 +63,7 @@ namespace Android.Widget
 			if (!IsShowing)
 				return;
 			IsShowing = false;
-			global::Host.CloseWindow(this);
+			Android.App.Host.CloseWindow(this);
 			if (DismissEvent != null)
 				DismissEvent(this, EventArgs.Empty);
 			if (m_dismissListener != null)
@@ -108,7 +108,7 @@ namespace Android.Widget
 		public void SetText(string text) { m_text = text; }
 		public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
 
-		public void Show() { global::Host.RecordToast(m_text); }
+		public void Show() { Android.App.Host.RecordToast(m_text); }
 		public void Cancel() { }
 	}
 }
