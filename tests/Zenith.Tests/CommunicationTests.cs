@@ -95,6 +95,23 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void Bluetooth_Open_FailsForADeviceNotInRange()
+        {
+            BluetoothRadio.AddNearby("Zenith30 0042", Address, new ZenithReceiver());
+            BluetoothRadio.Remove(Address);
+            var port = new Bluetooth(Application.Context);
+            try
+            {
+                Assert.False(port.Open(new CommSettings { PortType = PortType.PortBT, BTAddress = Address }));
+                Assert.False(port.IsOpen);
+            }
+            finally
+            {
+                port.Close();
+            }
+        }
+
+        [Fact]
         public void Serial_NoAnswer_TimesOut()
         {
             var rx = new ZenithReceiver { Silent = true };
