@@ -223,8 +223,26 @@ namespace Android.Widget
 					if (v.Parent is ViewGroup)
 						((ViewGroup)v.Parent).RemoveView(v);
 					AddView(v);
+					if (m_itemViews.Add(v))
+						v.Touch += ItemTouch;
 				}
 			}
+		}
+
+		private readonly HashSet<View> m_itemViews = new HashSet<View>();
+
+		/// <summary>A tap on an item view that none of its own views took: the list's item click.</summary>
+		private void ItemTouch(object sender, View.TouchEventArgs e)
+		{
+			View item = (View)sender;
+			int position = item.Parent == this ? IndexOfChild(item) : InvalidPosition;
+			if (position == InvalidPosition || !Enabled)
+			{
+				e.Handled = false;
+				return;
+			}
+			if (e.Event.Action == MotionEventActions.Up)
+				PerformItemClick(item, position, RawAdapter.GetItemId(position));
 		}
 
 		private partial class Observer : DataSetObserver

@@ -362,7 +362,7 @@ namespace Android.Content.Res
             public void ApplyStyle(int resId, bool force) { }
 
             public TypedArray ObtainStyledAttributes(int[] attrs) { return new TypedArray(owner, attrs, null, null); }
-            public TypedArray ObtainStyledAttributes(int resid, int[] attrs) { return new TypedArray(owner, attrs, null, Style(owner.GetResourceEntryName(resid))); }
+            public TypedArray ObtainStyledAttributes(int resid, int[] attrs) { return new TypedArray(owner, attrs, null, resid == 0 ? null : Style(owner.GetResourceEntryName(resid))); }
             public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes)
             {
                 Dictionary<string, string> style = null;
