@@ -1,10 +1,9 @@
-using System;
 using System.Collections.Generic;
 
 namespace MIRITIA.CoreAndroid
 {
     /// <summary>
-    /// An action a screen can run on a voice command: its numeric tag and the text describing it.
+    /// An action the application can run by voice: its tag and its description.
     /// </summary>
     public class ActionCommand
     {
@@ -19,18 +18,20 @@ namespace MIRITIA.CoreAndroid
     }
 
     /// <summary>
-    /// The phrases that call one action: those written in the command file, and the ones learnt
-    /// from use (kept ';'-separated in TextFromAutoLearning).
+    /// The texts that start an action: those to recognise, and the ';'-separated texts learnt
+    /// automatically.
     /// </summary>
     public class VoiceCommand
     {
         public ActionCommand Action;
-        public List<string> TextToRecognize = new List<string>();
+        public List<string> TextToRecognize;
         public string TextFromAutoLearning;
 
         public VoiceCommand(ActionCommand action)
         {
             Action = action;
+            TextToRecognize = new List<string>();
+            TextFromAutoLearning = "";
         }
     }
 }
