@@ -74,6 +74,7 @@ namespace Android.Media
 
         public ExifInterface(string filename)
         {
+            if (!System.IO.File.Exists(filename)) throw new Java.IO.FileNotFoundException(filename);
             byte[] b = System.IO.File.ReadAllBytes(filename);
             // APP1 "Exif\0\0" segment right after SOI, then a TIFF header and IFD0.
             if (b.Length < 20 || b[0] != 0xFF || b[1] != 0xD8) return;
