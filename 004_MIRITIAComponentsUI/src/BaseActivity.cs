@@ -20,7 +20,6 @@ using Resource = MIRITIAComponents.Resource;
 
 namespace MIRITIA.Components.UI
 {
-	using Device = MIRITIA.CoreAndroid.Device;
 	/// <summary>
 	/// Shared base for screens: applies density overrides on create, resume and configuration
 	/// change, installs crash logging, builds the app-bar notify items and routes activity results

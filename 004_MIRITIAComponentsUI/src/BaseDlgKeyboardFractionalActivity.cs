@@ -16,7 +16,6 @@ using MIRITIAComponents;
 
 namespace MIRITIA.Components.UI
 {
-	using Device = MIRITIA.CoreAndroid.Device;
 	[Activity(Label = "")]                
 	public class BaseDlgKeyboardFractionalActivity : BaseActivity, ToolBar.IOnBarListener, TextEdit.IOnBackButtonListener, TextView.IOnEditorActionListener, View.IOnLongClickListener
 	{

@@ -11,7 +11,6 @@ using Android.Content.Res;
 
 namespace MIRITIA.Components.UI
 {
-	using Device = MIRITIA.CoreAndroid.Device;
     /// <summary>PanelComboInputButton</summary>
     public class PanelComboInputButton : PanelInput
     {

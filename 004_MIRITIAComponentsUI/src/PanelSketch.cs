@@ -14,7 +14,6 @@ using System.Linq;
 
 namespace MIRITIA.Components.UI
 {
-	using Device = MIRITIA.CoreAndroid.Device;
     public class PanelSketch : LinearLayout
     {
         private const string IMG_PATHSUFFIX = "_Img";

@@ -11,7 +11,6 @@ using Resource = MIRITIAComponents.Resource;
 
 namespace MIRITIA.Components
 { 
-	using Device = MIRITIA.CoreAndroid.Device;
     /// <summary>
     /// Display summary of one weather reading. Reset gives it the unavailable state with empty
     /// strings and zero temperature.
