@@ -239,7 +239,7 @@ namespace MIRITIA.Components.UI
             }
         }
 
-        public void SetAppIcon(int id_image, bool visible)
+        public void SetAppIcon(int id_image = 0, bool visible = false)
         {
             if (m_btnAppIco != null)
             {

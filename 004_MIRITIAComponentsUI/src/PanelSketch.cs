@@ -14,6 +14,7 @@ using System.Linq;
 
 namespace MIRITIA.Components.UI
 {
+	using Matrix = Android.Graphics.Matrix;
     public class PanelSketch : LinearLayout
     {
         private const string IMG_PATHSUFFIX = "_Img";
