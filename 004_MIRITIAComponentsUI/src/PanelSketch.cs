@@ -14,7 +14,7 @@ using System.Linq;
 
 namespace MIRITIA.Components.UI
 {
-	using Device = MIRITIA.CoreAndroid.Device;
+	using Matrix = Android.Graphics.Matrix;
     public class PanelSketch : LinearLayout
     {
         private const string IMG_PATHSUFFIX = "_Img";
