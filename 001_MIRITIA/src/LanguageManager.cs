@@ -6,7 +6,7 @@ namespace MIRITIA
 {
     #region LanguageManager
 
-    public class LanguageManager
+    public partial class LanguageManager
     {
         private Stream fs;
         private BinaryReader br;
