@@ -1,0 +1,359 @@
+// The host's side of the phone, shared by the console phone (Program) and the tests: sets the device
+// root, pairs the stand-in receiver, starts the app's launcher activity, prints what the screen
+// shows and acts on it as a user's finger would (through the views' own click and text paths).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Android.App;
+using Android.Support.Design.Widget;
+using Android.Views;
+using Android.Widget;
+
+namespace Phone
+{
+    public sealed class PhoneDriver : IDisposable
+    {
+        // Bars take two presses within 500 ms as a double press; taps on a bar are kept apart.
+        private const int BAR_TAP_GAP = 600;
+        private DateTime lastBarTap = DateTime.MinValue;
+
+        public string DeviceRoot { get; private set; }
+
+        /// <summary>
+        /// A phone whose device lives in that folder (a fresh temporary one if null): the app's
+        /// files, preferences and storage stay there from one start to the next.
+        /// </summary>
+        public PhoneDriver(string deviceRoot = null)
+        {
+            DeviceRoot = deviceRoot ?? Path.Combine(Path.GetTempPath(), "zenith-phone-" + Guid.NewGuid().ToString("N"));
+            Host.DeviceRoot = DeviceRoot;
+            Host.RegisterApp(typeof(Zenith_Manager_Android.MainActivity).Assembly);
+        }
+
+        public Activity Top { get { return Host.Top; } }
+
+        /// <summary>Starts the launcher activity of the app's manifest and waits until it is idle.</summary>
+        public Activity Start()
+        {
+            return Host.StartLauncher();
+        }
+
+        public void Back()
+        {
+            Host.Back();
+            Host.WaitIdle();
+        }
+
+        public void Wait(double seconds)
+        {
+            Host.Run((int)(seconds * 1000));
+        }
+
+        /// <summary>The toasts shown since the last call.</summary>
+        public IList<string> TakeToasts()
+        {
+            return Host.TakeToasts();
+        }
+
+        /// <summary>
+        /// Closes the app: every activity is finished as the system would on leaving it.
+        /// </summary>
+        public void Dispose()
+        {
+            Activity top = Host.Top;
+            if (top != null)
+            {
+                Host.Invoke(() => top.FinishAffinity());
+                Host.WaitIdle();
+            }
+        }
+
+        #region Screen
+        /// <summary>
+        /// The top activity's views (name of the id, kind, value), its tabs and drawer, the open
+        /// windows over it and the toasts shown since the last look.
+        /// </summary>
+        public string Screen()
+        {
+            Host.WaitIdle();
+            StringBuilder sb = new StringBuilder();
+            Host.Invoke(() =>
+            {
+                Activity top = Host.Top;
+                if (top == null)
+                {
+                    sb.AppendLine("(no activity)");
+                    return;
+                }
+                sb.AppendLine("== " + top.GetType().Name);
+                DescribeView(top.Window.DecorView, sb, 1);
+                NavigationView drawer = FindFirst<NavigationView>(top.Window.DecorView);
+                if (drawer != null)
+                {
+                    sb.AppendLine("  drawer:");
+                    DescribeMenu(drawer.Menu, sb, 2);
+                }
+                foreach (object window in Host.Windows)
+                {
+                    Dialog dialog = window as Dialog;
+                    sb.AppendLine("  window: " + (dialog != null ? dialog.TitleText : window.GetType().Name));
+                    View content = Host.WindowContent(window);
+                    if (content != null)
+                        DescribeView(content, sb, 2);
+                    IMenu menu = window as IMenu;
+                    if (menu != null)
+                        DescribeMenu(menu, sb, 2);
+                }
+            });
+            foreach (string toast in Host.TakeToasts())
+                sb.AppendLine("  toast: " + toast);
+            return sb.ToString();
+        }
+
+        private static void DescribeView(View view, StringBuilder sb, int depth)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return;
+
+            string name = IdName(view.Id);
+            string value = ValueOf(view);
+            if (name != null || value != null)
+                sb.AppendLine(new string(' ', depth * 2) + (name ?? "") + " (" + view.GetType().Name + ")" + (value != null ? ": " + value : ""));
+
+            TabLayout tabs = view as TabLayout;
+            if (tabs != null)
+            {
+                List<string> titles = new List<string>();
+                for (int i = 0; i < tabs.TabCount; i++)
+                {
+                    string text = tabs.GetTabAt(i).Text;
+                    titles.Add(i == tabs.SelectedTabPosition ? "[" + text + "]" : text);
+                }
+                sb.AppendLine(new string(' ', depth * 2 + 2) + "tabs: " + string.Join(" | ", titles));
+            }
+
+            ViewGroup group = view as ViewGroup;
+            if (group != null && !(view is NavigationView))
+                for (int i = 0; i < group.ChildCount; i++)
+                    DescribeView(group.GetChildAt(i), sb, name != null || value != null ? depth + 1 : depth);
+        }
+
+        private static string ValueOf(View view)
+        {
+            CompoundButton check = view as CompoundButton;
+            if (check != null)
+                return (check.Checked ? "[x] " : "[ ] ") + check.Text;
+            TextView text = view as TextView;
+            if (text != null)
+                return text.Text ?? "";
+            return null;
+        }
+
+        private static void DescribeMenu(IMenu menu, StringBuilder sb, int depth)
+        {
+            for (int i = 0; i < menu.Size(); i++)
+            {
+                IMenuItem item = menu.GetItem(i);
+                if (!item.IsVisible)
+                    continue;
+                sb.AppendLine(new string(' ', depth * 2) + "- " + item.TitleFormatted);
+                if (item.HasSubMenu)
+                    DescribeMenu(item.SubMenu, sb, depth + 1);
+            }
+        }
+
+        private static string IdName(int id)
+        {
+            if (id <= 0)
+                return null;
+            try
+            {
+                return Android.Content.Res.Resources.System.GetResourceEntryName(id);
+            }
+            catch (Android.Content.Res.Resources.NotFoundException)
+            {
+                return null;
+            }
+        }
+        #endregion
+
+        #region Acting
+        /// <summary>
+        /// Taps, in this order: a button of the top window; "bottombar:N" or "appbar:N", the bar's
+        /// Nth button; "tab:N" or a tab's title; a drawer entry by its title; a view by the name of its
+        /// id; a view or list row showing that text. False when nothing matches.
+        /// </summary>
+        public bool Tap(string target)
+        {
+            Host.WaitIdle();
+            bool barTap = target.StartsWith("bottombar:") || target.StartsWith("appbar:");
+            if (barTap)
+            {
+                int wait = BAR_TAP_GAP - (int)(DateTime.UtcNow - lastBarTap).TotalMilliseconds;
+                if (wait > 0)
+                    System.Threading.Thread.Sleep(wait);
+            }
+            bool done = Host.Invoke(() => TapOnUiThread(target));
+            if (barTap)
+                lastBarTap = DateTime.UtcNow;
+            Host.WaitIdle();
+            return done;
+        }
+
+        private bool TapOnUiThread(string target)
+        {
+            Activity top = Host.Top;
+            if (top == null)
+                return false;
+
+            object window = Host.TopWindow;
+            if (window != null)
+            {
+                IMenu windowMenu = window as IMenu;
+                if (windowMenu != null && PerformMenuItem(windowMenu, target))
+                    return true;
+                View content = Host.WindowContent(window);
+                if (content != null && ClickText(content, target))
+                    return true;
+            }
+
+            View root = top.Window.DecorView;
+            string[] bar = target.Split(':');
+            if (bar.Length == 2 && (bar[0] == "bottombar" || bar[0] == "appbar"))
+            {
+                MIRITIA.Components.UI.ToolBar toolBar = root.FindViewById(Id(bar[0])) as MIRITIA.Components.UI.ToolBar;
+                View button = toolBar == null ? null : toolBar.GetItemFromPosition(int.Parse(bar[1]));
+                return button != null && button.PerformClick();
+            }
+
+            TabLayout tabs = FindFirst<TabLayout>(root);
+            if (tabs != null)
+            {
+                for (int i = 0; i < tabs.TabCount; i++)
+                    if (target == "tab:" + i || target == tabs.GetTabAt(i).Text)
+                    {
+                        tabs.GetTabAt(i).Select();
+                        return true;
+                    }
+            }
+
+            NavigationView drawer = FindFirst<NavigationView>(root);
+            if (drawer != null && PerformMenuItem(drawer.Menu, target))
+                return true;
+
+            int id = Id(target);
+            View byId = id > 0 ? root.FindViewById(id) : null;
+            if (byId != null)
+                return byId.PerformClick();
+
+            return ClickText(root, target);
+        }
+
+        /// <summary>
+        /// Sets the text of the field with that id name (the edit box inside a panel), as typing it
+        /// would.
+        /// </summary>
+        public bool Type(string idName, string text)
+        {
+            Host.WaitIdle();
+            bool done = Host.Invoke(() =>
+            {
+                Activity top = Host.Top;
+                if (top == null)
+                    return false;
+                int id = Id(idName);
+                object window = Host.TopWindow;
+                View content = window != null ? Host.WindowContent(window) : null;
+                View view = content != null && id > 0 ? content.FindViewById(id) : null;
+                if (view == null && id > 0)
+                    view = top.Window.DecorView.FindViewById(id);
+                TextView field = view as EditText ?? FindFirst<EditText>(view) ?? view as TextView;
+                if (field == null)
+                    return false;
+                field.Text = text;
+                return true;
+            });
+            Host.WaitIdle();
+            return done;
+        }
+
+        private static bool PerformMenuItem(IMenu menu, string title)
+        {
+            for (int i = 0; i < menu.Size(); i++)
+            {
+                IMenuItem item = menu.GetItem(i);
+                if (!item.IsVisible)
+                    continue;
+                if (item.TitleFormatted.ToString() == title && !item.HasSubMenu)
+                    return ((Android.Views.HostMenu)menu).Perform((Android.Views.HostMenuItem)item);
+                if (item.HasSubMenu && PerformMenuItem(item.SubMenu, title))
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Clicks the visible view showing the text; a row of a list is clicked as a list item.
+        /// </summary>
+        private static bool ClickText(View root, string text)
+        {
+            View found = FindByText(root, text);
+            if (found == null)
+                return false;
+            for (View child = found; child != null; child = child.Parent as View)
+            {
+                ListView list = child.Parent as ListView;
+                if (list != null)
+                {
+                    int position = list.IndexOfChild(child);
+                    return list.PerformItemClick(child, position, list.Adapter.GetItemId(position));
+                }
+            }
+            return found.PerformClick();
+        }
+
+        private static View FindByText(View view, string text)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return null;
+            TextView textView = view as TextView;
+            if (textView != null && textView.Text == text)
+                return view;
+            ViewGroup group = view as ViewGroup;
+            if (group != null)
+                for (int i = 0; i < group.ChildCount; i++)
+                {
+                    View found = FindByText(group.GetChildAt(i), text);
+                    if (found != null)
+                        return found;
+                }
+            return null;
+        }
+
+        private static T FindFirst<T>(View view) where T : View
+        {
+            if (view == null)
+                return null;
+            if (view is T)
+                return (T)view;
+            ViewGroup group = view as ViewGroup;
+            if (group != null)
+                for (int i = 0; i < group.ChildCount; i++)
+                {
+                    T found = FindFirst<T>(group.GetChildAt(i));
+                    if (found != null)
+                        return found;
+                }
+            return null;
+        }
+
+        private static int Id(string name)
+        {
+            System.Reflection.FieldInfo field = typeof(Zenith_Manager_Android.Resource.Id).GetField(name);
+            return field == null ? 0 : (int)field.GetValue(null);
+        }
+        #endregion
+    }
+}

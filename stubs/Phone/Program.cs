@@ -1,0 +1,75 @@
+// The phone: plays the Android device for the app. It sets the device root, pairs one stand-in
+// Zenith receiver, starts the manifest's launcher activity and prints the screen, then reads
+// commands from standard input, one a line: screen, tap <id or text>, type <id> <text>, back,
+// wait <seconds>, quit.
+using System;
+using System.Globalization;
+using System.IO;
+
+namespace Phone
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string root = Path.Combine(Directory.GetCurrentDirectory(), "device");
+            for (int i = 0; i + 1 < args.Length; i++)
+                if (args[i] == "--root")
+                    root = args[i + 1];
+
+            using (PhoneDriver phone = new PhoneDriver(root))
+            {
+                phone.Start();
+                Console.WriteLine(phone.Screen());
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    line = line.Trim();
+                    if (line.Length == 0)
+                        continue;
+                    string[] parts = line.Split(new[] { ' ' }, 2);
+                    string argument = parts.Length > 1 ? parts[1].Trim() : "";
+                    try
+                    {
+                        switch (parts[0].ToLowerInvariant())
+                        {
+                            case "screen":
+                                break;
+                            case "tap":
+                                if (!phone.Tap(argument))
+                                    Console.WriteLine("nothing to tap: " + argument);
+                                break;
+                            case "type":
+                                string[] typed = argument.Split(new[] { ' ' }, 2);
+                                if (!phone.Type(typed[0], typed.Length > 1 ? typed[1] : ""))
+                                    Console.WriteLine("no field: " + typed[0]);
+                                break;
+                            case "back":
+                                phone.Back();
+                                break;
+                            case "wait":
+                                phone.Wait(double.Parse(argument, CultureInfo.InvariantCulture));
+                                break;
+                            case "quit":
+                                return 0;
+                            default:
+                                Console.WriteLine("commands: screen, tap <id or text>, type <id> <text>, back, wait <seconds>, quit");
+                                continue;
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("error: " + e.Message);
+                    }
+                    Console.WriteLine(phone.Screen());
+                    if (phone.Top == null)
+                    {
+                        Console.WriteLine("(the app has closed)");
+                        return 0;
+                    }
+                }
+            }
+            return 0;
+        }
+    }
+}
