@@ -8,6 +8,7 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 using Android.Support.V4.View;
+using Android.Support.V4.App;
 using Java.Lang;
 using Android.Bluetooth;
 using Android.Speech;
@@ -19,6 +20,7 @@ using Resource = MIRITIAComponents.Resource;
 
 namespace MIRITIA.Components.UI
 {
+	using Device = MIRITIA.CoreAndroid.Device;
 	/// <summary>
 	/// Shared base for screens: applies density overrides on create, resume and configuration
 	/// change, installs crash logging, builds the app-bar notify items and routes activity results
