@@ -11,7 +11,7 @@ namespace ZXing.Mobile
     {
         public Task<Result> Scan()
         {
-            return Task.FromResult(Decode(Devices.Camera.ImageFile));
+            return Task.FromResult(Decode(Stubs.Devices.Camera.ImageFile));
         }
 
         private static Result Decode(string imageFile)
