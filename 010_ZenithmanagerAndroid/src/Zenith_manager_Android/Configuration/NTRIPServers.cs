@@ -428,7 +428,7 @@ namespace Zenith_Manager_Android.Configuration
         /// <summary>
         /// IActionItemClickListener
         /// </summary>
-        public void OnPopUpMenuItemClick(PopupMenu source, int pos, int actionId)
+        public void OnPopUpMenuItemClick(PopupWindows source, int pos, int actionId)
         {
             switch (actionId)
             {

@@ -7,7 +7,7 @@ using Android.Support.V4.Content;
 using Android.Util;
 using MIRITIA.Components.UI;
 using MIRITIA.CoreAndroid;
-using OnLanguageStringsEventHandler = MIRITIA.Core.OnLanguageStringsEventHandler;
+using OnLanguageStringsEventHandler = MIRITIA.Components.OnLanguageStringsEventHandler;
 
 namespace Zenith_Manager_Android.UpdateVersion
 {
