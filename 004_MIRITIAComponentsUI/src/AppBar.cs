@@ -239,6 +239,19 @@ namespace MIRITIA.Components.UI
             }
         }
 
+        /// <summary>
+        /// The default logo (SetDefaultAppIcon), or none when no default was set.
+        /// </summary>
+        public void SetAppIcon()
+        {
+            SetAppIcon(AppIcon, AppIcon > 0);
+        }
+
+        public void SetAppIcon(int id_image)
+        {
+            SetAppIcon(id_image, id_image > 0);
+        }
+
         public void SetAppIcon(int id_image, bool visible)
         {
             if (m_btnAppIco != null)

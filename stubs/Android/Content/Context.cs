@@ -93,7 +93,8 @@ namespace Android.Content
         // ----- resources
         public string GetString(int resId) { return Resources.GetString(resId); }
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) { return Resources.GetString(resId, formatArgs); }
-        public Java.Lang.ICharSequence GetText(int resId) { return new Java.Lang.String(Resources.GetString(resId)); }
+        public string GetText(int resId) { return Resources.GetString(resId); }
+        public Java.Lang.ICharSequence GetTextFormatted(int resId) { return new Java.Lang.String(Resources.GetString(resId)); }
         public Android.Content.Res.TypedArray ObtainStyledAttributes(int[] attrs) { return Theme.ObtainStyledAttributes(attrs); }
         public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) { return Theme.ObtainStyledAttributes(set, attrs, 0, 0); }
         public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) { return Theme.ObtainStyledAttributes(set, attrs, defStyleAttr, defStyleRes); }

@@ -141,13 +141,17 @@ namespace Android.Support.Design.Widget
 	}
 }
 
-namespace Android.Support.V4.Widget
+namespace Android.Support.V4.View
 {
 	public static partial class GravityCompat
 	{
 		public const int Start = 8388611;
 		public const int End = 8388613;
 	}
+}
+
+namespace Android.Support.V4.Widget
+{
 
 	/// <summary>A layout with a drawer that opens and closes (the drawer is the child with a layout_gravity).</summary>
 	public partial class DrawerLayout : ViewGroup

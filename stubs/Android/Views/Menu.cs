@@ -113,7 +113,7 @@ namespace Android.Views
             items.Insert(at + 1, i);
             return i;
         }
-        public IMenuItem Add(int groupId, int itemId, int order, int titleRes) { return Add(groupId, itemId, order, context.GetText(titleRes)); }
+        public IMenuItem Add(int groupId, int itemId, int order, int titleRes) { return Add(groupId, itemId, order, context.GetTextFormatted(titleRes)); }
         public IMenuItem Add(Java.Lang.ICharSequence title) { return Add(0, 0, 0, title); }
         public IMenuItem Add(int titleRes) { return Add(0, 0, 0, titleRes); }
         public ISubMenu AddSubMenu(int groupId, int itemId, int order, Java.Lang.ICharSequence title)

@@ -1,5 +1,6 @@
 using Android.App;
 using Android.OS;
+using App.Gps.Settings;
 using MIRITIA.Components.UI;
 using MIRITIA.Core;
 using Zenith_Manager_Android.Utils;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using App.Gps.Settings;
 using Android.Support.Design.Widget;
 using Android.Views;
 using MIRITIA.Components.UI;
@@ -34,7 +35,7 @@ namespace Zenith_Manager_Android.Configuration
         private const short BUTTON_CANCEL = 0;
         private const short BUTTON_OK = 1;
 
-        public ArrayList labelList = new ArrayList { "Instrument", "Connection", "RTK", "Radio", "GPRS", "Parameters", "Base" };
+        public List<string> labelList = new List<string> { "Instrument", "Connection", "RTK", "Radio", "GPRS", "Parameters", "Base" };
         public string[] gpsModelInfo;
         public bool isToRemoteBase;
         public bool isConvertToStation;
@@ -72,7 +73,8 @@ namespace Zenith_Manager_Android.Configuration
         public NewInstrumentProfile InstrumentType { get { return this; } }
         public NewInstrumentProfile c064da03c466f5e408e39be72fd00228b { get { return this; } }
 
-        public ArrayList c85f0a042726fc11797000f825ea550d5 { get { return labelList; } }
+        public List<string> c85f0a042726fc11797000f825ea550d5 { get { return labelList; } }
+        public List<string> Messages { get { return labelList; } }
         public bool c96fdb2a83c4fdc16563b7ca7ecad1916 { get { return receiverInfo.ModelID == GNSSModel.ZalnolixZenith25 || receiverInfo.ModelID == GNSSModel.ZalnolixZenith25PRO; } }
         public bool c015a38e0ae62003cfc215009bbbb6f2c { get { return receiverInfo.ModelID == GNSSModel.ZalnolixZenith40; } }
         public int cd82ce22a1aea9a3fce0781aa3a4f7fdb { get { return REQUEST_MOUNTPOINTS; } }
@@ -153,7 +155,7 @@ namespace Zenith_Manager_Android.Configuration
 
             TabPageAdapter adapter = new TabPageAdapter(SupportFragmentManager);
             paramPage = new NewProfile_PageParamFragment(this);
-            adapter.AddFragment(paramPage, (string)labelList[5]);
+            adapter.AddFragment(paramPage, labelList[5]);
             rtkRadioPage = null;
             gprsPage = null;
             M = null;
@@ -161,17 +163,17 @@ namespace Zenith_Manager_Android.Configuration
             if (device == RTKDevice.rtkRadioInternal || device == RTKDevice.rtkRadioExternal)
             {
                 rtkRadioPage = new NewProfile_PageRTKRadioFragment(this);
-                adapter.AddFragment(rtkRadioPage, (string)labelList[3]);
+                adapter.AddFragment(rtkRadioPage, labelList[3]);
             }
             else if (device == RTKDevice.rtkGPRSInternal || device == RTKDevice.rtkGPRSExternal)
             {
                 gprsPage = new NewProfile_PageRTKGPRSFragment(this);
-                adapter.AddFragment(gprsPage, (string)labelList[4]);
+                adapter.AddFragment(gprsPage, labelList[4]);
             }
             if (profile.InstrumentType == Zenith_manager_Android.Profile.InstrumentType.itGPSBase)
             {
                 M = new NewProfile_PageStartBaseFragment(this);
-                adapter.AddFragment(M, (string)labelList[6]);
+                adapter.AddFragment(M, labelList[6]);
             }
             viewPager.Adapter = adapter;
             viewPager.OffscreenPageLimit = adapter.Count;
@@ -199,7 +201,7 @@ namespace Zenith_Manager_Android.Configuration
         {
             if (edtName.EditComponent.Text == null || edtName.EditComponent.Text.Trim().Length == 0)
             {
-                Messages.MessageWarningOK(this, MainActivity.APPLICATION_NAME, "Name required.");
+                MIRITIA.Components.UI.Messages.MessageWarningOK(this, MainActivity.APPLICATION_NAME, "Name required.");
                 return;
             }
 

@@ -16,6 +16,7 @@ using System.Linq;
 using MIRITIA;
 using MIRITIA.Core;
 using MIRITIA.Components.UI;
+using MIRITIA.CoreAndroid;
 
 using Zenith_Manager_Android.GPS;
 using Zenith_manager_Android.Profile;

@@ -677,9 +677,9 @@ namespace Zenith_Manager_Android.GPS
 
         public virtual bool HasUHF { get { return false; } }
         public virtual bool HasGSM { get { return false; } }
-        public virtual bool SupportGLONASS { get { return false; } }
-        public virtual bool SupportBeidou { get { return false; } }
-        public virtual bool SupportGalileo { get { return false; } }
+        public virtual bool? SupportGLONASS { get { return null; } }
+        public virtual bool? SupportBeidou { get { return null; } }
+        public virtual bool? SupportGalileo { get { return null; } }
         public virtual bool SupportQZSS { get { return false; } }
         public virtual bool SupportPPP { get { return false; } }
         public virtual DateTime? SupportPPPDate { get { return null; } }

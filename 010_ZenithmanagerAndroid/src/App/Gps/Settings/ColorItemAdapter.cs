@@ -91,7 +91,7 @@ namespace App.Gps.Settings
         {
             ColorItem item = this[position];
             LinearLayout row = new LinearLayout(m_Activity);
-            row.Orientation = Orientation.Horizontal;
+            row.Orientation = Android.Widget.Orientation.Horizontal;
             TextView title = new TextView(m_Activity);
             row.AddView(title, new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1));
             if (item == null)
