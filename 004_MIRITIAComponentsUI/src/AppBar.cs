@@ -239,20 +239,7 @@ namespace MIRITIA.Components.UI
             }
         }
 
-        /// <summary>
-        /// The default logo (SetDefaultAppIcon), or none when no default was set.
-        /// </summary>
-        public void SetAppIcon()
-        {
-            SetAppIcon(AppIcon, AppIcon > 0);
-        }
-
-        public void SetAppIcon(int id_image)
-        {
-            SetAppIcon(id_image, id_image > 0);
-        }
-
-        public void SetAppIcon(int id_image, bool visible)
+        public void SetAppIcon(int id_image = 0, bool visible = false)
         {
             if (m_btnAppIco != null)
             {
