@@ -55,10 +55,22 @@ namespace Android.App
                     sticky.Clear();
                     SetBatteryLevel(100);
                     StartClock();
-                    // the personal folder of .NET (Environment.SpecialFolder.Personal) is the app's files dir
-                    System.Environment.SetEnvironmentVariable("HOME", Dir("files").AbsolutePath);
+                    SetPersonalFolders(Dir("files").AbsolutePath);
                 }
             }
+        }
+
+        /// <summary>.NET's special folders as on the device: Personal (and MyDocuments) is the app's files
+        /// dir, the home folder too. (.NET on Linux reads the documents folder from user-dirs.dirs, which is
+        /// kept outside the files dir.)</summary>
+        static void SetPersonalFolders(string files)
+        {
+            string config = System.IO.Path.Combine(DataDir, ".xdg-config");
+            Directory.CreateDirectory(config);
+            File.WriteAllText(System.IO.Path.Combine(config, "user-dirs.dirs"), "XDG_DOCUMENTS_DIR=\"" + files + "\"\n");
+            System.Environment.SetEnvironmentVariable("HOME", files);
+            System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
         }
 
         /// <summary>The app's private data folder (files, shared_prefs, cache... lie in it).</summary>
