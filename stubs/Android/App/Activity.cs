@@ -34,8 +34,6 @@ namespace Android.App
         public Application Application { get { return Android.App.Application.Context as Application; } }
         public bool IsFinishing { get { return finishing; } }
         public bool IsDestroyed { get { return destroyed; } }
-        /// <summary>Whether this activity is the first of the task (the bottom of the host's stack).</summary>
-        public bool IsTaskRoot { get { var all = Host.Activities; return all.Count > 0 && all[0] == this; } }
         public int TaskId { get { return 1; } }
         public bool IsChangingConfigurations { get { return false; } }
         public virtual Window Window { get { return window ?? (window = new Window(this)); } }
