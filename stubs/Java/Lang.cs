@@ -83,6 +83,18 @@ namespace Java.Lang
         public static implicit operator Object(long value) { return new Java.Lang.Long(value); }
         public static implicit operator Object(byte[] value) { return value == null ? null : new JavaArray<byte>(value); }
         public static explicit operator byte[](Object value) { return value == null ? null : ((JavaArray<byte>)value).Copy(); }
+        public static implicit operator Object(int[] value) { return value == null ? null : new JavaArray<int>(value); }
+        public static explicit operator int[](Object value) { return value == null ? null : ((JavaArray<int>)value).Copy(); }
+        public static implicit operator Object(long[] value) { return value == null ? null : new JavaArray<long>(value); }
+        public static explicit operator long[](Object value) { return value == null ? null : ((JavaArray<long>)value).Copy(); }
+        public static implicit operator Object(float[] value) { return value == null ? null : new JavaArray<float>(value); }
+        public static explicit operator float[](Object value) { return value == null ? null : ((JavaArray<float>)value).Copy(); }
+        public static implicit operator Object(double[] value) { return value == null ? null : new JavaArray<double>(value); }
+        public static explicit operator double[](Object value) { return value == null ? null : ((JavaArray<double>)value).Copy(); }
+        public static implicit operator Object(bool[] value) { return value == null ? null : new JavaArray<bool>(value); }
+        public static explicit operator bool[](Object value) { return value == null ? null : ((JavaArray<bool>)value).Copy(); }
+        public static implicit operator Object(string[] value) { return value == null ? null : new JavaArray<string>(value); }
+        public static explicit operator string[](Object value) { return value == null ? null : ((JavaArray<string>)value).Copy(); }
         public static explicit operator string(Object value) { return value == null ? null : value.ToString(); }
         public static explicit operator int(Object value) { return Convert.ToInt32(((Java.Lang.Number)value).DoubleValue()); }
         public static explicit operator bool(Object value) { return ((Java.Lang.Boolean)value).BooleanValue(); }
@@ -132,12 +144,45 @@ namespace Java.Lang
         public static implicit operator string(String value) { return value == null ? null : value.value; }
     }
 
-    public abstract partial class Number : Object
+    /// <summary>A boxed Java number; it converts like a .NET number (Convert.ToDouble and the like).</summary>
+    public abstract partial class Number : Object, IConvertible
     {
         public abstract double DoubleValue();
         public virtual long LongValue() { return (long)DoubleValue(); }
         public virtual int IntValue() { return (int)DoubleValue(); }
         public virtual float FloatValue() { return (float)DoubleValue(); }
+        public virtual short ShortValue() { return (short)IntValue(); }
+
+        protected virtual IConvertible Value { get { return DoubleValue(); } }
+        TypeCode IConvertible.GetTypeCode() { return Value.GetTypeCode(); }
+        bool IConvertible.ToBoolean(IFormatProvider p) { return Value.ToBoolean(p); }
+        byte IConvertible.ToByte(IFormatProvider p) { return Value.ToByte(p); }
+        char IConvertible.ToChar(IFormatProvider p) { return Value.ToChar(p); }
+        DateTime IConvertible.ToDateTime(IFormatProvider p) { return Value.ToDateTime(p); }
+        decimal IConvertible.ToDecimal(IFormatProvider p) { return Value.ToDecimal(p); }
+        double IConvertible.ToDouble(IFormatProvider p) { return Value.ToDouble(p); }
+        short IConvertible.ToInt16(IFormatProvider p) { return Value.ToInt16(p); }
+        int IConvertible.ToInt32(IFormatProvider p) { return Value.ToInt32(p); }
+        long IConvertible.ToInt64(IFormatProvider p) { return Value.ToInt64(p); }
+        sbyte IConvertible.ToSByte(IFormatProvider p) { return Value.ToSByte(p); }
+        float IConvertible.ToSingle(IFormatProvider p) { return Value.ToSingle(p); }
+        string IConvertible.ToString(IFormatProvider p) { return Value.ToString(p); }
+        object IConvertible.ToType(Type t, IFormatProvider p) { return Value.ToType(t, p); }
+        ushort IConvertible.ToUInt16(IFormatProvider p) { return Value.ToUInt16(p); }
+        uint IConvertible.ToUInt32(IFormatProvider p) { return Value.ToUInt32(p); }
+        ulong IConvertible.ToUInt64(IFormatProvider p) { return Value.ToUInt64(p); }
+    }
+
+    public sealed partial class Short : Number
+    {
+        readonly short value;
+        public Short(short value) { this.value = value; }
+        public override double DoubleValue() { return value; }
+        public override short ShortValue() { return value; }
+        protected override IConvertible Value { get { return value; } }
+        public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+        public override bool Equals(object obj) { return obj is Short && ((Short)obj).value == value; }
+        public override int GetHashCode() { return value; }
     }
 
     public sealed partial class Integer : Number
@@ -146,6 +191,7 @@ namespace Java.Lang
         public Integer(int value) { this.value = value; }
         public override double DoubleValue() { return value; }
         public override int IntValue() { return value; }
+        protected override IConvertible Value { get { return value; } }
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public override bool Equals(object obj) { return obj is Integer && ((Integer)obj).value == value; }
         public override int GetHashCode() { return value; }
@@ -161,6 +207,7 @@ namespace Java.Lang
         public Long(long value) { this.value = value; }
         public override double DoubleValue() { return value; }
         public override long LongValue() { return value; }
+        protected override IConvertible Value { get { return value; } }
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public override bool Equals(object obj) { return obj is Long && ((Long)obj).value == value; }
         public override int GetHashCode() { return value.GetHashCode(); }
@@ -172,6 +219,7 @@ namespace Java.Lang
         public Float(float value) { this.value = value; }
         public override double DoubleValue() { return value; }
         public override float FloatValue() { return value; }
+        protected override IConvertible Value { get { return value; } }
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public override bool Equals(object obj) { return obj is Float && ((Float)obj).value.Equals(value); }
         public override int GetHashCode() { return value.GetHashCode(); }

@@ -100,7 +100,7 @@ namespace Android.Content
         public Intent PutExtra(string name, Java.IO.ISerializable value) { X.Put(name, value); return this; }
         public Intent PutStringArrayListExtra(string name, IList<string> value) { X.PutStringArrayList(name, value); return this; }
 
-        public string GetStringExtra(string name) { return extras == null ? null : extras.Get(name) as string; }
+        public string GetStringExtra(string name) { return extras == null ? null : extras.Raw(name) as string; }
         public bool GetBooleanExtra(string name, bool defaultValue) { return extras == null ? defaultValue : extras.GetBoolean(name, defaultValue); }
         public int GetIntExtra(string name, int defaultValue) { return extras == null ? defaultValue : extras.GetInt(name, defaultValue); }
         public short GetShortExtra(string name, short defaultValue) { return extras == null ? defaultValue : extras.GetShort(name, defaultValue); }
@@ -110,11 +110,11 @@ namespace Android.Content
         public byte[] GetByteArrayExtra(string name) { return extras == null ? null : extras.GetByteArray(name); }
         public string[] GetStringArrayExtra(string name) { return extras == null ? null : extras.GetStringArray(name); }
         public int[] GetIntArrayExtra(string name) { return extras == null ? null : extras.GetIntArray(name); }
-        public double[] GetDoubleArrayExtra(string name) { return extras == null ? null : extras.Get(name) as double[]; }
+        public double[] GetDoubleArrayExtra(string name) { return extras == null ? null : extras.Raw(name) as double[]; }
         public IList<string> GetStringArrayListExtra(string name) { return extras == null ? null : extras.GetStringArrayList(name); }
         public Bundle GetBundleExtra(string name) { return extras == null ? null : extras.GetBundle(name); }
-        public Java.Lang.Object GetParcelableExtra(string name) { return extras == null ? null : extras.Get(name) as Java.Lang.Object; }
-        public Java.IO.ISerializable GetSerializableExtra(string name) { return extras == null ? null : extras.Get(name) as Java.IO.ISerializable; }
+        public Java.Lang.Object GetParcelableExtra(string name) { return extras == null ? null : extras.Raw(name) as Java.Lang.Object; }
+        public Java.IO.ISerializable GetSerializableExtra(string name) { return extras == null ? null : extras.Raw(name) as Java.IO.ISerializable; }
 
         /// <summary>The intent as the receiving side gets it: serializable extras go through their
         /// writeObject/readObject, so the receiver holds copies (as after parceling on a device).</summary>
@@ -124,7 +124,7 @@ namespace Android.Content
             if (extras != null)
                 foreach (string key in new List<string>(extras.KeySet()))
                 {
-                    object v = extras.Get(key);
+                    object v = extras.Raw(key);
                     if (v is Java.IO.ISerializable) copy.extras.Put(key, Java.IO.Serialization.Copy(v));
                 }
             return copy;

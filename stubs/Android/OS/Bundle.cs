@@ -53,12 +53,37 @@ namespace Android.OS
         public void PutAll(Bundle b) { foreach (var kv in b.map) map[kv.Key] = kv.Value; }
 
         internal void Put(string key, object value) { map[key] = value; }
-        internal object Get(string key) { object v; return key != null && map.TryGetValue(key, out v) ? v : null; }
-        public Java.Lang.Object Get(string key, bool boxed) { return Get(key) as Java.Lang.Object; }
+        internal object Raw(string key) { object v; return key != null && map.TryGetValue(key, out v) ? v : null; }
+
+        /// <summary>The value under the key as a Java object: numbers and booleans boxed
+        /// (Java.Lang.Integer, Float, ...), strings as Java.Lang.String, arrays as Java arrays.</summary>
+        public Java.Lang.Object Get(string key) { return Box(Raw(key)); }
+
+        static Java.Lang.Object Box(object v)
+        {
+            if (v == null) return null;
+            var j = v as Java.Lang.Object;
+            if (j != null) return j;
+            if (v is string) return new Java.Lang.String((string)v);
+            if (v is int) return new Java.Lang.Integer((int)v);
+            if (v is long) return new Java.Lang.Long((long)v);
+            if (v is short) return new Java.Lang.Short((short)v);
+            if (v is float) return new Java.Lang.Float((float)v);
+            if (v is double) return new Java.Lang.Double((double)v);
+            if (v is bool) return new Java.Lang.Boolean((bool)v);
+            if (v is byte[]) return (byte[])v;
+            if (v is int[]) return (int[])v;
+            if (v is long[]) return (long[])v;
+            if (v is float[]) return (float[])v;
+            if (v is double[]) return (double[])v;
+            if (v is bool[]) return (bool[])v;
+            if (v is string[]) return (string[])v;
+            return null;
+        }
 
         T Read<T>(string key, T def)
         {
-            object v = Get(key);
+            object v = Raw(key);
             if (v is T) return (T)v;
             if (v != null && !(v is string) && v is IConvertible && typeof(T).IsPrimitive)
                 try { return (T)Convert.ChangeType(v, typeof(T)); } catch (InvalidCastException) { }
@@ -80,8 +105,8 @@ namespace Android.OS
         public void PutParcelable(string key, IParcelable value) { Put(key, value); }
         public void PutBundle(string key, Bundle value) { Put(key, value); }
 
-        public string GetString(string key) { return Get(key) as string; }
-        public string GetString(string key, string defaultValue) { return Get(key) as string ?? defaultValue; }
+        public string GetString(string key) { return Raw(key) as string; }
+        public string GetString(string key, string defaultValue) { return Raw(key) as string ?? defaultValue; }
         public int GetInt(string key) { return Read(key, 0); }
         public int GetInt(string key, int defaultValue) { return Read(key, defaultValue); }
         public long GetLong(string key) { return Read(key, 0L); }
@@ -94,13 +119,13 @@ namespace Android.OS
         public double GetDouble(string key, double defaultValue) { return Read(key, defaultValue); }
         public float GetFloat(string key) { return Read(key, 0f); }
         public float GetFloat(string key, float defaultValue) { return Read(key, defaultValue); }
-        public byte[] GetByteArray(string key) { return Get(key) as byte[]; }
-        public string[] GetStringArray(string key) { return Get(key) as string[]; }
-        public int[] GetIntArray(string key) { return Get(key) as int[]; }
-        public IList<string> GetStringArrayList(string key) { return Get(key) as IList<string>; }
-        public Java.IO.ISerializable GetSerializable(string key) { return Get(key) as Java.IO.ISerializable; }
-        public Java.Lang.Object GetParcelable(string key) { return Get(key) as Java.Lang.Object; }
-        public Bundle GetBundle(string key) { return Get(key) as Bundle; }
+        public byte[] GetByteArray(string key) { return Raw(key) as byte[]; }
+        public string[] GetStringArray(string key) { return Raw(key) as string[]; }
+        public int[] GetIntArray(string key) { return Raw(key) as int[]; }
+        public IList<string> GetStringArrayList(string key) { return Raw(key) as IList<string>; }
+        public Java.IO.ISerializable GetSerializable(string key) { return Raw(key) as Java.IO.ISerializable; }
+        public Java.Lang.Object GetParcelable(string key) { return Raw(key) as Java.Lang.Object; }
+        public Bundle GetBundle(string key) { return Raw(key) as Bundle; }
     }
 }
 
