@@ -1,5 +1,5 @@
 // Stand-in for the support-library widgets (Design TabLayout, NavigationView, FloatingActionButton;
-// V4 DrawerLayout, GravityCompat, FileProvider; V7 Toolbar, ActionBar, ActionMenuItemView):
+// V4 DrawerLayout, FileProvider, View.GravityCompat; V7 Toolbar, ActionBar, ActionMenuItemView):
 // plain views keeping their state; a tab is a child view the host can tap.
 using System;
 using System.Collections.Generic;
@@ -141,14 +141,17 @@ namespace Android.Support.Design.Widget
 	}
 }
 
-namespace Android.Support.V4.Widget
+namespace Android.Support.V4.View
 {
 	public static partial class GravityCompat
 	{
 		public const int Start = 8388611;
 		public const int End = 8388613;
 	}
+}
 
+namespace Android.Support.V4.Widget
+{
 	/// <summary>A layout with a drawer that opens and closes (the drawer is the child with a layout_gravity).</summary>
 	public partial class DrawerLayout : ViewGroup
 	{

@@ -91,8 +91,6 @@ namespace Android.Widget
 				if (r != null)
 					text = r.ToString();
 			}
-			if (start == 0 && end == old.Length && text == old && text.Length > 0)
-				return;
 			ICharSequence oldSeq = new Java.Lang.String(old);
 			foreach (ITextWatcher w in m_watchers.ToArray())
 				w.BeforeTextChanged(oldSeq, start, end - start, text.Length);
