@@ -14,10 +14,16 @@ namespace Android.Widget
 	public partial class Button : TextView
 	{
 		public Button(Context context) : base(context) { Clickable = true; }
-		public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
-		public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
-		public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr) { Clickable = true; }
+		public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = ClickableAttr(attrs); }
+		public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = ClickableAttr(attrs); }
+		public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr) { Clickable = ClickableAttr(attrs); }
 		protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		/// <summary>A button is clickable unless its layout XML says otherwise.</summary>
+		internal static bool ClickableAttr(IAttributeSet attrs)
+		{
+			return attrs == null || attrs.GetAttributeBooleanValue(AndroidNs, "clickable", true);
+		}
 	}
 
 	public abstract partial class CompoundButton : Button
@@ -206,8 +212,8 @@ namespace Android.Widget
 	public partial class ImageButton : ImageView
 	{
 		public ImageButton(Context context) : base(context) { Clickable = true; Focusable = true; }
-		public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; Focusable = true; }
-		public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; Focusable = true; }
+		public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = Button.ClickableAttr(attrs); Focusable = true; }
+		public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = Button.ClickableAttr(attrs); Focusable = true; }
 		protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 	}
 }

@@ -53,10 +53,20 @@ namespace Android.Widget
 		{
 			if (attrs == null)
 				return;
-			string text = attrs.GetAttributeValue(AndroidNs, "text");
+			string text = AttrText(attrs, "text");
 			if (text != null)
 				m_text = text;
-			Hint = attrs.GetAttributeValue(AndroidNs, "hint");
+			Hint = AttrText(attrs, "hint");
+		}
+
+		/// <summary>A text attribute: the literal, or the string resource it names.</summary>
+		private string AttrText(IAttributeSet attrs, string name)
+		{
+			string v = attrs.GetAttributeValue(AndroidNs, name);
+			if (v == null || !v.StartsWith("@"))
+				return v;
+			int id = attrs.GetAttributeResourceValue(AndroidNs, name, 0);
+			return id == 0 ? v : Resources.GetString(id);
 		}
 
 		internal const string AndroidNs = "http://schemas.android.com/apk/res/android";
