@@ -13,7 +13,6 @@ using Android.Graphics;
 using MIRITIA;
 using MIRITIA.Core;
 using MIRITIA.CoreAndroid;
-using MIRITIA.Math;
 using MIRITIA.Topo.GPS;
 using MIRITIA.Components.UI;
 using MIRITIA.Language;
@@ -21,6 +20,7 @@ using ZXing.Mobile;
 using Zenith_Manager_Android.Activities;
 using Zenith_Manager_Android.GPS;
 using Zenith_Manager_Android.Utils;
+using MIRITIA.Instruments.GPS;
 
 namespace Zenith_Manager_Android.Activities
 {
