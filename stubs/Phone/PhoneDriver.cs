@@ -15,9 +15,10 @@ namespace Phone
 {
     public sealed class PhoneDriver : IDisposable
     {
-        // Bars take two presses within 500 ms as a double press; taps on a bar are kept apart.
+        // Bars take two presses within 500 ms of device time as a double press (the first one counts
+        // from time 0): taps on a bar are kept apart.
         private const int BAR_TAP_GAP = 600;
-        private DateTime lastBarTap = DateTime.MinValue;
+        private long lastBarTap;
 
         public string DeviceRoot { get; private set; }
 
@@ -122,6 +123,20 @@ namespace Phone
             if (name != null || value != null)
                 sb.AppendLine(new string(' ', depth * 2) + (name ?? "") + " (" + view.GetType().Name + ")" + (value != null ? ": " + value : ""));
 
+            MIRITIA.Components.UI.ToolBar bar = view as MIRITIA.Components.UI.ToolBar;
+            if (bar != null)
+            {
+                if (bar is MIRITIA.Components.UI.AppBar)
+                    sb.AppendLine(new string(' ', depth * 2 + 2) + "title: " + ((MIRITIA.Components.UI.AppBar)bar).Title);
+                List<string> buttons = new List<string>();
+                View button;
+                for (int i = 0; (button = bar.GetItemFromPosition(i)) != null; i++)
+                    if (button.Visibility == ViewStates.Visible)
+                        buttons.Add(i + ":" + (button is TextView && ((TextView)button).Text != "" ? ((TextView)button).Text : "(" + button.GetType().Name + ")"));
+                sb.AppendLine(new string(' ', depth * 2 + 2) + "buttons: " + string.Join(" | ", buttons));
+                return;
+            }
+
             TabLayout tabs = view as TabLayout;
             if (tabs != null)
             {
@@ -135,7 +150,7 @@ namespace Phone
             }
 
             ViewGroup group = view as ViewGroup;
-            if (group != null && !(view is NavigationView))
+            if (group != null && !(view is NavigationView) && tabs == null)
                 for (int i = 0; i < group.ChildCount; i++)
                     DescribeView(group.GetChildAt(i), sb, name != null || value != null ? depth + 1 : depth);
         }
@@ -191,13 +206,13 @@ namespace Phone
             bool barTap = target.StartsWith("bottombar:") || target.StartsWith("appbar:");
             if (barTap)
             {
-                int wait = BAR_TAP_GAP - (int)(DateTime.UtcNow - lastBarTap).TotalMilliseconds;
+                int wait = BAR_TAP_GAP - (int)(Android.OS.SystemClock.UptimeMillis() - lastBarTap);
                 if (wait > 0)
                     System.Threading.Thread.Sleep(wait);
             }
             bool done = Host.Invoke(() => TapOnUiThread(target));
             if (barTap)
-                lastBarTap = DateTime.UtcNow;
+                lastBarTap = Android.OS.SystemClock.UptimeMillis();
             Host.WaitIdle();
             return done;
         }
