@@ -20,7 +20,14 @@ namespace Phone
         private const int BAR_TAP_GAP = 600;
         private long lastBarTap;
 
+        /// <summary>The receiver paired with the phone, its Bluetooth name and address.</summary>
+        public const string RECEIVER_NAME = "ZENITH30 0001";
+        public const string RECEIVER_ADDRESS = "00:1A:7D:DA:71:13";
+
         public string DeviceRoot { get; private set; }
+
+        /// <summary>The stand-in receiver paired with the phone; it streams a position once a second.</summary>
+        public Stubs.Devices.ZenithReceiver Receiver { get; private set; }
 
         /// <summary>
         /// A phone whose device lives in that folder (a fresh temporary one if null): the app's
@@ -31,6 +38,17 @@ namespace Phone
             DeviceRoot = deviceRoot ?? Path.Combine(Path.GetTempPath(), "zenith-phone-" + Guid.NewGuid().ToString("N"));
             Host.DeviceRoot = DeviceRoot;
             Host.RegisterApp(typeof(Zenith_Manager_Android.MainActivity).Assembly);
+
+            Stubs.Devices.BluetoothRadio.Reset();
+            Receiver = new Stubs.Devices.ZenithReceiver();
+            Receiver.SetPosition(45.4642, 9.19, 122.5, new[]
+            {
+                new Stubs.Devices.ZenithSatellite { Prn = 3, Elevation = 61, Azimuth = 45, Snr = 47 },
+                new Stubs.Devices.ZenithSatellite { Prn = 8, Elevation = 35, Azimuth = 130, Snr = 42 },
+                new Stubs.Devices.ZenithSatellite { Prn = 14, Elevation = 22, Azimuth = 250, Snr = 38 },
+                new Stubs.Devices.ZenithSatellite { Prn = 27, Elevation = 48, Azimuth = 310, Snr = 44 },
+            });
+            Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 
         public Activity Top { get { return Host.Top; } }
