@@ -19,6 +19,7 @@ namespace Phone
         // from time 0): taps on a bar are kept apart.
         private const int BAR_TAP_GAP = 600;
         private long lastBarTap;
+        private int reportedCrashes;
 
         /// <summary>The receiver paired with the phone, its Bluetooth name and address.</summary>
         public const string RECEIVER_NAME = "ZENITH30 0001";
@@ -69,6 +70,9 @@ namespace Phone
         {
             Host.Run((int)(seconds * 1000));
         }
+
+        /// <summary>Exceptions that reached the main looper with no handler: on a device, crashes.</summary>
+        public IList<Exception> Crashes { get { return Host.Crashes; } }
 
         /// <summary>The toasts shown since the last call.</summary>
         public IList<string> TakeToasts()
@@ -128,6 +132,10 @@ namespace Phone
             });
             foreach (string toast in Host.TakeToasts())
                 sb.AppendLine("  toast: " + toast);
+            IList<Exception> crashes = Host.Crashes;
+            for (int i = reportedCrashes; i < crashes.Count; i++)
+                sb.AppendLine("  crash: " + crashes[i].GetType().Name + ": " + crashes[i].Message);
+            reportedCrashes = crashes.Count;
             return sb.ToString();
         }
 

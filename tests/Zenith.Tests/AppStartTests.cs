@@ -56,6 +56,7 @@ namespace Zenith.Tests
 
                 Assert.True(phone.Tap("bottombar:0"));
                 Assert.Contains("#00C7B1", phone.TakeToasts());
+                Assert.Empty(phone.Crashes);
             }
 
             using (PhoneDriver phone = new PhoneDriver(root))
