@@ -40,6 +40,7 @@ namespace Phone
             Host.DeviceRoot = DeviceRoot;
             Host.RegisterApp(typeof(Zenith_Manager_Android.MainActivity).Assembly);
 
+            Stubs.Devices.Camera.ImageFile = null;
             Stubs.Devices.BluetoothRadio.Reset();
             Receiver = new Stubs.Devices.ZenithReceiver();
             Receiver.SetPosition(45.4642, 9.19, 122.5, new[]

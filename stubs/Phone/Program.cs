@@ -1,7 +1,8 @@
 // The phone: plays the Android device for the app. It sets the device root, pairs one stand-in
 // Zenith receiver, starts the manifest's launcher activity and prints the screen, then reads
 // commands from standard input, one a line: screen, tap <id or text>, type <id> <text>, back,
-// wait <seconds>, quit.
+// wait <seconds>, quit. --root DIR picks the device's folder, --camera FILE the picture the camera
+// sees (a QR code of a receiver).
 using System;
 using System.Globalization;
 using System.IO;
@@ -13,12 +14,16 @@ namespace Phone
         public static int Main(string[] args)
         {
             string root = Path.Combine(Directory.GetCurrentDirectory(), "device");
+            string camera = null;
             for (int i = 0; i + 1 < args.Length; i++)
                 if (args[i] == "--root")
                     root = args[i + 1];
+                else if (args[i] == "--camera")
+                    camera = Path.GetFullPath(args[i + 1]);
 
             using (PhoneDriver phone = new PhoneDriver(root))
             {
+                Stubs.Devices.Camera.ImageFile = camera;
                 phone.Start();
                 Console.WriteLine(phone.Screen());
                 string line;
