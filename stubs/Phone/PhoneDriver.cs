@@ -184,6 +184,9 @@ namespace Phone
 
         private static string ValueOf(View view)
         {
+            MIRITIA.Components.UI.SwitchButtonBase switchButton = view as MIRITIA.Components.UI.SwitchButtonBase;
+            if (switchButton != null)
+                return switchButton.Checked ? "[x]" : "[ ]";
             CompoundButton check = view as CompoundButton;
             if (check != null)
                 return (check.Checked ? "[x] " : "[ ] ") + check.Text;
@@ -225,7 +228,7 @@ namespace Phone
         /// <summary>
         /// Taps, in this order: a button of the top window; "bottombar:N" or "appbar:N", the bar's
         /// Nth button; "tab:N" or a tab's title; a drawer entry by its title; a view by the name of its
-        /// id; a view or list row showing that text. False when nothing matches.
+        /// id (a panel's control); a view or list row showing that text. False when nothing matches.
         /// </summary>
         public bool Tap(string target)
         {
@@ -288,7 +291,12 @@ namespace Phone
             int id = Id(target);
             View byId = id > 0 ? root.FindViewById(id) : null;
             if (byId != null)
-                return byId.PerformClick();
+            {
+                // A panel takes the tap on its control (switch, combo, button): the first view in it
+                // that listens for clicks.
+                View control = byId.HasOnClickListeners ? byId : FindClickable(byId);
+                return control != null && control.PerformClick();
+            }
 
             return ClickText(root, target);
         }
@@ -368,6 +376,23 @@ namespace Phone
                 for (int i = 0; i < group.ChildCount; i++)
                 {
                     View found = FindByText(group.GetChildAt(i), text);
+                    if (found != null)
+                        return found;
+                }
+            return null;
+        }
+
+        private static View FindClickable(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return null;
+            if (view.HasOnClickListeners)
+                return view;
+            ViewGroup group = view as ViewGroup;
+            if (group != null)
+                for (int i = 0; i < group.ChildCount; i++)
+                {
+                    View found = FindClickable(group.GetChildAt(i));
                     if (found != null)
                         return found;
                 }
