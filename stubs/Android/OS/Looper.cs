@@ -263,11 +263,11 @@ namespace Android.OS
 
     public static partial class SystemClock
     {
-        static readonly System.Diagnostics.Stopwatch boot = System.Diagnostics.Stopwatch.StartNew();
-        public static long UptimeMillis() { return boot.ElapsedMilliseconds; }
-        public static long ElapsedRealtime() { return boot.ElapsedMilliseconds; }
-        public static long ElapsedRealtimeNanos() { return (long)(boot.ElapsedTicks * (1e9 / System.Diagnostics.Stopwatch.Frequency)); }
-        public static long CurrentThreadTimeMillis() { return boot.ElapsedMilliseconds; }
+        // the device has been up as long as this machine
+        public static long UptimeMillis() { return System.Environment.TickCount64; }
+        public static long ElapsedRealtime() { return System.Environment.TickCount64; }
+        public static long ElapsedRealtimeNanos() { return System.Environment.TickCount64 * 1000000L; }
+        public static long CurrentThreadTimeMillis() { return System.Environment.TickCount64; }
         public static void Sleep(long ms) { System.Threading.Thread.Sleep((int)ms); }
     }
 }
