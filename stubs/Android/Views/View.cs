@@ -120,7 +120,9 @@ namespace Android.Views
         public virtual bool Clickable { get; set; }
         public virtual bool LongClickable { get; set; }
         public virtual bool Focusable { get; set; }
-        public virtual bool FocusableInTouchMode { get; set; }
+        bool focusableInTouchMode;
+        /// <summary>Focusable in touch mode (a tap gives it focus); setting it true makes the view focusable.</summary>
+        public virtual bool FocusableInTouchMode { get { return focusableInTouchMode; } set { focusableInTouchMode = value; if (value) Focusable = true; } }
         public virtual bool Selected { get; set; }
         public virtual bool Activated { get; set; }
         public virtual bool Pressed { get; set; }
@@ -293,11 +295,18 @@ namespace Android.Views
             return OnTouchEvent(e);
         }
 
-        /// <summary>A tap: down then up; a clickable, enabled view clicks on the up.</summary>
+        /// <summary>A tap: down then up. On the up a view focusable in touch mode that has no focus takes
+        /// it (and does not click); else a clickable, enabled view clicks.</summary>
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             if (!enabled) return Clickable || LongClickable;
-            if (e.Action == MotionEventActions.Up && (Clickable || HasOnClickListeners)) { PerformClick(); return true; }
+            if (e.Action == MotionEventActions.Up && (Clickable || HasOnClickListeners || FocusableInTouchMode))
+            {
+                bool focusTaken = false;
+                if (Focusable && FocusableInTouchMode && !IsFocused) focusTaken = RequestFocus();
+                if (!focusTaken) PerformClick();
+                return true;
+            }
             return Clickable || LongClickable || HasOnClickListeners;
         }
         public virtual bool OnGenericMotionEvent(MotionEvent e) { return false; }
