@@ -53,6 +53,13 @@ namespace Phone
             // Its identity, answered in the form the receiver driver reads it (model, serial, firmware).
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryReceiverInfo),
                 "!OK,!INFO,Zenith30,3000001,1.0");
+            // It works as a rover (its mode field holds the tag the driver looks for), its antenna is
+            // 1.5 m high, it logs nothing yet, and has an SD card of 1000000 KB with 250000 KB used.
+            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryAntennaHeight), "!OK,!HEIGHT,1.500");
+            Receiver.SetReply(App.Gps.Settings.ResourceStrings.ReadPrefixedString(26121), "!OK,MODE," + App.Gps.Settings.ResourceStrings.ReadPrefixedString(26154));
+            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryLog),
+                "!OK,!LOG," + Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngZero));
+            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngMedia), "!OK,!MEDIA,16,1000000,250000");
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 

@@ -287,7 +287,7 @@ namespace Zenith_Manager_Android.Activities
                     Finish();
                 }
             }
-            else if ((position == 1) || (position == 2))
+            else if ((position == 2) || (position == 3))
             {
                 // Start / Stop
                 StartOrStopStaticMeasure(false);
@@ -421,8 +421,9 @@ namespace Zenith_Manager_Android.Activities
 
             StreamWriter staticParamsFile = new StreamWriter(fileLog);
             staticParamsFile.WriteLine("FicheroLog=" + MainActivity.AppActivity.XMLSettingsFile.StaticSurveyLogFile);
-            staticParamsFile.WriteLine("ParamsLog=" + startTime.ToString());
-            staticParamsFile.WriteLine("StartTime=" + occupationTime.ToString());
+            staticParamsFile.WriteLine("ParamsLog=" + fileName);
+            staticParamsFile.WriteLine("StartTime=" + startTime.ToString());
+            staticParamsFile.WriteLine("OccupationTime=" + occupationTime.ToString());
             staticParamsFile.Close();            
         }
 
@@ -555,8 +556,8 @@ namespace Zenith_Manager_Android.Activities
         {
             if (AStopped)
             {
-                BottomBar.SetButtonVisibility(2, ViewStates.Gone);
-                BottomBar.SetButtonVisibility(1, ViewStates.Visible);
+                BottomBar.SetButtonVisibility(3, ViewStates.Gone);
+                BottomBar.SetButtonVisibility(2, ViewStates.Visible);
 
                 _pltProject.Visibility = ViewStates.Gone;
                 _llProgress.Visibility = ViewStates.Gone;
@@ -567,8 +568,8 @@ namespace Zenith_Manager_Android.Activities
             {
                 // Invisible, not Gone, keeps the start button's space in the bar while the stop
                 // button is shown.
-                BottomBar.SetButtonVisibility(1, ViewStates.Invisible);
-                BottomBar.SetButtonVisibility(2, ViewStates.Visible);
+                BottomBar.SetButtonVisibility(2, ViewStates.Invisible);
+                BottomBar.SetButtonVisibility(3, ViewStates.Visible);
 
                 _pltProject.Visibility = ViewStates.Visible;
                 _llProgress.Visibility = ViewStates.Visible;
@@ -787,6 +788,7 @@ namespace Zenith_Manager_Android.Activities
                 _zenithReceiver.GPSData.StartMeasure(1000000);
 
                 float gdop = _zenithReceiver.GetGDOP();
+                SaveStaticParamsFile();
             }
             else
             {

@@ -721,11 +721,12 @@ namespace Zenith_Manager_Android.GPS
         }
 
         /// <summary>
-        /// Refused while another logging runs; otherwise the occupation clock starts now.
+        /// Refused while a point is logged (it runs inside file logging); otherwise the occupation
+        /// clock starts now.
         /// </summary>
         public virtual bool StartPointLogging(string sPointName, short iOccTime, double dAntennaHeight)
         {
-            if (m_bPointLogging || m_bFileLogging)
+            if (m_bPointLogging)
                 return false;
             m_bPointLogging = true;
             m_StartLoggingTime = DateTime.Now;
