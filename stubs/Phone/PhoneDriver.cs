@@ -181,6 +181,9 @@ namespace Phone
             TextView text = view as TextView;
             if (text != null)
                 return text.Text ?? "";
+            MIRITIA.Components.UI.SwitchButtonBase switchButton = view as MIRITIA.Components.UI.SwitchButtonBase;
+            if (switchButton != null)
+                return switchButton.Checked ? "[x]" : "[ ]";
             return null;
         }
 
@@ -279,7 +282,7 @@ namespace Phone
             int id = Id(target);
             View byId = id > 0 ? root.FindViewById(id) : null;
             if (byId != null)
-                return byId.PerformClick();
+                return byId.PerformClick() || ClickFirst(byId);
 
             return ClickText(root, target);
         }
@@ -345,6 +348,21 @@ namespace Phone
                 }
             }
             return found.PerformClick();
+        }
+
+        /// <summary>A tap on a panel lands on the first view inside it that takes clicks (its switch, its button).</summary>
+        private static bool ClickFirst(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return false;
+            if (view.HasOnClickListeners)
+                return view.PerformClick();
+            ViewGroup group = view as ViewGroup;
+            if (group != null)
+                for (int i = 0; i < group.ChildCount; i++)
+                    if (ClickFirst(group.GetChildAt(i)))
+                        return true;
+            return false;
         }
 
         private static View FindByText(View view, string text)

@@ -469,7 +469,7 @@ namespace Zenith_Manager_Android
                     // (false).
                     Messages.MessageWarningOK(this, APPLICATION_NAME, "NMEA Output Requested" + MIRITIA.Core.Common.CRCR + "This action will restart the receiver");
 
-                    nmeaOut = data.GetSerializableExtra("TInstrumentNMEAOutput") as TNMEAOutput;
+                    nmeaOut = data.GetSerializableExtra(NMEAOutput.PARAM_NMEA_SETTINGS) as TNMEAOutput;
                     
                     _zenithReceiver.StartNMEAOutput(nmeaOut);
                     
