@@ -56,6 +56,9 @@ namespace Stubs.Devices
             lock (sync) replies[command.Trim()] = reply;
         }
 
+        /// <summary>Raised for each command line before it is answered (a test may change the receiver's replies, as its state).</summary>
+        public event Action<string> CommandReceived;
+
         public List<string> ReceivedCommands
         {
             get { lock (sync) return new List<string>(received); }
@@ -97,6 +100,8 @@ namespace Stubs.Devices
             lock (sync)
             {
                 received.Add(command);
+                if (CommandReceived != null)
+                    CommandReceived(command);
                 if (!replies.TryGetValue(command.Trim(), out reply))
                     reply = command + ",OK";
             }

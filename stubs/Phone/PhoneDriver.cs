@@ -124,6 +124,10 @@ namespace Phone
                     IMenu menu = window as IMenu;
                     if (menu != null)
                         DescribeMenu(menu, sb, 2);
+                    AlertDialog list = window as AlertDialog;
+                    if (list != null && list.ItemTexts != null)
+                        for (int i = 0; i < list.ItemTexts.Count; i++)
+                            sb.AppendLine("    - " + (i == list.CheckedItem ? "(*) " : "") + list.ItemTexts[i]);
                 }
             });
             foreach (string toast in Host.TakeToasts())
@@ -253,6 +257,13 @@ namespace Phone
                 View content = Host.WindowContent(window);
                 if (content != null && ClickText(content, target))
                     return true;
+                AlertDialog list = window as AlertDialog;
+                int item = list != null && list.ItemTexts != null ? list.ItemTexts.IndexOf(target) : -1;
+                if (item >= 0)
+                {
+                    list.PressItem(item);
+                    return true;
+                }
             }
 
             View root = top.Window.DecorView;

@@ -35,6 +35,9 @@ namespace Zenith_Manager_Android.GPS
         lngPowerDown,
         lngQueryReceiverInfo,
         lngQueryAntennaHeight,
+        lngNMEAOutput,
+        lngAntennaSet,
+        lngAntennaList,
     }
 
     public static class Utils

@@ -383,8 +383,18 @@ namespace Zenith_Manager_Android.GPS
             }
         }
 
+        /// <summary>
+        /// External modem: the phone's NTRIP link runs. Internal modem: the receiver reports its
+        /// modem running.
+        /// </summary>
         public override bool IsConnectedGPRS()
         {
+            bool bRunning, bLoggedIn, bOperational, bCharging;
+            if (m_gpsProfile.RTKSettings.RTKDevice == RTKDevice.rtkGPRSInternal)
+            {
+                GetOutputFlags(out bRunning, out bLoggedIn, out bOperational, out bCharging);
+                return bRunning;
+            }
             return IsReceivingNTRIPCorrections();
         }
 
