@@ -137,7 +137,10 @@ namespace Zenith.Tests
             {
                 StartConnected(phone);
                 Assert.True(phone.Tap(CONFIG_TAB));
-                Assert.Contains("0:#001A5B", phone.Screen());
+                string screen = phone.Screen();
+                Assert.Contains("0:#001A5B", screen);
+                // No modem link to switch: the GPRS button is hidden.
+                Assert.DoesNotContain("| 2:", screen);
                 Assert.True(phone.Tap("bottombar:0"));
                 Assert.True(phone.Type("panelEdit", "1.85"));
                 // The receiver answers the height query with the height it now holds.
@@ -151,6 +154,14 @@ namespace Zenith.Tests
                 string height = 1.85.ToString("#00085C", CultureInfo.InvariantCulture);
                 Assert.Contains("#00532D" + height + "#005348", phone.Receiver.ReceivedCommands);
                 Assert.Contains("#00534D" + height + "#005348", phone.Receiver.ReceivedCommands);
+
+                // Back from the settings, the button shows the height in the units chosen there:
+                // 1.85 m / 0.3048 = 6.0696 ft.
+                Assert.True(phone.Tap(SETTINGS));
+                Assert.True(phone.Tap("cbUnitsDistance"));
+                Assert.True(phone.Tap("ft"));
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.Contains("0:#001A4A6.070ft", phone.Screen());
             }
         }
 
