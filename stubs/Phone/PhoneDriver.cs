@@ -184,15 +184,15 @@ namespace Phone
 
         private static string ValueOf(View view)
         {
-            MIRITIA.Components.UI.SwitchButtonBase switchButton = view as MIRITIA.Components.UI.SwitchButtonBase;
-            if (switchButton != null)
-                return switchButton.Checked ? "[x]" : "[ ]";
             CompoundButton check = view as CompoundButton;
             if (check != null)
                 return (check.Checked ? "[x] " : "[ ] ") + check.Text;
             TextView text = view as TextView;
             if (text != null)
                 return text.Text ?? "";
+            MIRITIA.Components.UI.SwitchButtonBase switchButton = view as MIRITIA.Components.UI.SwitchButtonBase;
+            if (switchButton != null)
+                return switchButton.Checked ? "[x]" : "[ ]";
             return null;
         }
 
@@ -291,12 +291,7 @@ namespace Phone
             int id = Id(target);
             View byId = id > 0 ? root.FindViewById(id) : null;
             if (byId != null)
-            {
-                // A panel takes the tap on its control (switch, combo, button): the first view in it
-                // that listens for clicks.
-                View control = byId.HasOnClickListeners ? byId : FindClickable(byId);
-                return control != null && control.PerformClick();
-            }
+                return byId.PerformClick() || ClickFirst(byId);
 
             return ClickText(root, target);
         }
@@ -364,6 +359,21 @@ namespace Phone
             return found.PerformClick();
         }
 
+        /// <summary>A tap on a panel lands on the first view inside it that takes clicks (its switch, its button).</summary>
+        private static bool ClickFirst(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return false;
+            if (view.HasOnClickListeners)
+                return view.PerformClick();
+            ViewGroup group = view as ViewGroup;
+            if (group != null)
+                for (int i = 0; i < group.ChildCount; i++)
+                    if (ClickFirst(group.GetChildAt(i)))
+                        return true;
+            return false;
+        }
+
         private static View FindByText(View view, string text)
         {
             if (view.Visibility != ViewStates.Visible)
@@ -376,23 +386,6 @@ namespace Phone
                 for (int i = 0; i < group.ChildCount; i++)
                 {
                     View found = FindByText(group.GetChildAt(i), text);
-                    if (found != null)
-                        return found;
-                }
-            return null;
-        }
-
-        private static View FindClickable(View view)
-        {
-            if (view.Visibility != ViewStates.Visible)
-                return null;
-            if (view.HasOnClickListeners)
-                return view;
-            ViewGroup group = view as ViewGroup;
-            if (group != null)
-                for (int i = 0; i < group.ChildCount; i++)
-                {
-                    View found = FindClickable(group.GetChildAt(i));
                     if (found != null)
                         return found;
                 }
