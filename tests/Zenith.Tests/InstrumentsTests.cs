@@ -377,21 +377,26 @@ namespace Zenith.Tests
             Assert.Equal(ReceiverAddress, new XMLSettings(settingsFile).LastBTAddress);
         }
 
-        // Job 6: source table and corrections from a stand-in caster on 127.0.0.1.
+        // Job 6: source table and corrections from a stand-in caster on 127.0.0.1; the receiver's
+        // position goes to the caster and the corrections on to the receiver.
         [Fact]
-        public void NtripClient_GetsSourceTableAndCorrections()
+        public void NtripClient_GetsSourceTableAndForwardsCorrectionsToTheReceiver()
         {
             using (var caster = new Caster("user", "secret"))
             {
                 var profile = new InstrumentProfileGPS(true);
+                profile.ComSettings.PortType = PortType.PortBT;
+                profile.ComSettings.BTAddress = ReceiverAddress;
                 profile.RTKSettings.RTKDevice = RTKDevice.rtkGPRSExternal;
                 profile.RTKSettings.NTRIPServer.IP = "127.0.0.1";
                 profile.RTKSettings.NTRIPServer.Port = caster.Port.ToString();
                 profile.RTKSettings.NTRIPServer.UserID = "user";
                 profile.RTKSettings.NTRIPServer.Password = "secret";
-                var receiver = new GPS_Nmea_Extended(Application.Context, profile, new BubblePosition(), false);
+                profile.RTKSettings.CurrentMountpoint = "MOUNT1";
+
+                var nmea = new GPS_Nmea_Extended(Application.Context, profile, new BubblePosition(), false);
                 var mountpoints = new List<Mountpoint>();
-                Assert.True(receiver.GetMountpointList(true, mountpoints, false));
+                Assert.True(nmea.GetMountpointList(true, mountpoints, false));
                 Mountpoint mp = Assert.Single(mountpoints);
                 Assert.Equal("MOUNT1", mp.Name);
                 Assert.Equal("RTCM 3.2", mp.DataFormat);
@@ -399,26 +404,34 @@ namespace Zenith.Tests
                 Assert.Equal("2", mp.Carrier);
                 Assert.Equal("1", mp.Solution);
 
-                var client = new NTRIPSocket("127.0.0.1", caster.Port, "user", "secret");
-                var received = new MemoryStream();
-                client.OnCorrections += data => { lock (received) received.Write(data, 0, data.Length); };
-                string gga = Nmea("GPGGA,120000.00,4530.000000,N,01115.000000,E,1,08,0.9,100.000,M,0.000,M,,");
-                Assert.True(client.Connect("MOUNT1", gga));
+                var rx = new ZenithReceiver();
+                rx.SetPosition(45.5, 11.25, 100, new[] { new ZenithSatellite { Prn = 5, Elevation = 40, Azimuth = 120, Snr = 44 } });
+                BluetoothRadio.Pair("Zenith40 1234567", ReceiverAddress, rx);
+                GPSReceiver receiver = new ZalnolixZenithReceiver(Application.Context, profile, GNSSModel.ZalnolixZenith40);
+                receiver.ConnectDevice();
                 try
                 {
-                    Assert.True(WaitFor(() => { lock (received) return received.Length >= Caster.Corrections.Length; }, 5000));
-                    lock (received) Assert.Equal(Caster.Corrections, received.ToArray());
-                    Assert.True(client.IsConnected);
-                    Assert.True(WaitFor(() => caster.Gga.Contains(gga), 5000));
+                    receiver.StartPolling(GPSPollingRequest.prStandard);
+                    GPSPosition pos = new GPSPosition();
+                    Assert.True(WaitFor(() => receiver.GPSData.GetPosition(out pos), 5000));
+                    Assert.True(receiver.ConnectGPRS());
+                    Assert.True(receiver.IsConnectedGPRS());
+                    // The caster gets the receiver's last GGA; its corrections (D3 00 13 3E D0 00 03 8A,
+                    // CR LF, 41) reach the receiver, which reads the part before CR LF as a line.
+                    Assert.True(WaitFor(() => caster.Gga.Exists(l => l.StartsWith("$GPGGA,") && l.Contains(",4530.")), 5000));
+                    string first = Encoding.Latin1.GetString(Caster.Corrections, 0, 8);
+                    Assert.True(WaitFor(() => rx.ReceivedCommands.Contains(first), 5000));
+                    receiver.DisconnectGPRS();
+                    Assert.False(receiver.IsConnectedGPRS());
                 }
                 finally
                 {
-                    client.Disconnect();
+                    receiver.DisconnectDevice(false);
+                    receiver.DisposeDevice(true);
                 }
-                Assert.False(client.IsConnected);
 
                 var wrong = new NTRIPSocket("127.0.0.1", caster.Port, "user", "guess");
-                Assert.False(wrong.Connect("MOUNT1", gga));
+                Assert.False(wrong.Connect("MOUNT1", ""));
                 Assert.StartsWith("HTTP/1.0 401", wrong.LastError);
             }
         }
