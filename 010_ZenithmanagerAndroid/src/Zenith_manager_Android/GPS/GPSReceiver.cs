@@ -157,7 +157,8 @@ namespace Zenith_Manager_Android.GPS
 
         /// <summary>
         /// Any open port is closed before it is replaced; the port kind follows the profile's
-        /// communication settings. Handlers are attached whenever a port object exists.
+        /// communication settings. A kind with no port class (or USB while it is not allowed) keeps
+        /// the previous port and fails.
         /// </summary>
         protected virtual bool OpenPort()
         {
@@ -168,28 +169,31 @@ namespace Zenith_Manager_Android.GPS
                 m_Port.Close();
             }
 
+            Serial port = null;
             switch (m_gpsProfile.ComSettings.PortType)
             {
                 case PortType.BlueTooth:
-                    m_Port = new Bluetooth(m_context);
+                    port = new Bluetooth(m_context);
                     break;
                 case PortType.File:
-                    m_Port = new FileSimulation(m_context);
+                    port = new FileSimulation(m_context);
                     break;
                 case PortType.Serial:
-                    m_Port = new SerialCOMPort(m_context);
+                    port = new SerialCOMPort(m_context);
                     break;
                 case PortType.GPSHardware:
-                    m_Port = new GPSPort(m_context, null);
+                    port = new GPSPort(m_context, null);
                     break;
                 case PortType.Usb_Serial:
                 case PortType.Usb_Bluetooth:
-                    m_Port = USBPort.AllowUSBConnection ? new USBPort(m_context) : null;
+                    if (USBPort.AllowUSBConnection)
+                        port = new USBPort(m_context);
                     break;
             }
 
-            if (m_Port != null)
+            if (port != null)
             {
+                m_Port = port;
                 bOk = m_Port.Open(m_gpsProfile.ComSettings);
                 m_Port.OnReceivedData += new Serial.EventHandler_OnReceivedData(m_Port_OnReceivedData);
                 m_Port.OnCheckEndReceive += new Serial.EventHandler_OnCheckEndReceive(m_Port_OnCheckEndReceive);
