@@ -19,6 +19,7 @@ namespace Phone
         // from time 0): taps on a bar are kept apart.
         private const int BAR_TAP_GAP = 600;
         private long lastBarTap;
+        private int reportedCrashes;
 
         /// <summary>The receiver paired with the phone, its Bluetooth name and address.</summary>
         public const string RECEIVER_NAME = "ZENITH30 0001";
@@ -39,6 +40,7 @@ namespace Phone
             Host.DeviceRoot = DeviceRoot;
             Host.RegisterApp(typeof(Zenith_Manager_Android.MainActivity).Assembly);
 
+            Stubs.Devices.Camera.ImageFile = null;
             Stubs.Devices.BluetoothRadio.Reset();
             Receiver = new Stubs.Devices.ZenithReceiver();
             Receiver.SetPosition(45.4642, 9.19, 122.5, new[]
@@ -48,6 +50,9 @@ namespace Phone
                 new Stubs.Devices.ZenithSatellite { Prn = 14, Elevation = 22, Azimuth = 250, Snr = 38 },
                 new Stubs.Devices.ZenithSatellite { Prn = 27, Elevation = 48, Azimuth = 310, Snr = 44 },
             });
+            // Its identity, answered in the form the receiver driver reads it (model, serial, firmware).
+            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryReceiverInfo),
+                "!OK,!INFO,Zenith30,3000001,1.0");
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 
@@ -69,6 +74,9 @@ namespace Phone
         {
             Host.Run((int)(seconds * 1000));
         }
+
+        /// <summary>Exceptions that reached the main looper with no handler: on a device, crashes.</summary>
+        public IList<Exception> Crashes { get { return Host.Crashes; } }
 
         /// <summary>The toasts shown since the last call.</summary>
         public IList<string> TakeToasts()
@@ -132,6 +140,10 @@ namespace Phone
             });
             foreach (string toast in Host.TakeToasts())
                 sb.AppendLine("  toast: " + toast);
+            IList<Exception> crashes = Host.Crashes;
+            for (int i = reportedCrashes; i < crashes.Count; i++)
+                sb.AppendLine("  crash: " + crashes[i].GetType().Name + ": " + crashes[i].Message);
+            reportedCrashes = crashes.Count;
             return sb.ToString();
         }
 
@@ -223,7 +235,7 @@ namespace Phone
         /// <summary>
         /// Taps, in this order: a button of the top window; "bottombar:N" or "appbar:N", the bar's
         /// Nth button; "tab:N" or a tab's title; a drawer entry by its title; a view by the name of its
-        /// id; a view or list row showing that text. False when nothing matches.
+        /// id (a panel's control); a view or list row showing that text. False when nothing matches.
         /// </summary>
         public bool Tap(string target)
         {
