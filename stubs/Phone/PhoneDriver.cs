@@ -19,6 +19,7 @@ namespace Phone
         // from time 0): taps on a bar are kept apart.
         private const int BAR_TAP_GAP = 600;
         private long lastBarTap;
+        private int reportedCrashes;
 
         /// <summary>The receiver paired with the phone, its Bluetooth name and address.</summary>
         public const string RECEIVER_NAME = "ZENITH30 0001";
@@ -39,6 +40,7 @@ namespace Phone
             Host.DeviceRoot = DeviceRoot;
             Host.RegisterApp(typeof(Zenith_Manager_Android.MainActivity).Assembly);
 
+            Stubs.Devices.Camera.ImageFile = null;
             Stubs.Devices.BluetoothRadio.Reset();
             Receiver = new Stubs.Devices.ZenithReceiver();
             Receiver.SetPosition(45.4642, 9.19, 122.5, new[]
@@ -69,6 +71,9 @@ namespace Phone
         {
             Host.Run((int)(seconds * 1000));
         }
+
+        /// <summary>Exceptions that reached the main looper with no handler: on a device, crashes.</summary>
+        public IList<Exception> Crashes { get { return Host.Crashes; } }
 
         /// <summary>The toasts shown since the last call.</summary>
         public IList<string> TakeToasts()
@@ -128,6 +133,10 @@ namespace Phone
             });
             foreach (string toast in Host.TakeToasts())
                 sb.AppendLine("  toast: " + toast);
+            IList<Exception> crashes = Host.Crashes;
+            for (int i = reportedCrashes; i < crashes.Count; i++)
+                sb.AppendLine("  crash: " + crashes[i].GetType().Name + ": " + crashes[i].Message);
+            reportedCrashes = crashes.Count;
             return sb.ToString();
         }
 
@@ -181,6 +190,9 @@ namespace Phone
             TextView text = view as TextView;
             if (text != null)
                 return text.Text ?? "";
+            MIRITIA.Components.UI.SwitchButtonBase switchButton = view as MIRITIA.Components.UI.SwitchButtonBase;
+            if (switchButton != null)
+                return switchButton.Checked ? "[x]" : "[ ]";
             return null;
         }
 
@@ -216,7 +228,7 @@ namespace Phone
         /// <summary>
         /// Taps, in this order: a button of the top window; "bottombar:N" or "appbar:N", the bar's
         /// Nth button; "tab:N" or a tab's title; a drawer entry by its title; a view by the name of its
-        /// id; a view or list row showing that text. False when nothing matches.
+        /// id (a panel's control); a view or list row showing that text. False when nothing matches.
         /// </summary>
         public bool Tap(string target)
         {
@@ -279,7 +291,7 @@ namespace Phone
             int id = Id(target);
             View byId = id > 0 ? root.FindViewById(id) : null;
             if (byId != null)
-                return byId.PerformClick();
+                return byId.PerformClick() || ClickFirst(byId);
 
             return ClickText(root, target);
         }
@@ -345,6 +357,21 @@ namespace Phone
                 }
             }
             return found.PerformClick();
+        }
+
+        /// <summary>A tap on a panel lands on the first view inside it that takes clicks (its switch, its button).</summary>
+        private static bool ClickFirst(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return false;
+            if (view.HasOnClickListeners)
+                return view.PerformClick();
+            ViewGroup group = view as ViewGroup;
+            if (group != null)
+                for (int i = 0; i < group.ChildCount; i++)
+                    if (ClickFirst(group.GetChildAt(i)))
+                        return true;
+            return false;
         }
 
         private static View FindByText(View view, string text)
