@@ -50,6 +50,8 @@ namespace Phone
                 new Stubs.Devices.ZenithSatellite { Prn = 14, Elevation = 22, Azimuth = 250, Snr = 38 },
                 new Stubs.Devices.ZenithSatellite { Prn = 27, Elevation = 48, Azimuth = 310, Snr = 44 },
             });
+            // It tells its model, serial and firmware as the driver reads them ("!OK,!tag,model,serial,firmware").
+            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryReceiverInfo), "!OK,!INFO,Zenith30,0000001,1.0");
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 
@@ -356,6 +358,10 @@ namespace Phone
                     return list.PerformItemClick(child, position, list.Adapter.GetItemId(position));
                 }
             }
+            // A text that takes no clicks passes the tap to the first view around it that does.
+            for (View taker = found; taker != null; taker = taker.Parent as View)
+                if (taker.Clickable || taker.HasOnClickListeners)
+                    return taker.PerformClick();
             return found.PerformClick();
         }
 
