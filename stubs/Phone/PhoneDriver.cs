@@ -370,6 +370,10 @@ namespace Phone
                     return list.PerformItemClick(child, position, list.Adapter.GetItemId(position));
                 }
             }
+            // A text that takes no clicks passes the tap to the first view around it that does.
+            for (View taker = found; taker != null; taker = taker.Parent as View)
+                if (taker.Clickable || taker.HasOnClickListeners)
+                    return taker.PerformClick();
             return found.PerformClick();
         }
 
