@@ -15,7 +15,8 @@ namespace Zenith.Tests
     // accepted). Hidden strings read as "#" + index in hex: the drawer's Settings 4531, About 5465,
     // NMEA output 5377, antenna 5400; the configuration tab 4696; the antenna height button's
     // prefix 6730; the GPRS button's up 51381 and down 51412 texts, its up toast 51437; the antenna
-    // screen's reserved name 45234 and its refusal 44991, saved 45155, not saved 45036.
+    // screen's blank name refusal 44934, reserved name 45234 and its refusal 44991, saved 45155, not
+    // saved 45036.
     [Collection("Phone")]
     public class ReceiverSetupTests
     {
@@ -101,7 +102,12 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("#001518"));
                 Assert.IsType<AntennaManagement>(phone.Top);
 
-                // A reserved name in any case is refused before anything is sent.
+                // A blank name, and a reserved name in any case, are refused before anything is sent.
+                Assert.True(phone.Type("cpanAntennaManagement_AntennaName", "  "));
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.True(phone.Tap("Yes"));
+                Assert.Contains("#00AF86", phone.Screen());
+                Assert.True(phone.Tap("OK"));
                 Assert.True(phone.Type("cpanAntennaManagement_AntennaName", "#00b0b2"));
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.True(phone.Tap("Yes"));
