@@ -139,6 +139,10 @@ namespace Phone
                     IMenu menu = window as IMenu;
                     if (menu != null)
                         DescribeMenu(menu, sb, 2);
+                    AlertDialog list = window as AlertDialog;
+                    if (list != null && list.ItemTexts != null)
+                        for (int i = 0; i < list.ItemTexts.Count; i++)
+                            sb.AppendLine("    - " + (i == list.CheckedItem ? "(*) " : "") + list.ItemTexts[i]);
                 }
             });
             foreach (string toast in Host.TakeToasts())
@@ -194,15 +198,15 @@ namespace Phone
 
         private static string ValueOf(View view)
         {
-            MIRITIA.Components.UI.SwitchButtonBase switchButton = view as MIRITIA.Components.UI.SwitchButtonBase;
-            if (switchButton != null)
-                return switchButton.Checked ? "[x]" : "[ ]";
             CompoundButton check = view as CompoundButton;
             if (check != null)
                 return (check.Checked ? "[x] " : "[ ] ") + check.Text;
             TextView text = view as TextView;
             if (text != null)
                 return text.Text ?? "";
+            MIRITIA.Components.UI.SwitchButtonBase switchButton = view as MIRITIA.Components.UI.SwitchButtonBase;
+            if (switchButton != null)
+                return switchButton.Checked ? "[x]" : "[ ]";
             return null;
         }
 
@@ -272,6 +276,13 @@ namespace Phone
                 View content = Host.WindowContent(window);
                 if (content != null && ClickText(content, target))
                     return true;
+                AlertDialog list = window as AlertDialog;
+                int item = list != null && list.ItemTexts != null ? list.ItemTexts.IndexOf(target) : -1;
+                if (item >= 0)
+                {
+                    list.PressItem(item);
+                    return true;
+                }
             }
 
             View root = top.Window.DecorView;
@@ -301,12 +312,7 @@ namespace Phone
             int id = Id(target);
             View byId = id > 0 ? root.FindViewById(id) : null;
             if (byId != null)
-            {
-                // A panel takes the tap on its control (switch, combo, button): the first view in it
-                // that listens for clicks.
-                View control = byId.HasOnClickListeners ? byId : FindClickable(byId);
-                return control != null && control.PerformClick();
-            }
+                return byId.PerformClick() || ClickFirst(byId);
 
             return ClickText(root, target);
         }
@@ -371,7 +377,26 @@ namespace Phone
                     return list.PerformItemClick(child, position, list.Adapter.GetItemId(position));
                 }
             }
+            // A text that takes no clicks passes the tap to the first view around it that does.
+            for (View taker = found; taker != null; taker = taker.Parent as View)
+                if (taker.Clickable || taker.HasOnClickListeners)
+                    return taker.PerformClick();
             return found.PerformClick();
+        }
+
+        /// <summary>A tap on a panel lands on the first view inside it that takes clicks (its switch, its button).</summary>
+        private static bool ClickFirst(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return false;
+            if (view.HasOnClickListeners)
+                return view.PerformClick();
+            ViewGroup group = view as ViewGroup;
+            if (group != null)
+                for (int i = 0; i < group.ChildCount; i++)
+                    if (ClickFirst(group.GetChildAt(i)))
+                        return true;
+            return false;
         }
 
         private static View FindByText(View view, string text)
@@ -386,23 +411,6 @@ namespace Phone
                 for (int i = 0; i < group.ChildCount; i++)
                 {
                     View found = FindByText(group.GetChildAt(i), text);
-                    if (found != null)
-                        return found;
-                }
-            return null;
-        }
-
-        private static View FindClickable(View view)
-        {
-            if (view.Visibility != ViewStates.Visible)
-                return null;
-            if (view.HasOnClickListeners)
-                return view;
-            ViewGroup group = view as ViewGroup;
-            if (group != null)
-                for (int i = 0; i < group.ChildCount; i++)
-                {
-                    View found = FindClickable(group.GetChildAt(i));
                     if (found != null)
                         return found;
                 }
