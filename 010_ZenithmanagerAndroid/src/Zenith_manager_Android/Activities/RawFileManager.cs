@@ -525,11 +525,10 @@ namespace Zenith_Manager_Android.Activities
                            DataChanged();
                            if (res)
                            {
-                               // The zip is looked up under the personal folder path, while
-                               // MyExtractFiles writes it under GetRawDataPath. The attachment is
-                               // added only if a file exists at this path; otherwise the chooser
-                               // still opens with a subject and no stream.
-                               string storagePath = GNSSUtils.GetPersonalFolderPath();
+                               // The zip is looked up where MyExtractFiles writes it. The
+                               // attachment is added only if a file exists at this path; otherwise
+                               // the chooser still opens with a subject and no stream.
+                               string storagePath = GNSSUtils.GetRawDataPath();
                                string filePath = System.IO.Path.Combine(storagePath, RAW_DATA_FILE_NAME);
 
                                Intent emailIntent = new Intent(Intent.ActionSend);

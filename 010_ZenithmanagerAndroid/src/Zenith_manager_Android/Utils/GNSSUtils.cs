@@ -40,11 +40,12 @@ namespace Zenith_Manager_Android.Utils
         }
 
         /// <summary>
-        /// The folder on the shared storage where the receiver's raw data files are downloaded.
+        /// The folder on the shared storage where the receiver's raw data files are downloaded,
+        /// ending with a separator (RawFileManager joins file names straight to it).
         /// </summary>
         public static string GetRawDataPath()
         {
-            return CreateFolder(Path.Combine(GetApplicationStoragePath(), RAW_DATA_FOLDER));
+            return CreateFolder(Path.Combine(GetApplicationStoragePath(), RAW_DATA_FOLDER)) + Path.DirectorySeparatorChar;
         }
 
         /// <summary>
