@@ -53,9 +53,8 @@ namespace Phone
             // Its identity, answered in the form the receiver driver reads it (model, serial, firmware).
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryReceiverInfo),
                 "!OK,!INFO,Zenith30,3000001,1.0");
-            // It works as a rover (its mode field holds the tag the driver looks for), its antenna is
-            // 1.5 m high, it logs nothing yet, and has an SD card of 1000000 KB with 250000 KB used.
-            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryAntennaHeight), "!OK,!HEIGHT,1.500");
+            // It works as a rover (its mode field holds the tag the driver looks for), logs nothing
+            // yet, and has an SD card of 1000000 KB with 250000 KB used.
             Receiver.SetReply(App.Gps.Settings.ResourceStrings.ReadPrefixedString(26121), "!OK,MODE," + App.Gps.Settings.ResourceStrings.ReadPrefixedString(26154));
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryLog),
                 "!OK,!LOG," + Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngZero));
@@ -70,6 +69,10 @@ namespace Phone
                 ",2,1,SITE0001.DAT,11,13122026,093000,2,SITE0002.DAT,2048,13122026,101500");
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngPttGet) + data + comma + "SITE0001.DAT" + comma + "1800" +
                 Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngTransferType), "!OK,!GET,1,1,1,1,11,11" + comma + "Zenith data");
+            // Its battery is at 80 %, and its SD card holds two firmware files.
+            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryBattery), "!OK,!BAT,80");
+            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngFirmwareList),
+                "!OK,!FW,2,Z30_FW_2_1.zip,1572864,01122026,120000,Z30_FW_2_0.zip,1048576,15092026,083000");
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 

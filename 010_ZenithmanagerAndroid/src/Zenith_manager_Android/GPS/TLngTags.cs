@@ -38,6 +38,9 @@ namespace Zenith_Manager_Android.GPS
         lngNMEAOutput,
         lngAntennaSet,
         lngAntennaList,
+        lngFirmwareList,
+        lngFirmwareUpload,
+        lngQueryBattery,
     }
 
     public static class Utils
