@@ -69,8 +69,7 @@ namespace Phone
                 ",2,1,SITE0001.DAT,11,13122026,093000,2,SITE0002.DAT,2048,13122026,101500");
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngPttGet) + data + comma + "SITE0001.DAT" + comma + "1800" +
                 Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngTransferType), "!OK,!GET,1,1,1,1,11,11" + comma + "Zenith data");
-            // Its battery is at 80 %, and its SD card holds two firmware files.
-            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryBattery), "!OK,!BAT,80");
+            // Its SD card holds two firmware files.
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngFirmwareList),
                 "!OK,!FW,2,Z30_FW_2_1.zip,1572864,01122026,120000,Z30_FW_2_0.zip,1048576,15092026,083000");
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
@@ -331,6 +330,27 @@ namespace Phone
         }
 
         /// <summary>
+        /// Presses the button drawn at the right end of the edit box of the field with that id name
+        /// (a touch down and up there, where the field takes it).
+        /// </summary>
+        public bool TapEditButton(string idName)
+        {
+            Host.WaitIdle();
+            bool done = Host.Invoke(() =>
+            {
+                View view = Host.Top == null || Id(idName) <= 0 ? null : Host.Top.Window.DecorView.FindViewById(Id(idName));
+                EditText field = view as EditText ?? FindFirst<EditText>(view);
+                if (field == null)
+                    return false;
+                foreach (MotionEventActions action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+                    field.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, field.Width, field.PaddingTop, 0));
+                return true;
+            });
+            Host.WaitIdle();
+            return done;
+        }
+
+        /// <summary>
         /// Sets the text of the field with that id name (the edit box inside a panel), as typing it
         /// would.
         /// </summary>
@@ -351,6 +371,7 @@ namespace Phone
                 TextView field = view as EditText ?? FindFirst<EditText>(view) ?? view as TextView;
                 if (field == null)
                     return false;
+                field.RequestFocus();
                 field.Text = text;
                 return true;
             });

@@ -63,6 +63,7 @@ namespace Android.Views
         IOnClickListener clickListener;
         IOnLongClickListener longClickListener;
         IOnTouchListener touchListener;
+        bool touchCancelled;
         IOnFocusChangeListener focusListener;
         IOnKeyListener keyListener;
         ViewGroup.LayoutParams layoutParams;
@@ -300,7 +301,9 @@ namespace Android.Views
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             if (!enabled) return Clickable || LongClickable;
-            if (e.Action == MotionEventActions.Up && (Clickable || HasOnClickListeners || FocusableInTouchMode))
+            // A gesture cancelled on its way (as a view's own touch listener does) is no tap.
+            if (e.Action == MotionEventActions.Down || e.Action == MotionEventActions.Cancel) touchCancelled = e.Action == MotionEventActions.Cancel;
+            if (e.Action == MotionEventActions.Up && !touchCancelled && (Clickable || HasOnClickListeners || FocusableInTouchMode))
             {
                 bool focusTaken = false;
                 if (Focusable && FocusableInTouchMode && !IsFocused) focusTaken = RequestFocus();

@@ -38,19 +38,18 @@ namespace Zenith_Manager_Android.GPS
         }
 
         /// <summary>
-        /// The charge in percent of battery A, asked from the receiver ("!OK,!tag,level").
+        /// The charge in percent of battery A, asked from the receiver ("!OK,!tag,level"); without
+        /// that answer, the level last stored.
         /// </summary>
         public override bool GetBatteryLevel(out byte iLevel)
         {
-            iLevel = 0;
             string sAnswer;
-            if (!SendQuery(Utils.GetPlatformLanguageTag(TLngTags.lngQueryBattery), out sAnswer))
-                return false;
+            bool bError = !SendQuery(Utils.GetPlatformLanguageTag(TLngTags.lngQueryBattery), out sAnswer);
             string[] v = sAnswer.Split(',');
-            bool bError = v.Length < 3 || v[0] != "!OK";
+            bError = bError || v.Length < 3 || v[0] != "!OK";
             int iLevelA = bError ? 0 : StringConverter.StringToInt(v[2], out bError);
             if (bError)
-                return false;
+                return base.GetBatteryLevel(out iLevel);
             SetBatteryLevel(iLevelA, -1);
             iLevel = (byte)iLevelA;
             return true;
