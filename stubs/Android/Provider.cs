@@ -5,10 +5,6 @@ namespace Android.Provider
     {
         public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
         public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
-        public const string ActionBluetoothSettings = "android.settings.BLUETOOTH_SETTINGS";
-        public const string ActionWifiSettings = "android.settings.WIFI_SETTINGS";
-        public const string ActionSettings = "android.settings.SETTINGS";
-        public const string ActionWirelessSettings = "android.settings.WIRELESS_SETTINGS";
 
         public sealed partial class Secure
         {

@@ -36,7 +36,6 @@ namespace Java.IO
     public partial class File : Java.Lang.Object, ISerializable
     {
         public static readonly string Separator = "/";
-        public static readonly char SeparatorChar = '/';
         readonly string path;
 
         public File(string pathname) { path = pathname ?? throw new Java.Lang.NullPointerException(); }
@@ -45,33 +44,16 @@ namespace Java.IO
 
         public string Path { get { return path; } }
         public string AbsolutePath { get { return System.IO.Path.GetFullPath(path); } }
-        public File AbsoluteFile { get { return new File(AbsolutePath); } }
-        public string CanonicalPath { get { return AbsolutePath; } }
         public string Name { get { return System.IO.Path.GetFileName(path.TrimEnd('/')); } }
         public string Parent { get { return System.IO.Path.GetDirectoryName(AbsolutePath); } }
-        public File ParentFile { get { string p = Parent; return p == null ? null : new File(p); } }
         public bool IsDirectory { get { return System.IO.Directory.Exists(path); } }
         public bool IsFile { get { return System.IO.File.Exists(path); } }
-        public bool IsHidden { get { return Name.StartsWith("."); } }
-        public long FreeSpace { get { return new System.IO.DriveInfo(AbsolutePath).AvailableFreeSpace; } }
-        public long TotalSpace { get { return new System.IO.DriveInfo(AbsolutePath).TotalSize; } }
-        public long UsableSpace { get { return FreeSpace; } }
 
         public bool Exists() { return System.IO.File.Exists(path) || System.IO.Directory.Exists(path); }
         public bool CanRead() { return Exists(); }
         public bool CanWrite() { return Exists(); }
         public long Length() { return System.IO.File.Exists(path) ? new System.IO.FileInfo(path).Length : 0; }
-        public long LastModified() { return Exists() ? new DateTimeOffset(System.IO.File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds() : 0; }
-        public bool SetLastModified(long time) { if (!Exists()) return false; System.IO.File.SetLastWriteTimeUtc(path, DateTimeOffset.FromUnixTimeMilliseconds(time).UtcDateTime); return true; }
 
-        public bool Mkdir() { if (Exists() || !System.IO.Directory.Exists(Parent)) return false; System.IO.Directory.CreateDirectory(path); return true; }
-        public bool Mkdirs() { if (Exists()) return false; System.IO.Directory.CreateDirectory(path); return true; }
-        public bool CreateNewFile()
-        {
-            if (Exists()) return false;
-            try { System.IO.File.Create(path).Dispose(); return true; }
-            catch (System.IO.IOException e) { throw new IOException(e.Message); }
-        }
         public bool Delete()
         {
             if (System.IO.File.Exists(path)) { System.IO.File.Delete(path); return true; }
@@ -82,16 +64,6 @@ namespace Java.IO
                 return true;
             }
             return false;
-        }
-        public bool RenameTo(File dest)
-        {
-            try
-            {
-                if (System.IO.Directory.Exists(path)) System.IO.Directory.Move(path, dest.path);
-                else System.IO.File.Move(path, dest.path);
-                return true;
-            }
-            catch (System.IO.IOException) { return false; }
         }
 
         public string[] List()
@@ -115,7 +87,6 @@ namespace Java.IO
             return Array.FindAll(all, f => filter.Accept(f));
         }
 
-        public Java.Net.URI ToURI() { return new Java.Net.URI("file://" + AbsolutePath); }
         public override string ToString() { return path; }
         public override bool Equals(object obj) { return obj is File && ((File)obj).AbsolutePath == AbsolutePath; }
         public override int GetHashCode() { return AbsolutePath.GetHashCode(); }
@@ -206,9 +177,7 @@ namespace Java.IO
         public void WriteBoolean(bool v) { Write(v ? 1 : 0); }
         public void WriteByte(int v) { Write(v); }
         public void WriteShort(int v) { Big(BitConverter.GetBytes((short)v)); }
-        public void WriteChar(int v) { Big(BitConverter.GetBytes((ushort)v)); }
         public void WriteInt(int v) { Big(BitConverter.GetBytes(v)); }
-        public void WriteLong(long v) { Big(BitConverter.GetBytes(v)); }
         public void WriteFloat(float v) { Big(BitConverter.GetBytes(v)); }
         public void WriteDouble(double v) { Big(BitConverter.GetBytes(v)); }
         public void WriteUTF(string s)
@@ -253,7 +222,6 @@ namespace Java.IO
         public short ReadShort() { return BitConverter.ToInt16(Big(2), 0); }
         public char ReadChar() { return (char)BitConverter.ToUInt16(Big(2), 0); }
         public int ReadInt() { return BitConverter.ToInt32(Big(4), 0); }
-        public long ReadLong() { return BitConverter.ToInt64(Big(8), 0); }
         public float ReadFloat() { return BitConverter.ToSingle(Big(4), 0); }
         public double ReadDouble() { return BitConverter.ToDouble(Big(8), 0); }
         public string ReadUTF()

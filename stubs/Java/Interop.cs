@@ -10,7 +10,6 @@ namespace Java.Interop
         public ExportAttribute(string name) { Name = name; }
         public string Name { get; private set; }
         public Type[] Throws { get; set; }
-        public string SuperArgumentsString { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
@@ -18,13 +17,5 @@ namespace Java.Interop
     {
         public ExportFieldAttribute(string name) { Name = name; }
         public string Name { get; private set; }
-    }
-
-    public static partial class JavaObjectExtensions
-    {
-        public static T JavaCast<T>(this Android.Runtime.IJavaObject instance) where T : class, Android.Runtime.IJavaObject
-        {
-            return instance as T;
-        }
     }
 }

@@ -17,15 +17,11 @@ namespace Java.Lang
         void Run();
     }
 
-    public partial interface ICloneable : IJavaObject { }
-    public partial interface IComparable : IJavaObject { int CompareTo(Java.Lang.Object o); }
-    public partial interface IIterable : IJavaObject { }
 
     /// <summary>Base of every bound Java type; here a plain object that keeps a (zero) handle.</summary>
     public partial class Object : IJavaObject, IDisposable
     {
         static readonly Dictionary<IntPtr, Object> peers = new Dictionary<IntPtr, Object>();
-        static long nextHandle = 0x1000;
         IntPtr handle;
 
         public Object() { }
@@ -43,13 +39,6 @@ namespace Java.Lang
                 lock (peers) peers[value] = this;
         }
 
-        /// <summary>Gives this object a handle of its own, so that GetObject finds it again.</summary>
-        internal IntPtr EnsureHandle()
-        {
-            if (handle == IntPtr.Zero)
-                SetHandle(new IntPtr(System.Threading.Interlocked.Increment(ref nextHandle)), JniHandleOwnership.DoNotTransfer);
-            return handle;
-        }
 
         public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class
         {
@@ -117,8 +106,6 @@ namespace Java.Lang
         readonly Type type;
         public Class(Type type) { this.type = type; }
         public string Name { get { return type.FullName; } }
-        public string SimpleName { get { return type.Name; } }
-        public static Class FromType(Type type) { return new Class(type); }
         public override string ToString() { return "class " + Name; }
     }
 
@@ -195,8 +182,6 @@ namespace Java.Lang
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public override bool Equals(object obj) { return obj is Integer && ((Integer)obj).value == value; }
         public override int GetHashCode() { return value; }
-        public static int ParseInt(string s) { return int.Parse(s.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
-        public static string ToHexString(int i) { return i.ToString("x"); }
         public const int MaxValue = int.MaxValue;
         public const int MinValue = int.MinValue;
     }
@@ -223,7 +208,6 @@ namespace Java.Lang
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public override bool Equals(object obj) { return obj is Float && ((Float)obj).value.Equals(value); }
         public override int GetHashCode() { return value.GetHashCode(); }
-        public static float ParseFloat(string s) { return float.Parse(s.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
         public static bool IsNaN(float f) { return float.IsNaN(f); }
         public const float MaxValue = float.MaxValue;
         public const float MinValue = float.Epsilon;
@@ -237,7 +221,6 @@ namespace Java.Lang
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public override bool Equals(object obj) { return obj is Double && ((Double)obj).value.Equals(value); }
         public override int GetHashCode() { return value.GetHashCode(); }
-        public static double ParseDouble(string s) { return double.Parse(s.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
     }
 
     public sealed partial class Boolean : Object
@@ -261,7 +244,6 @@ namespace Java.Lang
         public StringBuilder Append(object o) { sb.Append(o); return this; }
         public StringBuilder Insert(int offset, string s) { sb.Insert(offset, s); return this; }
         public StringBuilder Delete(int start, int end) { if (end > sb.Length) end = sb.Length; sb.Remove(start, end - start); return this; }
-        public StringBuilder DeleteCharAt(int index) { sb.Remove(index, 1); return this; }
         public int IndexOf(string s) { return sb.ToString().IndexOf(s, StringComparison.Ordinal); }
         public string Substring(int start, int end) { return sb.ToString(start, end - start); }
         public StringBuilder Reverse() { var a = sb.ToString().ToCharArray(); Array.Reverse(a); sb.Clear().Append(a); return this; }
@@ -286,10 +268,7 @@ namespace Java.Lang
         public static long NanoTime() { return (long)(clock.ElapsedTicks * (1e9 / System.Diagnostics.Stopwatch.Frequency)); }
         public static long CurrentTimeMillis() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
         public static string GetProperty(string key) { return key == "line.separator" ? "\n" : null; }
-        public static string LineSeparator() { return "\n"; }
-        public static void Gc() { GC.Collect(); }
         public static void Exit(int status) { System.Environment.Exit(status); }
-        public static void Arraycopy(Array src, int srcPos, Array dest, int destPos, int length) { Array.Copy(src, srcPos, dest, destPos, length); }
     }
 
     public static partial class Math
@@ -300,17 +279,13 @@ namespace Java.Lang
         public static double Cos(double a) { return System.Math.Cos(a); }
         public static double Atan2(double y, double x) { return System.Math.Atan2(y, x); }
         public static double Pow(double a, double b) { return System.Math.Pow(a, b); }
-        public static double ToDegrees(double r) { return r * 180.0 / System.Math.PI; }
-        public static double ToRadians(double d) { return d * System.Math.PI / 180.0; }
         public static long Round(double a) { return (long)System.Math.Floor(a + 0.5); }
         public static int Round(float a) { return (int)System.Math.Floor(a + 0.5f); }
         public static double Floor(double a) { return System.Math.Floor(a); }
-        public static double Ceil(double a) { return System.Math.Ceiling(a); }
         public static int Max(int a, int b) { return System.Math.Max(a, b); }
         public static int Min(int a, int b) { return System.Math.Min(a, b); }
         public static double Max(double a, double b) { return System.Math.Max(a, b); }
         public static double Min(double a, double b) { return System.Math.Min(a, b); }
-        public const double Pi = System.Math.PI;
     }
 
     public partial class StackTraceElement : Object
@@ -328,7 +303,6 @@ namespace Java.Lang
         public Throwable(IntPtr handle, JniHandleOwnership transfer) { }
         public IntPtr Handle { get { return IntPtr.Zero; } }
         public Throwable Cause { get { return InnerException as Throwable; } }
-        public virtual string LocalizedMessage { get { return Message; } }
         public StackTraceElement[] GetStackTrace()
         {
             var list = new List<StackTraceElement>();

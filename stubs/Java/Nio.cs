@@ -9,7 +9,6 @@ namespace Java.Nio
         ByteOrder(bool little) { this.little = little; }
         public static readonly ByteOrder BigEndian = new ByteOrder(false);
         public static readonly ByteOrder LittleEndian = new ByteOrder(true);
-        public static ByteOrder NativeOrder() { return BitConverter.IsLittleEndian ? LittleEndian : BigEndian; }
         internal bool IsLittle { get { return little; } }
         public override string ToString() { return little ? "LITTLE_ENDIAN" : "BIG_ENDIAN"; }
     }
@@ -26,19 +25,13 @@ namespace Java.Nio
 
         public static ByteBuffer Wrap(byte[] array) { return new ByteBuffer(array, 0, array.Length); }
         public static ByteBuffer Wrap(byte[] array, int offset, int length) { var b = new ByteBuffer(array, 0, array.Length); b.position = offset; b.limit = offset + length; return b; }
-        public static ByteBuffer Allocate(int capacity) { return new ByteBuffer(new byte[capacity], 0, capacity); }
 
         public ByteBuffer Order(ByteOrder bo) { order = bo; return this; }
         public ByteOrder Order() { return order; }
         public int Position() { return position; }
         public ByteBuffer Position(int p) { position = p; return this; }
         public int Limit() { return limit; }
-        public int Capacity() { return capacity; }
-        public int Remaining() { return limit - position; }
-        public bool HasRemaining { get { return position < limit; } }
         public byte[] ToArray() { return data; }
-        public ByteBuffer Rewind() { position = 0; return this; }
-        public ByteBuffer Flip() { limit = position; position = 0; return this; }
         public ByteBuffer Clear() { position = 0; limit = capacity; return this; }
 
         byte[] Take(int index, int n, bool advance)

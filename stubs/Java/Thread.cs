@@ -45,7 +45,6 @@ namespace Java.Lang
         }
 
         public int Priority { get; set; }
-        public bool Daemon { get; set; }
         public bool IsAlive { get { return thread != null && thread.IsAlive; } }
         public bool IsInterrupted { get { return interrupted; } }
         public long Id { get { return thread != null ? thread.ManagedThreadId : 0; } }
@@ -82,14 +81,6 @@ namespace Java.Lang
         {
             interrupted = true;
             if (thread != null && thread != System.Threading.Thread.CurrentThread) thread.Interrupt();
-        }
-
-        public static bool Interrupted()
-        {
-            Thread t = CurrentThread();
-            bool was = t.interrupted;
-            t.interrupted = false;
-            return was;
         }
 
         public void Join() { if (thread != null) thread.Join(); }

@@ -16,7 +16,6 @@ namespace Java.Util
             try { return new UUID(name); }
             catch (FormatException) { throw new Java.Lang.IllegalArgumentException("Invalid UUID string: " + name); }
         }
-        public static UUID RandomUUID() { return new UUID(Guid.NewGuid().ToString()); }
         public override string ToString() { return text; }
         public override bool Equals(object obj) { var u = obj as UUID; return u != null && u.value == value; }
         public override int GetHashCode() { return value.GetHashCode(); }
@@ -28,19 +27,12 @@ namespace Java.Util
         public Locale(string language, string country) { Language = language ?? ""; Country = country ?? ""; }
         public string Language { get; private set; }
         public string Country { get; private set; }
-        public string DisplayLanguage { get { try { return new System.Globalization.CultureInfo(Language).EnglishName; } catch (System.Globalization.CultureNotFoundException) { return Language; } } }
         public static Locale Default { get; set; } = new Locale("en", "US");
-        public static Locale GetDefault() { return Default; }
-        public static void SetDefault(Locale l) { Default = l; }
         public static readonly Locale English = new Locale("en", "");
-        public static readonly Locale Us = new Locale("en", "US");
-        public static readonly Locale Uk = new Locale("en", "GB");
         public static readonly Locale Italy = new Locale("it", "IT");
         public static readonly Locale Italian = new Locale("it", "");
         public static readonly Locale German = new Locale("de", "");
-        public static readonly Locale Germany = new Locale("de", "DE");
         public static readonly Locale French = new Locale("fr", "");
-        public static readonly Locale France = new Locale("fr", "FR");
         public static readonly Locale Root = new Locale("", "");
         public override string ToString() { return Country.Length == 0 ? Language : Language + "_" + Country; }
         public override bool Equals(object obj) { var l = obj as Locale; return l != null && l.Language == Language && l.Country == Country; }
@@ -70,7 +62,6 @@ namespace Java.Util.Regex
         public static bool Matches(string regex, Java.Lang.ICharSequence input) { return Compile(regex).Matcher(input.ToString()).Matches(); }
         public Matcher Matcher(string input) { return new Matcher(regex, input); }
         public Matcher Matcher(Java.Lang.ICharSequence input) { return new Matcher(regex, input.ToString()); }
-        public string PatternString() { return pattern; }
         public override string ToString() { return pattern; }
     }
 
@@ -97,7 +88,6 @@ namespace Java.Util.Regex
             match = m.Success ? regex.Match(input) : null;
             return m.Success;
         }
-        public bool LookingAt() { System.Text.RegularExpressions.Match m = regex.Match(input); return m.Success && m.Index == 0; }
         public Matcher Reset() { from = 0; match = null; return this; }
         System.Text.RegularExpressions.Match M { get { if (match == null) throw new Java.Lang.IllegalStateException("No match found"); return match; } }
         public int GroupCount() { return regex.GetGroupNumbers().Length - 1; }
@@ -107,7 +97,6 @@ namespace Java.Util.Regex
         public int Start(int group) { return M.Groups[group].Index; }
         public int End() { return M.Index + M.Length; }
         public int End(int group) { Group g = M.Groups[group]; return g.Index + g.Length; }
-        public string ReplaceAll(string replacement) { return regex.Replace(input, replacement.Replace("$", "$$").Replace("$$1", "$1")); }
     }
 }
 
@@ -144,31 +133,7 @@ namespace Java.Util.Zip
         }
         public override void Write(int b) { Write(new[] { (byte)b }, 0, 1); }
         public override void Flush() { }
-        public void SetLevel(int level) { }
         public void Finish() { CloseEntry(); }
-        public override void Close() { CloseEntry(); archive.Dispose(); }
-    }
-
-    public partial class ZipInputStream : Java.IO.InputStream
-    {
-        readonly IEnumerator<System.IO.Compression.ZipArchiveEntry> entries;
-        readonly System.IO.Compression.ZipArchive archive;
-        public ZipInputStream(System.IO.Stream input)
-        {
-            archive = new System.IO.Compression.ZipArchive(input, System.IO.Compression.ZipArchiveMode.Read, false);
-            entries = archive.Entries.GetEnumerator();
-        }
-        public ZipEntry NextEntry
-        {
-            get
-            {
-                CloseEntry();
-                if (!entries.MoveNext()) return null;
-                BaseStream = entries.Current.Open();
-                return new ZipEntry(entries.Current.FullName) { Size = entries.Current.Length };
-            }
-        }
-        public void CloseEntry() { if (BaseStream != null) { BaseStream.Dispose(); BaseStream = null; } }
         public override void Close() { CloseEntry(); archive.Dispose(); }
     }
 
@@ -184,11 +149,7 @@ namespace Java.Util.Concurrent
     {
         readonly long nanos;
         TimeUnit(long nanos) { this.nanos = nanos; }
-        public static readonly TimeUnit Nanoseconds = new TimeUnit(1);
-        public static readonly TimeUnit Microseconds = new TimeUnit(1000);
-        public static readonly TimeUnit Milliseconds = new TimeUnit(1000000);
         public static readonly TimeUnit Seconds = new TimeUnit(1000000000);
-        public static readonly TimeUnit Minutes = new TimeUnit(60000000000);
         public long ToMillis(long d) { return d * nanos / 1000000; }
         public void Sleep(long timeout) { Java.Lang.Thread.Sleep(ToMillis(timeout)); }
     }
@@ -210,5 +171,4 @@ namespace Java.Util.Concurrent
         public CancellationException(string message) : base(message) { }
     }
 
-    public partial interface IExecutor : IJavaObject { void Execute(Java.Lang.IRunnable command); }
 }

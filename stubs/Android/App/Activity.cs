@@ -10,7 +10,7 @@ using Android.Views;
 
 namespace Android.App
 {
-    public partial class Activity : ContextThemeWrapper, LayoutInflater.IFactory, Window.ICallback, View.IOnCreateContextMenuListener
+    public partial class Activity : ContextThemeWrapper, LayoutInflater.IFactory, Window.ICallback
     {
         Window window;
         LayoutInflater inflater;
@@ -33,9 +33,6 @@ namespace Android.App
         public virtual Intent Intent { get { return intent; } set { intent = value; } }
         public Application Application { get { return Android.App.Application.Context as Application; } }
         public bool IsFinishing { get { return finishing; } }
-        public bool IsDestroyed { get { return destroyed; } }
-        public int TaskId { get { return 1; } }
-        public bool IsChangingConfigurations { get { return false; } }
         public virtual Window Window { get { return window ?? (window = new Window(this)); } }
         public virtual IWindowManager WindowManager { get { return (IWindowManager)GetSystemService(WindowService); } }
         public virtual LayoutInflater LayoutInflater { get { return inflater ?? (inflater = new LayoutInflater(this)); } }
@@ -43,12 +40,10 @@ namespace Android.App
         public virtual View CurrentFocus { get { return Window.CurrentFocus; } }
         public string LocalClassName { get { return GetType().FullName; } }
         public ComponentName ComponentName { get { return new ComponentName(this, GetType()); } }
-        public ComponentName CallingActivity { get { return Caller == null || RequestCode < 0 ? null : Caller.ComponentName; } }
         public virtual Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; }
         public virtual string Title { get { return title; } set { title = value; } }
         public Java.Lang.ICharSequence TitleFormatted { get { return new Java.Lang.String(title ?? ""); } set { Title = value == null ? null : value.ToString(); } }
         public void SetTitle(int titleId) { Title = GetString(titleId); }
-        public View.IOnCreateContextMenuListener ContextMenuListener { get { return this; } }
 
         // ----- content
         public virtual void SetContentView(int layoutResID) { Window.SetContentView(layoutResID); OnContentChanged(); }
@@ -79,28 +74,17 @@ namespace Android.App
             Host.FinishActivity(this);
         }
         public virtual void FinishAffinity() { Host.FinishAffinity(this); }
-        public virtual void FinishAndRemoveTask() { FinishAffinity(); }
-        public virtual bool MoveTaskToBack(bool nonRoot) { return true; }
-        public virtual void Recreate() { }
-        public void OverridePendingTransition(int enterAnim, int exitAnim) { }
         public bool RequestWindowFeature(WindowFeatures featureId) { return true; }
         public void RequestPermissions(string[] permissions, int requestCode)
         {
             var granted = new Android.Content.PM.Permission[permissions.Length];
             Host.Post(() => OnRequestPermissionsResult(requestCode, permissions, granted));
         }
-        public virtual bool ShouldShowRequestPermissionRationale(string permission) { return false; }
-        public virtual void InvalidateOptionsMenu() { Host.Post(() => { if (!destroyed && Window.DecorView.IsAttachedToWindow) BuildOptionsMenu(); }); }
-        public virtual void OpenOptionsMenu() { }
-        public virtual void CloseOptionsMenu() { }
-        public virtual void RegisterForContextMenu(View view) { view.ContextMenuOwner = this; }
-        public virtual void UnregisterForContextMenu(View view) { view.ContextMenuOwner = null; }
 
         // ----- lifecycle (called by the host on the main looper)
         protected virtual void OnCreate(Bundle savedInstanceState) { Created = true; }
         protected virtual void OnPostCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
-        protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPostResume() { }
         protected virtual void OnPause() { }
@@ -117,7 +101,6 @@ namespace Android.App
         public virtual void OnAttachedToWindow() { }
         public virtual void OnDetachedFromWindow() { }
         public virtual void OnWindowFocusChanged(bool hasFocus) { }
-        public virtual void OnUserInteraction() { }
         public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
         {
             if (keyCode == Keycode.Back) { OnBackPressed(); return true; }
@@ -133,18 +116,12 @@ namespace Android.App
         public virtual bool OnCreateOptionsMenu(IMenu menu) { return true; }
         public virtual bool OnPrepareOptionsMenu(IMenu menu) { return true; }
         public virtual bool OnOptionsItemSelected(IMenuItem item) { return false; }
-        public virtual bool OnMenuItemSelected(int featureId, IMenuItem item) { return OnOptionsItemSelected(item); }
-        public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
-        public virtual bool OnContextItemSelected(IMenuItem item) { return false; }
         public virtual View OnCreateView(string name, Context context, IAttributeSet attrs) { return null; }
         public virtual View OnCreateView(View parent, string name, Context context, IAttributeSet attrs) { return OnCreateView(name, context, attrs); }
-        [Obsolete] protected virtual Dialog OnCreateDialog(int id) { return null; }
-        [Obsolete] public void ShowDialog(int id) { Dialog d = OnCreateDialog(id); if (d != null) d.Show(); }
 
         // ----- entry points for the host (the lifecycle methods are protected)
         internal void PerformCreate(Bundle b) { OnCreate(b); OnPostCreate(b); }
         internal void PerformStart() { OnStart(); }
-        internal void PerformRestart() { OnRestart(); OnStart(); }
 
         /// <summary>Resumes; the first time, the window is shown (views attached, OnAttachedToWindow)
         /// and the options menu is built.</summary>
@@ -177,13 +154,9 @@ namespace Android.App
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) { OnActivityResult(requestCode, resultCode, data); }
         internal void PerformNewIntent(Intent i) { OnNewIntent(i); }
         internal bool PerformOptionsItemSelected(IMenuItem item) { return OnOptionsItemSelected(item); }
-        internal bool PerformContextItemSelected(IMenuItem item) { return OnContextItemSelected(item); }
-        internal void PerformCreateContextMenu(IContextMenu menu, View v) { OnCreateContextMenu(menu, v, null); }
         internal void MarkFinishing() { finishing = true; }
 
-        public const int ResultOk = -1;
-        public const int ResultCanceled = 0;
     }
 
-    public enum WindowFeatures { NoTitle = 1, ActionBar = 8, IndeterminateProgress = 5, ActionBarOverlay = 9 }
+    public enum WindowFeatures { ActionBar = 8 }
 }

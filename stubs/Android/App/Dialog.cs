@@ -34,7 +34,6 @@ namespace Android.App
         public bool Cancelable { get { return cancelable; } }
         public View CurrentFocus { get { return Window.CurrentFocus; } }
         public LayoutInflater LayoutInflater { get { return LayoutInflater.From(context); } }
-        public Activity OwnerActivity { get { return context as Activity; } set { } }
         /// <summary>The title the dialog shows (for the host).</summary>
         public virtual string TitleText { get { return title; } }
 
@@ -47,10 +46,8 @@ namespace Android.App
         public virtual void SetTitle(Java.Lang.ICharSequence t) { title = t == null ? null : t.ToString(); }
         public void SetTitle(string t) { SetTitle(t == null ? (Java.Lang.ICharSequence)null : new Java.Lang.String(t)); }
         public void SetCancelable(bool flag) { cancelable = flag; }
-        public void SetCanceledOnTouchOutside(bool cancel) { }
         public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) { dismissListener = listener; }
         public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) { cancelListener = listener; }
-        public void SetOnShowListener(IDialogInterfaceOnShowListener listener) { showListener = listener; }
         public void SetOnKeyListener(IDialogInterfaceOnKeyListener listener) { keyListener = listener; }
         public void SetContentView(int layoutResID) { Window.SetContentView(layoutResID); }
         public void SetContentView(View view) { Window.SetContentView(view); }
@@ -60,7 +57,6 @@ namespace Android.App
         public T FindViewById<T>(int id) where T : View { return FindViewById(id) as T; }
         public bool RequestWindowFeature(int featureId) { return true; }
         public bool RequestWindowFeature(WindowFeatures featureId) { return true; }
-        public void SetOwnerActivity(Activity activity) { }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -68,8 +64,6 @@ namespace Android.App
         public virtual void OnBackPressed() { if (cancelable) Cancel(); }
         public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e) { if (keyCode == Keycode.Back) { OnBackPressed(); return true; } return false; }
         public virtual bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent e) { return false; }
-        public virtual bool OnKeyLongPress([GeneratedEnum] Keycode keyCode, KeyEvent e) { return false; }
-        public virtual bool OnKeyMultiple([GeneratedEnum] Keycode keyCode, int count, KeyEvent e) { return false; }
         public virtual void OnAttachedToWindow() { }
         public virtual void OnDetachedFromWindow() { }
         public virtual void OnWindowFocusChanged(bool hasFocus) { }
@@ -284,7 +278,6 @@ namespace Android.App
             readonly List<(int, string, EventHandler<DialogClickEventArgs>)> buttons = new List<(int, string, EventHandler<DialogClickEventArgs>)>();
             IDialogInterfaceOnDismissListener onDismiss;
             IDialogInterfaceOnCancelListener onCancel;
-            EventHandler dismissHandler, cancelHandler;
 
             public Builder(Context context) { this.context = context; }
             public Builder(Context context, int themeResId) { this.context = context; }
@@ -317,7 +310,6 @@ namespace Android.App
             public Builder SetItems(int itemsId, EventHandler<DialogClickEventArgs> handler) { return SetItems(context.Resources.GetStringArray(itemsId), handler); }
             public Builder SetSingleChoiceItems(string[] list, int selected, EventHandler<DialogClickEventArgs> handler) { items = list; checkedItem = selected; kind = ItemsKind.Single; itemClick = handler; return this; }
             public Builder SetSingleChoiceItems(int itemsId, int selected, EventHandler<DialogClickEventArgs> handler) { return SetSingleChoiceItems(context.Resources.GetStringArray(itemsId), selected, handler); }
-            public Builder SetMultiChoiceItems(string[] list, bool[] checkedList, EventHandler<DialogMultiChoiceClickEventArgs> handler) { items = list; checkedItems = checkedList ?? new bool[list.Length]; kind = ItemsKind.Multi; multiClick = handler; return this; }
             /// <summary>Items from an adapter (the Widget part gives the typed overloads); texts are the items' ToString().</summary>
             public Builder SetItemsFrom(object listAdapter, string[] texts, int selected, bool single, EventHandler<DialogClickEventArgs> handler)
             {
@@ -359,7 +351,6 @@ namespace Android.App
         internal int Kind { get; private set; }
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, intent, 0); }
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, int flags) { return new PendingIntent(context, intent, 0); }
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, intent, 1); }
         public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, intent, 2); }
 
         /// <summary>Sends the intent, with extras added: a broadcast, an activity start or a service start.</summary>
@@ -376,7 +367,7 @@ namespace Android.App
     }
 
     [Flags]
-    public enum PendingIntentFlags { OneShot = 1073741824, NoCreate = 536870912, CancelCurrent = 268435456, UpdateCurrent = 134217728, Immutable = 67108864, Mutable = 33554432 }
+    public enum PendingIntentFlags { Mutable = 33554432 }
 }
 
 namespace Android.Views

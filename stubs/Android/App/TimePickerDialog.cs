@@ -27,7 +27,6 @@ namespace Android.App
         }
 
         public Android.Widget.TimePicker TimePicker { get { return picker; } }
-        public void UpdateTime(int hourOfDay, int minuteOfHour) { picker.Hour = hourOfDay; picker.Minute = minuteOfHour; }
     }
 }
 

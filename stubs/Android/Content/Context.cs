@@ -10,7 +10,6 @@ namespace Android.Content
 {
     public abstract partial class Context : Java.Lang.Object
     {
-        public const string AccessibilityService = "accessibility";
         public const string ActivityService = "activity";
         public const string AlarmService = "alarm";
         public const string AudioService = "audio";
@@ -49,25 +48,7 @@ namespace Android.Content
 
         // ----- files: all under the device root
         public virtual Java.IO.File FilesDir { get { return Android.App.Host.Dir("files"); } }
-        public virtual Java.IO.File CacheDir { get { return Android.App.Host.Dir("cache"); } }
-        public virtual Java.IO.File ExternalCacheDir { get { return Android.App.Host.Dir("external/Android/data/" + PackageName + "/cache"); } }
         public virtual Java.IO.File DataDir { get { return new Java.IO.File(Android.App.Host.DataDir); } }
-        public virtual Java.IO.File GetExternalFilesDir(string type)
-        {
-            return Android.App.Host.Dir("external/Android/data/" + PackageName + "/files" + (string.IsNullOrEmpty(type) ? "" : "/" + type));
-        }
-        public virtual Java.IO.File[] GetExternalFilesDirs(string type) { return new[] { GetExternalFilesDir(type) }; }
-        public virtual Java.IO.File GetDir(string name, FileCreationMode mode) { return Android.App.Host.Dir("app_" + name); }
-        public virtual Java.IO.File GetFileStreamPath(string name) { return new Java.IO.File(FilesDir, name); }
-        public virtual Java.IO.File GetDatabasePath(string name) { return new Java.IO.File(Android.App.Host.Dir("databases"), name); }
-        public virtual System.IO.Stream OpenFileInput(string name) { return System.IO.File.OpenRead(GetFileStreamPath(name).AbsolutePath); }
-        public virtual System.IO.Stream OpenFileOutput(string name, FileCreationMode mode)
-        {
-            string p = GetFileStreamPath(name).AbsolutePath;
-            return (mode & FileCreationMode.Append) != 0 ? new System.IO.FileStream(p, System.IO.FileMode.Append) : System.IO.File.Create(p);
-        }
-        public virtual bool DeleteFile(string name) { var f = GetFileStreamPath(name); return f.Delete(); }
-        public virtual string[] FileList() { return FilesDir.List(); }
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) { return SharedPreferences.Open(name); }
 
@@ -101,7 +82,6 @@ namespace Android.Content
         public virtual void SetTheme(int resid) { }
 
         public virtual Android.Content.PM.Permission CheckSelfPermission(string permission) { return Android.Content.PM.Permission.Granted; }
-        public virtual Android.Content.PM.Permission CheckCallingOrSelfPermission(string permission) { return Android.Content.PM.Permission.Granted; }
     }
 
     public partial class ContextWrapper : Context
@@ -121,14 +101,12 @@ namespace Android.Content
         public ComponentName(Context pkg, Type cls) { PackageName = pkg == null ? Android.App.Host.PackageName : pkg.PackageName; ClassName = cls.FullName; }
         public string PackageName { get; private set; }
         public string ClassName { get; private set; }
-        public string ShortClassName { get { return ClassName; } }
     }
 
     public partial class ContentResolver : Java.Lang.Object
     {
         internal static readonly ContentResolver Instance = new ContentResolver();
         /// <summary>content:// and file:// URIs both read the file that the URI's path names.</summary>
-        public System.IO.Stream OpenInputStream(Android.Net.Uri uri) { return System.IO.File.OpenRead(Android.App.Host.PathOf(uri)); }
         public System.IO.Stream OpenOutputStream(Android.Net.Uri uri) { return System.IO.File.Create(Android.App.Host.PathOf(uri)); }
         public System.IO.Stream OpenOutputStream(Android.Net.Uri uri, string mode) { return mode != null && mode.Contains("a") ? new System.IO.FileStream(Android.App.Host.PathOf(uri), System.IO.FileMode.Append) : OpenOutputStream(uri); }
         public string GetType(Android.Net.Uri uri) { return null; }

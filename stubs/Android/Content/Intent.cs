@@ -12,23 +12,13 @@ namespace Android.Content
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
         public const string ActionTimeTick = "android.intent.action.TIME_TICK";
         public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
-        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
-        public const string ActionCall = "android.intent.action.CALL";
-        public const string ActionDial = "android.intent.action.DIAL";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
-        public const string CategoryDefault = "android.intent.category.DEFAULT";
-        public const string CategoryOpenable = "android.intent.category.OPENABLE";
-        public const string CategoryHome = "android.intent.category.HOME";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraStream = "android.intent.extra.STREAM";
-        public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraTitle = "android.intent.extra.TITLE";
         public const string ExtraIntent = "android.intent.extra.INTENT";
 
@@ -55,8 +45,6 @@ namespace Android.Content
         public string MimeType { get; set; }
         public string Type { get { return MimeType; } set { MimeType = value; } }
         public Bundle Extras { get { return extras == null ? null : new Bundle(extras); } }
-        public ICollection<string> Categories { get { return categories; } }
-        public string Package { get; set; }
 
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
@@ -65,8 +53,6 @@ namespace Android.Content
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent AddCategory(string category) { categories.Add(category); return this; }
-        public Intent SetClass(Context packageContext, global::System.Type type) { Component = type; return this; }
-        public Intent SetPackage(string packageName) { Package = packageName; return this; }
 
         public static Intent CreateChooser(Intent target, string title)
         {
@@ -79,10 +65,8 @@ namespace Android.Content
 
         Bundle X { get { return extras ?? (extras = new Bundle()); } }
 
-        public bool HasExtra(string name) { return extras != null && extras.ContainsKey(name); }
         public Intent PutExtras(Bundle b) { X.PutAll(b); return this; }
         public Intent PutExtras(Intent src) { if (src.extras != null) X.PutAll(src.extras); return this; }
-        public void RemoveExtra(string name) { if (extras != null) extras.Remove(name); }
 
         public Intent PutExtra(string name, string value) { X.Put(name, value); return this; }
         public Intent PutExtra(string name, bool value) { X.Put(name, value); return this; }
@@ -98,21 +82,12 @@ namespace Android.Content
         public Intent PutExtra(string name, Bundle value) { X.Put(name, value); return this; }
         public Intent PutExtra(string name, IParcelable value) { X.Put(name, value); return this; }
         public Intent PutExtra(string name, Java.IO.ISerializable value) { X.Put(name, value); return this; }
-        public Intent PutStringArrayListExtra(string name, IList<string> value) { X.PutStringArrayList(name, value); return this; }
 
         public string GetStringExtra(string name) { return extras == null ? null : extras.Raw(name) as string; }
         public bool GetBooleanExtra(string name, bool defaultValue) { return extras == null ? defaultValue : extras.GetBoolean(name, defaultValue); }
         public int GetIntExtra(string name, int defaultValue) { return extras == null ? defaultValue : extras.GetInt(name, defaultValue); }
         public short GetShortExtra(string name, short defaultValue) { return extras == null ? defaultValue : extras.GetShort(name, defaultValue); }
-        public long GetLongExtra(string name, long defaultValue) { return extras == null ? defaultValue : extras.GetLong(name, defaultValue); }
-        public float GetFloatExtra(string name, float defaultValue) { return extras == null ? defaultValue : extras.GetFloat(name, defaultValue); }
         public double GetDoubleExtra(string name, double defaultValue) { return extras == null ? defaultValue : extras.GetDouble(name, defaultValue); }
-        public byte[] GetByteArrayExtra(string name) { return extras == null ? null : extras.GetByteArray(name); }
-        public string[] GetStringArrayExtra(string name) { return extras == null ? null : extras.GetStringArray(name); }
-        public int[] GetIntArrayExtra(string name) { return extras == null ? null : extras.GetIntArray(name); }
-        public double[] GetDoubleArrayExtra(string name) { return extras == null ? null : extras.Raw(name) as double[]; }
-        public IList<string> GetStringArrayListExtra(string name) { return extras == null ? null : extras.GetStringArrayList(name); }
-        public Bundle GetBundleExtra(string name) { return extras == null ? null : extras.GetBundle(name); }
         public Java.Lang.Object GetParcelableExtra(string name) { return extras == null ? null : extras.Raw(name) as Java.Lang.Object; }
         public Java.IO.ISerializable GetSerializableExtra(string name) { return extras == null ? null : extras.Raw(name) as Java.IO.ISerializable; }
 
@@ -142,14 +117,8 @@ namespace Android.Content
         NoHistory = 0x40000000,
         SingleTop = 0x20000000,
         NewTask = 0x10000000,
-        MultipleTask = 0x08000000,
         ClearTop = 0x04000000,
-        ForwardResult = 0x02000000,
-        NoAnimation = 0x00010000,
-        ReorderToFront = 0x00020000,
-        ClearTask = 0x00008000,
         GrantReadUriPermission = 0x00000001,
-        GrantWriteUriPermission = 0x00000002,
     }
 
     public partial class IntentFilter : Java.Lang.Object
@@ -161,8 +130,6 @@ namespace Android.Content
         public void AddAction(string action) { if (!actions.Contains(action)) actions.Add(action); }
         public void AddCategory(string category) { categories.Add(category); }
         public bool HasAction(string action) { return actions.Contains(action); }
-        public int CountActions() { return actions.Count; }
-        public string GetAction(int index) { return actions[index]; }
         public int Priority { get; set; }
         public bool Matches(Intent intent) { return intent != null && intent.Action != null && actions.Contains(intent.Action); }
     }
@@ -172,26 +139,17 @@ namespace Android.Content
         protected BroadcastReceiver() { }
         protected BroadcastReceiver(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public abstract void OnReceive(Context context, Intent intent);
-        public bool IsOrderedBroadcast { get { return false; } }
         public bool IsInitialStickyBroadcast { get; internal set; }
-        public void AbortBroadcast() { }
-        public PendingResult GoAsync() { return new PendingResult(); }
-
-        public partial class PendingResult : Java.Lang.Object { public void Finish() { } }
     }
 
     [Flags]
     public enum FileCreationMode
     {
         Private = 0,
-        WorldReadable = 1,
-        WorldWriteable = 2,
         Append = 32768,
-        MultiProcess = 4,
-        EnableWriteAheadLogging = 8,
     }
 
     [Flags]
 
-    public enum ReceiverFlags { Exported = 2, NotExported = 4, VisibleToInstantApps = 1 }
+    public enum ReceiverFlags { Exported = 2 }
 }

@@ -9,6 +9,5 @@ namespace Android.Database
         protected DataSetObserver() { }
         protected DataSetObserver(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public virtual void OnChanged() { }
-        public virtual void OnInvalidated() { }
     }
 }

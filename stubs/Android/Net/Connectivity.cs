@@ -4,13 +4,12 @@ using System;
 
 namespace Android.Net
 {
-    public enum ConnectivityType { Mobile = 0, Wifi = 1, Bluetooth = 7, Ethernet = 9, Vpn = 17 }
+    public enum ConnectivityType { Mobile = 0, Wifi = 1, Bluetooth = 7 }
 
     public partial class ConnectivityManager : Java.Lang.Object
     {
         internal ConnectivityManager() { }
         public NetworkInfo ActiveNetworkInfo { get { return Android.App.Host.NetworkConnected ? new NetworkInfo(Android.App.Host.NetworkType) : null; } }
-        public NetworkInfo GetNetworkInfo(ConnectivityType networkType) { return new NetworkInfo(networkType) { connected = Android.App.Host.NetworkConnected && Android.App.Host.NetworkType == networkType }; }
     }
 
     public partial class NetworkInfo : Java.Lang.Object
@@ -18,10 +17,7 @@ namespace Android.Net
         internal bool connected = true;
         internal NetworkInfo(ConnectivityType type) { Type = type; }
         public ConnectivityType Type { get; private set; }
-        public string TypeName { get { return Type == ConnectivityType.Wifi ? "WIFI" : Type.ToString().ToUpperInvariant(); } }
         public bool IsConnected { get { return connected; } }
-        public bool IsConnectedOrConnecting { get { return connected; } }
-        public bool IsAvailable { get { return connected; } }
     }
 }
 
@@ -30,7 +26,6 @@ namespace Android.Net.Wifi
     public partial class WifiManager : Java.Lang.Object
     {
         internal WifiManager() { }
-        public bool IsWifiEnabled { get { return Android.App.Host.NetworkType == ConnectivityType.Wifi; } }
         public WifiInfo ConnectionInfo { get { return Android.App.Host.NetworkConnected && Android.App.Host.NetworkType == ConnectivityType.Wifi ? new WifiInfo() : null; } }
     }
 
@@ -39,7 +34,6 @@ namespace Android.Net.Wifi
         internal WifiInfo() { }
         /// <summary>Link speed in Mbps.</summary>
         public int LinkSpeed { get { return Android.App.Host.WifiLinkSpeed; } }
-        public string SSID { get { return "\"standin\""; } }
         public int Rssi { get { return -50; } }
         public int IpAddress { get { return 0x0100007f; } }
         public string MacAddress { get { return "02:00:00:00:00:00"; } }

@@ -10,9 +10,6 @@ namespace Android.Net
 
         public static Uri Parse(string uriString) { return new StringUri(uriString ?? throw new Java.Lang.NullPointerException("uriString")); }
         public static Uri FromFile(Java.IO.File file) { return new StringUri("file://" + file.AbsolutePath); }
-        public static Uri FromParts(string scheme, string ssp, string fragment) { return new StringUri(scheme + ":" + ssp + (fragment == null ? "" : "#" + fragment)); }
-        public static Uri WithAppendedPath(Uri baseUri, string pathSegment) { return new StringUri(baseUri.ToString().TrimEnd('/') + "/" + pathSegment); }
-        public static string Encode(string s) { return System.Uri.EscapeDataString(s ?? ""); }
         public static string Decode(string s) { return s == null ? null : System.Uri.UnescapeDataString(s); }
 
         public abstract string Scheme { get; }
@@ -24,38 +21,10 @@ namespace Android.Net
         public abstract string Fragment { get; }
         public abstract string SchemeSpecificPart { get; }
         public abstract IList<string> PathSegments { get; }
-        public string LastPathSegment { get { var s = PathSegments; return s.Count == 0 ? null : s[s.Count - 1]; } }
-        public string EncodedPath { get { return Path; } }
-        public bool IsAbsolute { get { return Scheme != null; } }
-        public bool IsRelative { get { return Scheme == null; } }
-        public string GetQueryParameter(string key)
-        {
-            if (Query == null) return null;
-            foreach (string part in Query.Split('&'))
-            {
-                int eq = part.IndexOf('=');
-                string k = eq < 0 ? part : part.Substring(0, eq);
-                if (Decode(k) == key) return eq < 0 ? "" : Decode(part.Substring(eq + 1).Replace('+', ' '));
-            }
-            return null;
-        }
-        public Builder BuildUpon() { return new Builder(ToString()); }
         public int DescribeContents() { return 0; }
         public void WriteToParcel(Android.OS.Parcel dest, Android.OS.ParcelableWriteFlags flags) { dest.WriteString(ToString()); }
         public override bool Equals(object obj) { return obj is Uri && obj.ToString() == ToString(); }
         public override int GetHashCode() { return ToString().GetHashCode(); }
-
-        public sealed partial class Builder : Java.Lang.Object
-        {
-            string text;
-            public Builder() { text = ""; }
-            internal Builder(string s) { text = s; }
-            public Builder Scheme(string scheme) { text = scheme + "://" + text; return this; }
-            public Builder Authority(string authority) { text = text + authority; return this; }
-            public Builder AppendPath(string segment) { text = text.TrimEnd('/') + "/" + Encode(segment); return this; }
-            public Builder AppendQueryParameter(string key, string value) { text += (text.Contains("?") ? "&" : "?") + Encode(key) + "=" + Encode(value); return this; }
-            public Uri Build() { return Parse(text); }
-        }
 
         sealed class StringUri : Uri
         {

@@ -32,8 +32,6 @@ namespace Android.OS
         public string ReadString() { return (string)items[pos++]; }
         public void WriteParcelable(IParcelable p, int flags) { items.Add(p); }
         public Java.Lang.Object ReadParcelable(Java.Lang.ClassLoader loader) { return (Java.Lang.Object)items[pos++]; }
-        public int DataPosition() { return pos; }
-        public void SetDataPosition(int p) { pos = p; }
         public void Recycle() { }
     }
 
@@ -97,13 +95,6 @@ namespace Android.OS
         public void PutBoolean(string key, bool value) { Put(key, value); }
         public void PutDouble(string key, double value) { Put(key, value); }
         public void PutFloat(string key, float value) { Put(key, value); }
-        public void PutByteArray(string key, byte[] value) { Put(key, value); }
-        public void PutStringArray(string key, string[] value) { Put(key, value); }
-        public void PutIntArray(string key, int[] value) { Put(key, value); }
-        public void PutStringArrayList(string key, IList<string> value) { Put(key, value == null ? null : new List<string>(value)); }
-        public void PutSerializable(string key, Java.IO.ISerializable value) { Put(key, value); }
-        public void PutParcelable(string key, IParcelable value) { Put(key, value); }
-        public void PutBundle(string key, Bundle value) { Put(key, value); }
 
         public string GetString(string key) { return Raw(key) as string; }
         public string GetString(string key, string defaultValue) { return Raw(key) as string ?? defaultValue; }
@@ -119,13 +110,9 @@ namespace Android.OS
         public double GetDouble(string key, double defaultValue) { return Read(key, defaultValue); }
         public float GetFloat(string key) { return Read(key, 0f); }
         public float GetFloat(string key, float defaultValue) { return Read(key, defaultValue); }
-        public byte[] GetByteArray(string key) { return Raw(key) as byte[]; }
         public string[] GetStringArray(string key) { return Raw(key) as string[]; }
         public int[] GetIntArray(string key) { return Raw(key) as int[]; }
         public IList<string> GetStringArrayList(string key) { return Raw(key) as IList<string>; }
-        public Java.IO.ISerializable GetSerializable(string key) { return Raw(key) as Java.IO.ISerializable; }
-        public Java.Lang.Object GetParcelable(string key) { return Raw(key) as Java.Lang.Object; }
-        public Bundle GetBundle(string key) { return Raw(key) as Bundle; }
     }
 }
 

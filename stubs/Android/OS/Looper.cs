@@ -17,12 +17,10 @@ namespace Android.OS
         readonly object sync = new object();
         long seq;
         bool busy;
-        bool quit;
         System.Threading.Thread thread;
 
         Looper() { }
 
-        public System.Threading.Thread OwnerThread { get { return thread; } }
         public Java.Lang.Thread Thread { get { return Java.Lang.Thread.CurrentThread(); } }
 
         /// <summary>The app's main (UI) looper; its thread starts on first use.</summary>
@@ -55,12 +53,6 @@ namespace Android.OS
             mine = new Looper { thread = System.Threading.Thread.CurrentThread };
         }
 
-        /// <summary>Runs the current thread's queue until Quit.</summary>
-        public static void Loop()
-        {
-            if (mine == null) throw new RuntimeException("No Looper; Looper.prepare() wasn't called on this thread.");
-            mine.RunLoop();
-        }
 
         void RunLoop()
         {
@@ -71,7 +63,6 @@ namespace Android.OS
                 {
                     while (next == null)
                     {
-                        if (quit) return;
                         long now = SystemClock.UptimeMillis();
                         if (queue.Count > 0)
                         {
@@ -106,8 +97,6 @@ namespace Android.OS
             return default;
         }
 
-        public void Quit() { lock (sync) { quit = true; Monitor.PulseAll(sync); } }
-        public void QuitSafely() { Quit(); }
 
         public bool IsCurrentThread { get { return System.Threading.Thread.CurrentThread == thread; } }
 
@@ -220,16 +209,11 @@ namespace Android.OS
         }
 
         public bool SendMessage(Message msg) { return Enqueue(msg, SystemClock.UptimeMillis()); }
-        public bool SendMessageDelayed(Message msg, long delayMillis) { return Enqueue(msg, SystemClock.UptimeMillis() + System.Math.Max(0, delayMillis)); }
-        public bool SendMessageAtTime(Message msg, long uptimeMillis) { return Enqueue(msg, uptimeMillis); }
-        public bool SendEmptyMessage(int what) { return SendMessage(new Message { What = what }); }
-        public bool SendEmptyMessageDelayed(int what, long delayMillis) { return SendMessageDelayed(new Message { What = what }, delayMillis); }
 
         public bool Post(Action action) { return PostDelayed(action, 0); }
         public bool Post(IRunnable r) { return PostDelayed(r, 0); }
         public bool PostDelayed(Action action, long delayMillis) { return Enqueue(new Message { Callback = action, Obj = new ActionToken(action) }, SystemClock.UptimeMillis() + System.Math.Max(0, delayMillis)); }
         public bool PostDelayed(IRunnable r, long delayMillis) { return Enqueue(new Message { Callback = r.Run, Obj = r as Java.Lang.Object }, SystemClock.UptimeMillis() + System.Math.Max(0, delayMillis)); }
-        public bool PostAtTime(Action action, long uptimeMillis) { return Enqueue(new Message { Callback = action, Obj = new ActionToken(action) }, uptimeMillis); }
 
         sealed class ActionToken : Java.Lang.Object
         {
@@ -249,25 +233,15 @@ namespace Android.OS
             return ma != null && ma.Handler == this && match(ma.Msg);
         }
 
-        public void RemoveMessages(int what) { looper.RemoveWhere(a => Mine(a, m => m.Callback == null && m.What == what)); }
         public void RemoveCallbacks(Action action) { looper.RemoveWhere(a => Mine(a, m => m.Obj is ActionToken && ((ActionToken)m.Obj).Action == action)); }
         public void RemoveCallbacks(IRunnable r) { looper.RemoveWhere(a => Mine(a, m => m.Callback != null && ReferenceEquals(m.Obj, r))); }
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) { looper.RemoveWhere(a => Mine(a, m => token == null || ReferenceEquals(m.Obj, token))); }
-        public bool HasMessages(int what)
-        {
-            bool found = false;
-            looper.RemoveWhere(a => { if (Mine(a, m => m.Callback == null && m.What == what)) found = true; return false; });
-            return found;
-        }
     }
 
     public static partial class SystemClock
     {
         // the device has been up as long as this machine
         public static long UptimeMillis() { return System.Environment.TickCount64; }
-        public static long ElapsedRealtime() { return System.Environment.TickCount64; }
         public static long ElapsedRealtimeNanos() { return System.Environment.TickCount64 * 1000000L; }
-        public static long CurrentThreadTimeMillis() { return System.Environment.TickCount64; }
         public static void Sleep(long ms) { System.Threading.Thread.Sleep((int)ms); }
     }
 }

@@ -40,8 +40,6 @@ namespace Android.Util
         public static int Error(string tag, string format, params object[] args) { return Write(LogPriority.Error, tag, string.Format(format, args), null); }
         public static int Error(string tag, Java.Lang.Throwable tr, string msg) { return Write(LogPriority.Error, tag, msg, tr); }
         public static int Error(string tag, string msg, Exception tr) { return Write(LogPriority.Error, tag, msg, tr); }
-        public static int Wtf(string tag, string msg) { return Write(LogPriority.Assert, tag, msg, null); }
-        public static bool IsLoggable(string tag, LogPriority level) { return true; }
     }
 
     public static partial class Patterns
@@ -50,7 +48,6 @@ namespace Android.Util
             "[a-zA-Z0-9\\+\\.\\_\\%\\-\\+]{1,256}\\@[a-zA-Z0-9][a-zA-Z0-9\\-]{0,64}(\\.[a-zA-Z0-9][a-zA-Z0-9\\-]{0,25})+");
         public static readonly Java.Util.Regex.Pattern IpAddress = Java.Util.Regex.Pattern.Compile(
             "((25[0-5]|2[0-4][0-9]|[0-1][0-9]{2}|[1-9][0-9]|[1-9])\\.(25[0-5]|2[0-4][0-9]|[0-1][0-9]{2}|[1-9][0-9]|[1-9]|0)\\.(25[0-5]|2[0-4][0-9]|[0-1][0-9]{2}|[1-9][0-9]|[1-9]|0)\\.(25[0-5]|2[0-4][0-9]|[0-1][0-9]{2}|[1-9][0-9]|[0-9]))");
-        public static readonly Java.Util.Regex.Pattern WebUrl = Java.Util.Regex.Pattern.Compile("(https?://)?[a-zA-Z0-9][a-zA-Z0-9\\-\\.]*\\.[a-zA-Z]{2,}(:[0-9]+)?(/\\S*)?");
         public static readonly Java.Util.Regex.Pattern Phone = Java.Util.Regex.Pattern.Compile("(\\+[0-9]+[\\- \\.]*)?(\\([0-9]+\\)[\\- \\.]*)?([0-9][0-9\\- \\.]+[0-9])");
     }
 }

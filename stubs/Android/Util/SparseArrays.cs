@@ -18,16 +18,4 @@ namespace Android.Util
         public bool ValueAt(int index) { return map.Values[index]; }
         public int IndexOfKey(int key) { return map.IndexOfKey(key); }
     }
-
-    public partial class SparseArray : Java.Lang.Object
-    {
-        readonly SortedList<int, Java.Lang.Object> map = new SortedList<int, Java.Lang.Object>();
-        public Java.Lang.Object Get(int key) { Java.Lang.Object v; return map.TryGetValue(key, out v) ? v : null; }
-        public void Put(int key, Java.Lang.Object value) { map[key] = value; }
-        public void Remove(int key) { map.Remove(key); }
-        public void Clear() { map.Clear(); }
-        public int Size() { return map.Count; }
-        public int KeyAt(int index) { return map.Keys[index]; }
-        public Java.Lang.Object ValueAt(int index) { return map.Values[index]; }
-    }
 }

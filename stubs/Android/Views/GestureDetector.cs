@@ -50,7 +50,6 @@ namespace Android.Views
 
         public GestureDetector(IOnGestureListener listener) { this.listener = listener; }
         public GestureDetector(Context context, IOnGestureListener listener) { this.listener = listener; }
-        public bool IsLongpressEnabled { get; set; } = true;
 
         public virtual bool OnTouchEvent(MotionEvent ev)
         {

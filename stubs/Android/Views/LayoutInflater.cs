@@ -27,7 +27,6 @@ namespace Android.Views
 
         public Context Context { get { return context; } }
         public IFactory Factory { get; set; }
-        public virtual LayoutInflater CloneInContext(Context newContext) { return new LayoutInflater(newContext); }
 
         public static LayoutInflater From(Context context)
         {
@@ -249,7 +248,6 @@ namespace Android.Util
         public string GetAttributeValue(string namespace_, string name) { XAttribute a = Find(namespace_, name); return a == null ? null : a.Value; }
         public string GetAttributeValue(int index) { return attrs[index].Value; }
         public string GetAttributeName(int index) { return attrs[index].Name.LocalName; }
-        public string GetAttributeNamespace(int index) { return attrs[index].Name.NamespaceName; }
         public int GetAttributeNameResource(int index) { return R.AttributeId(attrs[index].Name.NamespaceName, attrs[index].Name.LocalName); }
 
         public bool GetAttributeBooleanValue(string ns, string attribute, bool defaultValue) { return Bool(GetAttributeValue(ns, attribute), defaultValue); }

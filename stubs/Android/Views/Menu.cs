@@ -11,10 +11,9 @@ using Android.Runtime;
 namespace Android.Views
 {
     [Flags]
-    public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4, CollapseActionView = 8 }
+    public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4 }
 
     public partial interface IMenuItemOnMenuItemClickListener : IJavaObject { bool OnMenuItemClick(IMenuItem item); }
-    public partial interface IContextMenuContextMenuInfo : IJavaObject { }
 
     public partial interface IMenu : IJavaObject
     {
@@ -44,14 +43,6 @@ namespace Android.Views
         void ClearHeader();
     }
 
-    public partial interface IContextMenu : IMenu
-    {
-        IContextMenu SetHeaderTitle(Java.Lang.ICharSequence title);
-        IContextMenu SetHeaderTitle(int titleRes);
-        IContextMenu SetHeaderIcon(int iconRes);
-        void ClearHeader();
-    }
-
     public partial interface IMenuItem : IJavaObject
     {
         int ItemId { get; }
@@ -64,7 +55,6 @@ namespace Android.Views
         bool IsEnabled { get; }
         bool IsCheckable { get; }
         bool IsChecked { get; }
-        IContextMenuContextMenuInfo MenuInfo { get; }
         IMenuItem SetTitle(Java.Lang.ICharSequence title);
         IMenuItem SetTitle(int title);
         IMenuItem SetIcon(int iconRes);
@@ -89,18 +79,16 @@ namespace Android.Views
         public static ISubMenu AddSubMenu(this IMenu menu, string title) { return menu.AddSubMenu(new Java.Lang.String(title ?? "")); }
         public static IMenuItem SetTitle(this IMenuItem item, string title) { return item.SetTitle(new Java.Lang.String(title ?? "")); }
         public static ISubMenu SetHeaderTitle(this ISubMenu menu, string title) { return menu.SetHeaderTitle(new Java.Lang.String(title ?? "")); }
-        public static IContextMenu SetHeaderTitle(this IContextMenu menu, string title) { return menu.SetHeaderTitle(new Java.Lang.String(title ?? "")); }
     }
 
-    /// <summary>A menu as a list of items (the options menu, a submenu, a context menu, a navigation menu).</summary>
-    public partial class HostMenu : Java.Lang.Object, ISubMenu, IContextMenu
+    /// <summary>A menu as a list of items (the options menu, a submenu, a navigation menu).</summary>
+    public partial class HostMenu : Java.Lang.Object, ISubMenu
     {
         readonly List<HostMenuItem> items = new List<HostMenuItem>();
         readonly Context context;
         internal HostMenuItem Parent;
-        /// <summary>The activity whose OnOptionsItemSelected / OnContextItemSelected gets the presses.</summary>
+        /// <summary>The activity whose OnOptionsItemSelected gets the presses.</summary>
         public Android.App.Activity Owner { get; set; }
-        public bool IsContextMenu { get; set; }
         public string HeaderTitle { get; private set; }
 
         public HostMenu(Context context) { this.context = context; }
@@ -119,7 +107,7 @@ namespace Android.Views
         public ISubMenu AddSubMenu(int groupId, int itemId, int order, Java.Lang.ICharSequence title)
         {
             var item = (HostMenuItem)Add(groupId, itemId, order, title);
-            var sub = new HostMenu(context) { Parent = item, Owner = Owner, IsContextMenu = IsContextMenu };
+            var sub = new HostMenu(context) { Parent = item, Owner = Owner };
             item.Sub = sub;
             return sub;
         }
@@ -146,9 +134,6 @@ namespace Android.Views
         public IMenuItem Item { get { return Parent; } }
         public ISubMenu SetIcon(int iconRes) { if (Parent != null) Parent.SetIcon(iconRes); return this; }
         public ISubMenu SetHeaderTitle(Java.Lang.ICharSequence title) { HeaderTitle = title == null ? null : title.ToString(); return this; }
-        IContextMenu IContextMenu.SetHeaderTitle(Java.Lang.ICharSequence title) { SetHeaderTitle(title); return this; }
-        public IContextMenu SetHeaderTitle(int titleRes) { HeaderTitle = context.GetString(titleRes); return this; }
-        public IContextMenu SetHeaderIcon(int iconRes) { return this; }
         public void ClearHeader() { HeaderTitle = null; }
 
         /// <summary>Presses the item: its own listener, else the owner activity's handler; an item with a
@@ -160,13 +145,8 @@ namespace Android.Views
             if (item.Listener != null && item.Listener.OnMenuItemClick(item)) return true;
             if (item.Sub != null) { item.Sub.Owner = Owner; Android.App.Host.ShowWindow(item.Sub); return true; }
             if (Owner == null) return false;
-            return IsContextMenu ? Owner.PerformContextItemSelected(item) : Owner.PerformOptionsItemSelected(item);
+            return Owner.PerformOptionsItemSelected(item);
         }
-    }
-
-    internal partial class ContextMenu : HostMenu
-    {
-        public ContextMenu(Context context) : base(context) { IsContextMenu = true; }
     }
 
     public partial class HostMenuItem : Java.Lang.Object, IMenuItem
@@ -197,7 +177,6 @@ namespace Android.Views
         public bool IsChecked { get { return @checked; } }
         public int IconResId { get; private set; }
         public ShowAsAction ShowAs { get; private set; }
-        public IContextMenuContextMenuInfo MenuInfo { get { return null; } }
         public View ActionView { get { return actionView; } }
         public IMenuItem SetTitle(Java.Lang.ICharSequence t) { title = t == null ? null : t.ToString(); return this; }
         public IMenuItem SetTitle(int t) { title = Android.App.Application.Context.GetString(t); return this; }

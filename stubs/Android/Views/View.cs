@@ -20,8 +20,6 @@ namespace Android.Views
         public partial interface IOnTouchListener : IJavaObject { bool OnTouch(View v, MotionEvent e); }
         public partial interface IOnFocusChangeListener : IJavaObject { void OnFocusChange(View v, bool hasFocus); }
         public partial interface IOnKeyListener : IJavaObject { bool OnKey(View v, [GeneratedEnum] Keycode keyCode, KeyEvent e); }
-        public partial interface IOnCreateContextMenuListener : IJavaObject { void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo); }
-        public partial interface IOnLayoutChangeListener : IJavaObject { void OnLayoutChange(View v, int left, int top, int right, int bottom, int oldLeft, int oldTop, int oldRight, int oldBottom); }
 
         public partial class LongClickEventArgs : EventArgs
         {
@@ -67,11 +65,9 @@ namespace Android.Views
         IOnKeyListener keyListener;
         ViewGroup.LayoutParams layoutParams;
         internal ViewGroup ParentGroup;
-        internal Android.App.Activity ContextMenuOwner;
         int measuredWidth, measuredHeight;
         int left, top, right, bottom;
         int paddingLeft, paddingTop, paddingRight, paddingBottom;
-        Dictionary<int, Java.Lang.Object> keyedTags;
 
         public View(Context context) { this.context = context; }
         public View(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
@@ -113,8 +109,6 @@ namespace Android.Views
         public virtual Android.Content.Res.Resources Resources { get { return context != null ? context.Resources : Android.Content.Res.Resources.System; } }
         public virtual int Id { get; set; } = NoId;
         public virtual Java.Lang.Object Tag { get; set; }
-        public Java.Lang.Object GetTag(int key) { Java.Lang.Object o = null; if (keyedTags != null) keyedTags.TryGetValue(key, out o); return o; }
-        public void SetTag(int key, Java.Lang.Object tag) { (keyedTags ?? (keyedTags = new Dictionary<int, Java.Lang.Object>()))[key] = tag; }
         public virtual ViewStates Visibility { get { return visibility; } set { visibility = value; } }
         public virtual bool Enabled { get { return enabled; } set { enabled = value; } }
         public virtual bool Clickable { get; set; }
@@ -124,7 +118,6 @@ namespace Android.Views
         /// <summary>Focusable in touch mode (a tap gives it focus); setting it true makes the view focusable.</summary>
         public virtual bool FocusableInTouchMode { get { return focusableInTouchMode; } set { focusableInTouchMode = value; if (value) Focusable = true; } }
         public virtual bool Selected { get; set; }
-        public virtual bool Activated { get; set; }
         public virtual bool Pressed { get; set; }
         public bool IsFocused { get { return focused; } }
         public virtual bool HasFocus { get { return focused; } }
@@ -138,29 +131,17 @@ namespace Android.Views
         }
         public virtual float Alpha { get; set; } = 1f;
         public virtual float Rotation { get; set; }
-        public virtual float ScaleX { get; set; } = 1f;
-        public virtual float ScaleY { get; set; } = 1f;
-        public virtual float TranslationX { get; set; }
-        public virtual float TranslationY { get; set; }
         public virtual float Elevation { get; set; }
         public virtual int MinimumHeight { get; set; }
         public virtual int MinimumWidth { get; set; }
         public bool KeepScreenOn { get; set; }
-        public bool SoundEffectsEnabled { get; set; } = true;
-        public bool HapticFeedbackEnabled { get; set; } = true;
-        public bool DrawingCacheEnabled { get; set; }
-        public virtual string ContentDescription { get; set; }
-        public virtual IParcelable OnSaveInstanceStateResult { get { return null; } }
 
         public virtual ViewGroup.LayoutParams LayoutParameters { get { return layoutParams; } set { layoutParams = value; } }
         public IViewParent Parent { get { return ParentGroup; } }
         public View RootView { get { View v = this; while (v.ParentGroup != null) v = v.ParentGroup; return v; } }
         public IBinder WindowToken { get { return RootView is DecorView ? ((DecorView)RootView).Token : null; } }
-        public IBinder ApplicationWindowToken { get { return WindowToken; } }
         public Handler Handler { get { return new Handler(Looper.MainLooper); } }
         public bool IsAttachedToWindow { get { var d = RootView as DecorView; return d != null && d.Attached; } }
-        public virtual bool IsInEditMode { get { return false; } }
-        public virtual bool IsInTouchMode { get { return true; } }
 
         // ----- geometry: kept, not computed by a renderer
         public int Left { get { return left; } set { left = value; } }
@@ -171,23 +152,15 @@ namespace Android.Views
         public int Height { get { return bottom - top; } }
         public int MeasuredWidth { get { return measuredWidth; } }
         public int MeasuredHeight { get { return measuredHeight; } }
-        public int MeasuredWidthAndState { get { return measuredWidth; } }
-        public int MeasuredHeightAndState { get { return measuredHeight; } }
         public virtual int PaddingLeft { get { return paddingLeft; } }
         public virtual int PaddingTop { get { return paddingTop; } }
         public virtual int PaddingRight { get { return paddingRight; } }
         public virtual int PaddingBottom { get { return paddingBottom; } }
-        public virtual int PaddingStart { get { return paddingLeft; } }
-        public virtual int PaddingEnd { get { return paddingRight; } }
         public virtual int ScrollX { get; set; }
         public virtual int ScrollY { get; set; }
         public virtual void ScrollTo(int x, int y) { int ox = ScrollX, oy = ScrollY; ScrollX = x; ScrollY = y; OnScrollChanged(x, y, ox, oy); }
-        public virtual void ScrollBy(int x, int y) { ScrollTo(ScrollX + x, ScrollY + y); }
         protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt) { }
         public virtual void SetPadding(int left, int top, int right, int bottom) { paddingLeft = left; paddingTop = top; paddingRight = right; paddingBottom = bottom; }
-        public virtual void SetPaddingRelative(int start, int top, int end, int bottom) { SetPadding(start, top, end, bottom); }
-        public void SetMinimumHeight(int h) { MinimumHeight = h; }
-        public void SetMinimumWidth(int w) { MinimumWidth = w; }
         public void Measure(int widthMeasureSpec, int heightMeasureSpec) { OnMeasure(widthMeasureSpec, heightMeasureSpec); }
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
@@ -198,14 +171,6 @@ namespace Android.Views
         {
             MeasureSpecMode mode = MeasureSpec.GetMode(measureSpec);
             return mode == MeasureSpecMode.AtMost || mode == MeasureSpecMode.Exactly ? MeasureSpec.GetSize(measureSpec) : size;
-        }
-        public static int ResolveSize(int size, int measureSpec)
-        {
-            MeasureSpecMode mode = MeasureSpec.GetMode(measureSpec);
-            int specSize = MeasureSpec.GetSize(measureSpec);
-            if (mode == MeasureSpecMode.Exactly) return specSize;
-            if (mode == MeasureSpecMode.AtMost) return System.Math.Min(size, specSize);
-            return size;
         }
         public void Layout(int l, int t, int r, int b)
         {
@@ -225,12 +190,8 @@ namespace Android.Views
             location[0] = x; location[1] = y;
         }
         public virtual void Invalidate() { }
-        public void PostInvalidate() { }
         public virtual void RequestLayout() { }
-        public void ForceLayout() { }
-        public void RefreshDrawableState() { }
         public void SetWillNotDraw(bool willNotDraw) { }
-        public void BringToFront() { }
 
         // ----- finding
         public View FindViewById(int id) { return FindViewTraversal(id); }
@@ -249,10 +210,8 @@ namespace Android.Views
         public void SetOnClickListener(IOnClickListener l) { clickListener = l; if (l != null) Clickable = true; }
         public void SetOnLongClickListener(IOnLongClickListener l) { longClickListener = l; if (l != null) LongClickable = true; }
         public void SetOnTouchListener(IOnTouchListener l) { touchListener = l; }
-        public void SetOnFocusChangeListener(IOnFocusChangeListener l) { focusListener = l; }
         public void SetOnKeyListener(IOnKeyListener l) { keyListener = l; }
         public IOnFocusChangeListener OnFocusChangeListener { get { return focusListener; } set { focusListener = value; } }
-        public void SetOnCreateContextMenuListener(IOnCreateContextMenuListener l) { }
         public bool HasOnClickListeners { get { return clickListener != null || Click != null; } }
 
         /// <summary>Runs the click listener and the Click handlers; false if there is none.</summary>
@@ -264,7 +223,6 @@ namespace Android.Views
             if (c != null) { c(this, EventArgs.Empty); any = true; }
             return any;
         }
-        public bool CallOnClick() { return PerformClick(); }
 
         public virtual bool PerformLongClick()
         {
@@ -272,18 +230,7 @@ namespace Android.Views
             if (longClickListener != null) handled = longClickListener.OnLongClick(this);
             var lc = LongClick;
             if (!handled && lc != null) { var a = new LongClickEventArgs(true); lc(this, a); handled = a.Handled; }
-            if (!handled && ContextMenuOwner != null) handled = ShowContextMenu();
             return handled;
-        }
-
-        public virtual bool ShowContextMenu()
-        {
-            var menu = new ContextMenu(Context);
-            ContextMenuOwner.PerformCreateContextMenu(menu, this);
-            if (menu.Size() == 0) return false;
-            menu.Owner = ContextMenuOwner;
-            Android.App.Host.ShowWindow(menu);
-            return true;
         }
 
         /// <summary>Gives a touch to the touch listener/handlers, then to OnTouchEvent.</summary>
@@ -309,7 +256,6 @@ namespace Android.Views
             }
             return Clickable || LongClickable || HasOnClickListeners;
         }
-        public virtual bool OnGenericMotionEvent(MotionEvent e) { return false; }
 
         public virtual bool DispatchKeyEvent(KeyEvent e)
         {
@@ -357,8 +303,6 @@ namespace Android.Views
         public bool PostDelayed(Action action, long delayMillis) { return Handler.PostDelayed(action, delayMillis); }
         public bool PostDelayed(Java.Lang.IRunnable action, long delayMillis) { return Handler.PostDelayed(action, delayMillis); }
         public bool RemoveCallbacks(Action action) { Handler.RemoveCallbacks(action); return true; }
-        public bool PerformHapticFeedback(FeedbackConstants feedbackConstant) { return true; }
-        public void PlaySoundEffect(SoundEffects soundConstant) { }
 
         // ----- inflation and state
         protected virtual void OnFinishInflate() { }
@@ -369,7 +313,6 @@ namespace Android.Views
         internal void DispatchDetached() { var g = this as ViewGroup; if (g != null) foreach (View c in new List<View>(g.Children)) c.DispatchDetached(); OnDetachedFromWindow(); }
         protected virtual IParcelable OnSaveInstanceState() { return null; }
         protected virtual void OnRestoreInstanceState(IParcelable state) { }
-        protected virtual void OnVisibilityChanged(View changedView, [GeneratedEnum] ViewStates visibility) { }
 
         public partial class BaseSavedState : Android.Views.AbsSavedState
         {
@@ -406,9 +349,7 @@ namespace Android.Views
     }
 
     public enum MeasureSpecMode { Unspecified = 0, Exactly = 1073741824, AtMost = -2147483648 }
-    public enum FocusSearchDirection { Backward = 1, Forward = 2, Left = 17, Up = 33, Right = 66, Down = 130 }
-    public enum FeedbackConstants { LongPress = 0, VirtualKey = 1, KeyboardTap = 3 }
-    public enum SoundEffects { Click = 0 }
+    public enum FocusSearchDirection { Left = 17, Up = 33, Right = 66, Down = 130 }
 
     internal sealed class WindowBinder : Java.Lang.Object, IBinder { }
 }

@@ -21,10 +21,7 @@ namespace Android.Views
         public int ChildCount { get { return children.Count; } }
         public View GetChildAt(int index) { return index >= 0 && index < children.Count ? children[index] : null; }
         public int IndexOfChild(View child) { return children.IndexOf(child); }
-        public View FocusedChild { get { foreach (View c in children) if (c.HasFocus) return c; return null; } }
         public bool MotionEventSplittingEnabled { get; set; }
-        public bool ClipChildren { get; set; } = true;
-        public bool ClipToPadding { get; set; } = true;
         public DescendantFocusability DescendantFocusability { get; set; }
         IViewParent IViewParent.Parent { get { return ParentGroup; } }
         public override bool HasFocus { get { if (IsFocused) return true; foreach (View c in children) if (c.HasFocus) return true; return false; } }
@@ -61,16 +58,11 @@ namespace Android.Views
         public virtual void RemoveViewAt(int index) { RemoveView(children[index]); }
         public virtual void RemoveViews(int start, int count) { for (int i = 0; i < count; i++) RemoveViewAt(start); }
         public virtual void RemoveAllViews() { while (children.Count > 0) RemoveViewAt(children.Count - 1); }
-        public void RemoveAllViewsInLayout() { RemoveAllViews(); }
-        public void RemoveViewInLayout(View view) { RemoveView(view); }
 
         protected virtual LayoutParams GenerateDefaultLayoutParams() { return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); }
         public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) { return new LayoutParams(Context, attrs); }
-        protected virtual bool CheckLayoutParams(LayoutParams p) { return p != null; }
         public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) { return false; }
-        protected virtual void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec) { foreach (View c in children) c.Measure(widthMeasureSpec, heightMeasureSpec); }
-        protected virtual void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec) { child.Measure(parentWidthMeasureSpec, parentHeightMeasureSpec); }
         protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
 
         protected internal override View FindViewTraversal(int id)
@@ -147,13 +139,11 @@ namespace Android.Views
             public int TopMargin;
             public int RightMargin;
             public int BottomMargin;
-            public int MarginStart { get { return LeftMargin; } set { LeftMargin = value; } }
-            public int MarginEnd { get { return RightMargin; } set { RightMargin = value; } }
             public void SetMargins(int left, int top, int right, int bottom) { LeftMargin = left; TopMargin = top; RightMargin = right; BottomMargin = bottom; }
         }
     }
 
-    public enum DescendantFocusability { BeforeDescendants = 131072, AfterDescendants = 262144, BlockDescendants = 393216 }
+    public enum DescendantFocusability { BeforeDescendants = 131072 }
 
     public partial class View
     {

@@ -38,17 +38,12 @@ namespace Android.Views
         public ICallback Callback { get; set; }
 
         public void AddFlags(WindowManagerFlags flags) { attributes.Flags |= flags; }
-        public void ClearFlags(WindowManagerFlags flags) { attributes.Flags &= ~flags; }
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { attributes.Flags = (attributes.Flags & ~mask) | (flags & mask); }
         public void SetSoftInputMode(SoftInput mode) { attributes.SoftInputMode = mode; }
         public void SetLayout(int width, int height) { attributes.Width = width; attributes.Height = height; }
         public void SetGravity(GravityFlags gravity) { attributes.Gravity = gravity; }
         public void SetTitle(Java.Lang.ICharSequence title) { }
-        public void SetWindowAnimations(int resId) { }
-        public bool RequestFeature(Android.App.WindowFeatures featureId) { return true; }
-        public void SetFeatureInt(Android.App.WindowFeatures featureId, int value) { }
         public void SetDimAmount(float amount) { attributes.DimAmount = amount; }
-        public void SetBackgroundDrawableResource(int resId) { }
 
         /// <summary>The window's content: what SetContentView put in.</summary>
         public View ContentView { get { return decor.ChildCount == 0 ? null : decor.GetChildAt(0); } }
@@ -92,29 +87,26 @@ namespace Android.Views
         public GravityFlags Gravity;
         public float DimAmount;
         public float Alpha = 1f;
-        public float ScreenBrightness = -1f;
         public int X;
         public int Y;
-        public int WindowAnimations;
         public WindowManagerTypes Type;
     }
 
-    public enum WindowManagerTypes { Application = 2, Toast = 2005, SystemAlert = 2003 }
+    public enum WindowManagerTypes { Application = 2, Toast = 2005 }
 
     [Flags]
     public enum WindowManagerFlags
     {
-        AllowLockWhileScreenOn = 1, DimBehind = 2, NotFocusable = 8, NotTouchable = 16, NotTouchModal = 32,
-        KeepScreenOn = 128, LayoutInScreen = 256, LayoutNoLimits = 512, Fullscreen = 1024, ForceNotFullscreen = 2048,
-        Secure = 8192, ShowWhenLocked = 524288, TurnScreenOn = 2097152, DismissKeyguard = 4194304,
-        TranslucentStatus = 67108864, TranslucentNavigation = 134217728, DrawsSystemBarBackgrounds = -2147483648,
+        KeepScreenOn = 128,
+        Secure = 8192,
     }
 
     [Flags]
     public enum SoftInput
     {
-        StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, StateAlwaysVisible = 5,
-        AdjustUnspecified = 0, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48, IsForwardNavigation = 256,
+        StateHidden = 2,
+        StateVisible = 4,
+        AdjustResize = 16,
     }
 
     public partial interface IWindowManager : IViewManager
@@ -135,13 +127,10 @@ namespace Android.Views
     public partial class Display : Java.Lang.Object
     {
         public SurfaceOrientation Rotation { get; internal set; }
-        public int DisplayId { get { return 0; } }
         public string Name { get { return "Built-in Screen"; } }
         public void GetMetrics(DisplayMetrics outMetrics) { outMetrics.SetTo(Android.Content.Res.Resources.System.DisplayMetrics); }
-        public void GetRealMetrics(DisplayMetrics outMetrics) { GetMetrics(outMetrics); }
         [Obsolete] public int Width { get { return Android.Content.Res.Resources.System.DisplayMetrics.WidthPixels; } }
         [Obsolete] public int Height { get { return Android.Content.Res.Resources.System.DisplayMetrics.HeightPixels; } }
-        public float RefreshRate { get { return 60f; } }
     }
 
     public enum SurfaceOrientation { Rotation0 = 0, Rotation90 = 1, Rotation180 = 2, Rotation270 = 3 }
@@ -149,40 +138,93 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0, AxisSpecified = 1, AxisPullBefore = 2, AxisPullAfter = 4, AxisClip = 8,
-        AxisXShift = 0, AxisYShift = 4,
-        Left = 3, Right = 5, Top = 48, Bottom = 80,
-        CenterHorizontal = 1, CenterVertical = 16, Center = 17,
-        FillHorizontal = 7, FillVertical = 112, Fill = 119,
-        ClipHorizontal = 8, ClipVertical = 128,
-        HorizontalGravityMask = 7, VerticalGravityMask = 112,
-        RelativeLayoutDirection = 8388608, Start = 8388611, End = 8388613,
-        RelativeHorizontalGravityMask = 8388615, DisplayClipHorizontal = 16777216, DisplayClipVertical = 268435456,
+        NoGravity = 0,
+        Left = 3,
+        Right = 5,
+        Top = 48,
+        Bottom = 80,
+        CenterHorizontal = 1,
+        CenterVertical = 16,
+        Center = 17,
+        Fill = 119,
+        Start = 8388611,
+        End = 8388613,
     }
 
     public enum KeyEventActions { Down = 0, Up = 1, Multiple = 2 }
 
     public enum Keycode
     {
-        Unknown = 0, SoftLeft = 1, SoftRight = 2, Home = 3, Back = 4, Call = 5, Endcall = 6,
-        Num0 = 7, Num1 = 8, Num2 = 9, Num3 = 10, Num4 = 11, Num5 = 12, Num6 = 13, Num7 = 14, Num8 = 15, Num9 = 16,
-        Star = 17, Pound = 18, DpadUp = 19, DpadDown = 20, DpadLeft = 21, DpadRight = 22, DpadCenter = 23,
-        VolumeUp = 24, VolumeDown = 25, Power = 26, Camera = 27, Clear = 28,
-        A = 29, B = 30, C = 31, D = 32, E = 33, F = 34, G = 35, H = 36, I = 37, J = 38, K = 39, L = 40, M = 41,
-        N = 42, O = 43, P = 44, Q = 45, R = 46, S = 47, T = 48, U = 49, V = 50, W = 51, X = 52, Y = 53, Z = 54,
-        Comma = 55, Period = 56, AltLeft = 57, AltRight = 58, ShiftLeft = 59, ShiftRight = 60, Tab = 61, Space = 62,
-        Enter = 66, Del = 67, Grave = 68, Minus = 69, Equals = 70, LeftBracket = 71, RightBracket = 72, Backslash = 73,
-        Semicolon = 74, Apostrophe = 75, Slash = 76, At = 77, Plus = 81, Menu = 82, Search = 84,
-        PageUp = 92, PageDown = 93, Escape = 111, ForwardDel = 112, CtrlLeft = 113, CtrlRight = 114,
-        MoveHome = 122, MoveEnd = 123, F1 = 131, F2 = 132, F3 = 133, F4 = 134, F5 = 135, F6 = 136, F7 = 137, F8 = 138,
-        F9 = 139, F10 = 140, F11 = 141, F12 = 142,
-        Numpad0 = 144, Numpad1 = 145, Numpad2 = 146, Numpad3 = 147, Numpad4 = 148, Numpad5 = 149, Numpad6 = 150,
-        Numpad7 = 151, Numpad8 = 152, Numpad9 = 153, NumpadDivide = 154, NumpadMultiply = 155, NumpadSubtract = 156,
-        NumpadAdd = 157, NumpadDot = 158, NumpadComma = 159, NumpadEnter = 160, NumpadEquals = 161,
+        Unknown = 0,
+        Home = 3,
+        Back = 4,
+        Call = 5,
+        Num0 = 7,
+        Num9 = 16,
+        Star = 17,
+        Power = 26,
+        Camera = 27,
+        Clear = 28,
+        A = 29,
+        B = 30,
+        C = 31,
+        D = 32,
+        E = 33,
+        F = 34,
+        G = 35,
+        H = 36,
+        I = 37,
+        J = 38,
+        K = 39,
+        L = 40,
+        M = 41,
+        N = 42,
+        O = 43,
+        P = 44,
+        Q = 45,
+        R = 46,
+        S = 47,
+        T = 48,
+        U = 49,
+        V = 50,
+        W = 51,
+        X = 52,
+        Y = 53,
+        Z = 54,
+        Comma = 55,
+        Period = 56,
+        Tab = 61,
+        Space = 62,
+        Enter = 66,
+        Del = 67,
+        Minus = 69,
+        Equals = 70,
+        Slash = 76,
+        At = 77,
+        Plus = 81,
+        Menu = 82,
+        Search = 84,
+        Escape = 111,
+        F1 = 131,
+        F2 = 132,
+        F3 = 133,
+        F4 = 134,
+        F6 = 136,
+        F9 = 139,
+        Numpad0 = 144,
+        Numpad9 = 153,
+        NumpadDivide = 154,
+        NumpadMultiply = 155,
+        NumpadSubtract = 156,
+        NumpadAdd = 157,
+        NumpadDot = 158,
+        NumpadComma = 159,
+        NumpadEnter = 160,
+        NumpadEquals = 161,
     }
 
     [Flags]
-    public enum MetaKeyStates { None = 0, ShiftOn = 1, AltOn = 2, CtrlOn = 4096 }
+    public enum MetaKeyStates { None = 0, ShiftOn = 1 }
 
     public partial class KeyEvent : Java.Lang.Object
     {
@@ -197,10 +239,6 @@ namespace Android.Views
         public int RepeatCount { get; private set; }
         public MetaKeyStates MetaState { get; private set; }
         public bool IsShiftPressed { get { return (MetaState & MetaKeyStates.ShiftOn) != 0; } }
-        public bool IsAltPressed { get { return (MetaState & MetaKeyStates.AltOn) != 0; } }
-        public bool IsCtrlPressed { get { return (MetaState & MetaKeyStates.CtrlOn) != 0; } }
-        public bool IsCanceled { get { return false; } }
-        public bool IsLongPress { get { return false; } }
         public int Flags { get { return 0; } }
 
         /// <summary>The character the key types (no shift handling beyond letters).</summary>
@@ -227,18 +265,21 @@ namespace Android.Views
                 }
             }
         }
-        public int GetUnicodeChar(MetaKeyStates metaState) { return UnicodeChar; }
-        public char DisplayLabel { get { return (char)UnicodeChar; } }
         public char Number { get { return (char)UnicodeChar; } }
-        public static bool IsModifierKey(Keycode keyCode) { return keyCode == Keycode.ShiftLeft || keyCode == Keycode.ShiftRight || keyCode == Keycode.AltLeft || keyCode == Keycode.AltRight; }
     }
 
     [Flags]
     public enum MotionEventActions
     {
-        Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4, PointerDown = 5, PointerUp = 6, HoverMove = 7,
-        Scroll = 8, HoverEnter = 9, HoverExit = 10, Mask = 255, PointerIndexMask = 65280, PointerIndexShift = 8,
-        Pointer1Down = 5, Pointer2Down = 261, Pointer1Up = 6, Pointer2Up = 262,
+        Down = 0,
+        Up = 1,
+        Move = 2,
+        Cancel = 3,
+        Outside = 4,
+        PointerDown = 5,
+        PointerUp = 6,
+        Mask = 255,
+        PointerIndexMask = 65280,
     }
 
     /// <summary>A touch: one pointer (or several for multitouch made by the host) at positions in the view.</summary>
@@ -260,12 +301,6 @@ namespace Android.Views
         {
             return Obtain(downTime, eventTime, (MotionEventActions)action, x, y, metaState);
         }
-        /// <summary>A multitouch event for the host: one (x, y) per pointer.</summary>
-        public static MotionEvent ObtainMulti(MotionEventActions action, float[] xs, float[] ys)
-        {
-            long now = Android.OS.SystemClock.UptimeMillis();
-            return new MotionEvent(now, now, action, xs, ys);
-        }
         public static MotionEvent Obtain(MotionEvent o) { var e = new MotionEvent(o.DownTime, o.EventTime, o.Action, (float[])o.xs.Clone(), (float[])o.ys.Clone()); e.offsetX = o.offsetX; e.offsetY = o.offsetY; return e; }
 
         public MotionEventActions Action { get; set; }
@@ -273,12 +308,8 @@ namespace Android.Views
         public int ActionIndex { get { return ((int)Action & (int)MotionEventActions.PointerIndexMask) >> 8; } }
         public long DownTime { get; private set; }
         public long EventTime { get; private set; }
-        public int PointerCount { get { return xs.Length; } }
         public float RawX { get { return xs[0]; } }
         public float RawY { get { return ys[0]; } }
-        public float XPrecision { get { return 1f; } }
-        public float YPrecision { get { return 1f; } }
-        public int HistorySize { get { return 0; } }
         public float Pressure { get { return 1f; } }
         public float Size { get { return 1f; } }
         public MetaKeyStates MetaState { get { return 0; } }
@@ -286,12 +317,8 @@ namespace Android.Views
         public float GetY() { return ys[0] + offsetY; }
         public float GetX(int pointerIndex) { return xs[pointerIndex] + offsetX; }
         public float GetY(int pointerIndex) { return ys[pointerIndex] + offsetY; }
-        public float GetRawX(int pointerIndex) { return xs[pointerIndex]; }
-        public float GetRawY(int pointerIndex) { return ys[pointerIndex]; }
         public int GetPointerId(int pointerIndex) { return pointerIndex; }
         public int FindPointerIndex(int pointerId) { return pointerId >= 0 && pointerId < xs.Length ? pointerId : -1; }
-        public float GetHistoricalX(int pos) { return GetX(); }
-        public float GetHistoricalY(int pos) { return GetY(); }
         public void OffsetLocation(float deltaX, float deltaY) { offsetX += deltaX; offsetY += deltaY; }
         public void SetLocation(float x, float y) { offsetX = x - xs[0]; offsetY = y - ys[0]; }
         public void Recycle() { }

@@ -19,16 +19,12 @@ namespace Android.Webkit
 
         public WebSettings Settings { get { return settings; } }
         public string Url { get; private set; }
-        public string OriginalUrl { get { return Url; } }
         public string Title { get; private set; }
         /// <summary>The loaded page's text: the file's content for a file:// URL, the data for LoadData.</summary>
         public string PageText { get; private set; }
         public int Progress { get; private set; }
         public WebViewClient WebViewClient { get; private set; }
-        public WebChromeClient WebChromeClient { get; private set; }
 
-        public void SetWebViewClient(WebViewClient client) { WebViewClient = client; }
-        public void SetWebChromeClient(WebChromeClient client) { WebChromeClient = client; }
 
         public virtual void LoadUrl(string url)
         {
@@ -48,50 +44,21 @@ namespace Android.Webkit
             }
         }
         public void LoadData(string data, string mimeType, string encoding) { Url = "data:" + mimeType; PageText = data; Progress = 100; }
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) { Url = baseUrl; PageText = data; Progress = 100; }
-        public void Reload() { if (Url != null) LoadUrl(Url); }
-        public void StopLoading() { }
         public void ClearCache(bool includeDiskFiles) { }
-        public void ClearHistory() { }
-        public bool CanGoBack() { return false; }
-        public void GoBack() { }
-        public void AddJavascriptInterface(Java.Lang.Object obj, string name) { }
-        public void EvaluateJavascript(string script, IValueCallback resultCallback) { }
         public void OnPause() { }
         public void OnResume() { }
         public void Destroy() { }
     }
 
-    public partial interface IValueCallback : IJavaObject { void OnReceiveValue(Java.Lang.Object value); }
-
     public partial class WebSettings : Java.Lang.Object
     {
         public bool JavaScriptEnabled { get; set; }
         public bool AllowFileAccess { get; set; } = true;
-        public bool AllowContentAccess { get; set; } = true;
-        public bool BuiltInZoomControls { get; set; }
-        public bool DisplayZoomControls { get; set; } = true;
-        public bool DomStorageEnabled { get; set; }
-        public bool LoadWithOverviewMode { get; set; }
-        public bool UseWideViewPort { get; set; }
-        public bool JavaScriptCanOpenWindowsAutomatically { get; set; }
-        public string DefaultTextEncodingName { get; set; } = "UTF-8";
-        public int TextZoom { get; set; } = 100;
-        public CacheModes CacheMode { get; set; }
-        public void SetSupportZoom(bool support) { }
     }
-
-    public enum CacheModes { Default = -1, Normal = 0, CacheElseNetwork = 1, NoCache = 2, CacheOnly = 3 }
 
     public partial class WebViewClient : Java.Lang.Object
     {
-        public virtual bool ShouldOverrideUrlLoading(WebView view, string url) { return false; }
         public virtual void OnPageStarted(WebView view, string url, Java.Lang.Object favicon) { }
         public virtual void OnPageFinished(WebView view, string url) { }
-    }
-
-    public partial class WebChromeClient : Java.Lang.Object
-    {
-        public virtual void OnProgressChanged(WebView view, int newProgress) { }
     }
 }

@@ -31,6 +31,6 @@ namespace Android.Content.Res
 
         public void Close() { }
 
-        public enum Access { Unknown = 0, Random = 1, Streaming = 2, Buffer = 3 }
+        public enum Access { Unknown = 0, Streaming = 2, Buffer = 3 }
     }
 }

@@ -200,8 +200,6 @@ namespace Android.Content.Res
             if (!byId.TryGetValue(resid, out kn)) throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x"));
             return kn.Value;
         }
-        public string GetResourceTypeName(int resid) { EnsureTable(); KeyValuePair<string, string> kn; if (!byId.TryGetValue(resid, out kn)) throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x")); return kn.Key.Replace("android:", ""); }
-        public string GetResourceName(int resid) { EnsureTable(); KeyValuePair<string, string> kn; if (!byId.TryGetValue(resid, out kn)) throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x")); return (kn.Key.StartsWith("android:") ? "android:" + kn.Key.Substring(8) : Android.App.Host.PackageName + ":" + kn.Key) + "/" + kn.Value; }
         public int GetIdentifier(string name, string defType, string defPackage) { return ResolveReference("@" + (defPackage == "android" ? "android:" : "") + (name.Contains("/") ? name : defType + "/" + name)); }
 
         internal bool TryName(int resid, out string kind, out string name)
@@ -233,7 +231,6 @@ namespace Android.Content.Res
         public string GetString(int id) { return Value(id, "string"); }
         public string GetString(int id, params Java.Lang.Object[] formatArgs) { return JavaFormat(GetString(id), formatArgs); }
         public Java.Lang.ICharSequence GetText(int id) { return new Java.Lang.String(GetString(id)); }
-        public string GetQuantityString(int id, int quantity) { return GetString(id); }
         public string[] GetStringArray(int id)
         {
             string k, name;
@@ -251,8 +248,6 @@ namespace Android.Content.Res
         public int GetDimensionPixelOffset(int id) { return (int)GetDimension(id); }
         /// <summary>A colour resource as 0xAARRGGBB (the Graphics part of Resources wraps it in a Color).</summary>
         public int GetColorValue(int id) { return ParseColor(Value(id, "color")); }
-        public float GetFraction(int id, int @base, int pbase) { string v = Value(id, "fraction"); return float.Parse(v.TrimEnd('%', 'p'), CultureInfo.InvariantCulture) / 100f * (v.EndsWith("%p") ? pbase : @base); }
-        public System.IO.Stream OpenRawResource(int id) { return Android.App.Host.OpenResource("raw/" + GetResourceEntryName(id)); }
 
         /// <summary>"#RGB", "#ARGB", "#RRGGBB", "#AARRGGBB" to 0xAARRGGBB.</summary>
         public static int ParseColor(string v)
@@ -359,7 +354,6 @@ namespace Android.Content.Res
             readonly Resources owner;
             internal Theme(Resources owner) { this.owner = owner; }
             public Resources Resources { get { return owner; } }
-            public void ApplyStyle(int resId, bool force) { }
 
             public TypedArray ObtainStyledAttributes(int[] attrs) { return new TypedArray(owner, attrs, null, null); }
             public TypedArray ObtainStyledAttributes(int resid, int[] attrs) { return new TypedArray(owner, attrs, null, StyleOf(resid)); }
@@ -377,7 +371,6 @@ namespace Android.Content.Res
                 string kind, name;
                 return owner.TryName(resid, out kind, out name) && kind == "style" ? Style(name) : null;
             }
-            public bool ResolveAttribute(int resid, TypedValue outValue, bool resolveRefs) { return false; }
         }
     }
 
@@ -405,13 +398,10 @@ namespace Android.Content.Res
         public Resources Resources { get { return res; } }
         public int Length() { return raw.Length; }
         public int IndexCount { get { return raw.Count(r => r != null); } }
-        public int GetIndex(int at) { int n = -1; for (int i = 0; i < raw.Length; i++) if (raw[i] != null && ++n == at) return i; return -1; }
         public bool HasValue(int index) { return index >= 0 && index < raw.Length && raw[index] != null; }
-        public bool HasValueOrEmpty(int index) { return HasValue(index); }
         string Val(int index) { if (!HasValue(index)) return null; string v = raw[index]; return v.StartsWith("@") ? res.ResolveValue(v) : v; }
 
         public string GetString(int index) { return Val(index); }
-        public string GetNonResourceString(int index) { return HasValue(index) && !raw[index].StartsWith("@") ? raw[index] : null; }
         public Java.Lang.ICharSequence GetText(int index) { string v = Val(index); return v == null ? null : new Java.Lang.String(v); }
         public string[] GetTextArray(int index) { int id = GetResourceId(index, 0); return id == 0 ? null : res.GetStringArray(id); }
         public bool GetBoolean(int index, bool defValue) { string v = Val(index); return v == null ? defValue : v == "true"; }
@@ -477,7 +467,6 @@ namespace Android.Content.Res
         public KeyboardType Keyboard;
         public TouchScreenType Touchscreen;
         public UiMode UiMode;
-        public void SetLocale(Java.Util.Locale loc) { Locale = loc; }
     }
 
     public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2, Square = 3 }
@@ -485,14 +474,16 @@ namespace Android.Content.Res
     [Flags]
     public enum ScreenLayout
     {
-        SizeUndefined = 0, SizeSmall = 1, SizeNormal = 2, SizeLarge = 3, SizeXlarge = 4, SizeMask = 15,
-        LongUndefined = 0, LongNo = 16, LongYes = 32, LongMask = 48,
+        SizeNormal = 2,
+        SizeLarge = 3,
+        SizeMask = 15,
+        LongYes = 32,
     }
 
     public enum DensityClass { Low = 120, Medium = 160, Tv = 213, High = 240, Xhigh = 320, Xxhigh = 480, Xxxhigh = 640, Default = 160 }
-    public enum KeyboardType { Undefined = 0, Nokeys = 1, Qwerty = 2, Twelvekey = 3 }
-    public enum TouchScreenType { Undefined = 0, Notouch = 1, Stylus = 2, Finger = 3 }
-    [Flags] public enum UiMode { TypeUndefined = 0, TypeNormal = 1, NightNo = 16, NightYes = 32 }
+    public enum KeyboardType { Undefined = 0, Nokeys = 1 }
+    public enum TouchScreenType { Undefined = 0, Finger = 3 }
+    [Flags] public enum UiMode { TypeUndefined = 0 }
 }
 
 namespace Android.Util
@@ -512,30 +503,11 @@ namespace Android.Util
         public DisplayMetricsDensity DensityDpi;
         public float Xdpi;
         public float Ydpi;
-        public void SetToDefaults() { SetTo(Device()); }
     }
 
-    public partial class TypedValue : Java.Lang.Object
-    {
-        public const int ComplexUnitPx = 0, ComplexUnitDip = 1, ComplexUnitSp = 2, ComplexUnitPt = 3, ComplexUnitIn = 4, ComplexUnitMm = 5;
-        public int Data;
-        public int ResourceId;
-        public int Type;
-        public static float ApplyDimension([GeneratedEnum] ComplexUnitType unit, float value, DisplayMetrics metrics)
-        {
-            switch (unit)
-            {
-                case ComplexUnitType.Dip: return value * metrics.Density;
-                case ComplexUnitType.Sp: return value * metrics.ScaledDensity;
-                case ComplexUnitType.Pt: return value * metrics.Xdpi / 72f;
-                case ComplexUnitType.In: return value * metrics.Xdpi;
-                case ComplexUnitType.Mm: return value * metrics.Xdpi / 25.4f;
-                default: return value;
-            }
-        }
-    }
+    public enum ComplexUnitType { In = 4 }
+
 
     public enum DisplayMetricsDensity { Low = 120, Medium = 160, Tv = 213, High = 240, Xhigh = 320, Xxhigh = 480, Xxxhigh = 640, Default = 160 }
 
-    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5 }
 }
