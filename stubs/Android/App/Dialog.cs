@@ -114,11 +114,12 @@ namespace Android.App
             if (d != null) Host.Post(() => d(this, EventArgs.Empty));
         }
 
+        /// <summary>Cancels: the cancel listener and handlers run from the looper, before the dismissal's.</summary>
         public virtual void Cancel()
         {
-            if (cancelListener != null) cancelListener.OnCancel(this);
+            if (cancelListener != null) Host.Post(() => cancelListener.OnCancel(this));
             var c = CancelEvent;
-            if (c != null) c(this, EventArgs.Empty);
+            if (c != null) Host.Post(() => c(this, EventArgs.Empty));
             Dismiss();
         }
     }
@@ -239,8 +240,9 @@ namespace Android.App
         {
             EventHandler<DialogClickEventArgs> h;
             buttonClick.TryGetValue(which, out h);
-            Dismiss();
-            if (h != null) h(this, new DialogClickEventArgs(which));
+            // as on a device: the button's handler runs from the looper, then the dialog is dismissed
+            if (h != null) Host.Post(() => h(this, new DialogClickEventArgs(which)));
+            Host.Post(Dismiss);
         }
         public void Press(DialogButtonType which) { Press((int)which); }
 
@@ -255,9 +257,9 @@ namespace Android.App
                     checkedItems[index] = !checkedItems[index];
                     if (multiClick != null) multiClick(this, new DialogMultiChoiceClickEventArgs(index, checkedItems[index]));
                     return;
-                case ItemsKind.Plain: Dismiss(); break;
             }
             if (itemClick != null) itemClick(this, new DialogClickEventArgs(index));
+            if (itemsKind == ItemsKind.Plain) Dismiss();
         }
 
         public partial class Builder : Java.Lang.Object
