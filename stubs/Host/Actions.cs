@@ -1,12 +1,11 @@
-// Stand-in for the user's hands and eyes on the device: the host taps, types, presses keys and dialog
-// buttons, and reads the screen as text. Every action runs on the main looper and then waits until
+// Stand-in for the user's hands on the device: the host finds views, taps, types, presses keys, dialog
+// buttons and menu items. Every action runs on the main looper and then waits until
 // the looper is idle.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using Android.Content;
 using Android.Views;
 
@@ -171,73 +170,7 @@ namespace Android.App
             return Invoke(() => Top == null ? null : Top.OptionsMenu);
         }
 
-        /// <summary>Presses a menu item (from OptionsMenu, an open context menu or a submenu).</summary>
+        /// <summary>Presses a menu item (from OptionsMenu or an open submenu).</summary>
         public static void PressMenuItem(HostMenuItem item) { Act(() => item.Menu.Perform(item)); }
-
-        /// <summary>The screen as text: the top activity, its views (id name, type, text or state), open
-        /// windows, and the toasts shown since the last call.</summary>
-        public static string Describe()
-        {
-            string text = Invoke(() =>
-            {
-                var sb = new StringBuilder();
-                Activity top = Top;
-                sb.AppendLine("[" + (top == null ? "no activity" : top.GetType().Name + (top.Title != null ? " \"" + top.Title + "\"" : "")) + "]");
-                if (top != null) DescribeView(sb, top.Window.DecorView, 0);
-                foreach (object w in Windows)
-                {
-                    var ad = w as AlertDialog;
-                    var dlg = w as Dialog;
-                    sb.AppendLine("{" + w.GetType().Name + (dlg != null && dlg.TitleText != null ? " \"" + dlg.TitleText + "\"" : "") + "}");
-                    if (ad != null)
-                    {
-                        if (ad.MessageText != null) sb.AppendLine("  message: " + ad.MessageText);
-                        if (ad.ItemTexts != null)
-                            for (int i = 0; i < ad.ItemTexts.Count; i++)
-                                sb.AppendLine("  item " + i + (i == ad.CheckedItem ? " (*)" : "") + ": " + ad.ItemTexts[i]);
-                        foreach (DialogButtonType b in new[] { DialogButtonType.Positive, DialogButtonType.Neutral, DialogButtonType.Negative })
-                            if (ad.ButtonText((int)b) != null) sb.AppendLine("  button " + b.ToString().ToLowerInvariant() + ": " + ad.ButtonText((int)b));
-                        if (ad.CustomView != null) DescribeView(sb, ad.CustomView, 1);
-                    }
-                    else if (w is HostMenu)
-                    {
-                        var m = (HostMenu)w;
-                        foreach (HostMenuItem i in m.Items) if (i.IsVisible) sb.AppendLine("  menu: " + i.Title);
-                    }
-                    else
-                    {
-                        View c = WindowContent(w);
-                        if (c != null) DescribeView(sb, c, 1);
-                    }
-                }
-                return sb.ToString();
-            });
-            foreach (string t in TakeToasts()) text += "(toast) " + t + Environment.NewLine;
-            return text;
-        }
-
-        static void DescribeView(StringBuilder sb, View v, int depth)
-        {
-            if (v.Visibility == ViewStates.Gone) return;
-            string id = IdName(v);
-            string t = TextOf(v);
-            var parts = new List<string>();
-            if (id != null) parts.Add("#" + id);
-            if (t != null && t.Length > 0) parts.Add("\"" + t.Replace("\n", "\\n") + "\"");
-            PropertyInfo ch = v.GetType().GetProperty("Checked", typeof(bool));
-            if (ch != null && ch.CanRead) parts.Add((bool)ch.GetValue(v) ? "[x]" : "[ ]");
-            if (!v.Enabled) parts.Add("(disabled)");
-            if (v.Visibility == ViewStates.Invisible) parts.Add("(invisible)");
-            bool leaf = !(v is ViewGroup) || ((ViewGroup)v).ChildCount == 0;
-            if (parts.Count > 0 || leaf)
-            {
-                sb.Append(new string(' ', depth * 2)).Append(v.GetType().Name);
-                foreach (string p in parts) sb.Append(' ').Append(p);
-                sb.AppendLine();
-                depth++;
-            }
-            var g = v as ViewGroup;
-            if (g != null) foreach (View c in g.Children.ToList()) DescribeView(sb, c, depth);
-        }
     }
 }
