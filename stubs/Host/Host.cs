@@ -23,7 +23,7 @@ namespace Android.App
         static string packageName;
         static readonly List<Activity> stack = new List<Activity>();
         static readonly List<object> windows = new List<object>();
-    static readonly Dictionary<object, (View, Action)> windowParts = new Dictionary<object, (View, Action)>();
+        static readonly Dictionary<object, (View, Action)> windowParts = new Dictionary<object, (View, Action)>();
         static readonly List<string> toasts = new List<string>();
         static readonly List<Exception> crashes = new List<Exception>();
         static readonly List<Intent> outside = new List<Intent>();
@@ -52,6 +52,9 @@ namespace Android.App
                     Directory.CreateDirectory(deviceRoot);
                     stack.Clear(); windows.Clear(); windowParts.Clear(); toasts.Clear(); crashes.Clear(); outside.Clear(); receivers.Clear(); services.Clear();
                     Android.Content.SharedPreferences.ForgetAll();
+                    Android.Content.Res.Resources.ResetDevice();
+                    Android.OS.Environment.ExternalStorageState = Android.OS.Environment.MediaMounted;
+                    SetNetwork(true);
                     sticky.Clear();
                     SetBatteryLevel(100);
                     StartClock();
@@ -173,7 +176,11 @@ namespace Android.App
         {
             Type t = LauncherActivity;
             if (t == null) throw new InvalidOperationException("No launcher activity in the app's AndroidManifest.xml");
-            return Launch(new Intent(Application.Context, t), timeoutMillis);
+            var launch = new Intent(Application.Context, t);
+            launch.SetAction(Intent.ActionMain);
+            launch.AddCategory(Intent.CategoryLauncher);
+            launch.AddFlags(ActivityFlags.NewTask);
+            return Launch(launch, timeoutMillis);
         }
 
         /// <summary>Starts an activity from the launcher (no caller), waits for idle, returns the top activity.</summary>
@@ -348,8 +355,9 @@ namespace Android.App
             lock (sync)
             {
                 stack.Remove(act);
-                windows.RemoveAll(w => w is Dialog && ((Dialog)w).Context == act);
-                    foreach (object k in windowParts.Keys.Where(k => !windows.Contains(k)).ToList()) windowParts.Remove(k);
+                // the activity's windows (dialogs, popups) go with it
+                windows.RemoveAll(w => w is Dialog ? ((Dialog)w).Context == act : windowParts.ContainsKey(w) && windowParts[w].Item1 != null && windowParts[w].Item1.Context == act);
+                foreach (object k in windowParts.Keys.Where(k => !windows.Contains(k)).ToList()) windowParts.Remove(k);
                 receivers.RemoveAll(r => r.Item1 == act);
             }
         }
@@ -384,16 +392,6 @@ namespace Android.App
             { Context.BluetoothService, "Android.Bluetooth.BluetoothManager" },
             { Context.ConnectivityService, "Android.Net.ConnectivityManager" },
             { Context.WifiService, "Android.Net.Wifi.WifiManager" },
-            { Context.PowerService, "Android.OS.PowerManager" },
-            { Context.VibratorService, "Android.OS.Vibrator" },
-            { Context.ActivityService, "Android.App.ActivityManager" },
-            { Context.NotificationService, "Android.App.NotificationManager" },
-            { Context.ClipboardService, "Android.Content.ClipboardManager" },
-            { Context.TelephonyService, "Android.Telephony.TelephonyManager" },
-            { Context.KeyguardService, "Android.App.KeyguardManager" },
-            { Context.AlarmService, "Android.App.AlarmManager" },
-            { Context.StorageService, "Android.OS.Storage.StorageManager" },
-            { Context.DownloadService, "Android.App.DownloadManager" },
         };
 
         /// <summary>Lets a stand-in (or a test) give the service of that name.</summary>

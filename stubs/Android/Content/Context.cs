@@ -10,24 +10,14 @@ namespace Android.Content
 {
     public abstract partial class Context : Java.Lang.Object
     {
-        public const string ActivityService = "activity";
-        public const string AlarmService = "alarm";
         public const string AudioService = "audio";
         public const string BluetoothService = "bluetooth";
-        public const string ClipboardService = "clipboard";
         public const string ConnectivityService = "connectivity";
-        public const string DownloadService = "download";
         public const string InputMethodService = "input_method";
-        public const string KeyguardService = "keyguard";
         public const string LayoutInflaterService = "layout_inflater";
         public const string LocationService = "location";
-        public const string NotificationService = "notification";
-        public const string PowerService = "power";
         public const string SensorService = "sensor";
-        public const string StorageService = "storage";
-        public const string TelephonyService = "phone";
         public const string UsbService = "usb";
-        public const string VibratorService = "vibrator";
         public const string WifiService = "wifi";
         public const string WindowService = "window";
 

@@ -23,6 +23,9 @@ namespace Android.Content.Res
         static Resources system;
         public static Resources System { get { return system ?? (system = new Resources()); } }
 
+        /// <summary>A new device: the display and configuration as they come out of the box.</summary>
+        internal static void ResetDevice() { system = null; }
+
         readonly DisplayMetrics metrics = DisplayMetrics.Device();
         readonly Configuration configuration = Configuration.Device();
 
