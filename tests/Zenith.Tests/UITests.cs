@@ -112,7 +112,6 @@ namespace Zenith.Tests
             Assert.Equal("Delete", Host.TextOf(Button(screen.BottomBar, 1)));
 
             // The hardware back key presses the bar's Back button (position 0) instead of closing.
-            Host.Run(600);
             Host.Key(Keycode.Back);
             Assert.Equal(new[] { 1, 0 }, screen.BarClicks);
             Assert.Same(screen, Host.Top);
@@ -121,7 +120,6 @@ namespace Zenith.Tests
         [Fact]
         public void ASecondTapWithinHalfASecondIsADoubleClickNotAClick()
         {
-            Host.Run(600);   // the bar counts from the device's start: a first tap must come later than 500 ms
             Host.Tap(Button(screen.BottomBar, 2));
             Host.Run(100);
             Host.Tap(Button(screen.BottomBar, 2));

@@ -264,9 +264,12 @@ namespace Android.OS
     public static partial class SystemClock
     {
         static readonly System.Diagnostics.Stopwatch boot = System.Diagnostics.Stopwatch.StartNew();
-        public static long UptimeMillis() { return boot.ElapsedMilliseconds; }
-        public static long ElapsedRealtime() { return boot.ElapsedMilliseconds; }
-        public static long ElapsedRealtimeNanos() { return (long)(boot.ElapsedTicks * (1e9 / System.Diagnostics.Stopwatch.Frequency)); }
+        /// <summary>The phone was switched on a minute before the host starts (a user's first tap
+        /// never comes within milliseconds of the boot).</summary>
+        const long OnBefore = 60000;
+        public static long UptimeMillis() { return OnBefore + boot.ElapsedMilliseconds; }
+        public static long ElapsedRealtime() { return OnBefore + boot.ElapsedMilliseconds; }
+        public static long ElapsedRealtimeNanos() { return OnBefore * 1000000 + (long)(boot.ElapsedTicks * (1e9 / System.Diagnostics.Stopwatch.Frequency)); }
         public static long CurrentThreadTimeMillis() { return boot.ElapsedMilliseconds; }
         public static void Sleep(long ms) { System.Threading.Thread.Sleep((int)ms); }
     }

@@ -91,6 +91,22 @@ namespace Android.Support.Design.Widget
 			}
 			SelectedTabPosition = viewPager.CurrentItem;
 			viewPager.PageSelected += (s, e) => Select(e.Position);
+			viewPager.Adapter.Changed += (s, e) => RefreshTitles();
+		}
+
+		/// <summary>The adapter's data changed: the tabs take its page titles again.</summary>
+		private void RefreshTitles()
+		{
+			Android.Support.V4.View.PagerAdapter adapter = m_pager == null ? null : m_pager.Adapter;
+			if (adapter == null)
+				return;
+			while (m_tabs.Count < adapter.Count)
+				AddTab(NewTab());
+			for (int i = 0; i < m_tabs.Count && i < adapter.Count; i++)
+			{
+				Java.Lang.ICharSequence title = adapter.GetPageTitleFormatted(i);
+				m_tabs[i].View.Text = title == null ? "" : title.ToString();
+			}
 		}
 
 		internal void Select(int position)
