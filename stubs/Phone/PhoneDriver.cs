@@ -15,11 +15,20 @@ namespace Phone
 {
     public sealed class PhoneDriver : IDisposable
     {
-        // Bars take two presses within 500 ms as a double press; taps on a bar are kept apart.
+        // Bars take two presses within 500 ms of device time as a double press (the first one counts
+        // from time 0): taps on a bar are kept apart.
         private const int BAR_TAP_GAP = 600;
-        private DateTime lastBarTap = DateTime.MinValue;
+        private long lastBarTap;
+        private int reportedCrashes;
+
+        /// <summary>The receiver paired with the phone, its Bluetooth name and address.</summary>
+        public const string RECEIVER_NAME = "ZENITH30 0001";
+        public const string RECEIVER_ADDRESS = "00:1A:7D:DA:71:13";
 
         public string DeviceRoot { get; private set; }
+
+        /// <summary>The stand-in receiver paired with the phone; it streams a position once a second.</summary>
+        public Stubs.Devices.ZenithReceiver Receiver { get; private set; }
 
         /// <summary>
         /// A phone whose device lives in that folder (a fresh temporary one if null): the app's
@@ -30,6 +39,21 @@ namespace Phone
             DeviceRoot = deviceRoot ?? Path.Combine(Path.GetTempPath(), "zenith-phone-" + Guid.NewGuid().ToString("N"));
             Host.DeviceRoot = DeviceRoot;
             Host.RegisterApp(typeof(Zenith_Manager_Android.MainActivity).Assembly);
+
+            Stubs.Devices.Camera.ImageFile = null;
+            Stubs.Devices.BluetoothRadio.Reset();
+            Receiver = new Stubs.Devices.ZenithReceiver();
+            Receiver.SetPosition(45.4642, 9.19, 122.5, new[]
+            {
+                new Stubs.Devices.ZenithSatellite { Prn = 3, Elevation = 61, Azimuth = 45, Snr = 47 },
+                new Stubs.Devices.ZenithSatellite { Prn = 8, Elevation = 35, Azimuth = 130, Snr = 42 },
+                new Stubs.Devices.ZenithSatellite { Prn = 14, Elevation = 22, Azimuth = 250, Snr = 38 },
+                new Stubs.Devices.ZenithSatellite { Prn = 27, Elevation = 48, Azimuth = 310, Snr = 44 },
+            });
+            // Its identity, answered in the form the receiver driver reads it (model, serial, firmware).
+            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryReceiverInfo),
+                "!OK,!INFO,Zenith30,3000001,1.0");
+            Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 
         public Activity Top { get { return Host.Top; } }
@@ -50,6 +74,9 @@ namespace Phone
         {
             Host.Run((int)(seconds * 1000));
         }
+
+        /// <summary>Exceptions that reached the main looper with no handler: on a device, crashes.</summary>
+        public IList<Exception> Crashes { get { return Host.Crashes; } }
 
         /// <summary>The toasts shown since the last call.</summary>
         public IList<string> TakeToasts()
@@ -109,6 +136,10 @@ namespace Phone
             });
             foreach (string toast in Host.TakeToasts())
                 sb.AppendLine("  toast: " + toast);
+            IList<Exception> crashes = Host.Crashes;
+            for (int i = reportedCrashes; i < crashes.Count; i++)
+                sb.AppendLine("  crash: " + crashes[i].GetType().Name + ": " + crashes[i].Message);
+            reportedCrashes = crashes.Count;
             return sb.ToString();
         }
 
@@ -121,6 +152,20 @@ namespace Phone
             string value = ValueOf(view);
             if (name != null || value != null)
                 sb.AppendLine(new string(' ', depth * 2) + (name ?? "") + " (" + view.GetType().Name + ")" + (value != null ? ": " + value : ""));
+
+            MIRITIA.Components.UI.ToolBar bar = view as MIRITIA.Components.UI.ToolBar;
+            if (bar != null)
+            {
+                if (bar is MIRITIA.Components.UI.AppBar)
+                    sb.AppendLine(new string(' ', depth * 2 + 2) + "title: " + ((MIRITIA.Components.UI.AppBar)bar).Title);
+                List<string> buttons = new List<string>();
+                View button;
+                for (int i = 0; (button = bar.GetItemFromPosition(i)) != null; i++)
+                    if (button.Visibility == ViewStates.Visible)
+                        buttons.Add(i + ":" + (button is TextView && ((TextView)button).Text != "" ? ((TextView)button).Text : "(" + button.GetType().Name + ")"));
+                sb.AppendLine(new string(' ', depth * 2 + 2) + "buttons: " + string.Join(" | ", buttons));
+                return;
+            }
 
             TabLayout tabs = view as TabLayout;
             if (tabs != null)
@@ -135,7 +180,7 @@ namespace Phone
             }
 
             ViewGroup group = view as ViewGroup;
-            if (group != null && !(view is NavigationView))
+            if (group != null && !(view is NavigationView) && tabs == null)
                 for (int i = 0; i < group.ChildCount; i++)
                     DescribeView(group.GetChildAt(i), sb, name != null || value != null ? depth + 1 : depth);
         }
@@ -148,6 +193,9 @@ namespace Phone
             TextView text = view as TextView;
             if (text != null)
                 return text.Text ?? "";
+            MIRITIA.Components.UI.SwitchButtonBase switchButton = view as MIRITIA.Components.UI.SwitchButtonBase;
+            if (switchButton != null)
+                return switchButton.Checked ? "[x]" : "[ ]";
             return null;
         }
 
@@ -183,7 +231,7 @@ namespace Phone
         /// <summary>
         /// Taps, in this order: a button of the top window; "bottombar:N" or "appbar:N", the bar's
         /// Nth button; "tab:N" or a tab's title; a drawer entry by its title; a view by the name of its
-        /// id; a view or list row showing that text. False when nothing matches.
+        /// id (a panel's control); a view or list row showing that text. False when nothing matches.
         /// </summary>
         public bool Tap(string target)
         {
@@ -191,13 +239,13 @@ namespace Phone
             bool barTap = target.StartsWith("bottombar:") || target.StartsWith("appbar:");
             if (barTap)
             {
-                int wait = BAR_TAP_GAP - (int)(DateTime.UtcNow - lastBarTap).TotalMilliseconds;
+                int wait = BAR_TAP_GAP - (int)(Android.OS.SystemClock.UptimeMillis() - lastBarTap);
                 if (wait > 0)
                     System.Threading.Thread.Sleep(wait);
             }
             bool done = Host.Invoke(() => TapOnUiThread(target));
             if (barTap)
-                lastBarTap = DateTime.UtcNow;
+                lastBarTap = Android.OS.SystemClock.UptimeMillis();
             Host.WaitIdle();
             return done;
         }
@@ -246,7 +294,7 @@ namespace Phone
             int id = Id(target);
             View byId = id > 0 ? root.FindViewById(id) : null;
             if (byId != null)
-                return byId.PerformClick();
+                return byId.PerformClick() || ClickFirst(byId);
 
             return ClickText(root, target);
         }
@@ -312,6 +360,21 @@ namespace Phone
                 }
             }
             return found.PerformClick();
+        }
+
+        /// <summary>A tap on a panel lands on the first view inside it that takes clicks (its switch, its button).</summary>
+        private static bool ClickFirst(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return false;
+            if (view.HasOnClickListeners)
+                return view.PerformClick();
+            ViewGroup group = view as ViewGroup;
+            if (group != null)
+                for (int i = 0; i < group.ChildCount; i++)
+                    if (ClickFirst(group.GetChildAt(i)))
+                        return true;
+            return false;
         }
 
         private static View FindByText(View view, string text)
