@@ -3,7 +3,6 @@ using System;
 using System.Threading;
 
 using MIRITIA.Core;
-using MIRITIA.Math;
 
 using MIRITIA.Communication;
 
@@ -461,7 +460,7 @@ namespace MIRITIA.Instruments.TPS
 			{
 				if (eRes != TPSMeasureResult.OK)
 				{
-					ShowMeasureError(eRes);
+					ShowMeasureError(eRes, 0);
 				}
 			}
 

@@ -14,9 +14,8 @@ namespace Zenith_Manager_Android.Configuration
     using AndroidWidget = global::Android.Widget;
 
     using MIRITIA.Components.UI;
-    using MIRITIA.Components.UI.PopupWindows;
+    using static MIRITIA.Components.UI.PopupWindows;
     using MIRITIA.Core;
-    using MIRITIA.Components.UI.OtherWindows;
 
     using PopupMenu = MIRITIA.Components.UI.PopupMenu;
 
@@ -429,7 +428,7 @@ namespace Zenith_Manager_Android.Configuration
         /// <summary>
         /// IActionItemClickListener
         /// </summary>
-        public void OnPopUpMenuItemClick(PopupMenu source, int pos, int actionId)
+        public void OnPopUpMenuItemClick(PopupWindows source, int pos, int actionId)
         {
             switch (actionId)
             {

@@ -4,12 +4,13 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using MIRITIA.Components.UI;
-using MainActivity;
+using static Zenith_Manager_Android.MainActivity;
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
 using Zenith_Manager_Android.GPS;
 using Zenith_manager_Android.Profile;
+using MIRITIA.Instruments.GPS;
 
 namespace Zenith_Manager_Android.Configuration
 {

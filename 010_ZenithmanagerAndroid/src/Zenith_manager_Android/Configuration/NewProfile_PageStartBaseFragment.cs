@@ -15,12 +15,14 @@ using System.Linq;
 
 using MIRITIA;
 using MIRITIA.Core;
-using MIRITIA.BarCodeEngine;
 using MIRITIA.Components.UI;
+using MIRITIA.CoreAndroid;
 
 using Zenith_Manager_Android.GPS;
 using Zenith_manager_Android.Profile;
 using App.Gps.Settings;
+using MIRITIA.Instruments.GPS;
+using MIRITIA.Topo.GPS;
 
 
 namespace Zenith_Manager_Android.Configuration

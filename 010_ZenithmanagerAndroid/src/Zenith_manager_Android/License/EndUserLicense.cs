@@ -9,7 +9,6 @@ using Android.Net;
 using Android.Runtime;
 using Android.Views;
 using Android.Webkit;
-using MIRITIA.BarCodeReader.Droid;
 using MIRITIA.Components.UI;
 using Zenith_Manager_Android.Utils;
 using Uri = Android.Net.Uri;
@@ -135,6 +134,11 @@ namespace Zenith_Manager_Android.License
             using (Stream source = Resources.Assets.Open(sFileName))
             using (FileStream dest = System.IO.File.Create(System.IO.Path.Combine(sPublicDocs, sFileName)))
                 source.CopyTo(dest);
+        }
+
+        private string GetResString(int resId)
+        {
+            return Resources.GetString(resId);
         }
 
         private void LoadEndUserWebView(string sLn)
