@@ -39,7 +39,7 @@ namespace Zenith.Tests
                 Assert.IsType<MainActivity>(phone.Top);
                 string screen = phone.Screen();
                 Assert.Contains("txt_pageTitle (TextView): Zenith30 Assistant", screen);
-                Assert.Contains("tabs: [#001226] | #00123D | #001258", screen);
+                Assert.Contains("tabs: [#001797] | #0017A0 | #001258", screen);
                 foreach (string shown in new[] { "#00146E", "#00148F", "#0014C6", "#00154E", "#0011B3", "#001559", "#001564Zenith30 Assistant" })
                     Assert.Contains("- " + shown + Environment.NewLine, screen);
                 foreach (string hidden in new[] { "#0014D5", "#0014E6", "#001501", "#001518", "#00152F" })
