@@ -53,6 +53,16 @@ namespace Phone
             // Its identity, answered in the form the receiver driver reads it (model, serial, firmware).
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryReceiverInfo),
                 "!OK,!INFO,Zenith30,3000001,1.0");
+            // It keeps the antennas it is sent (tag, name, heights) and lists their names.
+            string antennaSet = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaSet) + ",";
+            string antennaList = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaList);
+            string antennas = "!OK," + antennaList;
+            Receiver.SetReply(antennaList, antennas);
+            Receiver.CommandReceived += command =>
+            {
+                if (command.StartsWith(antennaSet))
+                    Receiver.SetReply(antennaList, antennas += "," + command.Split(',')[1]);
+            };
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 

@@ -116,7 +116,6 @@ namespace Zenith.Tests
                 Assert.DoesNotContain(phone.Receiver.ReceivedCommands, c => c.StartsWith(Tag(TLngTags.lngAntennaSet)));
 
                 // The receiver lists the antenna once it has it.
-                phone.Receiver.SetReply(Tag(TLngTags.lngAntennaList), "!OK," + Tag(TLngTags.lngAntennaList) + ",ADVNULLANTENNA,ZEN_POLE");
                 Assert.True(phone.Type("cpanAntennaManagement_AntennaName", " ZEN_POLE "));
                 TypeDistance(phone, "cpanAntennaManagement_VerHeight", "0.12");
                 TypeDistance(phone, "cpanAntennaManagement_AntennaHeight", "0.065");
@@ -128,7 +127,8 @@ namespace Zenith.Tests
                 Assert.Contains(Tag(TLngTags.lngAntennaSet) + ",ZEN_POLE,0.0000,0.0000,0.1200,0.0650,0.0000,0.0000,0.0000,0.0000", phone.Receiver.ReceivedCommands);
                 Assert.True(phone.Tap("OK"));
 
-                // A name the receiver does not list afterwards is reported as not saved.
+                // An antenna the receiver refuses is reported as not saved.
+                phone.Receiver.SetReply(Tag(TLngTags.lngAntennaSet) + ",OTHER,0.0000,0.0000,0.1200,0.0650,0.0000,0.0000,0.0000,0.0000", "!FAILED");
                 Assert.True(phone.Type("cpanAntennaManagement_AntennaName", "OTHER"));
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.True(phone.Tap("Yes"));
