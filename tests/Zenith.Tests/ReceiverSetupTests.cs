@@ -47,7 +47,9 @@ namespace Zenith.Tests
             phone.Wait(1);
             Assert.True(phone.Tap(PhoneDriver.RECEIVER_NAME));
             Assert.True(phone.Tap(PhoneDriver.RECEIVER_NAME));
-            phone.Wait(2);
+            // Connected once the info is read: Connect reads as Disconnect (6691).
+            for (int i = 0; i < 20 && !phone.Screen().Contains("- #001A23"); i++)
+                phone.Wait(0.5);
             Assert.True(MainActivity.AppActivity.ZenithReceiver.IsConnected);
             phone.TakeToasts();
         }
