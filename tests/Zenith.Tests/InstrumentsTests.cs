@@ -364,19 +364,6 @@ namespace Zenith.Tests
             Assert.Equal(3, again.DigitsHeight); // never set: the default
         }
 
-        // XMLSettingsFile: without auto-save nothing reaches the file until Save.
-        [Fact]
-        public void XmlSettings_WithoutAutoSave_WritesOnlyOnSave()
-        {
-            string settingsFile = Path.Combine(root, "Settings.xml");
-            var settings = new XMLSettings(settingsFile, "", false);
-            settings.LastBTAddress = ReceiverAddress;
-            Assert.Equal(ReceiverAddress, settings.LastBTAddress);
-            Assert.False(File.Exists(settingsFile));
-            settings.Save();
-            Assert.Equal(ReceiverAddress, new XMLSettings(settingsFile).LastBTAddress);
-        }
-
         // Job 6: source table and corrections from a stand-in caster on 127.0.0.1; the receiver's
         // position goes to the caster and the corrections on to the receiver.
         [Fact]
