@@ -120,7 +120,15 @@ namespace Zenith_Manager_Android.Utils
             profile.ComSettings.BTAddress = btAddress;
             receiver = new ZalnolixZenithReceiver(activity, profile, model);
             receiver.ConnectDevice();
-            return receiver.IsConnected;
+            // A receiver that is not found, or does not answer with its identity, is not kept open;
+            // the user is told and may try again.
+            if (!receiver.IsConnected)
+            {
+                receiver.DisposeDevice(true);
+                activity.RunOnUiThread(() => MIRITIA.Components.UI.Toast.MakeText(Application.Context, ResourceStrings.ReadPrefixedString(51286), Android.Widget.ToastLength.Long).Show());
+                return false;
+            }
+            return true;
         }
 
         public static bool IsZenith25DeviceName(string name)
