@@ -80,8 +80,14 @@ namespace Zenith.Tests
                     new ZenithSatellite { Prn = 6, Elevation = 40, Azimuth = 100, Snr = 40 },
                     new ZenithSatellite { Prn = 9, Elevation = 30, Azimuth = 200, Snr = 35 },
                 });
+                // Discovery finds every device in range; the scan lists those named as the receivers are.
+                BluetoothRadio.AddNearby("Z30 Base", "00:1A:7D:DA:71:20", new ZenithReceiver());
+                BluetoothRadio.AddNearby("Headset", "00:1A:7D:DA:71:30", null);
                 StartAndScan(phone);
-                Assert.Contains("TextView1 (TextView): " + PhoneDriver.RECEIVER_NAME, phone.Screen());
+                string screen = phone.Screen();
+                Assert.Contains("TextView1 (TextView): " + PhoneDriver.RECEIVER_NAME, screen);
+                Assert.Contains("TextView1 (TextView): Z30 Base", screen);
+                Assert.DoesNotContain("Headset", screen);
 
                 // The pick is added to the saved list, which the tap on it saves and connects.
                 Assert.True(phone.Tap(PhoneDriver.RECEIVER_NAME));
@@ -91,7 +97,7 @@ namespace Zenith.Tests
                 Assert.IsType<MainActivity>(phone.Top);
                 Assert.Contains("BTAddress=\"" + PhoneDriver.RECEIVER_ADDRESS + "\"", SavedList(root));
 
-                string screen = phone.Screen();
+                screen = phone.Screen();
                 Assert.Contains("txt_pageTitle (TextView): ZalnoLix Zenith30", screen);
                 Assert.Contains("(TextView): 3000042", screen);
                 Assert.Equal("2.0", MainActivity.AppActivity.ZenithReceiver.Firmware);
