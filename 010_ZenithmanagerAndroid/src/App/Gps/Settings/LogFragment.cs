@@ -96,21 +96,21 @@ namespace App.Gps.Settings
 				return;
 
 			ArrayList entries = new ArrayList();
-			entries.Add(new InfoItem { Title = "Position", IsHeader = true });
+			entries.Add(new InfoItem { Title = nameof(GPSPosition), IsHeader = true });
 
 			GPSPosition position;
 			if (receiver.GPSData.GetPosition(out position))
 			{
-				entries.Add(new InfoItem { Title = "Latitude", Value = StringConverter.LatLongToString(position.Latitude, settings.FormatLatLong, settings.DigitsLatLong, true, true) });
-				entries.Add(new InfoItem { Title = "Longitude", Value = StringConverter.LatLongToString(position.Longitude, settings.FormatLatLong, settings.DigitsLatLong, false, true) });
-				entries.Add(new InfoItem { Title = "Height", Value = StringConverter.DistanceToString(position.Height, settings.UnitsDistance, settings.DigitsHeight, true) });
+				entries.Add(new InfoItem { Title = nameof(position.Latitude), Value = StringConverter.LatLongToString(position.Latitude, settings.FormatLatLong, settings.DigitsLatLong, true, true) });
+				entries.Add(new InfoItem { Title = nameof(position.Longitude), Value = StringConverter.LatLongToString(position.Longitude, settings.FormatLatLong, settings.DigitsLatLong, false, true) });
+				entries.Add(new InfoItem { Title = nameof(position.Height), Value = StringConverter.DistanceToString(position.Height, settings.UnitsDistance, settings.DigitsHeight, true) });
 			}
-			entries.Add(new InfoItem { Title = "Fix", Value = receiver.GPSData.Quality.ToString() });
-			entries.Add(new InfoItem { Title = "Satellites", Value = receiver.GPSData.Satellites.UsedSatellites.ToString(CultureInfo.InvariantCulture) });
-			entries.Add(new InfoItem { Title = "HDOP", Value = receiver.GPSData.HDOP.ToString("0.0", CultureInfo.InvariantCulture) });
+			entries.Add(new InfoItem { Title = nameof(receiver.GPSData.Quality), Value = receiver.GPSData.Quality.ToString() });
+			entries.Add(new InfoItem { Title = nameof(receiver.GPSData.Satellites.UsedSatellites), Value = receiver.GPSData.Satellites.UsedSatellites.ToString(CultureInfo.InvariantCulture) });
+			entries.Add(new InfoItem { Title = nameof(receiver.GPSData.HDOP), Value = receiver.GPSData.HDOP.ToString("0.0", CultureInfo.InvariantCulture) });
 
-			entries.Add(new InfoItem { Title = "NMEA log", IsHeader = true });
-			entries.Add(new InfoItem { Title = "File", Value = settings.NMEAFileWrite ? settings.NMEAFileName : "-" });
+			entries.Add(new InfoItem { Title = nameof(settings.NMEAFileWrite), IsHeader = true });
+			entries.Add(new InfoItem { Title = nameof(settings.NMEAFileName), Value = settings.NMEAFileWrite ? settings.NMEAFileName : "-" });
 
 			activity.RunOnUiThread(() => Items = entries);
 		}
