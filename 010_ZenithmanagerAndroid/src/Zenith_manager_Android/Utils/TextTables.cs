@@ -8,7 +8,7 @@ namespace Zenith_Manager_Android
 {
     public partial class Resource
     {
-        public static class Strings
+        public class Strings
         {
             public const string accept = "accept";
             public const string cancel = "cancel";
@@ -88,7 +88,7 @@ namespace Zenith_Manager_Android
 
 namespace MIRITIA.Language
 {
-    public static class Strings
+    public class Strings : Zenith_Manager_Android.Resource.Strings
     {
         public const string ActionDescCancel = "ActionDescCancel";
         public const string ActionDescDelete = "ActionDescDelete";
@@ -113,24 +113,6 @@ namespace MIRITIA.Language
         public const string RawFilesSavedTitle = "RawFilesSavedTitle";
         public const string WaitDialogMsgExractingFiles = "WaitDialogMsgExractingFiles";
         public const string WaitDialogMsgSearchingFiles = "WaitDialogMsgSearchingFiles";
-        public const string accept = "accept";
-        public const string cancel = "cancel";
-        public const string gpsSettings_RadioChannelUnaviable = "gpsSettings_RadioChannelUnaviable";
-        public const string gpsSettings_RadioFreeWaveType = "gpsSettings_RadioFreeWaveType";
-        public const string gpsSettings_RadioGraniteType = "gpsSettings_RadioGraniteType";
-        public const string gpsSettings_RadioMicrohardType = "gpsSettings_RadioMicrohardType";
-        public const string gpsSettings_RadioPacificCrestType = "gpsSettings_RadioPacificCrestType";
-        public const string gpsSettings_RadioPowerHigh = "gpsSettings_RadioPowerHigh";
-        public const string gpsSettings_RadioPowerLow = "gpsSettings_RadioPowerLow";
-        public const string gpsSettings_RadioPowerMedium = "gpsSettings_RadioPowerMedium";
-        public const string gpsSettings_RadioRealTimeType = "gpsSettings_RadioRealTimeType";
-        public const string gpsSettings_RadioSATEL3ASType = "gpsSettings_RadioSATEL3ASType";
-        public const string gpsSettings_RadioSpacingMedium = "gpsSettings_RadioSpacingMedium";
-        public const string gpsSettings_RadioSpacingNarrow = "gpsSettings_RadioSpacingNarrow";
-        public const string gpsSettings_RadioSpacingNormal = "gpsSettings_RadioSpacingNormal";
-        public const string gpsSettings_RadioTimeMasterType = "gpsSettings_RadioTimeMasterType";
-        public const string gpsSettings_RadioZenithPlusType = "gpsSettings_RadioZenithPlusType";
-        public const string passw_title = "passw_title";
     }
 }
 
