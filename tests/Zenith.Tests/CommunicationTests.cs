@@ -20,34 +20,10 @@ namespace Zenith.Tests
 
     // Issue 3: the ports of 003 and the CoreAndroid helpers of 006, through their public calls.
     [Collection("Communication")]
-    public class CommunicationTests : IDisposable
+    public class CommunicationTests : DeviceFixture
     {
         const string Address = "00:80:25:3A:11:7C";
-        readonly string root;
-
-        public CommunicationTests()
-        {
-            root = Path.Combine(Path.GetTempPath(), "zenith-comm-" + Guid.NewGuid().ToString("N"));
-            Host.DeviceRoot = root;
-            BluetoothRadio.Reset();
-        }
-
-        public void Dispose()
-        {
-            BluetoothRadio.Reset();
-            try { Directory.Delete(root, true); } catch { }
-        }
-
-        static bool WaitFor(Func<bool> condition, int millis)
-        {
-            var sw = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (sw.ElapsedMilliseconds > millis) return false;
-                Thread.Sleep(20);
-            }
-            return true;
-        }
+        public CommunicationTests() : base("zenith-comm-") { }
 
         static Bluetooth OpenBluetooth(ZenithReceiver rx)
         {

@@ -26,35 +26,11 @@ namespace Zenith.Tests
 {
     // Issue 5: 007 (NMEA receiver, quality control, total stations) and the 010 receiver model.
     [Collection("Device")]
-    public class InstrumentsTests : IDisposable
+    public class InstrumentsTests : DeviceFixture
     {
         const string ReceiverAddress = "00:80:25:3A:11:7C";
         const string TpsAddress = "00:80:25:3A:22:8D";
-        readonly string root;
-
-        public InstrumentsTests()
-        {
-            root = Path.Combine(Path.GetTempPath(), "zenith-instr-" + Guid.NewGuid().ToString("N"));
-            Host.DeviceRoot = root;
-            BluetoothRadio.Reset();
-        }
-
-        public void Dispose()
-        {
-            BluetoothRadio.Reset();
-            try { Directory.Delete(root, true); } catch { }
-        }
-
-        static bool WaitFor(Func<bool> condition, int millis)
-        {
-            var sw = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (sw.ElapsedMilliseconds > millis) return false;
-                Thread.Sleep(20);
-            }
-            return true;
-        }
+        public InstrumentsTests() : base("zenith-instr-") { }
 
         static string Nmea(string body, int checksumError = 0)
         {
