@@ -20,6 +20,35 @@ namespace Stubs.Devices
         /// <summary>Called on a thread of the radio when a phone socket connects; the device serves the link.</summary>
         protected abstract void Serve(Link link);
 
+        /// <summary>Reads the link line by line (CR or LF ends a line, empty lines are skipped) and hands each on; a lost link is closed.</summary>
+        protected static void ServeLines(Link link, Action<string> onLine)
+        {
+            var line = new System.Text.StringBuilder();
+            var buffer = new byte[256];
+            try
+            {
+                while (true)
+                {
+                    int n = link.DeviceIn.Read(buffer, 0, buffer.Length);
+                    for (int i = 0; i < n; i++)
+                    {
+                        char c = (char)buffer[i];
+                        if (c == '\r' || c == '\n')
+                        {
+                            if (line.Length > 0) onLine(line.ToString());
+                            line.Clear();
+                        }
+                        else
+                            line.Append(c);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                link.Close();
+            }
+        }
+
         /// <summary>Opens a link to the device (a socket, a USB adapter or a serial file reaching it).</summary>
         public Link Connect()
         {

@@ -68,30 +68,7 @@ namespace Stubs.Devices
         {
             var nmea = new Thread(() => SendNmea(link)) { IsBackground = true, Name = "ZenithNmea" };
             nmea.Start();
-            var line = new StringBuilder();
-            var buffer = new byte[256];
-            try
-            {
-                while (true)
-                {
-                    int n = link.DeviceIn.Read(buffer, 0, buffer.Length);
-                    for (int i = 0; i < n; i++)
-                    {
-                        char c = (char)buffer[i];
-                        if (c == '\r' || c == '\n')
-                        {
-                            if (line.Length > 0) Answer(link, line.ToString());
-                            line.Clear();
-                        }
-                        else
-                            line.Append(c);
-                    }
-                }
-            }
-            catch (Exception)
-            {
-                link.Close();
-            }
+            ServeLines(link, command => Answer(link, command));
         }
 
         void Answer(Link link, string command)

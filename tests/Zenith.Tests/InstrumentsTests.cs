@@ -440,31 +440,7 @@ namespace Zenith.Tests
 
             protected override void Serve(Link link)
             {
-                var line = new StringBuilder();
-                var buffer = new byte[256];
-                try
-                {
-                    while (true)
-                    {
-                        int n = link.DeviceIn.Read(buffer, 0, buffer.Length);
-                        if (n <= 0) break;
-                        for (int i = 0; i < n; i++)
-                        {
-                            char c = (char)buffer[i];
-                            if (c == '\r' || c == '\n')
-                            {
-                                if (line.Length > 0) Answer(link, line.ToString());
-                                line.Clear();
-                            }
-                            else
-                                line.Append(c);
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-                    link.Close();
-                }
+                ServeLines(link, request => Answer(link, request));
             }
 
             void Answer(Link link, string request)
