@@ -30,39 +30,46 @@ namespace Zenith.Tests
         public void Start_AcceptingTheLicence_ShowsTheMainScreen_AndTheNextStartGoesStraightThere()
         {
             string root = Path.Combine(Path.GetTempPath(), "zenith-start-" + Guid.NewGuid().ToString("N"));
-            using (PhoneDriver phone = new PhoneDriver(root))
+            try
             {
-                phone.Start();
-                Assert.IsType<EndUserLicense>(phone.Top);
-                Assert.True(phone.Tap("bottombar:1"));
+                using (PhoneDriver phone = new PhoneDriver(root))
+                {
+                    phone.Start();
+                    Assert.IsType<EndUserLicense>(phone.Top);
+                    Assert.True(phone.Tap("bottombar:1"));
 
-                Assert.IsType<MainActivity>(phone.Top);
-                string screen = phone.Screen();
-                Assert.Contains("txt_pageTitle (TextView): Zenith30 Assistant", screen);
-                Assert.Contains("tabs: [#001797] | #0017A0 | #001258", screen);
-                foreach (string shown in new[] { "#00146E", "#00148F", "#0014C6", "#00154E", "#0011B3", "#001559", "#001564Zenith30 Assistant" })
-                    Assert.Contains("- " + shown + Environment.NewLine, screen);
-                foreach (string hidden in new[] { "#0014D5", "#0014E6", "#001501", "#001518", "#00152F" })
-                    Assert.DoesNotContain("- " + hidden, screen);
-                Assert.Single(Directory.GetFiles(root, "Settings.xml", SearchOption.AllDirectories));
-                Assert.Single(Directory.GetFiles(root, "MyInstruments.xml", SearchOption.AllDirectories));
+                    Assert.IsType<MainActivity>(phone.Top);
+                    string screen = phone.Screen();
+                    Assert.Contains("txt_pageTitle (TextView): Zenith30 Assistant", screen);
+                    Assert.Contains("tabs: [#001797] | #0017A0 | #001258", screen);
+                    foreach (string shown in new[] { "#00146E", "#00148F", "#0014C6", "#00154E", "#0011B3", "#001559", "#001564Zenith30 Assistant" })
+                        Assert.Contains("- " + shown + Environment.NewLine, screen);
+                    foreach (string hidden in new[] { "#0014D5", "#0014E6", "#001501", "#001518", "#00152F" })
+                        Assert.DoesNotContain("- " + hidden, screen);
+                    Assert.Single(Directory.GetFiles(root, "Settings.xml", SearchOption.AllDirectories));
+                    Assert.Single(Directory.GetFiles(root, "MyInstruments.xml", SearchOption.AllDirectories));
 
-                Assert.True(phone.Tap("#0017A0"));
-                screen = phone.Screen();
-                Assert.Contains("tabs: #001797 | [#0017A0] | #001258", screen);
-                Assert.Contains("#0019A4", screen);
-                Assert.Contains("#0019B7", screen);
-                Assert.Contains("#0019C0", screen);
+                    Assert.True(phone.Tap("#0017A0"));
+                    screen = phone.Screen();
+                    Assert.Contains("tabs: #001797 | [#0017A0] | #001258", screen);
+                    Assert.Contains("#0019A4", screen);
+                    Assert.Contains("#0019B7", screen);
+                    Assert.Contains("#0019C0", screen);
 
-                Assert.True(phone.Tap("bottombar:0"));
-                Assert.Contains("#00C7B1", phone.TakeToasts());
-                Assert.Empty(phone.Crashes);
+                    Assert.True(phone.Tap("bottombar:0"));
+                    Assert.Contains("#00C7B1", phone.TakeToasts());
+                    Assert.Empty(phone.Crashes);
+                }
+
+                using (PhoneDriver phone = new PhoneDriver(root))
+                {
+                    phone.Start();
+                    Assert.IsType<MainActivity>(phone.Top);
+                }
             }
-
-            using (PhoneDriver phone = new PhoneDriver(root))
+            finally
             {
-                phone.Start();
-                Assert.IsType<MainActivity>(phone.Top);
+                try { Directory.Delete(root, true); } catch { }
             }
         }
 
@@ -70,18 +77,25 @@ namespace Zenith.Tests
         public void RefusingTheLicence_ClosesTheApp_AndTheNextStartAsksAgain()
         {
             string root = Path.Combine(Path.GetTempPath(), "zenith-refuse-" + Guid.NewGuid().ToString("N"));
-            using (PhoneDriver phone = new PhoneDriver(root))
+            try
             {
-                phone.Start();
-                Assert.True(phone.Tap("bottombar:0"));
-                Assert.Null(phone.Top);
-                Assert.Empty(Directory.GetFiles(root, "Settings.xml", SearchOption.AllDirectories));
-            }
+                using (PhoneDriver phone = new PhoneDriver(root))
+                {
+                    phone.Start();
+                    Assert.True(phone.Tap("bottombar:0"));
+                    Assert.Null(phone.Top);
+                    Assert.Empty(Directory.GetFiles(root, "Settings.xml", SearchOption.AllDirectories));
+                }
 
-            using (PhoneDriver phone = new PhoneDriver(root))
+                using (PhoneDriver phone = new PhoneDriver(root))
+                {
+                    phone.Start();
+                    Assert.IsType<EndUserLicense>(phone.Top);
+                }
+            }
+            finally
             {
-                phone.Start();
-                Assert.IsType<EndUserLicense>(phone.Top);
+                try { Directory.Delete(root, true); } catch { }
             }
         }
     }
