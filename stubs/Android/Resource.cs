@@ -11,12 +11,10 @@ namespace Android
             public const int Empty = 0x01020004;
             public const int Hint = 0x01020005;
             public const int Icon = 0x01020006;
-            public const int Input = 0x01020009;
             public const int List = 0x0102000a;
             public const int Message = 0x0102000b;
             public const int Primary = 0x0102000c;
             public const int Progress = 0x0102000d;
-            public const int Text1 = 0x01020014;
             public const int Title = 0x01020016;
             public const int Toggle = 0x01020017;
             public const int Button1 = 0x01020019;
@@ -61,12 +59,10 @@ namespace Android
             public const int InputType = 0x01010220;
             public const int MaxLines = 0x01010153;
             public const int Orientation = 0x010100c4;
-            public const int Padding = 0x010100d5;
             public const int SingleLine = 0x0101015d;
             public const int Src = 0x01010119;
             public const int Tag = 0x010100e1;
             public const int Text = 0x0101014f;
-            public const int TextColor = 0x01010098;
             public const int TextSize = 0x01010095;
             public const int Title = 0x010101e1;
             public const int Visibility = 0x010100dc;

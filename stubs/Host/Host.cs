@@ -26,7 +26,6 @@ namespace Android.App
         static readonly Dictionary<object, (View, Action)> windowParts = new Dictionary<object, (View, Action)>();
         static readonly List<string> toasts = new List<string>();
         static readonly List<Exception> crashes = new List<Exception>();
-        static readonly List<Intent> outside = new List<Intent>();
         static readonly List<(Context, BroadcastReceiver, IntentFilter)> receivers = new List<(Context, BroadcastReceiver, IntentFilter)>();
         static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
 
@@ -50,7 +49,7 @@ namespace Android.App
                 {
                     deviceRoot = System.IO.Path.GetFullPath(value);
                     Directory.CreateDirectory(deviceRoot);
-                    stack.Clear(); windows.Clear(); windowParts.Clear(); toasts.Clear(); crashes.Clear(); outside.Clear(); receivers.Clear(); services.Clear();
+                    stack.Clear(); windows.Clear(); windowParts.Clear(); toasts.Clear(); crashes.Clear(); receivers.Clear(); services.Clear();
                     Android.Content.SharedPreferences.ForgetAll();
                     Android.Content.Res.Resources.ResetDevice();
                     Android.OS.Environment.ExternalStorageState = Android.OS.Environment.MediaMounted;
@@ -275,9 +274,6 @@ namespace Android.App
         public static Activity Top { get { lock (sync) return stack.Count == 0 ? null : stack[stack.Count - 1]; } }
         public static IList<Activity> Activities { get { lock (sync) return stack.ToList(); } }
 
-        /// <summary>Intents that named no activity of the app (a browser, a share sheet...).</summary>
-        public static IList<Intent> OutsideIntents { get { lock (sync) return outside.ToList(); } }
-
         internal static void StartActivity(Context from, Intent intent, int requestCode, Bundle options)
         {
             Activity caller = from as Activity;
@@ -287,7 +283,6 @@ namespace Android.App
                 Type type = intent.Component;
                 if (type == null || !typeof(Activity).IsAssignableFrom(type))
                 {
-                    lock (sync) outside.Add(intent);
                     if (caller != null && requestCode >= 0) caller.PerformActivityResult(requestCode, Result.Canceled, null);
                     return;
                 }
@@ -393,9 +388,6 @@ namespace Android.App
             { Context.ConnectivityService, "Android.Net.ConnectivityManager" },
             { Context.WifiService, "Android.Net.Wifi.WifiManager" },
         };
-
-        /// <summary>Lets a stand-in (or a test) give the service of that name.</summary>
-        public static void RegisterSystemService(string name, Java.Lang.Object service) { lock (sync) services[name] = service; }
 
         internal static Java.Lang.Object GetSystemService(string name, Context context)
         {
@@ -556,7 +548,6 @@ namespace Android.App
 
         /// <summary>Called by Toast.Show: the host keeps the text for the phone to print.</summary>
         public static void RecordToast(string text) { lock (sync) toasts.Add(text ?? ""); }
-        public static IList<string> Toasts { get { lock (sync) return toasts.ToList(); } }
         /// <summary>The toasts shown since the last call.</summary>
         public static IList<string> TakeToasts() { lock (sync) { var t = toasts.ToList(); toasts.Clear(); return t; } }
 

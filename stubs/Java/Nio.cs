@@ -30,7 +30,6 @@ namespace Java.Nio
         public ByteOrder Order() { return order; }
         public int Position() { return position; }
         public ByteBuffer Position(int p) { position = p; return this; }
-        public int Limit() { return limit; }
         public byte[] ToArray() { return data; }
         public ByteBuffer Clear() { position = 0; limit = capacity; return this; }
 

@@ -151,24 +151,5 @@ namespace Java.Util.Concurrent
         TimeUnit(long nanos) { this.nanos = nanos; }
         public static readonly TimeUnit Seconds = new TimeUnit(1000000000);
         public long ToMillis(long d) { return d * nanos / 1000000; }
-        public void Sleep(long timeout) { Java.Lang.Thread.Sleep(ToMillis(timeout)); }
     }
-
-    public partial class TimeoutException : Java.Lang.Exception
-    {
-        public TimeoutException() { }
-        public TimeoutException(string message) : base(message) { }
-    }
-
-    public partial class ExecutionException : Java.Lang.Exception
-    {
-        public ExecutionException(string message, System.Exception cause) : base(message, cause) { }
-    }
-
-    public partial class CancellationException : Java.Lang.IllegalStateException
-    {
-        public CancellationException() { }
-        public CancellationException(string message) : base(message) { }
-    }
-
 }

@@ -99,7 +99,6 @@ namespace Android.App
             if (s != null) s(this, EventArgs.Empty);
         }
 
-        public virtual void Hide() { Host.CloseWindow(this); }
 
         public virtual void Dismiss()
         {
@@ -166,10 +165,8 @@ namespace Android.App
         public string MessageText { get { return message; } }
         /// <summary>The list items (for the host); null when the dialog has no list.</summary>
         public IList<string> ItemTexts { get { return items; } }
-        public int CheckedItem { get { return checkedItem; } }
         /// <summary>The text of the button (DialogButtonType value), or null if it has none.</summary>
         public string ButtonText(int which) { string t; return buttonText.TryGetValue(which, out t) ? t : null; }
-        public View CustomView { get { return customView; } }
 
         public override void SetTitle(Java.Lang.ICharSequence t) { alertTitle = t == null ? null : t.ToString(); base.SetTitle(t); }
         public void SetMessage(string msg) { message = msg; SetViewText(messageView, msg); }

@@ -33,7 +33,6 @@ namespace Android.OS
         public static string Id = "1";
         public static string Host = "localhost";
         public static string Serial = "0123456789";
-        public static string Tags = "release-keys";
         public static string Type = "user";
         public static string CpuAbi = "x86_64";
         public static string[] SupportedAbis = { "x86_64" };

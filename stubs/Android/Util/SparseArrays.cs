@@ -14,8 +14,6 @@ namespace Android.Util
         public void Delete(int key) { map.Remove(key); }
         public void Clear() { map.Clear(); }
         public int Size() { return map.Count; }
-        public int KeyAt(int index) { return map.Keys[index]; }
-        public bool ValueAt(int index) { return map.Values[index]; }
         public int IndexOfKey(int key) { return map.IndexOfKey(key); }
     }
 }

@@ -11,7 +11,7 @@ using Android.Runtime;
 namespace Android.Views
 {
     [Flags]
-    public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4 }
+    public enum ShowAsAction { Never = 0, IfRoom = 1, WithText = 4 }
 
     public partial interface IMenuItemOnMenuItemClickListener : IJavaObject { bool OnMenuItemClick(IMenuItem item); }
 

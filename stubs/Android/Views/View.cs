@@ -118,7 +118,6 @@ namespace Android.Views
         /// <summary>Focusable in touch mode (a tap gives it focus); setting it true makes the view focusable.</summary>
         public virtual bool FocusableInTouchMode { get { return focusableInTouchMode; } set { focusableInTouchMode = value; if (value) Focusable = true; } }
         public virtual bool Selected { get; set; }
-        public virtual bool Pressed { get; set; }
         public bool IsFocused { get { return focused; } }
         public virtual bool HasFocus { get { return focused; } }
         public bool IsShown

@@ -65,7 +65,7 @@ namespace Android.Content.PM
     }
 
 
-    [Flags] public enum ApplicationInfoFlags { None = 0, Debuggable = 2, System = 1 }
+    [Flags] public enum ApplicationInfoFlags { None = 0, System = 1 }
     [Flags] public enum PackageInfoFlags { None = 0, Activities = 1, Receivers = 2, Services = 4 }
 
     public enum Permission { Granted = 0 }
@@ -99,7 +99,6 @@ namespace Android
         {
             public const string Bluetooth = "android.permission.BLUETOOTH";
             public const string Camera = "android.permission.CAMERA";
-            public const string Internet = "android.permission.INTERNET";
             public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
         }
