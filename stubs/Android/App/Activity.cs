@@ -14,7 +14,6 @@ namespace Android.App
     {
         Window window;
         LayoutInflater inflater;
-        MenuInflater menuInflater;
         Intent intent;
         internal Activity Caller;
         internal int RequestCode = -1;
@@ -36,7 +35,6 @@ namespace Android.App
         public virtual Window Window { get { return window ?? (window = new Window(this)); } }
         public virtual IWindowManager WindowManager { get { return (IWindowManager)GetSystemService(WindowService); } }
         public virtual LayoutInflater LayoutInflater { get { return inflater ?? (inflater = new LayoutInflater(this)); } }
-        public virtual MenuInflater MenuInflater { get { return menuInflater ?? (menuInflater = new MenuInflater(this)); } }
         public virtual View CurrentFocus { get { return Window.CurrentFocus; } }
         public string LocalClassName { get { return GetType().FullName; } }
         public ComponentName ComponentName { get { return new ComponentName(this, GetType()); } }

@@ -1,10 +1,7 @@
-// Stand-in for Android.Views menus: IMenu/IMenuItem/ISubMenu kept as lists the host can show and press;
-// MenuInflater reads the app's embedded menu/<name>.xml.
+// Stand-in for Android.Views menus: IMenu/IMenuItem/ISubMenu kept as lists the host can show and press.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using Android.Content;
 using Android.Runtime;
 
@@ -190,53 +187,5 @@ namespace Android.Views
         public IMenuItem SetShowAsActionFlags([GeneratedEnum] ShowAsAction a) { ShowAs = a; return this; }
         public IMenuItem SetActionView(View view) { actionView = view; return this; }
         public override string ToString() { return title; }
-    }
-
-    public partial class MenuInflater : Java.Lang.Object
-    {
-        readonly Context context;
-        public MenuInflater(Context context) { this.context = context; }
-
-        /// <summary>Adds the items of the embedded menu/&lt;name&gt;.xml to the menu.</summary>
-        public void Inflate(int menuRes, IMenu menu)
-        {
-            string name = Android.Content.Res.Resources.System.GetResourceEntryName(menuRes);
-            using (Stream s = Android.App.Host.OpenResource("menu/" + name + ".xml"))
-            {
-                if (s == null) throw new Android.Content.Res.Resources.NotFoundException("Menu resource " + name + " is not embedded as menu/" + name + ".xml");
-                AddItems(XDocument.Load(s).Root, menu, 0);
-            }
-        }
-
-        void AddItems(XElement parent, IMenu menu, int group)
-        {
-            XNamespace a = LayoutInflater.AndroidNs;
-            var r = Android.Content.Res.Resources.System;
-            foreach (XElement e in parent.Elements())
-            {
-                if (e.Name.LocalName == "group")
-                {
-                    AddItems(e, menu, r.ResolveReference((string)e.Attribute(a + "id")));
-                    continue;
-                }
-                if (e.Name.LocalName != "item") continue;
-                int id = r.ResolveReference((string)e.Attribute(a + "id"));
-                string title = (string)e.Attribute(a + "title") ?? "";
-                if (title.StartsWith("@")) title = r.ResolveValue(title);
-                XElement sub = e.Element("menu");
-                IMenuItem item;
-                if (sub != null)
-                {
-                    ISubMenu s = menu.AddSubMenu(group, id, 0, new Java.Lang.String(title));
-                    AddItems(sub, s, 0);
-                    item = s.Item;
-                }
-                else item = menu.Add(group, id, 0, new Java.Lang.String(title));
-                string icon = (string)e.Attribute(a + "icon");
-                if (icon != null) item.SetIcon(r.ResolveReference(icon));
-                if ((string)e.Attribute(a + "visible") == "false") item.SetVisible(false);
-                if ((string)e.Attribute(a + "enabled") == "false") item.SetEnabled(false);
-            }
-        }
     }
 }
