@@ -50,6 +50,7 @@ namespace Android.App
                     deviceRoot = System.IO.Path.GetFullPath(value);
                     Directory.CreateDirectory(deviceRoot);
                     stack.Clear(); windows.Clear(); windowParts.Clear(); toasts.Clear(); crashes.Clear(); receivers.Clear(); services.Clear();
+                    Looper.MainLooper.Clear();
                     Android.Content.SharedPreferences.ForgetAll();
                     Android.Content.Res.Resources.ResetDevice();
                     Android.OS.Environment.ExternalStorageState = Android.OS.Environment.MediaMounted;

@@ -111,6 +111,9 @@ namespace Android.OS
             }
         }
 
+        /// <summary>Drops every queued message (a new device starts with none).</summary>
+        internal void Clear() { lock (sync) { queue.Clear(); Monitor.PulseAll(sync); } }
+
         internal void RemoveWhere(Func<Action, bool> match)
         {
             lock (sync)
