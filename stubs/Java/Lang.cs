@@ -30,7 +30,6 @@ namespace Java.Lang
         public IntPtr Handle { get { return handle; } }
         protected virtual IntPtr ThresholdClass { get { return IntPtr.Zero; } }
         protected virtual Type ThresholdType { get { return GetType(); } }
-        public Java.Lang.Class Class { get { return new Java.Lang.Class(GetType()); } }
 
         protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
         {
@@ -99,14 +98,6 @@ namespace Java.Lang
         public JavaArray(T[] items) { this.items = (T[])items.Clone(); }
         public T[] Copy() { return (T[])items.Clone(); }
         public int Length { get { return items.Length; } }
-    }
-
-    public partial class Class : Object
-    {
-        readonly Type type;
-        public Class(Type type) { this.type = type; }
-        public string Name { get { return type.FullName; } }
-        public override string ToString() { return "class " + Name; }
     }
 
     public sealed partial class String : Object, ICharSequence

@@ -20,7 +20,6 @@ namespace Android.App
         internal Result ResultCode = Result.Canceled;
         internal Intent ResultData;
         internal bool Resumed;
-        internal bool Created;
         bool finishing;
         bool destroyed;
         string title;
@@ -80,7 +79,7 @@ namespace Android.App
         }
 
         // ----- lifecycle (called by the host on the main looper)
-        protected virtual void OnCreate(Bundle savedInstanceState) { Created = true; }
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnPostCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
         protected virtual void OnResume() { }

@@ -45,7 +45,6 @@ namespace Android.Content
         // ----- services
         /// <summary>The system service of that name: one instance per name, created on first use.</summary>
         public virtual Java.Lang.Object GetSystemService(string name) { return Android.App.Host.GetSystemService(name, this); }
-        public virtual Java.Lang.Object GetSystemService(Java.Lang.Class serviceClass) { return null; }
 
         // ----- broadcasts
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { return Android.App.Host.RegisterReceiver(this, receiver, filter); }

@@ -29,7 +29,6 @@ namespace Android.Content
         public Intent(string action) { Action = action; }
         public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
         public Intent(Context packageContext, global::System.Type type) { Component = type; }
-        public Intent(Context packageContext, Java.Lang.Class type) : this(packageContext, global::System.Type.GetType(type.Name)) { }
         public Intent(Intent o)
         {
             Action = o.Action; Data = o.Data; Component = o.Component; Flags = o.Flags; MimeType = o.MimeType;
