@@ -5,11 +5,5 @@ namespace Android.Provider
     {
         public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
         public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
-
-        public sealed partial class Secure
-        {
-            public const string AndroidId = "android_id";
-            public static string GetString(Android.Content.ContentResolver resolver, string name) { return name == AndroidId ? "0123456789abcdef" : null; }
-        }
     }
 }

@@ -483,17 +483,6 @@ namespace Android.App
             }
         }
 
-        static readonly List<Intent> runningServices = new List<Intent>();
-        internal static ComponentName StartService(Context from, Intent intent)
-        {
-            lock (sync) runningServices.Add(intent);
-            return intent.Component == null ? null : new ComponentName(from, intent.Component);
-        }
-        internal static bool StopService(Intent intent)
-        {
-            lock (sync) return runningServices.RemoveAll(i => i.Component == intent.Component && i.Action == intent.Action) > 0;
-        }
-
         // ================= windows, toasts =================
 
         /// <summary>Windows over the current activity (dialogs, popups), oldest first.</summary>
@@ -566,17 +555,5 @@ namespace Android.App
 
         // ================= paths =================
 
-        /// <summary>The file path a file:// or content:// URI stands for.</summary>
-        public static string PathOf(Android.Net.Uri uri)
-        {
-            string p = uri.Path;
-            if (uri.Scheme == "content")
-            {
-                // content://<authority>/<root name>/<relative path> as FileProvider builds it
-                string[] parts = p.TrimStart('/').Split(new[] { '/' }, 2);
-                return parts.Length == 2 ? System.IO.Path.Combine(DeviceRoot, parts[1]) : System.IO.Path.Combine(DeviceRoot, p.TrimStart('/'));
-            }
-            return p;
-        }
     }
 }

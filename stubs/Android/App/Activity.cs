@@ -36,7 +36,6 @@ namespace Android.App
         public virtual LayoutInflater LayoutInflater { get { return inflater ?? (inflater = new LayoutInflater(this)); } }
         public virtual View CurrentFocus { get { return Window.CurrentFocus; } }
         public string LocalClassName { get { return GetType().FullName; } }
-        public ComponentName ComponentName { get { return new ComponentName(this, GetType()); } }
         public virtual Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; }
         public virtual string Title { get { return title; } set { title = value; } }
         public Java.Lang.ICharSequence TitleFormatted { get { return new Java.Lang.String(title ?? ""); } set { Title = value == null ? null : value.ToString(); } }

@@ -342,31 +342,22 @@ namespace Android.App
         }
     }
 
+    /// <summary>A broadcast to send later (for a permission answer): the intent and the context it was made in.</summary>
     public sealed partial class PendingIntent : Java.Lang.Object
     {
-        PendingIntent(Context context, Intent intent, int kind) { Context = context; Intent = intent; Kind = kind; }
+        PendingIntent(Context context, Intent intent) { Context = context; Intent = intent; }
         public Context Context { get; private set; }
         public Intent Intent { get; private set; }
-        internal int Kind { get; private set; }
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, intent, 0); }
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, int flags) { return new PendingIntent(context, intent, 0); }
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, intent, 2); }
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, int flags) { return new PendingIntent(context, intent); }
 
-        /// <summary>Sends the intent, with extras added: a broadcast, an activity start or a service start.</summary>
+        /// <summary>Sends the broadcast, with the extras of fillIn added.</summary>
         public void Send(Context context, int code, Intent fillIn)
         {
             var i = new Intent(Intent);
             if (fillIn != null) i.PutExtras(fillIn);
-            if (Kind == 0) Host.SendBroadcast(context ?? Context, i);
-            else if (Kind == 1) Host.StartActivity(context ?? Context, i, -1, null);
-            else Host.StartService(context ?? Context, i);
+            Host.SendBroadcast(context ?? Context, i);
         }
-        public void Send() { Send(null, 0, null); }
-        public void Cancel() { }
     }
-
-    [Flags]
-    public enum PendingIntentFlags { Mutable = 33554432 }
 }
 
 namespace Android.Views

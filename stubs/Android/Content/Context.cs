@@ -25,20 +25,14 @@ namespace Android.Content
         protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual Context ApplicationContext { get { return Android.App.Application.Context; } }
-        public virtual Context BaseContext { get { return this; } }
         public virtual string PackageName { get { return Android.App.Host.PackageName; } }
         public virtual Android.Content.PM.PackageManager PackageManager { get { return Android.Content.PM.PackageManager.Instance; } }
         public virtual Android.Content.Res.Resources Resources { get { return Android.Content.Res.Resources.System; } }
         public virtual Android.Content.Res.AssetManager Assets { get { return Android.Content.Res.AssetManager.Instance; } }
         public virtual Android.Content.Res.Resources.Theme Theme { get { return Resources.NewTheme(); } }
-        public virtual ContentResolver ContentResolver { get { return ContentResolver.Instance; } }
-        public virtual Android.Content.PM.ApplicationInfo ApplicationInfo { get { return new Android.Content.PM.ApplicationInfo { PackageName = PackageName, DataDir = Android.App.Host.DataDir }; } }
-        public virtual Looper MainLooper { get { return Looper.MainLooper; } }
-        public virtual Java.Lang.ClassLoader ClassLoader { get { return new Java.Lang.ClassLoader(); } }
 
         // ----- files: all under the device root
         public virtual Java.IO.File FilesDir { get { return Android.App.Host.Dir("files"); } }
-        public virtual Java.IO.File DataDir { get { return new Java.IO.File(Android.App.Host.DataDir); } }
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) { return SharedPreferences.Open(name); }
 
@@ -57,8 +51,6 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent) { Android.App.Host.StartActivity(this, intent, -1, null); }
         public virtual void StartActivity(Intent intent, Bundle options) { Android.App.Host.StartActivity(this, intent, -1, options); }
         public void StartActivity(Type type) { StartActivity(new Intent(this, type)); }
-        public virtual ComponentName StartService(Intent service) { return Android.App.Host.StartService(this, service); }
-        public virtual bool StopService(Intent service) { return Android.App.Host.StopService(service); }
 
         // ----- resources
         public string GetString(int resId) { return Resources.GetString(resId); }
@@ -82,23 +74,5 @@ namespace Android.Content
         protected ContextWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         protected virtual void AttachBaseContext(Context @base) { baseContext = @base; }
         internal void AttachBase(Context @base) { AttachBaseContext(@base); }
-        public override Context BaseContext { get { return baseContext ?? this; } }
-    }
-
-    public partial class ComponentName : Java.Lang.Object
-    {
-        public ComponentName(string pkg, string cls) { PackageName = pkg; ClassName = cls; }
-        public ComponentName(Context pkg, Type cls) { PackageName = pkg == null ? Android.App.Host.PackageName : pkg.PackageName; ClassName = cls.FullName; }
-        public string PackageName { get; private set; }
-        public string ClassName { get; private set; }
-    }
-
-    public partial class ContentResolver : Java.Lang.Object
-    {
-        internal static readonly ContentResolver Instance = new ContentResolver();
-        /// <summary>content:// and file:// URIs both read the file that the URI's path names.</summary>
-        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri) { return System.IO.File.Create(Android.App.Host.PathOf(uri)); }
-        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri, string mode) { return mode != null && mode.Contains("a") ? new System.IO.FileStream(Android.App.Host.PathOf(uri), System.IO.FileMode.Append) : OpenOutputStream(uri); }
-        public string GetType(Android.Net.Uri uri) { return null; }
     }
 }
