@@ -145,11 +145,6 @@ namespace Java.Util.Zip
 
 namespace Java.Util.Concurrent
 {
-    public partial class TimeUnit : Java.Lang.Object
-    {
-        readonly long nanos;
-        TimeUnit(long nanos) { this.nanos = nanos; }
-        public static readonly TimeUnit Seconds = new TimeUnit(1000000000);
-        public long ToMillis(long d) { return d * nanos / 1000000; }
-    }
+    /// <summary>Time units (a file imports this namespace; nothing in it is called).</summary>
+    public partial class TimeUnit : Java.Lang.Object { }
 }

@@ -74,7 +74,7 @@ namespace Android.OS
     public enum AsyncTaskStatus { Pending = 0, Running = 1, Finished = 2 }
 
     /// <summary>Runs RunInBackground on one worker thread (tasks one after another, as execute() does);
-    /// OnPreExecute runs in Execute, OnProgressUpdate/OnPostExecute/OnCancelled on the main looper.</summary>
+    /// OnPreExecute runs in Execute, OnPostExecute/OnCancelled on the main looper.</summary>
     public abstract partial class AsyncTask : Java.Lang.Object
     {
         static readonly BlockingCollection<Action> serial = new BlockingCollection<Action>();
@@ -165,11 +165,6 @@ namespace Android.OS
                 End(() => OnPostExecute(r));
             });
             return this;
-        }
-
-        protected void PublishProgress(params TProgress[] values)
-        {
-            if (!IsCancelled) Android.App.Host.Post(() => OnProgressUpdate(values));
         }
 
         public TResult Get() { throw new NotSupportedException("AsyncTask.Get is not used by the app"); }

@@ -225,7 +225,6 @@ namespace Android.Util
             attrs = element.Attributes().Where(a => !a.IsNamespaceDeclaration).ToList();
         }
 
-        internal XElement Element { get { return element; } }
         static Android.Content.Res.Resources R { get { return Android.Content.Res.Resources.System; } }
 
         public int AttributeCount { get { return attrs.Count; } }

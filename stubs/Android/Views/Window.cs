@@ -98,7 +98,6 @@ namespace Android.Views
     public enum WindowManagerFlags
     {
         KeepScreenOn = 128,
-        Secure = 8192,
     }
 
     [Flags]
