@@ -165,6 +165,8 @@ namespace Android.App
         public string MessageText { get { return message; } }
         /// <summary>The list items (for the host); null when the dialog has no list.</summary>
         public IList<string> ItemTexts { get { return items; } }
+        /// <summary>The checked item of a single-choice list (-1 for none).</summary>
+        public int CheckedItem { get { return checkedItem; } }
         /// <summary>The text of the button (DialogButtonType value), or null if it has none.</summary>
         public string ButtonText(int which) { string t; return buttonText.TryGetValue(which, out t) ? t : null; }
 
