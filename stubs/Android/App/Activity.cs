@@ -14,14 +14,12 @@ namespace Android.App
     {
         Window window;
         LayoutInflater inflater;
-        MenuInflater menuInflater;
         Intent intent;
         internal Activity Caller;
         internal int RequestCode = -1;
         internal Result ResultCode = Result.Canceled;
         internal Intent ResultData;
         internal bool Resumed;
-        internal bool Created;
         bool finishing;
         bool destroyed;
         string title;
@@ -36,10 +34,8 @@ namespace Android.App
         public virtual Window Window { get { return window ?? (window = new Window(this)); } }
         public virtual IWindowManager WindowManager { get { return (IWindowManager)GetSystemService(WindowService); } }
         public virtual LayoutInflater LayoutInflater { get { return inflater ?? (inflater = new LayoutInflater(this)); } }
-        public virtual MenuInflater MenuInflater { get { return menuInflater ?? (menuInflater = new MenuInflater(this)); } }
         public virtual View CurrentFocus { get { return Window.CurrentFocus; } }
         public string LocalClassName { get { return GetType().FullName; } }
-        public ComponentName ComponentName { get { return new ComponentName(this, GetType()); } }
         public virtual Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; }
         public virtual string Title { get { return title; } set { title = value; } }
         public Java.Lang.ICharSequence TitleFormatted { get { return new Java.Lang.String(title ?? ""); } set { Title = value == null ? null : value.ToString(); } }
@@ -82,7 +78,7 @@ namespace Android.App
         }
 
         // ----- lifecycle (called by the host on the main looper)
-        protected virtual void OnCreate(Bundle savedInstanceState) { Created = true; }
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnPostCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
         protected virtual void OnResume() { }

@@ -98,7 +98,6 @@ namespace Android.Views
     public enum WindowManagerFlags
     {
         KeepScreenOn = 128,
-        Secure = 8192,
     }
 
     [Flags]
@@ -185,7 +184,6 @@ namespace Android.Views
         R = 46,
         S = 47,
         T = 48,
-        U = 49,
         V = 50,
         W = 51,
         X = 52,
@@ -204,7 +202,6 @@ namespace Android.Views
         Plus = 81,
         Menu = 82,
         Search = 84,
-        Escape = 111,
         F1 = 131,
         F2 = 132,
         F3 = 133,
@@ -275,7 +272,6 @@ namespace Android.Views
         Up = 1,
         Move = 2,
         Cancel = 3,
-        Outside = 4,
         PointerDown = 5,
         PointerUp = 6,
         Mask = 255,
