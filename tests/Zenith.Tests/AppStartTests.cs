@@ -21,8 +21,8 @@ namespace Zenith.Tests
     [Collection("Phone")]
     public class AppStartTests
     {
-        // Hidden strings read as "#" + index in hex: the tab titles 4646, 4669 and 4696 (the phone
-        // is held in landscape), the drawer's Connect 5230, Connect QR 5263, Tools 5318 (raw data 5333, static survey
+        // Hidden strings read as "#" + index in hex: the portrait tab titles 6039, 6048 and 4696
+        // (the phone is held upright; OnResume retitles the tabs), the drawer's Connect 5230, Connect QR 5263, Tools 5318 (raw data 5333, static survey
         // 5350, NMEA output 5377, antenna 5400, firmware 5423), About header 5454, Settings 4531,
         // About 5465 and Exit 5476; the survey tab's buttons 6564, 6583, 6592 and the
         // not-connected toast 51121.
@@ -39,7 +39,7 @@ namespace Zenith.Tests
                 Assert.IsType<MainActivity>(phone.Top);
                 string screen = phone.Screen();
                 Assert.Contains("txt_pageTitle (TextView): Zenith30 Assistant", screen);
-                Assert.Contains("tabs: [#001226] | #00123D | #001258", screen);
+                Assert.Contains("tabs: [#001797] | #0017A0 | #001258", screen);
                 foreach (string shown in new[] { "#00146E", "#00148F", "#0014C6", "#00154E", "#0011B3", "#001559", "#001564Zenith30 Assistant" })
                     Assert.Contains("- " + shown + Environment.NewLine, screen);
                 foreach (string hidden in new[] { "#0014D5", "#0014E6", "#001501", "#001518", "#00152F" })
@@ -47,9 +47,9 @@ namespace Zenith.Tests
                 Assert.Single(Directory.GetFiles(root, "Settings.xml", SearchOption.AllDirectories));
                 Assert.Single(Directory.GetFiles(root, "MyInstruments.xml", SearchOption.AllDirectories));
 
-                Assert.True(phone.Tap("#00123D"));
+                Assert.True(phone.Tap("#0017A0"));
                 screen = phone.Screen();
-                Assert.Contains("tabs: #001226 | [#00123D] | #001258", screen);
+                Assert.Contains("tabs: #001797 | [#0017A0] | #001258", screen);
                 Assert.Contains("#0019A4", screen);
                 Assert.Contains("#0019B7", screen);
                 Assert.Contains("#0019C0", screen);
