@@ -25,7 +25,6 @@ namespace Android.App
 		}
 
 		public Android.Widget.DatePicker DatePicker { get { return m_picker; } }
-		public void UpdateDate(int year, int month, int dayOfMonth) { m_picker.Year = year; m_picker.Month = month; m_picker.DayOfMonth = dayOfMonth; }
 	}
 }
 

@@ -52,7 +52,6 @@ namespace Android.Graphics
 		{
 			return new Bitmap { Width = width, Height = height };
 		}
-		public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) { return new Bitmap { Width = dstWidth, Height = dstHeight }; }
 
 		public void Recycle() { IsRecycled = true; }
 

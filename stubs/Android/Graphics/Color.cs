@@ -22,10 +22,6 @@ namespace Android.Graphics
 
 		public static Color Argb(int a, int r, int g, int b) { return new Color(a, r, g, b); }
 		public static Color Rgb(int r, int g, int b) { return new Color(r, g, b); }
-		public static int GetAlphaComponent(int color) { return (color >> 24) & 0xFF; }
-		public static int GetRedComponent(int color) { return (color >> 16) & 0xFF; }
-		public static int GetGreenComponent(int color) { return (color >> 8) & 0xFF; }
-		public static int GetBlueComponent(int color) { return color & 0xFF; }
 
 		/// <summary>Reads "#RRGGBB" or "#AARRGGBB"; anything else is refused as on a device.</summary>
 		public static Color ParseColor(string colorString)
@@ -51,13 +47,11 @@ namespace Android.Graphics
 		public static Color Red { get { return new Color(0xFFFF0000); } }
 		public static Color Green { get { return new Color(0xFF008000); } }
 		public static Color Blue { get { return new Color(0xFF0000FF); } }
-		public static Color Yellow { get { return new Color(0xFFFFFF00); } }
 		public static Color Gray { get { return new Color(0xFF808080); } }
 		public static Color DarkGray { get { return new Color(0xFFA9A9A9); } }
 		public static Color LightGray { get { return new Color(0xFFD3D3D3); } }
 		public static Color DarkBlue { get { return new Color(0xFF00008B); } }
 		public static Color LightBlue { get { return new Color(0xFFADD8E6); } }
 		public static Color Navy { get { return new Color(0xFF000080); } }
-		public static Color Orange { get { return new Color(0xFFFFA500); } }
 	}
 }

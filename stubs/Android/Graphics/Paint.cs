@@ -10,8 +10,6 @@ namespace Android.Graphics
 	{
 		public TypefaceStyle Style { get; private set; }
 		public static Typeface Default = new Typeface();
-		public static Typeface DefaultBold = new Typeface { Style = TypefaceStyle.Bold };
-		public static Typeface Monospace = new Typeface();
 		public static Typeface Create(Typeface family, TypefaceStyle style) { return new Typeface { Style = style }; }
 		public static Typeface Create(string familyName, TypefaceStyle style) { return new Typeface { Style = style }; }
 	}
@@ -21,12 +19,6 @@ namespace Android.Graphics
 		public enum Mode { Clear, Src, Dst, SrcOver, DstOver, SrcIn, DstIn, SrcOut, DstOut, SrcAtop, DstAtop, Xor, Multiply, Screen }
 	}
 
-	public partial class ColorFilter : Java.Lang.Object { }
-
-	public partial class PorterDuffColorFilter : ColorFilter
-	{
-		public PorterDuffColorFilter(Color color, PorterDuff.Mode mode) { }
-	}
 
 	public partial class Paint : Java.Lang.Object
 	{
@@ -55,8 +47,6 @@ namespace Android.Graphics
 		public void SetStyle(Style style) { m_style = style; }
 		public Typeface SetTypeface(Typeface typeface) { Typeface = typeface; return typeface; }
 		public void SetShadowLayer(float radius, float dx, float dy, Color shadowColor) { }
-		public void SetARGB(int a, int r, int g, int b) { Color = Color.Argb(a, r, g, b); }
-		public ColorFilter SetColorFilter(ColorFilter filter) { return filter; }
 
 		/// <summary>No font here: a character is taken as 0.6 of the text size wide.</summary>
 		public float MeasureText(string text) { return text == null ? 0 : text.Length * TextSize * 0.6f; }

@@ -1,6 +1,4 @@
-// Stand-in for Android.Graphics Rect (edges in Rect.cs), RectF, Point, PointF and Path: plain geometry values.
-using System.Collections.Generic;
-
+// Stand-in for Android.Graphics Rect (edges in Rect.cs), RectF, Point and Path: plain geometry values (a path draws nothing, so keeps no points).
 namespace Android.Graphics
 {
 	public partial class Rect : Java.Lang.Object
@@ -39,20 +37,10 @@ namespace Android.Graphics
 		public void Set(int x, int y) { X = x; Y = y; }
 	}
 
-	public partial class PointF : Java.Lang.Object
-	{
-		public float X, Y;
-		public PointF() { }
-		public PointF(float x, float y) { X = x; Y = y; }
-	}
-
 	public partial class Path : Java.Lang.Object
 	{
-		public readonly List<PointF> Points = new List<PointF>();
-
-		public void MoveTo(float x, float y) { Points.Add(new PointF(x, y)); }
-		public void LineTo(float x, float y) { Points.Add(new PointF(x, y)); }
+		public void MoveTo(float x, float y) { }
+		public void LineTo(float x, float y) { }
 		public void Close() { }
-		public void Reset() { Points.Clear(); }
 	}
 }

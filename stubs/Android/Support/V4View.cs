@@ -19,8 +19,6 @@ namespace Android.Support.V4.View
 		public abstract int Count { get; }
 		public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) { return null; }
 		public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position) { return null; }
-		public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object objectValue) { }
-		public virtual bool IsViewFromObject(Android.Views.View view, Java.Lang.Object objectValue) { return view == objectValue; }
 		public virtual int GetItemPosition(Java.Lang.Object objectValue) { return -1; }
 
 		public virtual void NotifyDataSetChanged()
@@ -33,8 +31,6 @@ namespace Android.Support.V4.View
 	public partial class ViewPager : ViewGroup
 	{
 		public const int ScrollStateIdle = 0;
-		public const int ScrollStateDragging = 1;
-		public const int ScrollStateSettling = 2;
 
 		public partial interface IOnPageChangeListener : IJavaObject
 		{
@@ -107,7 +103,6 @@ namespace Android.Support.V4.View
 		}
 
 		public void SetOnPageChangeListener(IOnPageChangeListener listener) { m_listeners.Clear(); if (listener != null) m_listeners.Add(listener); }
-		public void AddOnPageChangeListener(IOnPageChangeListener listener) { m_listeners.Add(listener); }
 
 		public bool BeginFakeDrag() { IsFakeDragging = true; return true; }
 		public void FakeDragBy(float xOffset) { }

@@ -144,7 +144,6 @@ namespace Android.Support.Design.Widget
 		protected NavigationView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public IMenu Menu { get; private set; }
-		public int HeaderCount { get { return m_headers.Count; } }
 		public Android.Views.View GetHeaderView(int index) { return index >= 0 && index < m_headers.Count ? m_headers[index] : null; }
 
 		public Android.Views.View InflateHeaderView(int res)
@@ -173,7 +172,6 @@ namespace Android.Support.V4.Widget
 	{
 		public const int LockModeUnlocked = 0;
 		public const int LockModeLockedClosed = 1;
-		public const int LockModeLockedOpen = 2;
 
 		public event EventHandler DrawerOpened;
 		public event EventHandler DrawerClosed;
@@ -183,7 +181,6 @@ namespace Android.Support.V4.Widget
 		protected DrawerLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public int DrawerLockMode { get; private set; }
-		public bool IsDrawerOpen(int gravity) { return m_open; }
 
 		private bool m_open;
 

@@ -101,18 +101,6 @@ namespace Android.Text
 		void OnTextChanged(ICharSequence s, int start, int before, int count);
 	}
 
-	public partial class TextChangedEventArgs : EventArgs
-	{
-		public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
-		{
-			Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount;
-		}
-		public IEnumerable<char> Text { get; private set; }
-		public int Start { get; private set; }
-		public int BeforeCount { get; private set; }
-		public int AfterCount { get; private set; }
-	}
-
 	public partial class AfterTextChangedEventArgs : EventArgs
 	{
 		public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
@@ -130,11 +118,6 @@ namespace Android.Text.Method
 	public partial class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod
 	{
 		public static PasswordTransformationMethod Instance { get; } = new PasswordTransformationMethod();
-	}
-
-	public partial class HideReturnsTransformationMethod : Java.Lang.Object, ITransformationMethod
-	{
-		public static HideReturnsTransformationMethod Instance { get; } = new HideReturnsTransformationMethod();
 	}
 
 	public partial class LinkMovementMethod : Java.Lang.Object, IMovementMethod

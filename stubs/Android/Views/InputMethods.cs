@@ -21,6 +21,5 @@ namespace Android.Views.InputMethods
 		public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags) { SoftInputShown = false; return true; }
 		public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { SoftInputShown = !SoftInputShown; }
 		public void ToggleSoftInputFromWindow(Android.OS.IBinder windowToken, ShowSoftInputFlags showFlags, HideSoftInputFlags hideFlags) { SoftInputShown = !SoftInputShown; }
-		public bool ShowSoftInput(View view, ShowFlags flags) { SoftInputShown = true; return true; }
 	}
 }

@@ -25,6 +25,5 @@ namespace Android.Views
 		partial void OnFocusChangedPartial(bool gainFocus, FocusSearchDirection direction) { OnFocusChanged(gainFocus, direction, null); }
 		protected virtual void OnFocusChanged(bool gainFocus, FocusSearchDirection direction, Rect previouslyFocusedRect) { }
 
-		public void GetDrawingRect(Rect outRect) { outRect.Set(ScrollX, ScrollY, ScrollX + Width, ScrollY + Height); }
 	}
 }

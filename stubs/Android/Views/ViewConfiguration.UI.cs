@@ -7,7 +7,6 @@ namespace Android.Views
 	{
 		public static ViewConfiguration Get(Context context) { return new ViewConfiguration(); }
 
-		public int ScaledTouchSlop { get { return 8; } }
 		public int ScaledPagingTouchSlop { get { return 16; } }
 	}
 }

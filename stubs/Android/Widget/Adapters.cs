@@ -1,5 +1,5 @@
 // Stand-in for the Android.Widget adapters and adapter views (BaseAdapter, ArrayAdapter,
-// AdapterView, ListView, GridView, Spinner, Gallery): an adapter view holds the adapter's item
+// AdapterView, ListView, GridView, Gallery): an adapter view holds the adapter's item
 // views as its children, rebuilt when the data changes, and raises ItemClick when an item is tapped.
 using System;
 using System.Collections.Generic;
@@ -36,7 +36,6 @@ namespace Android.Widget
 		public abstract Java.Lang.Object GetItem(int position);
 		public abstract long GetItemId(int position);
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
-		public virtual bool HasStableIds { get { return false; } }
 
 		public void RegisterDataSetObserver(DataSetObserver observer) { m_observers.Add(observer); }
 		public void UnregisterDataSetObserver(DataSetObserver observer) { m_observers.Remove(observer); }
@@ -84,7 +83,6 @@ namespace Android.Widget
 		public override long GetItemId(int position) { return position; }
 		public void Add(T item) { m_objects.Add(item); NotifyDataSetChanged(); }
 		public void Clear() { m_objects.Clear(); NotifyDataSetChanged(); }
-		public void SetDropDownViewResource(int resource) { }
 
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
@@ -124,29 +122,14 @@ namespace Android.Widget
 			public long Id { get; private set; }
 		}
 
-		public partial class ItemLongClickEventArgs : ItemClickEventArgs
-		{
-			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { Handled = handled; }
-			public bool Handled { get; set; }
-		}
-
 		public partial class ItemSelectedEventArgs : ItemClickEventArgs
 		{
 			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
 		}
 
-		public partial interface IOnItemClickListener : IJavaObject
-		{
-			void OnItemClick(AdapterView parent, View view, int position, long id);
-		}
-
 		public const int InvalidPosition = -1;
 
-		private IOnItemClickListener m_itemClickListener;
-
 		public event EventHandler<ItemClickEventArgs> ItemClick;
-		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
-		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
 		protected AdapterView(Context context) : base(context) { }
 		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -160,8 +143,6 @@ namespace Android.Widget
 		public int LastVisiblePosition { get { return RawAdapter == null ? -1 : RawAdapter.Count - 1; } }
 		public int Count { get { return RawAdapter == null ? 0 : RawAdapter.Count; } }
 
-		public void SetOnItemClickListener(IOnItemClickListener listener) { m_itemClickListener = listener; }
-
 		/// <summary>The position of the item a view (or a view inside it) shows, or InvalidPosition.</summary>
 		public int GetPositionForView(View view)
 		{
@@ -173,12 +154,9 @@ namespace Android.Widget
 		/// <summary>What a tap on an item does: raise ItemClick with the item's view and position.</summary>
 		public virtual bool PerformItemClick(View view, int position, long id)
 		{
-			if (ItemClick == null && m_itemClickListener == null)
+			if (ItemClick == null)
 				return false;
-			if (ItemClick != null)
-				ItemClick(this, new ItemClickEventArgs(this, view, position, id));
-			if (m_itemClickListener != null)
-				m_itemClickListener.OnItemClick(this, view, position, id);
+			ItemClick(this, new ItemClickEventArgs(this, view, position, id));
 			return true;
 		}
 
@@ -188,23 +166,7 @@ namespace Android.Widget
 			return PerformItemClick(GetChildAt(position), position, RawAdapter.GetItemId(position));
 		}
 
-		public bool PerformItemLongClick(int position)
-		{
-			if (ItemLongClick == null)
-				return false;
-			ItemLongClickEventArgs e = new ItemLongClickEventArgs(true, this, GetChildAt(position), position, RawAdapter.GetItemId(position));
-			ItemLongClick(this, e);
-			return e.Handled;
-		}
-
-		public virtual void SetSelection(int position)
-		{
-			SelectedItemPosition = position;
-			if (ItemSelected != null && position >= 0 && position < Count)
-				ItemSelected(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, RawAdapter.GetItemId(position)));
-		}
-
-		public Java.Lang.Object SelectedItem { get { return SelectedItemPosition >= 0 && SelectedItemPosition < Count ? RawAdapter.GetItem(SelectedItemPosition) : null; } }
+		public virtual void SetSelection(int position) { SelectedItemPosition = position; }
 
 		/// <summary>Rebuilds the children from the adapter, handing each old item view back to it.</summary>
 		internal void Refill()
@@ -282,8 +244,6 @@ namespace Android.Widget
 		}
 	}
 
-	public enum ChoiceMode { None = 0, Single = 1, Multiple = 2 }
-
 	public abstract partial class AbsListView : AdapterView<IListAdapter>
 	{
 		public new partial class LayoutParams : ViewGroup.LayoutParams
@@ -297,20 +257,7 @@ namespace Android.Widget
 		protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public Drawable Selector { get; set; }
-		public ChoiceMode ChoiceMode { get; set; }
-		public int CheckedItemPosition { get; private set; } = InvalidPosition;
-		public bool FastScrollEnabled { get; set; }
-
 		public void SetSelector(int resId) { Selector = new Drawable { ResourceId = resId }; }
-		public void SetItemChecked(int position, bool value) { if (value) CheckedItemPosition = position; else if (CheckedItemPosition == position) CheckedItemPosition = InvalidPosition; }
-		public void SmoothScrollToPosition(int position) { }
-
-		public override bool PerformItemClick(View view, int position, long id)
-		{
-			if (ChoiceMode == ChoiceMode.Single)
-				CheckedItemPosition = position;
-			return base.PerformItemClick(view, position, id);
-		}
 	}
 
 	public partial class ListView : AbsListView
@@ -322,7 +269,6 @@ namespace Android.Widget
 
 		public Drawable Divider { get; set; }
 		public int DividerHeight { get; set; }
-		public void SetSelectionFromTop(int position, int y) { SetSelection(position); }
 	}
 
 	public partial class GridView : AbsListView
@@ -330,9 +276,6 @@ namespace Android.Widget
 		public GridView(Context context) : base(context) { }
 		public GridView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-		public int NumColumns { get; set; }
-		public void SetNumColumns(int n) { NumColumns = n; }
 	}
 
 	public abstract partial class AbsSpinner : AdapterView<ISpinnerAdapter>
@@ -341,15 +284,6 @@ namespace Android.Widget
 		protected AbsSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		protected AbsSpinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected AbsSpinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-	}
-
-	public partial class Spinner : AbsSpinner
-	{
-		public Spinner(Context context) : base(context) { }
-		public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		protected Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-		public string Prompt { get; set; }
 	}
 
 	public partial class Gallery : AbsSpinner

@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget buttons (Button, CompoundButton, CheckBox, Switch, RadioButton,
+// Stand-in for Android.Widget buttons (Button, CompoundButton, CheckBox, RadioButton,
 // RadioGroup, ImageView, ImageButton): keep their state; a click (PerformClick, as the host taps)
 // toggles a compound button and raises CheckedChange.
 using System;
@@ -34,13 +34,7 @@ namespace Android.Widget
 			public bool IsChecked { get; private set; }
 		}
 
-		public partial interface IOnCheckedChangeListener : IJavaObject
-		{
-			void OnCheckedChanged(CompoundButton buttonView, bool isChecked);
-		}
-
 		private bool m_checked;
-		private IOnCheckedChangeListener m_listener;
 
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
@@ -63,14 +57,10 @@ namespace Android.Widget
 				m_checked = value;
 				if (CheckedChange != null)
 					CheckedChange(this, new CheckedChangeEventArgs(value));
-				if (m_listener != null)
-					m_listener.OnCheckedChanged(this, value);
 			}
 		}
 
 		public virtual void Toggle() { Checked = !Checked; }
-
-		public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener) { m_listener = listener; }
 
 		public override bool PerformClick()
 		{
@@ -85,24 +75,6 @@ namespace Android.Widget
 		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-	}
-
-	public partial class Switch : CompoundButton
-	{
-		public Switch(Context context) : base(context) { }
-		public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-		protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-		public string TextOn { get; set; }
-		public string TextOff { get; set; }
-	}
-
-	public partial class ToggleButton : CompoundButton
-	{
-		public ToggleButton(Context context) : base(context) { }
-		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		protected ToggleButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 	}
 
 	public partial class RadioButton : CompoundButton
@@ -135,19 +107,9 @@ namespace Android.Widget
 	/// <summary>Keeps one of its radio buttons checked.</summary>
 	public partial class RadioGroup : LinearLayout
 	{
-		public partial class CheckedChangeEventArgs : EventArgs
-		{
-			public CheckedChangeEventArgs(int checkedId) { CheckedId = checkedId; }
-			public int CheckedId { get; private set; }
-		}
-
-		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-
 		public RadioGroup(Context context) : base(context) { Orientation = Orientation.Vertical; }
 		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		protected RadioGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-		public int CheckedRadioButtonId { get; private set; } = -1;
 
 		internal void OnChildChecked(RadioButton button)
 		{
@@ -157,30 +119,6 @@ namespace Android.Widget
 				if (other != null && other != button)
 					other.Checked = false;
 			}
-			if (CheckedRadioButtonId != button.Id)
-			{
-				CheckedRadioButtonId = button.Id;
-				if (CheckedChange != null)
-					CheckedChange(this, new CheckedChangeEventArgs(button.Id));
-			}
-		}
-
-		public void Check(int id)
-		{
-			RadioButton b = FindViewById(id) as RadioButton;
-			if (b != null)
-				b.Checked = true;
-		}
-
-		public void ClearCheck()
-		{
-			for (int i = 0; i < ChildCount; i++)
-			{
-				RadioButton b = GetChildAt(i) as RadioButton;
-				if (b != null)
-					b.Checked = false;
-			}
-			CheckedRadioButtonId = -1;
 		}
 	}
 
@@ -195,18 +133,15 @@ namespace Android.Widget
 
 		/// <summary>The picture shown: a blank drawable that remembers its resource id.</summary>
 		public Drawable Drawable { get; private set; }
-		public int ImageResource { get { return Drawable == null ? 0 : Drawable.ResourceId; } }
 		public Android.Net.Uri ImageUri { get; private set; }
 
 		public void SetImageResource(int resId) { Drawable = resId == 0 ? null : new Drawable { ResourceId = resId }; }
 		public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; }
 		public void SetImageBitmap(Bitmap bm) { Drawable = bm == null ? null : new BitmapDrawable(bm); }
 		public void SetImageURI(Android.Net.Uri uri) { ImageUri = uri; Drawable = uri == null ? null : new Drawable(); }
-		private ScaleType m_scaleType;
-		public void SetScaleType(ScaleType scaleType) { m_scaleType = scaleType; }
-		public ScaleType GetScaleType() { return m_scaleType; }
+		public ScaleType ImageScaleType { get; private set; }
+		public void SetScaleType(ScaleType scaleType) { ImageScaleType = scaleType; }
 		public void SetColorFilter(Color color) { }
-		public void SetAdjustViewBounds(bool adjust) { }
 	}
 
 	public partial class ImageButton : ImageView

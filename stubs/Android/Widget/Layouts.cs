@@ -51,13 +51,9 @@ namespace Android.Widget
 		public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) { return new LayoutParams(Context, attrs); }
 
 		public Orientation Orientation { get; set; }
-		public float WeightSum { get; set; }
 		public GravityFlags Gravity { get; private set; }
-		public bool BaselineAligned { get; set; }
 
 		public void SetGravity(GravityFlags gravity) { Gravity = gravity; }
-		public void SetHorizontalGravity(GravityFlags gravity) { Gravity = gravity; }
-		public void SetVerticalGravity(GravityFlags gravity) { Gravity = gravity; }
 	}
 
 	public partial class RelativeLayout : ViewGroup
@@ -72,14 +68,6 @@ namespace Android.Widget
 
 			public void AddRule(LayoutRules verb) { m_rules[verb] = -1; }
 			public void AddRule(LayoutRules verb, int subject) { m_rules[verb] = subject; }
-			public void RemoveRule(LayoutRules verb) { m_rules.Remove(verb); }
-			public int[] GetRules()
-			{
-				int[] r = new int[16];
-				foreach (KeyValuePair<LayoutRules, int> kv in m_rules)
-					r[(int)kv.Key] = kv.Value;
-				return r;
-			}
 		}
 
 		public RelativeLayout(Context context) : base(context) { }

@@ -19,7 +19,6 @@ namespace Android.Widget
 
 		public bool Indeterminate { get; set; }
 		public Drawable IndeterminateDrawable { get; set; } = new Drawable();
-		public Drawable ProgressDrawable { get; set; } = new Drawable();
 		public int Max { get; set; } = 100;
 
 		public virtual int Progress
@@ -29,7 +28,6 @@ namespace Android.Widget
 		}
 
 		internal virtual void OnProgressSet() { }
-		public void IncrementProgressBy(int diff) { Progress = m_progress + diff; }
 	}
 
 	public partial class SeekBar : ProgressBar

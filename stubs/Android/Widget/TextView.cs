@@ -1,5 +1,5 @@
-// Stand-in for Android.Widget.TextView and EditText: keeps the text, runs the input filters,
-// and raises the text-change and editor-action events when the text changes or the host presses enter.
+// Stand-in for Android.Widget.TextView and EditText: keeps the text, runs the input filters, tells
+// its watchers and AfterTextChanged when the text changes, and its editor-action listener on enter.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -24,24 +24,13 @@ namespace Android.Widget
 			bool OnEditorAction(TextView v, ImeAction actionId, KeyEvent e);
 		}
 
-		public partial class EditorActionEventArgs : EventArgs
-		{
-			public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
-			public bool Handled { get; set; }
-			public ImeAction ActionId { get; private set; }
-			public KeyEvent Event { get; private set; }
-		}
-
 		private string m_text = "";
 		private readonly List<ITextWatcher> m_watchers = new List<ITextWatcher>();
 		private IInputFilter[] m_filters = new IInputFilter[0];
 		private IOnEditorActionListener m_editorActionListener;
 		private readonly Drawable[] m_compoundDrawables = new Drawable[4];
 
-		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
-		public event EventHandler<TextChangedEventArgs> TextChanged;
 		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-		public event EventHandler<EditorActionEventArgs> EditorAction;
 
 		public TextView(Context context) : base(context) { InitAttrs(null); }
 		public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { InitAttrs(attrs); }
@@ -77,12 +66,6 @@ namespace Android.Widget
 			set { Replace(0, m_text.Length, value ?? ""); }
 		}
 
-		public ICharSequence TextFormatted
-		{
-			get { return new Java.Lang.String(m_text); }
-			set { Text = value == null ? "" : value.ToString(); }
-		}
-
 		public void SetText(string text) { Text = text; }
 		public void SetText(ICharSequence text, BufferType type) { Text = text == null ? "" : text.ToString(); }
 		public void SetText(string text, BufferType type) { Text = text; }
@@ -104,15 +87,11 @@ namespace Android.Widget
 			ICharSequence oldSeq = new Java.Lang.String(old);
 			foreach (ITextWatcher w in m_watchers.ToArray())
 				w.BeforeTextChanged(oldSeq, start, end - start, text.Length);
-			if (BeforeTextChanged != null)
-				BeforeTextChanged(this, new TextChangedEventArgs(old, start, end - start, text.Length));
 			m_text = old.Substring(0, start) + text + old.Substring(end);
 			SelectionStart = SelectionEnd = start + text.Length;
 			ICharSequence newSeq = new Java.Lang.String(m_text);
 			foreach (ITextWatcher w in m_watchers.ToArray())
 				w.OnTextChanged(newSeq, start, end - start, text.Length);
-			if (TextChanged != null)
-				TextChanged(this, new TextChangedEventArgs(m_text, start, end - start, text.Length));
 			Editable ed = new Editable(m_text);
 			foreach (ITextWatcher w in m_watchers.ToArray())
 				w.AfterTextChanged(ed);
@@ -121,7 +100,6 @@ namespace Android.Widget
 		}
 
 		public void AddTextChangedListener(ITextWatcher watcher) { m_watchers.Add(watcher); }
-		public void RemoveTextChangedListener(ITextWatcher watcher) { m_watchers.Remove(watcher); }
 
 		public IInputFilter[] GetFilters() { return m_filters; }
 		public void SetFilters(IInputFilter[] filters) { m_filters = filters ?? new IInputFilter[0]; }
@@ -131,11 +109,6 @@ namespace Android.Widget
 		/// <summary>The host pressing the keyboard's action key (enter).</summary>
 		public virtual void OnEditorAction(ImeAction actionCode)
 		{
-			if (EditorAction != null)
-			{
-				EditorAction(this, new EditorActionEventArgs(true, actionCode, null));
-				return;
-			}
 			if (m_editorActionListener != null)
 				m_editorActionListener.OnEditorAction(this, actionCode, null);
 		}
@@ -164,8 +137,6 @@ namespace Android.Widget
 		public void SetTextAppearance(Context context, int resId) { TextAppearance = resId; }
 		public void SetTextAppearance(int resId) { TextAppearance = resId; }
 		public void SetTextColor(Color color) { CurrentTextColor = color; }
-		public void SetHintTextColor(Color color) { }
-		public void SetTextSize(ComplexUnitType unit, float size) { TextSize = size; }
 		public void SetTypeface(Typeface tf, TypefaceStyle style) { Typeface = Typeface.Create(tf, style); }
 		public void SetTypeface(Typeface tf) { Typeface = tf; }
 		public void SetSingleLine() { SingleLine = true; }
@@ -178,7 +149,6 @@ namespace Android.Widget
 		public void SetWidth(int pixels) { }
 		public void SetHeight(int pixels) { }
 		public void SetShadowLayer(float radius, float dx, float dy, Color color) { }
-		public void SetError(string error, Drawable icon) { Error = error; }
 		public void SelectAll() { SelectionStart = 0; SelectionEnd = m_text.Length; }
 		public void SetSelection(int index) { SelectionStart = SelectionEnd = index; }
 		public void SetSelection(int start, int stop) { SelectionStart = start; SelectionEnd = stop; }
@@ -214,9 +184,6 @@ namespace Android.Widget
 		protected AutoCompleteTextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public IListAdapter Adapter { get; set; }
-		public int Threshold { get; set; }
 		public void SetAdapter(IListAdapter adapter) { Adapter = adapter; }
-		public void ShowDropDown() { }
-		public void DismissDropDown() { }
 	}
 }

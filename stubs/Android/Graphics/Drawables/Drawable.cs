@@ -10,10 +10,7 @@ namespace Android.Graphics.Drawables
 		public Rect Bounds { get; set; } = new Rect();
 		public int Alpha { get; set; } = 255;
 
-		public void SetBounds(int left, int top, int right, int bottom) { Bounds = new Rect(left, top, right, bottom); }
 		public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
-		public void SetColorFilter(ColorFilter cf) { }
-		public void ClearColorFilter() { }
 		public virtual void Draw(Canvas canvas) { }
 	}
 
@@ -34,10 +31,4 @@ namespace Android.Graphics.Drawables
 		public override int IntrinsicHeight { get { return Bitmap != null ? Bitmap.Height : 0; } }
 	}
 
-	public partial class GradientDrawable : Drawable
-	{
-		public void SetColor(int argb) { }
-		public void SetStroke(int width, Color color) { }
-		public void SetCornerRadius(float radius) { }
-	}
 }
