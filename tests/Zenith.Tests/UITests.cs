@@ -16,9 +16,6 @@ using Toast = MIRITIA.Components.UI.Toast;
 
 namespace Zenith.Tests
 {
-    [CollectionDefinition("UI", DisableParallelization = true)]
-    public class UICollection { }
-
     /// <summary>A screen as the app builds them on the library: app bar, a list, two edits, bottom bar.</summary>
     public class UIScreen : BaseActivity, ToolBar.IOnBarListener
     {
@@ -74,7 +71,6 @@ namespace Zenith.Tests
     }
 
     // Issue 4: the UI library (004) driven through the stand-in's host as a user does.
-    [Collection("UI")]
     public class UITests : IDisposable
     {
         readonly string root;
@@ -90,7 +86,6 @@ namespace Zenith.Tests
 
         public void Dispose()
         {
-            Host.DeviceRoot = Path.Combine(Path.GetTempPath(), "zenith-ui-done");
             try { Directory.Delete(root, true); } catch { }
         }
 
