@@ -21,8 +21,8 @@ namespace Zenith.Tests
     [Collection("Phone")]
     public class AppStartTests
     {
-        // Hidden strings read as "#" + index in hex: the portrait tab titles 6039, 6048 and 4696
-        // (the phone is held upright; OnResume retitles the tabs), the drawer's Connect 5230, Connect QR 5263, Tools 5318 (raw data 5333, static survey
+        // Hidden strings read as "#" + index in hex: the tab titles 6039, 6048 and 4696 (the phone
+        // is held in portrait), the drawer's Connect 5230, Connect QR 5263, Tools 5318 (raw data 5333, static survey
         // 5350, NMEA output 5377, antenna 5400, firmware 5423), About header 5454, Settings 4531,
         // About 5465 and Exit 5476; the survey tab's buttons 6564, 6583, 6592 and the
         // not-connected toast 51121.
