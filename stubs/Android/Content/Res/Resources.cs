@@ -88,7 +88,6 @@ namespace Android.Content.Res
                 Index(typeof(Android.Resource), "android:");
                 Type designer = Android.Runtime.ResourceIdManager.FindApplicationDesigner();
                 if (designer != null) Index(designer, "");
-                else foreach (Type library in Android.Runtime.ResourceIdManager.FindLibraryDesigners()) Index(library, "");
                 LoadValues(app);
             }
         }
