@@ -132,6 +132,10 @@ namespace Phone
                     IMenu menu = window as IMenu;
                     if (menu != null)
                         DescribeMenu(menu, sb, 2);
+                    AlertDialog list = window as AlertDialog;
+                    if (list != null && list.ItemTexts != null)
+                        for (int i = 0; i < list.ItemTexts.Count; i++)
+                            sb.AppendLine("    - " + (i == list.CheckedItem ? "(*) " : "") + list.ItemTexts[i]);
                 }
             });
             foreach (string toast in Host.TakeToasts())
@@ -265,6 +269,13 @@ namespace Phone
                 View content = Host.WindowContent(window);
                 if (content != null && ClickText(content, target))
                     return true;
+                AlertDialog list = window as AlertDialog;
+                int item = list != null && list.ItemTexts != null ? list.ItemTexts.IndexOf(target) : -1;
+                if (item >= 0)
+                {
+                    list.PressItem(item);
+                    return true;
+                }
             }
 
             View root = top.Window.DecorView;
@@ -359,6 +370,10 @@ namespace Phone
                     return list.PerformItemClick(child, position, list.Adapter.GetItemId(position));
                 }
             }
+            // A text that takes no clicks passes the tap to the first view around it that does.
+            for (View taker = found; taker != null; taker = taker.Parent as View)
+                if (taker.Clickable || taker.HasOnClickListeners)
+                    return taker.PerformClick();
             return found.PerformClick();
         }
 
