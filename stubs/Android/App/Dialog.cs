@@ -99,7 +99,6 @@ namespace Android.App
             if (s != null) s(this, EventArgs.Empty);
         }
 
-        public virtual void Hide() { Host.CloseWindow(this); }
 
         public virtual void Dismiss()
         {
@@ -166,10 +165,10 @@ namespace Android.App
         public string MessageText { get { return message; } }
         /// <summary>The list items (for the host); null when the dialog has no list.</summary>
         public IList<string> ItemTexts { get { return items; } }
+        /// <summary>The checked item of a single-choice list (-1 for none).</summary>
         public int CheckedItem { get { return checkedItem; } }
         /// <summary>The text of the button (DialogButtonType value), or null if it has none.</summary>
         public string ButtonText(int which) { string t; return buttonText.TryGetValue(which, out t) ? t : null; }
-        public View CustomView { get { return customView; } }
 
         public override void SetTitle(Java.Lang.ICharSequence t) { alertTitle = t == null ? null : t.ToString(); base.SetTitle(t); }
         public void SetMessage(string msg) { message = msg; SetViewText(messageView, msg); }
@@ -345,31 +344,22 @@ namespace Android.App
         }
     }
 
+    /// <summary>A broadcast to send later (for a permission answer): the intent and the context it was made in.</summary>
     public sealed partial class PendingIntent : Java.Lang.Object
     {
-        PendingIntent(Context context, Intent intent, int kind) { Context = context; Intent = intent; Kind = kind; }
+        PendingIntent(Context context, Intent intent) { Context = context; Intent = intent; }
         public Context Context { get; private set; }
         public Intent Intent { get; private set; }
-        internal int Kind { get; private set; }
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, intent, 0); }
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, int flags) { return new PendingIntent(context, intent, 0); }
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, intent, 2); }
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, int flags) { return new PendingIntent(context, intent); }
 
-        /// <summary>Sends the intent, with extras added: a broadcast, an activity start or a service start.</summary>
+        /// <summary>Sends the broadcast, with the extras of fillIn added.</summary>
         public void Send(Context context, int code, Intent fillIn)
         {
             var i = new Intent(Intent);
             if (fillIn != null) i.PutExtras(fillIn);
-            if (Kind == 0) Host.SendBroadcast(context ?? Context, i);
-            else if (Kind == 1) Host.StartActivity(context ?? Context, i, -1, null);
-            else Host.StartService(context ?? Context, i);
+            Host.SendBroadcast(context ?? Context, i);
         }
-        public void Send() { Send(null, 0, null); }
-        public void Cancel() { }
     }
-
-    [Flags]
-    public enum PendingIntentFlags { Mutable = 33554432 }
 }
 
 namespace Android.Views
