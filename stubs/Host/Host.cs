@@ -23,10 +23,9 @@ namespace Android.App
         static string packageName;
         static readonly List<Activity> stack = new List<Activity>();
         static readonly List<object> windows = new List<object>();
-    static readonly Dictionary<object, (View, Action)> windowParts = new Dictionary<object, (View, Action)>();
+        static readonly Dictionary<object, (View, Action)> windowParts = new Dictionary<object, (View, Action)>();
         static readonly List<string> toasts = new List<string>();
         static readonly List<Exception> crashes = new List<Exception>();
-        static readonly List<Intent> outside = new List<Intent>();
         static readonly List<(Context, BroadcastReceiver, IntentFilter)> receivers = new List<(Context, BroadcastReceiver, IntentFilter)>();
         static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
 
@@ -50,8 +49,12 @@ namespace Android.App
                 {
                     deviceRoot = System.IO.Path.GetFullPath(value);
                     Directory.CreateDirectory(deviceRoot);
-                    stack.Clear(); windows.Clear(); windowParts.Clear(); toasts.Clear(); crashes.Clear(); outside.Clear(); receivers.Clear(); services.Clear();
+                    stack.Clear(); windows.Clear(); windowParts.Clear(); toasts.Clear(); crashes.Clear(); receivers.Clear(); services.Clear();
+                    Looper.MainLooper.Clear();
                     Android.Content.SharedPreferences.ForgetAll();
+                    Android.Content.Res.Resources.ResetDevice();
+                    Android.OS.Environment.ExternalStorageState = Android.OS.Environment.MediaMounted;
+                    SetNetwork(true);
                     sticky.Clear();
                     SetBatteryLevel(100);
                     StartClock();
@@ -173,7 +176,11 @@ namespace Android.App
         {
             Type t = LauncherActivity;
             if (t == null) throw new InvalidOperationException("No launcher activity in the app's AndroidManifest.xml");
-            return Launch(new Intent(Application.Context, t), timeoutMillis);
+            var launch = new Intent(Application.Context, t);
+            launch.SetAction(Intent.ActionMain);
+            launch.AddCategory(Intent.CategoryLauncher);
+            launch.AddFlags(ActivityFlags.NewTask);
+            return Launch(launch, timeoutMillis);
         }
 
         /// <summary>Starts an activity from the launcher (no caller), waits for idle, returns the top activity.</summary>
@@ -268,9 +275,6 @@ namespace Android.App
         public static Activity Top { get { lock (sync) return stack.Count == 0 ? null : stack[stack.Count - 1]; } }
         public static IList<Activity> Activities { get { lock (sync) return stack.ToList(); } }
 
-        /// <summary>Intents that named no activity of the app (a browser, a share sheet...).</summary>
-        public static IList<Intent> OutsideIntents { get { lock (sync) return outside.ToList(); } }
-
         internal static void StartActivity(Context from, Intent intent, int requestCode, Bundle options)
         {
             Activity caller = from as Activity;
@@ -280,7 +284,6 @@ namespace Android.App
                 Type type = intent.Component;
                 if (type == null || !typeof(Activity).IsAssignableFrom(type))
                 {
-                    lock (sync) outside.Add(intent);
                     if (caller != null && requestCode >= 0) caller.PerformActivityResult(requestCode, Result.Canceled, null);
                     return;
                 }
@@ -348,8 +351,9 @@ namespace Android.App
             lock (sync)
             {
                 stack.Remove(act);
-                windows.RemoveAll(w => w is Dialog && ((Dialog)w).Context == act);
-                    foreach (object k in windowParts.Keys.Where(k => !windows.Contains(k)).ToList()) windowParts.Remove(k);
+                // the activity's windows (dialogs, popups) go with it
+                windows.RemoveAll(w => w is Dialog ? ((Dialog)w).Context == act : windowParts.ContainsKey(w) && windowParts[w].Item1 != null && windowParts[w].Item1.Context == act);
+                foreach (object k in windowParts.Keys.Where(k => !windows.Contains(k)).ToList()) windowParts.Remove(k);
                 receivers.RemoveAll(r => r.Item1 == act);
             }
         }
@@ -384,20 +388,7 @@ namespace Android.App
             { Context.BluetoothService, "Android.Bluetooth.BluetoothManager" },
             { Context.ConnectivityService, "Android.Net.ConnectivityManager" },
             { Context.WifiService, "Android.Net.Wifi.WifiManager" },
-            { Context.PowerService, "Android.OS.PowerManager" },
-            { Context.VibratorService, "Android.OS.Vibrator" },
-            { Context.ActivityService, "Android.App.ActivityManager" },
-            { Context.NotificationService, "Android.App.NotificationManager" },
-            { Context.ClipboardService, "Android.Content.ClipboardManager" },
-            { Context.TelephonyService, "Android.Telephony.TelephonyManager" },
-            { Context.KeyguardService, "Android.App.KeyguardManager" },
-            { Context.AlarmService, "Android.App.AlarmManager" },
-            { Context.StorageService, "Android.OS.Storage.StorageManager" },
-            { Context.DownloadService, "Android.App.DownloadManager" },
         };
-
-        /// <summary>Lets a stand-in (or a test) give the service of that name.</summary>
-        public static void RegisterSystemService(string name, Java.Lang.Object service) { lock (sync) services[name] = service; }
 
         internal static Java.Lang.Object GetSystemService(string name, Context context)
         {
@@ -492,17 +483,6 @@ namespace Android.App
             }
         }
 
-        static readonly List<Intent> runningServices = new List<Intent>();
-        internal static ComponentName StartService(Context from, Intent intent)
-        {
-            lock (sync) runningServices.Add(intent);
-            return intent.Component == null ? null : new ComponentName(from, intent.Component);
-        }
-        internal static bool StopService(Intent intent)
-        {
-            lock (sync) return runningServices.RemoveAll(i => i.Component == intent.Component && i.Action == intent.Action) > 0;
-        }
-
         // ================= windows, toasts =================
 
         /// <summary>Windows over the current activity (dialogs, popups), oldest first.</summary>
@@ -558,7 +538,6 @@ namespace Android.App
 
         /// <summary>Called by Toast.Show: the host keeps the text for the phone to print.</summary>
         public static void RecordToast(string text) { lock (sync) toasts.Add(text ?? ""); }
-        public static IList<string> Toasts { get { lock (sync) return toasts.ToList(); } }
         /// <summary>The toasts shown since the last call.</summary>
         public static IList<string> TakeToasts() { lock (sync) { var t = toasts.ToList(); toasts.Clear(); return t; } }
 
@@ -576,17 +555,5 @@ namespace Android.App
 
         // ================= paths =================
 
-        /// <summary>The file path a file:// or content:// URI stands for.</summary>
-        public static string PathOf(Android.Net.Uri uri)
-        {
-            string p = uri.Path;
-            if (uri.Scheme == "content")
-            {
-                // content://<authority>/<root name>/<relative path> as FileProvider builds it
-                string[] parts = p.TrimStart('/').Split(new[] { '/' }, 2);
-                return parts.Length == 2 ? System.IO.Path.Combine(DeviceRoot, parts[1]) : System.IO.Path.Combine(DeviceRoot, p.TrimStart('/'));
-            }
-            return p;
-        }
     }
 }

@@ -53,24 +53,32 @@ namespace Phone
             // Its identity, answered in the form the receiver driver reads it (model, serial, firmware).
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryReceiverInfo),
                 "!OK,!INFO,Zenith30,3000001,1.0");
+            // It keeps the antennas it is sent (tag, name, heights) and lists their names.
+            string antennaSet = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaSet) + ",";
+            string antennaList = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaList);
+            string antennas = "!OK," + antennaList;
+            Receiver.SetReply(antennaList, antennas);
+            Receiver.CommandReceived += command =>
+            {
+                if (command.StartsWith(antennaSet))
+                    Receiver.SetReply(antennaList, antennas += "," + command.Split(',')[1]);
+            };
             // It works as a rover (its mode field holds the tag the driver looks for), logs nothing
             // yet, and has an SD card of 1000000 KB with 250000 KB used.
+            Func<Zenith_Manager_Android.GPS.TLngTags, string> tag = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag;
             Receiver.SetReply(App.Gps.Settings.ResourceStrings.ReadPrefixedString(26121), "!OK,MODE," + App.Gps.Settings.ResourceStrings.ReadPrefixedString(26154));
-            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryLog),
-                "!OK,!LOG," + Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngZero));
-            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngMedia), "!OK,!MEDIA,16,1000000,250000");
+            Receiver.SetReply(tag(Zenith_Manager_Android.GPS.TLngTags.lngQueryLog), "!OK,!LOG," + tag(Zenith_Manager_Android.GPS.TLngTags.lngZero));
+            Receiver.SetReply(tag(Zenith_Manager_Android.GPS.TLngTags.lngMedia), "!OK,!MEDIA,16,1000000,250000");
             // Its memory holds two log files (one list group: name, size, date, time each); the first
             // is one chunk of 11 bytes, sent after its count and the comma tag the driver looks for.
-            string comma = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngComma);
-            string data = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngContDataType);
-            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngPttList) + data + comma +
-                Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngZero),
-                "!OK,!LIST," + Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngOne) +
-                ",2,1,SITE0001.DAT,11,13122026,093000,2,SITE0002.DAT,2048,13122026,101500");
-            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngPttGet) + data + comma + "SITE0001.DAT" + comma + "1800" +
-                Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngTransferType), "!OK,!GET,1,1,1,1,11,11" + comma + "Zenith data");
+            string comma = tag(Zenith_Manager_Android.GPS.TLngTags.lngComma);
+            string data = tag(Zenith_Manager_Android.GPS.TLngTags.lngContDataType);
+            Receiver.SetReply(tag(Zenith_Manager_Android.GPS.TLngTags.lngPttList) + data + comma + tag(Zenith_Manager_Android.GPS.TLngTags.lngZero),
+                "!OK,!LIST," + tag(Zenith_Manager_Android.GPS.TLngTags.lngOne) + ",2,1,SITE0001.DAT,11,13122026,093000,2,SITE0002.DAT,2048,13122026,101500");
+            Receiver.SetReply(tag(Zenith_Manager_Android.GPS.TLngTags.lngPttGet) + data + comma + "SITE0001.DAT" + comma + "1800" + tag(Zenith_Manager_Android.GPS.TLngTags.lngTransferType),
+                "!OK,!GET,1,1,1,1,11,11" + comma + "Zenith data");
             // Its SD card holds two firmware files.
-            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngFirmwareList),
+            Receiver.SetReply(tag(Zenith_Manager_Android.GPS.TLngTags.lngFirmwareList),
                 "!OK,!FW,2,Z30_FW_2_1.zip,1572864,01122026,120000,Z30_FW_2_0.zip,1048576,15092026,083000");
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }

@@ -16,9 +16,6 @@ using Toast = MIRITIA.Components.UI.Toast;
 
 namespace Zenith.Tests
 {
-    [CollectionDefinition("UI", DisableParallelization = true)]
-    public class UICollection { }
-
     /// <summary>A screen as the app builds them on the library: app bar, a list, two edits, bottom bar.</summary>
     public class UIScreen : BaseActivity, ToolBar.IOnBarListener
     {
@@ -74,7 +71,6 @@ namespace Zenith.Tests
     }
 
     // Issue 4: the UI library (004) driven through the stand-in's host as a user does.
-    [Collection("UI")]
     public class UITests : IDisposable
     {
         readonly string root;
@@ -90,7 +86,6 @@ namespace Zenith.Tests
 
         public void Dispose()
         {
-            Host.DeviceRoot = Path.Combine(Path.GetTempPath(), "zenith-ui-done");
             try { Directory.Delete(root, true); } catch { }
         }
 
@@ -112,7 +107,6 @@ namespace Zenith.Tests
             Assert.Equal("Delete", Host.TextOf(Button(screen.BottomBar, 1)));
 
             // The hardware back key presses the bar's Back button (position 0) instead of closing.
-            Host.Run(600);
             Host.Key(Keycode.Back);
             Assert.Equal(new[] { 1, 0 }, screen.BarClicks);
             Assert.Same(screen, Host.Top);
@@ -121,7 +115,6 @@ namespace Zenith.Tests
         [Fact]
         public void ASecondTapWithinHalfASecondIsADoubleClickNotAClick()
         {
-            Host.Run(600);   // the bar counts from the device's start: a first tap must come later than 500 ms
             Host.Tap(Button(screen.BottomBar, 2));
             Host.Run(100);
             Host.Tap(Button(screen.BottomBar, 2));

@@ -91,6 +91,22 @@ namespace Android.Support.Design.Widget
 			}
 			SelectedTabPosition = viewPager.CurrentItem;
 			viewPager.PageSelected += (s, e) => Select(e.Position);
+			viewPager.Adapter.Changed += (s, e) => RefreshTitles();
+		}
+
+		/// <summary>The adapter's data changed: the tabs take its page titles again.</summary>
+		private void RefreshTitles()
+		{
+			Android.Support.V4.View.PagerAdapter adapter = m_pager == null ? null : m_pager.Adapter;
+			if (adapter == null)
+				return;
+			while (m_tabs.Count < adapter.Count)
+				AddTab(NewTab());
+			for (int i = 0; i < m_tabs.Count && i < adapter.Count; i++)
+			{
+				Java.Lang.ICharSequence title = adapter.GetPageTitleFormatted(i);
+				m_tabs[i].View.Text = title == null ? "" : title.ToString();
+			}
 		}
 
 		internal void Select(int position)
@@ -128,7 +144,6 @@ namespace Android.Support.Design.Widget
 		protected NavigationView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public IMenu Menu { get; private set; }
-		public int HeaderCount { get { return m_headers.Count; } }
 		public Android.Views.View GetHeaderView(int index) { return index >= 0 && index < m_headers.Count ? m_headers[index] : null; }
 
 		public Android.Views.View InflateHeaderView(int res)
@@ -157,7 +172,6 @@ namespace Android.Support.V4.Widget
 	{
 		public const int LockModeUnlocked = 0;
 		public const int LockModeLockedClosed = 1;
-		public const int LockModeLockedOpen = 2;
 
 		public event EventHandler DrawerOpened;
 		public event EventHandler DrawerClosed;
@@ -167,7 +181,6 @@ namespace Android.Support.V4.Widget
 		protected DrawerLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public int DrawerLockMode { get; private set; }
-		public bool IsDrawerOpen(int gravity) { return m_open; }
 
 		private bool m_open;
 

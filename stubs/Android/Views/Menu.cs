@@ -1,20 +1,16 @@
-// Stand-in for Android.Views menus: IMenu/IMenuItem/ISubMenu kept as lists the host can show and press;
-// MenuInflater reads the app's embedded menu/<name>.xml.
+// Stand-in for Android.Views menus: IMenu/IMenuItem/ISubMenu kept as lists the host can show and press.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using Android.Content;
 using Android.Runtime;
 
 namespace Android.Views
 {
     [Flags]
-    public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4, CollapseActionView = 8 }
+    public enum ShowAsAction { Never = 0, IfRoom = 1, WithText = 4 }
 
     public partial interface IMenuItemOnMenuItemClickListener : IJavaObject { bool OnMenuItemClick(IMenuItem item); }
-    public partial interface IContextMenuContextMenuInfo : IJavaObject { }
 
     public partial interface IMenu : IJavaObject
     {
@@ -44,14 +40,6 @@ namespace Android.Views
         void ClearHeader();
     }
 
-    public partial interface IContextMenu : IMenu
-    {
-        IContextMenu SetHeaderTitle(Java.Lang.ICharSequence title);
-        IContextMenu SetHeaderTitle(int titleRes);
-        IContextMenu SetHeaderIcon(int iconRes);
-        void ClearHeader();
-    }
-
     public partial interface IMenuItem : IJavaObject
     {
         int ItemId { get; }
@@ -64,7 +52,6 @@ namespace Android.Views
         bool IsEnabled { get; }
         bool IsCheckable { get; }
         bool IsChecked { get; }
-        IContextMenuContextMenuInfo MenuInfo { get; }
         IMenuItem SetTitle(Java.Lang.ICharSequence title);
         IMenuItem SetTitle(int title);
         IMenuItem SetIcon(int iconRes);
@@ -89,18 +76,16 @@ namespace Android.Views
         public static ISubMenu AddSubMenu(this IMenu menu, string title) { return menu.AddSubMenu(new Java.Lang.String(title ?? "")); }
         public static IMenuItem SetTitle(this IMenuItem item, string title) { return item.SetTitle(new Java.Lang.String(title ?? "")); }
         public static ISubMenu SetHeaderTitle(this ISubMenu menu, string title) { return menu.SetHeaderTitle(new Java.Lang.String(title ?? "")); }
-        public static IContextMenu SetHeaderTitle(this IContextMenu menu, string title) { return menu.SetHeaderTitle(new Java.Lang.String(title ?? "")); }
     }
 
-    /// <summary>A menu as a list of items (the options menu, a submenu, a context menu, a navigation menu).</summary>
-    public partial class HostMenu : Java.Lang.Object, ISubMenu, IContextMenu
+    /// <summary>A menu as a list of items (the options menu, a submenu, a navigation menu).</summary>
+    public partial class HostMenu : Java.Lang.Object, ISubMenu
     {
         readonly List<HostMenuItem> items = new List<HostMenuItem>();
         readonly Context context;
         internal HostMenuItem Parent;
-        /// <summary>The activity whose OnOptionsItemSelected / OnContextItemSelected gets the presses.</summary>
+        /// <summary>The activity whose OnOptionsItemSelected gets the presses.</summary>
         public Android.App.Activity Owner { get; set; }
-        public bool IsContextMenu { get; set; }
         public string HeaderTitle { get; private set; }
 
         public HostMenu(Context context) { this.context = context; }
@@ -119,7 +104,7 @@ namespace Android.Views
         public ISubMenu AddSubMenu(int groupId, int itemId, int order, Java.Lang.ICharSequence title)
         {
             var item = (HostMenuItem)Add(groupId, itemId, order, title);
-            var sub = new HostMenu(context) { Parent = item, Owner = Owner, IsContextMenu = IsContextMenu };
+            var sub = new HostMenu(context) { Parent = item, Owner = Owner };
             item.Sub = sub;
             return sub;
         }
@@ -146,9 +131,6 @@ namespace Android.Views
         public IMenuItem Item { get { return Parent; } }
         public ISubMenu SetIcon(int iconRes) { if (Parent != null) Parent.SetIcon(iconRes); return this; }
         public ISubMenu SetHeaderTitle(Java.Lang.ICharSequence title) { HeaderTitle = title == null ? null : title.ToString(); return this; }
-        IContextMenu IContextMenu.SetHeaderTitle(Java.Lang.ICharSequence title) { SetHeaderTitle(title); return this; }
-        public IContextMenu SetHeaderTitle(int titleRes) { HeaderTitle = context.GetString(titleRes); return this; }
-        public IContextMenu SetHeaderIcon(int iconRes) { return this; }
         public void ClearHeader() { HeaderTitle = null; }
 
         /// <summary>Presses the item: its own listener, else the owner activity's handler; an item with a
@@ -160,13 +142,8 @@ namespace Android.Views
             if (item.Listener != null && item.Listener.OnMenuItemClick(item)) return true;
             if (item.Sub != null) { item.Sub.Owner = Owner; Android.App.Host.ShowWindow(item.Sub); return true; }
             if (Owner == null) return false;
-            return IsContextMenu ? Owner.PerformContextItemSelected(item) : Owner.PerformOptionsItemSelected(item);
+            return Owner.PerformOptionsItemSelected(item);
         }
-    }
-
-    internal partial class ContextMenu : HostMenu
-    {
-        public ContextMenu(Context context) : base(context) { IsContextMenu = true; }
     }
 
     public partial class HostMenuItem : Java.Lang.Object, IMenuItem
@@ -197,7 +174,6 @@ namespace Android.Views
         public bool IsChecked { get { return @checked; } }
         public int IconResId { get; private set; }
         public ShowAsAction ShowAs { get; private set; }
-        public IContextMenuContextMenuInfo MenuInfo { get { return null; } }
         public View ActionView { get { return actionView; } }
         public IMenuItem SetTitle(Java.Lang.ICharSequence t) { title = t == null ? null : t.ToString(); return this; }
         public IMenuItem SetTitle(int t) { title = Android.App.Application.Context.GetString(t); return this; }
@@ -211,53 +187,5 @@ namespace Android.Views
         public IMenuItem SetShowAsActionFlags([GeneratedEnum] ShowAsAction a) { ShowAs = a; return this; }
         public IMenuItem SetActionView(View view) { actionView = view; return this; }
         public override string ToString() { return title; }
-    }
-
-    public partial class MenuInflater : Java.Lang.Object
-    {
-        readonly Context context;
-        public MenuInflater(Context context) { this.context = context; }
-
-        /// <summary>Adds the items of the embedded menu/&lt;name&gt;.xml to the menu.</summary>
-        public void Inflate(int menuRes, IMenu menu)
-        {
-            string name = Android.Content.Res.Resources.System.GetResourceEntryName(menuRes);
-            using (Stream s = Android.App.Host.OpenResource("menu/" + name + ".xml"))
-            {
-                if (s == null) throw new Android.Content.Res.Resources.NotFoundException("Menu resource " + name + " is not embedded as menu/" + name + ".xml");
-                AddItems(XDocument.Load(s).Root, menu, 0);
-            }
-        }
-
-        void AddItems(XElement parent, IMenu menu, int group)
-        {
-            XNamespace a = LayoutInflater.AndroidNs;
-            var r = Android.Content.Res.Resources.System;
-            foreach (XElement e in parent.Elements())
-            {
-                if (e.Name.LocalName == "group")
-                {
-                    AddItems(e, menu, r.ResolveReference((string)e.Attribute(a + "id")));
-                    continue;
-                }
-                if (e.Name.LocalName != "item") continue;
-                int id = r.ResolveReference((string)e.Attribute(a + "id"));
-                string title = (string)e.Attribute(a + "title") ?? "";
-                if (title.StartsWith("@")) title = r.ResolveValue(title);
-                XElement sub = e.Element("menu");
-                IMenuItem item;
-                if (sub != null)
-                {
-                    ISubMenu s = menu.AddSubMenu(group, id, 0, new Java.Lang.String(title));
-                    AddItems(sub, s, 0);
-                    item = s.Item;
-                }
-                else item = menu.Add(group, id, 0, new Java.Lang.String(title));
-                string icon = (string)e.Attribute(a + "icon");
-                if (icon != null) item.SetIcon(r.ResolveReference(icon));
-                if ((string)e.Attribute(a + "visible") == "false") item.SetVisible(false);
-                if ((string)e.Attribute(a + "enabled") == "false") item.SetEnabled(false);
-            }
-        }
     }
 }
