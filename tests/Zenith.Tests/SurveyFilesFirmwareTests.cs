@@ -15,7 +15,7 @@ namespace Zenith.Tests
     // base refusal 5489, 5564, 5631; the no SD card toast 51212. The receiver's answers are written
     // as its driver parses them.
     [Collection("Phone")]
-    public class SurveyFilesFirmwareTests
+    public class SurveyFilesFirmwareTests : IDisposable
     {
         private const string RAW_DATA = "#0014D5";
         private const string STATIC_SURVEY = "#0014E6";
@@ -31,13 +31,22 @@ namespace Zenith.Tests
             return Path.Combine(phone.DeviceRoot, "sdcard", MainActivity.APPLICATION_NAME, "RawData");
         }
 
+        private string root;
+
+        public void Dispose()
+        {
+            if (root != null && Directory.Exists(root))
+                Directory.Delete(root, true);
+        }
+
         /// <summary>
         /// Accepts the licence and connects the paired receiver (serial 3000001) from the drawer,
         /// through the scan and the saved receivers list.
         /// </summary>
-        private static PhoneDriver StartConnected()
+        private PhoneDriver StartConnected()
         {
-            PhoneDriver phone = new PhoneDriver(Path.Combine(Path.GetTempPath(), "zenith-tools-" + Guid.NewGuid().ToString("N")));
+            root = Path.Combine(Path.GetTempPath(), "zenith-tools-" + Guid.NewGuid().ToString("N"));
+            PhoneDriver phone = new PhoneDriver(root);
             phone.Start();
             Assert.True(phone.Tap("bottombar:1"));
             Assert.True(phone.Tap("#00146E"));
@@ -101,6 +110,28 @@ namespace Zenith.Tests
                 Assert.False(File.Exists(stat));
                 Assert.Contains("2:Content_Title_Start_Log", phone.Screen());
                 Assert.Empty(phone.Crashes);
+            }
+        }
+
+        [Fact]
+        public void StaticSurvey_ARunningSurvey_IsTakenUpFromItsResumeFile()
+        {
+            using (PhoneDriver phone = StartConnected())
+            {
+                // The receiver logs (field 2 of its log state not zero), started 20 s ago for 60 s.
+                phone.Receiver.SetReply(App.Gps.Settings.ResourceStrings.ReadPrefixedString(26121), "!OK,MODE," + App.Gps.Settings.ResourceStrings.ReadPrefixedString(26154));
+                phone.Receiver.SetReply(Tag(TLngTags.lngQueryLog), "!OK,!LOG," + Tag(TLngTags.lngOne));
+                Directory.CreateDirectory(RawDataFolder(phone));
+                File.WriteAllLines(Path.Combine(RawDataFolder(phone), MainActivity.LOG_STATIC_PARAMS + "3000001.stat"), new[]
+                {
+                    "FicheroLog=SITE_B", "ParamsLog=", "StartTime=" + DateTime.Now.AddSeconds(-20).Ticks, "OccupationTime=60"
+                });
+                Assert.True(phone.Tap(STATIC_SURVEY));
+                phone.Wait(2);
+                Assert.IsType<StaticSurveyWork>(phone.Top);
+                Assert.True(MainActivity.AppActivity.ZenithReceiver.IsPointLogging);
+                Assert.InRange(MainActivity.AppActivity.ZenithReceiver.LoggingTimeSeconds(), 20, 40);
+                Assert.Contains("3:Content_Title_Abort_Log", phone.Screen());
             }
         }
 
