@@ -305,6 +305,7 @@ namespace Phone
                 TextView field = view as EditText ?? FindFirst<EditText>(view) ?? view as TextView;
                 if (field == null)
                     return false;
+                field.RequestFocus();
                 field.Text = text;
                 return true;
             });

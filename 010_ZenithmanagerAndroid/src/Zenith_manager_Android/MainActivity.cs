@@ -310,8 +310,8 @@ namespace Zenith_Manager_Android
 
         /// <summary>
         /// Rebuilds the bottom bar for the selected tab. Button positions must match the BUTTON_*
-        /// constants used in OnBarItemClicked. For example, on the survey tab the empty slot at
-        /// index 2 places Save at index 3, so the save button is reached at position 3, not at
+        /// constants used in OnBarItemClicked. For example, on the survey tab the empty slot
+        /// after Load only holds room and takes no position, so the save button is reached at
         /// BUTTON_SAVE_PROFILE.
         /// </summary>
         private void TabLayout_TabSelected(object sender, TabLayout.TabSelectedEventArgs e)

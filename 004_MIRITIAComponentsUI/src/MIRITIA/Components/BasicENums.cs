@@ -108,13 +108,13 @@ namespace MIRITIA.Components.UI
         OK_Circle,
         Add_Circle,
         Tools,
-        Help, Info, Files, Expanded, SECURITY, bbExtract,
+        Help, Info, Files, SECURITY, bbExtract,
         Ok = OK, ACCEPT = OK, Accept = OK, ConfirmTransparent = OK, bbOk = OK,
         BACK = Back, ActionBack = Back, BackArrow = Back, BackTransparent = Back, bbBack = Back, Exit = Back,
         CANCEL = Cancel, Close = Cancel, bbCancel = Cancel,
         DELETE = Delete, ActionDelete = Delete, bbDelete = Delete,
         EDIT = Edit, ActionAdd = Add, ActionSelectAll = Select, bbOptions = Option, Start = Play,
-        Separator = Space, Empty = None, Text = None
+        Separator = Space, Empty = Space, Expanded = Space, Text = None
     }
 
     public enum ButtonGridType
