@@ -124,6 +124,9 @@ namespace Phone
                     IMenu menu = window as IMenu;
                     if (menu != null)
                         DescribeMenu(menu, sb, 2);
+                    if (dialog is AlertDialog && ((AlertDialog)dialog).ItemTexts != null)
+                        foreach (string item in ((AlertDialog)dialog).ItemTexts)
+                            sb.AppendLine("    - " + item);
                 }
             });
             foreach (string toast in Host.TakeToasts())
@@ -214,9 +217,9 @@ namespace Phone
 
         #region Acting
         /// <summary>
-        /// Taps, in this order: a button of the top window; "bottombar:N" or "appbar:N", the bar's
+        /// Taps, in this order: a button or list item of the top window; "bottombar:N" or "appbar:N", the bar's
         /// Nth button; "tab:N" or a tab's title; a drawer entry by its title; a view by the name of its
-        /// id; a view or list row showing that text. False when nothing matches.
+        /// id (a panel by its edit box); a view or list row showing that text. False when nothing matches.
         /// </summary>
         public bool Tap(string target)
         {
@@ -247,6 +250,12 @@ namespace Phone
                 IMenu windowMenu = window as IMenu;
                 if (windowMenu != null && PerformMenuItem(windowMenu, target))
                     return true;
+                AlertDialog list = window as AlertDialog;
+                if (list != null && list.ItemTexts != null && list.ItemTexts.Contains(target))
+                {
+                    list.PressItem(list.ItemTexts.IndexOf(target));
+                    return true;
+                }
                 View content = Host.WindowContent(window);
                 if (content != null && ClickText(content, target))
                     return true;
@@ -279,7 +288,7 @@ namespace Phone
             int id = Id(target);
             View byId = id > 0 ? root.FindViewById(id) : null;
             if (byId != null)
-                return byId.PerformClick();
+                return byId.PerformClick() || (FindFirst<EditText>(byId) != null && FindFirst<EditText>(byId).PerformClick());
 
             return ClickText(root, target);
         }
@@ -329,7 +338,8 @@ namespace Phone
         }
 
         /// <summary>
-        /// Clicks the visible view showing the text; a row of a list is clicked as a list item.
+        /// Clicks the visible view showing the text (or the nearest view around it that takes the
+        /// click); a row of a list is clicked as a list item.
         /// </summary>
         private static bool ClickText(View root, string text)
         {
@@ -345,7 +355,10 @@ namespace Phone
                     return list.PerformItemClick(child, position, list.Adapter.GetItemId(position));
                 }
             }
-            return found.PerformClick();
+            for (View view = found; view != null; view = view.Parent as View)
+                if (view.PerformClick())
+                    return true;
+            return false;
         }
 
         private static View FindByText(View view, string text)
