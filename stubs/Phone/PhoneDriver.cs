@@ -294,6 +294,27 @@ namespace Phone
         }
 
         /// <summary>
+        /// Presses the button drawn at the right end of the edit box of the field with that id name
+        /// (a touch down and up there, where the field takes it).
+        /// </summary>
+        public bool TapEditButton(string idName)
+        {
+            Host.WaitIdle();
+            bool done = Host.Invoke(() =>
+            {
+                View view = Host.Top == null || Id(idName) <= 0 ? null : Host.Top.Window.DecorView.FindViewById(Id(idName));
+                EditText field = view as EditText ?? FindFirst<EditText>(view);
+                if (field == null)
+                    return false;
+                foreach (MotionEventActions action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+                    field.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, field.Width, field.PaddingTop, 0));
+                return true;
+            });
+            Host.WaitIdle();
+            return done;
+        }
+
+        /// <summary>
         /// Sets the text of the field with that id name (the edit box inside a panel), as typing it
         /// would.
         /// </summary>

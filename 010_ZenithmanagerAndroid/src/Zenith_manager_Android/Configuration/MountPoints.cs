@@ -70,7 +70,15 @@ namespace Zenith_Manager_Android.Configuration
         {
             List<Mountpoint> list = new List<Mountpoint>();
             GPS.GPSReceiver receiver = MainActivity.AppActivity.ZenithReceiver;
-            if (receiver != null && receiver.IsConnected && receiver.GetMountpointList(true, list, false) && list.Count > 0)
+            // The list is read for the profile the page hands on (it names the picked caster).
+            MIRITIA.Instruments.GPS.InstrumentProfileGPS profile = Intent.GetSerializableExtra("EXTRA_PROFILE") as MIRITIA.Instruments.GPS.InstrumentProfileGPS;
+            MIRITIA.Instruments.GPS.InstrumentProfileGPS current = receiver != null ? receiver.profileGPS : null;
+            if (receiver != null && profile != null)
+                receiver.profileGPS = profile;
+            bool read = receiver != null && receiver.IsConnected && receiver.GetMountpointList(true, list, false) && list.Count > 0;
+            if (receiver != null)
+                receiver.profileGPS = current;
+            if (read)
                 InstrumentsProfiles.SaveMountpointsList(serverName, list);
             else
             {

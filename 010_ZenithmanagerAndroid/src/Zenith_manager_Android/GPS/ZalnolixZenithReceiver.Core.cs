@@ -383,6 +383,18 @@ namespace Zenith_Manager_Android.GPS
             }
         }
 
+        /// <summary>
+        /// The mount points of the profile's NTRIP caster, from the caster's source table (read as
+        /// for an external modem: the receiver modem's own query is not known here).
+        /// </summary>
+        public override bool GetMountpointList(bool bFullSetup, System.Collections.Generic.List<Mountpoint> lst, bool bFastMode)
+        {
+            lst.Clear();
+            m_sLastErrorMessage = "";
+            DownloadNTRIPMountpointsList(lst);
+            return lst.Count > 0;
+        }
+
         public override bool IsConnectedGPRS()
         {
             return IsReceivingNTRIPCorrections();
