@@ -302,8 +302,14 @@ namespace Zenith_Manager_Android.Configuration
                         gprsPage.SetMountPoint(mountpoint);
                     break;
                 case REQUEST_RADIOCHANNELS:
-                    if (rtkRadioPage != null && resultCode == Result.Ok)
+                    // RadioFrequences answers Canceled whichever button closes it: its list is
+                    // read from the extras.
+                    if (rtkRadioPage != null && data != null && data.HasExtra(RadioFrequences.PARAM_FREQ_LIST))
+                    {
+                        rtkRadioPage.radioFrequencies = data.GetStringExtra(RadioFrequences.PARAM_FREQ_LIST);
+                        rtkRadioPage.radioSpacingIndex = data.GetIntExtra(RadioFrequences.PARAM_RADIOSPACING_INDEX, rtkRadioPage.radioSpacingIndex);
                         rtkRadioPage.LoadChannels(true);
+                    }
                     break;
             }
         }

@@ -682,8 +682,8 @@ namespace Zenith_Manager_Android.Configuration
                     {
 
                         Intent channelsIntent = new Intent(this.Activity, typeof(RadioFrequences));
-                        channelsIntent.PutExtra("Frequencies", radioFrequencies);
-                        channelsIntent.PutExtra("Spacing", radioSpacingIndex);
+                        channelsIntent.PutExtra(RadioFrequences.PARAM_FREQ_LIST, radioFrequencies);
+                        channelsIntent.PutExtra(RadioFrequences.PARAM_RADIOSPACING_INDEX, radioSpacingIndex);
                         this.Activity.StartActivityForResult(channelsIntent, newInstrumentProfile.captureRTKChannelRequest);
                         return;
                     }

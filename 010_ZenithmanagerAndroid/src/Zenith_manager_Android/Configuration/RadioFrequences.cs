@@ -126,20 +126,20 @@ namespace Zenith_Manager_Android.Configuration
                 {
                     Intent result = new Intent();
                     string sRadioFreq = "";
-                    // Entries still at 0.0 are skipped, but the comma test looks only at the
-                    // index, so a zero entry at the end leaves a trailing comma. For example,
-                    // 410.5 followed by 0 gives "410.5,".
+                    // Entries still at 0.0 are skipped, but the separator test looks only at the
+                    // index, so a zero entry at the end leaves a trailing '|'. For example,
+                    // 410.5 followed by 0 gives "410.5|".
                     for (int index = 0; index < m_freqList.Count; index++)
                     {
                         if (m_freqList[index].Frequency != 0.0)
                         {
                             // ToString with no format uses the current culture, so in a culture
-                            // whose decimal separator is a comma this would clash with the ','
-                            // used between values.
+                            // whose decimal separator is a comma the value would read wrongly on
+                            // the caller's side.
                             sRadioFreq += m_freqList[index].Frequency.ToString();
                             if (index < m_freqList.Count - 1)
                             {
-                                sRadioFreq += ",";
+                                sRadioFreq += "|";
                             }
                         }
                     }
