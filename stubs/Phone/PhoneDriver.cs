@@ -19,6 +19,7 @@ namespace Phone
         // from time 0): taps on a bar are kept apart.
         private const int BAR_TAP_GAP = 600;
         private long lastBarTap;
+        private int reportedCrashes;
 
         /// <summary>The receiver paired with the phone, its Bluetooth name and address.</summary>
         public const string RECEIVER_NAME = "ZENITH30 0001";
@@ -39,6 +40,7 @@ namespace Phone
             Host.DeviceRoot = DeviceRoot;
             Host.RegisterApp(typeof(Zenith_Manager_Android.MainActivity).Assembly);
 
+            Stubs.Devices.Camera.ImageFile = null;
             Stubs.Devices.BluetoothRadio.Reset();
             Receiver = new Stubs.Devices.ZenithReceiver();
             Receiver.SetPosition(45.4642, 9.19, 122.5, new[]
@@ -48,6 +50,9 @@ namespace Phone
                 new Stubs.Devices.ZenithSatellite { Prn = 14, Elevation = 22, Azimuth = 250, Snr = 38 },
                 new Stubs.Devices.ZenithSatellite { Prn = 27, Elevation = 48, Azimuth = 310, Snr = 44 },
             });
+            // Its identity, answered in the form the receiver driver reads it (model, serial, firmware).
+            Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryReceiverInfo),
+                "!OK,!INFO,Zenith30,3000001,1.0");
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 
@@ -69,6 +74,9 @@ namespace Phone
         {
             Host.Run((int)(seconds * 1000));
         }
+
+        /// <summary>Exceptions that reached the main looper with no handler: on a device, crashes.</summary>
+        public IList<Exception> Crashes { get { return Host.Crashes; } }
 
         /// <summary>The toasts shown since the last call.</summary>
         public IList<string> TakeToasts()
@@ -131,6 +139,10 @@ namespace Phone
             });
             foreach (string toast in Host.TakeToasts())
                 sb.AppendLine("  toast: " + toast);
+            IList<Exception> crashes = Host.Crashes;
+            for (int i = reportedCrashes; i < crashes.Count; i++)
+                sb.AppendLine("  crash: " + crashes[i].GetType().Name + ": " + crashes[i].Message);
+            reportedCrashes = crashes.Count;
             return sb.ToString();
         }
 
@@ -184,6 +196,9 @@ namespace Phone
             TextView text = view as TextView;
             if (text != null)
                 return text.Text ?? "";
+            MIRITIA.Components.UI.SwitchButtonBase switchButton = view as MIRITIA.Components.UI.SwitchButtonBase;
+            if (switchButton != null)
+                return switchButton.Checked ? "[x]" : "[ ]";
             return null;
         }
 
@@ -219,7 +234,7 @@ namespace Phone
         /// <summary>
         /// Taps, in this order: a button or list item of the top window; "bottombar:N" or "appbar:N", the bar's
         /// Nth button; "tab:N" or a tab's title; a drawer entry by its title; a view by the name of its
-        /// id (a panel by its edit box); a view or list row showing that text. False when nothing matches.
+        /// id (a panel's control); a view or list row showing that text. False when nothing matches.
         /// </summary>
         public bool Tap(string target)
         {
@@ -288,7 +303,7 @@ namespace Phone
             int id = Id(target);
             View byId = id > 0 ? root.FindViewById(id) : null;
             if (byId != null)
-                return byId.PerformClick() || (FindFirst<EditText>(byId) != null && FindFirst<EditText>(byId).PerformClick());
+                return byId.PerformClick() || ClickFirst(byId);
 
             return ClickText(root, target);
         }
@@ -379,6 +394,21 @@ namespace Phone
             for (View view = found; view != null; view = view.Parent as View)
                 if (view.PerformClick())
                     return true;
+            return false;
+        }
+
+        /// <summary>A tap on a panel lands on the first view inside it that takes clicks (its switch, its button).</summary>
+        private static bool ClickFirst(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return false;
+            if (view.HasOnClickListeners)
+                return view.PerformClick();
+            ViewGroup group = view as ViewGroup;
+            if (group != null)
+                for (int i = 0; i < group.ChildCount; i++)
+                    if (ClickFirst(group.GetChildAt(i)))
+                        return true;
             return false;
         }
 
