@@ -132,9 +132,10 @@ namespace Phone
                     IMenu menu = window as IMenu;
                     if (menu != null)
                         DescribeMenu(menu, sb, 2);
-                    if (dialog is AlertDialog && ((AlertDialog)dialog).ItemTexts != null)
-                        foreach (string item in ((AlertDialog)dialog).ItemTexts)
-                            sb.AppendLine("    - " + item);
+                    AlertDialog list = window as AlertDialog;
+                    if (list != null && list.ItemTexts != null)
+                        for (int i = 0; i < list.ItemTexts.Count; i++)
+                            sb.AppendLine("    - " + (i == list.CheckedItem ? "(*) " : "") + list.ItemTexts[i]);
                 }
             });
             foreach (string toast in Host.TakeToasts())
@@ -232,7 +233,7 @@ namespace Phone
 
         #region Acting
         /// <summary>
-        /// Taps, in this order: a button or list item of the top window; "bottombar:N" or "appbar:N", the bar's
+        /// Taps, in this order: a button of the top window; "bottombar:N" or "appbar:N", the bar's
         /// Nth button; "tab:N" or a tab's title; a drawer entry by its title; a view by the name of its
         /// id (a panel's control); a view or list row showing that text. False when nothing matches.
         /// </summary>
@@ -265,15 +266,16 @@ namespace Phone
                 IMenu windowMenu = window as IMenu;
                 if (windowMenu != null && PerformMenuItem(windowMenu, target))
                     return true;
-                AlertDialog list = window as AlertDialog;
-                if (list != null && list.ItemTexts != null && list.ItemTexts.Contains(target))
-                {
-                    list.PressItem(list.ItemTexts.IndexOf(target));
-                    return true;
-                }
                 View content = Host.WindowContent(window);
                 if (content != null && ClickText(content, target))
                     return true;
+                AlertDialog list = window as AlertDialog;
+                int item = list != null && list.ItemTexts != null ? list.ItemTexts.IndexOf(target) : -1;
+                if (item >= 0)
+                {
+                    list.PressItem(item);
+                    return true;
+                }
             }
 
             View root = top.Window.DecorView;
@@ -374,8 +376,7 @@ namespace Phone
         }
 
         /// <summary>
-        /// Clicks the visible view showing the text (or the nearest view around it that takes the
-        /// click); a row of a list is clicked as a list item.
+        /// Clicks the visible view showing the text; a row of a list is clicked as a list item.
         /// </summary>
         private static bool ClickText(View root, string text)
         {
@@ -391,10 +392,11 @@ namespace Phone
                     return list.PerformItemClick(child, position, list.Adapter.GetItemId(position));
                 }
             }
-            for (View view = found; view != null; view = view.Parent as View)
-                if (view.PerformClick())
-                    return true;
-            return false;
+            // A text that takes no clicks passes the tap to the first view around it that does.
+            for (View taker = found; taker != null; taker = taker.Parent as View)
+                if (taker.Clickable || taker.HasOnClickListeners)
+                    return taker.PerformClick();
+            return found.PerformClick();
         }
 
         /// <summary>A tap on a panel lands on the first view inside it that takes clicks (its switch, its button).</summary>
