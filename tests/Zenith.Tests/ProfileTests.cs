@@ -111,7 +111,7 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.True(phone.Tap("cbProfiles"));
                 string screen = phone.Screen();
-                Assert.Contains("- Field A" + Environment.NewLine, screen);
+                Assert.Contains("- (*) Field A" + Environment.NewLine, screen);
                 Assert.Contains("- Field B" + Environment.NewLine, screen);
                 Assert.True(phone.Tap("Field B"));
                 Assert.True(phone.Type("edtCutOffAngle", "9"));

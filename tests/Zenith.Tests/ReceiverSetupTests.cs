@@ -227,20 +227,20 @@ namespace Zenith.Tests
                 };
                 StartConnected(phone);
                 Assert.True(phone.Tap(CONFIG_TAB));
-                Assert.Contains("2:#00C8D4", phone.Screen());
+                Assert.Contains("1:#00C8D4", phone.Screen());
 
-                Assert.True(phone.Tap("bottombar:2"));
+                Assert.True(phone.Tap("bottombar:1"));
                 phone.Wait(1);
                 string screen = phone.Screen();
-                Assert.Contains("2:#00C8B5", screen);
+                Assert.Contains("1:#00C8B5", screen);
                 Assert.Contains("toast: #00C8ED", screen);
                 // The modem's init 23569 goes before the dial.
                 Assert.Contains("#005C11", phone.Receiver.ReceivedCommands);
 
-                Assert.True(phone.Tap("bottombar:2"));
+                Assert.True(phone.Tap("bottombar:1"));
                 phone.Wait(1);
                 screen = phone.Screen();
-                Assert.Contains("2:#00C8D4", screen);
+                Assert.Contains("1:#00C8D4", screen);
                 Assert.Contains("toast: #00C90C", screen);
                 Assert.Contains("#004FB9", phone.Receiver.ReceivedCommands);
             }

@@ -66,7 +66,7 @@ namespace Zenith_Manager_Android
         private const short BUTTON_LOAD_PROFILE = 1;
         private const short BUTTON_SAVE_PROFILE = 2;
         private const short BUTTON_ANTENNA_HEIGHT = 0;
-        private const short BUTTON_GPRS = 2;
+        private const short BUTTON_GPRS = 1;
 
         private const int TIMER_POLLING_INTERVAL = 200;
         private const int BATTERY_LEVEL_INTERVAL = 450;
@@ -344,7 +344,7 @@ namespace Zenith_Manager_Android
                         BottomBar.AddButtonWithImage(Resource.Drawable.ConfTab_CustomLog, ResourceStrings.ReadPrefixedString(6601), ViewStates.Visible, 0);
                         BottomBar.AddButton(BottomBarButton.Empty);
                         BottomBar.AddButton(BottomBarButton.Text, ResourceStrings.ReadPrefixedString(6415));
-                        // The GPRS and antenna updates need the text button at index 2 and the
+                        // The GPRS and antenna updates need the text button at index 1 and the
                         // first button to exist, which is why they follow the AddButton calls.
                         UpdateGPRSButton(false);
                         UpdateAntennaHeightButton();
@@ -1352,13 +1352,13 @@ namespace Zenith_Manager_Android
             SetPollingAndTimer(true, true);
         }
         /// <summary>
-        /// Requires the config tab and at least three bar buttons, because BUTTON_GPRS is index 2. If
+        /// Requires the config tab and at least two bar buttons, because BUTTON_GPRS is index 1. If
         /// the status cannot be read, the button is hidden. Errors are swallowed so timer ticks
         /// keep running.
         /// </summary>
         private void UpdateGPRSButton(bool showToasts)
         {
-            if (tabLayout.SelectedTabPosition == TABCONTROL_CONFIG_INDEX && BottomBar.ChildCount >= 3)
+            if (tabLayout.SelectedTabPosition == TABCONTROL_CONFIG_INDEX && BottomBar.ChildCount >= 2)
             {
                 try
                 {

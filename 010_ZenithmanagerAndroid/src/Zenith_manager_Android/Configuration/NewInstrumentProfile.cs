@@ -304,7 +304,7 @@ namespace Zenith_Manager_Android.Configuration
                 case REQUEST_RADIOCHANNELS:
                     // RadioFrequences answers Canceled whichever button closes it: its list is
                     // read from the extras.
-                    if (rtkRadioPage != null && data != null && data.HasExtra(RadioFrequences.PARAM_FREQ_LIST))
+                    if (rtkRadioPage != null && data != null && data.GetStringExtra(RadioFrequences.PARAM_FREQ_LIST) != null)
                     {
                         rtkRadioPage.radioFrequencies = data.GetStringExtra(RadioFrequences.PARAM_FREQ_LIST);
                         rtkRadioPage.radioSpacingIndex = data.GetIntExtra(RadioFrequences.PARAM_RADIOSPACING_INDEX, rtkRadioPage.radioSpacingIndex);
