@@ -15,7 +15,8 @@ namespace Zenith.Tests
     // accepted). Hidden strings read as "#" + index in hex: the drawer's Settings 4531, About 5465,
     // NMEA output 5377, antenna 5400; the configuration tab 4696; the antenna height button's
     // prefix 6730; the GPRS button's up 51381 and down 51412 texts, its up toast 51437; the antenna
-    // screen's reserved name 45234 and its refusal 44991, saved 45155, not saved 45036.
+    // screen's blank name refusal 44934, reserved name 45234 and its refusal 44991, saved 45155, not
+    // saved 45036.
     [Collection("Phone")]
     public class ReceiverSetupTests
     {
@@ -101,7 +102,12 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("#001518"));
                 Assert.IsType<AntennaManagement>(phone.Top);
 
-                // A reserved name in any case is refused before anything is sent.
+                // A blank name, and a reserved name in any case, are refused before anything is sent.
+                Assert.True(phone.Type("cpanAntennaManagement_AntennaName", "  "));
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.True(phone.Tap("Yes"));
+                Assert.Contains("#00AF86", phone.Screen());
+                Assert.True(phone.Tap("OK"));
                 Assert.True(phone.Type("cpanAntennaManagement_AntennaName", "#00b0b2"));
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.True(phone.Tap("Yes"));
@@ -137,7 +143,10 @@ namespace Zenith.Tests
             {
                 StartConnected(phone);
                 Assert.True(phone.Tap(CONFIG_TAB));
-                Assert.Contains("0:#001A5B", phone.Screen());
+                string screen = phone.Screen();
+                Assert.Contains("0:#001A5B", screen);
+                // No modem link to switch: the GPRS button is hidden.
+                Assert.DoesNotContain("| 2:", screen);
                 Assert.True(phone.Tap("bottombar:0"));
                 Assert.True(phone.Type("panelEdit", "1.85"));
                 // The receiver answers the height query with the height it now holds.
@@ -151,6 +160,14 @@ namespace Zenith.Tests
                 string height = 1.85.ToString("#00085C", CultureInfo.InvariantCulture);
                 Assert.Contains("#00532D" + height + "#005348", phone.Receiver.ReceivedCommands);
                 Assert.Contains("#00534D" + height + "#005348", phone.Receiver.ReceivedCommands);
+
+                // Back from the settings, the button shows the height in the units chosen there:
+                // 1.85 m / 0.3048 = 6.0696 ft.
+                Assert.True(phone.Tap(SETTINGS));
+                Assert.True(phone.Tap("cbUnitsDistance"));
+                Assert.True(phone.Tap("ft"));
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.Contains("0:#001A4A6.070ft", phone.Screen());
             }
         }
 
