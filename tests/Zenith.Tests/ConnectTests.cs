@@ -279,9 +279,9 @@ namespace Zenith.Tests
             using (PhoneDriver phone = new PhoneDriver(NewRoot()))
             {
                 StartConnected(phone);
-                // Over this link the receiver reports no battery level, so the driver's stored level (0) is shown.
+                // The phone's receiver answers the battery query with 80 %.
                 Assert.True(phone.Tap("appbar:0"));
-                Assert.Contains("#001A6E0#001A8D", phone.TakeToasts());
+                Assert.Contains("#001A6E80#001A8D", phone.TakeToasts());
 
                 Assert.True(phone.Tap(EXIT));
                 string screen = phone.Screen();

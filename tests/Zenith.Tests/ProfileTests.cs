@@ -18,10 +18,11 @@ namespace Zenith.Tests
     {
         // Replies written from the driver's parsing code (hidden strings read as "#" + index in
         // hex): identity "!OK,tag,model,serial(7 digits),firmware"; the role query 26121 is a rover
-        // when field 2 holds 26154; "$EUAT,0008" (internal modem) or "$EUAT,0012" (internal radio)
+        // when field 2 holds 26154, else a base; "$EUAT,0008" (internal modem) or "$EUAT,0012" (internal radio)
         // names the RTK device when field 3 is 9928.
         private const string IDENTITY = "#00001B";
         private const string ROVER = "#006609=>!OK,#006609,#00662A";
+        private const string BASE = "#006609=>!OK,#006609,BASE";
         private const string GPRS = "$EUAT,0008=>!OK,$EUAT,0008,#0026C8,1";
         private const string RADIO = "$EUAT,0012=>!OK,$EUAT,0012,#0026C8,1";
 
@@ -230,7 +231,7 @@ namespace Zenith.Tests
         public void RadioFrequencies_AWrongPasswordIsRefused_TheRightOneOpensTheList_AndAnAddedFrequencyComesBack()
         {
             string root = NewRoot();
-            using (PhoneDriver phone = ConnectedPhone(root, RADIO))
+            using (PhoneDriver phone = ConnectedPhone(root, BASE, RADIO))
             {
                 Assert.True(phone.Tap("bottombar:0"));
                 Assert.True(phone.Tap("RADIO"));
@@ -251,6 +252,34 @@ namespace Zenith.Tests
 
                 Assert.IsType<NewInstrumentProfile>(phone.Top);
                 Assert.Contains("(ComboInput): 00 - 438.1250 MHz", phone.Screen());
+                Assert.True(phone.Type("edtProfileName", "Radio base"));
+                Assert.True(phone.Tap("bottombar:1"));
+                phone.Wait(2);
+                Assert.Contains("RadioFrequencyList=\"438.125\"", MyInstruments(root));
+            }
+        }
+
+        // A base profile takes the receiver's current position (45.4642 N 9.19 E, 122.5 m as the
+        // phone's receiver streams it) and, with the antenna height the receiver reports (query
+        // 28: "!OK,tag,height"), is started as a base: the start command is 23896 and its fields.
+        [Fact]
+        public void NewBaseProfile_TakesTheCurrentPosition_AndStartsTheBase()
+        {
+            string root = NewRoot();
+            using (PhoneDriver phone = ConnectedPhone(root, BASE, RADIO, "#00001C=>!OK,#00001C,2.000"))
+            {
+                Assert.True(phone.Tap("bottombar:0"));
+                Assert.True(phone.Tap("BASE"));
+                Assert.True(phone.Tap("newprofile_start_buttoncurrentposition"));
+                phone.Wait(2);
+                Assert.Contains("(DistanceEdit): 122.500m", phone.Screen());
+                Assert.True(phone.Type("edtProfileName", "Base"));
+                Assert.True(phone.Tap("bottombar:1"));
+                phone.Wait(2);
+
+                Assert.Contains("<BaseGPSPosition Latitude=\"0.7934", MyInstruments(root));
+                Assert.Contains("Height=\"122.5\"", MyInstruments(root));
+                Assert.Contains(phone.Receiver.ReceivedCommands, command => command.StartsWith("#005D58"));
             }
         }
     }

@@ -255,14 +255,28 @@ namespace Zenith_Manager_Android.Configuration
                 if (server != null)
                     profile.RTKSettings.NTRIPServer = server;
                 profile.RTKSettings.CurrentMountpoint = gprsPage.edtMountpoint.EditComponent.Text;
-                profile.RTKSettings.NetworkType = (RTKNetworkType)gprsPage.cbNetworkType.ComboComponent.SelectedItemPosition;
+                profile.RTKSettings.NetworkType = gprsPage.RTKNetworkType;
+                profile.RTKSettings.MessageType = gprsPage.RTKMessageType;
                 profile.RTKSettings.SendGPUID = gprsPage.swSendGPUID.SwitchComponent.Checked;
                 profile.RTKSettings.GPUIDJobID = gprsPage.GetGPUIDJobID();
                 profile.RTKSettings.GPUIDUserID = gprsPage.GetGPUIDUserID();
             }
 
             if (rtkRadioPage != null && rtkRadioPage.view != null)
+            {
                 profile.RTKSettings.RadioChannel = (short)rtkRadioPage.cbRadioChannels.ComboComponent.SelectedItemPosition;
+                profile.RTKSettings.RadioFrequenceList = rtkRadioPage.radioFrequencies;
+                profile.RTKSettings.RadioMode = rtkRadioPage.RTKRadioMode;
+                profile.RTKSettings.RadioSpacing = rtkRadioPage.RTKRadioSpacing;
+                profile.RTKSettings.RadioPower = rtkRadioPage.RTKRadioPower;
+                profile.RTKSettings.MessageType = rtkRadioPage.RTKMessageType;
+                profile.RTKSettings.RadioFEC = rtkRadioPage.FecSwitch.SwitchComponent.Checked;
+                profile.RTKSettings.UseBaseID = rtkRadioPage.swSetBaseID.SwitchComponent.Checked;
+                profile.RTKSettings.BaseID = rtkRadioPage.edtBaseID.EditComponent.Value.ToString();
+                profile.RTKSettings.FCCUse = rtkRadioPage.swUseFCC.SwitchComponent.Checked;
+                profile.RTKSettings.FCCCallSignInterval = (short)rtkRadioPage.edtFCCCallSignInterval.EditComponent.Value;
+                profile.RTKSettings.FCCCallSignID = rtkRadioPage.edtFCCCallSignID.EditComponent.Text;
+            }
 
             if (M != null && M.view != null)
             {
