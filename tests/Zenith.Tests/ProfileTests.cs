@@ -135,6 +135,16 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("GPRS"));
                 Assert.True(phone.Tap("cbRTKProvider"));
                 Assert.True(phone.Tap("Go to Providers"));
+                // A provider needs a name, then an APN; the first one missing is asked for.
+                Assert.True(phone.Tap("bottombar:3"));
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.Contains("message (TextView): Name required.", phone.Screen());
+                Assert.True(phone.Tap("OK"));
+                Assert.True(phone.Type("providername", "Vodafone"));
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.Contains("message (TextView): APN required.", phone.Screen());
+                Assert.True(phone.Tap("OK"));
+                Assert.True(phone.Tap("bottombar:0"));
                 foreach (string[] provider in new[] { new[] { "Vodafone", "web.omnitel.it" }, new[] { "TIM", "ibox.tim.it" } })
                 {
                     Assert.True(phone.Tap("bottombar:3"));
