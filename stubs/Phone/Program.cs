@@ -1,7 +1,7 @@
 // The phone: plays the Android device for the app. It sets the device root, pairs one stand-in
 // Zenith receiver, starts the manifest's launcher activity and prints the screen, then reads
-// commands from standard input, one a line: screen, tap <id or text>, type <id> <text>, back,
-// wait <seconds>, reply <command> <answer> (the receiver's answer to that command line), quit.
+// commands from standard input, one a line: screen, tap <id or text>, type <id> <text>, button <id>
+// (the button at the end of that field), back, wait <seconds>, reply <command> <answer> (the receiver's answer to that command line), quit.
 // --root DIR picks the device's folder, --camera FILE the picture the camera sees (a QR code of a
 // receiver).
 using System;
@@ -56,6 +56,10 @@ namespace Phone
                             case "wait":
                                 phone.Wait(double.Parse(argument, CultureInfo.InvariantCulture));
                                 break;
+                            case "button":
+                                if (!phone.TapEditButton(argument))
+                                    Console.WriteLine("no field: " + argument);
+                                break;
                             case "reply":
                                 string[] reply = argument.Split(new[] { ' ' }, 2);
                                 phone.Receiver.SetReply(reply[0], reply.Length > 1 ? reply[1] : "");
@@ -63,7 +67,7 @@ namespace Phone
                             case "quit":
                                 return 0;
                             default:
-                                Console.WriteLine("commands: screen, tap <id or text>, type <id> <text>, back, wait <seconds>, reply <command> <answer>, quit");
+                                Console.WriteLine("commands: screen, tap <id or text>, type <id> <text>, button <id>, back, wait <seconds>, reply <command> <answer>, quit");
                                 continue;
                         }
                     }
