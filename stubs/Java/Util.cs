@@ -145,30 +145,6 @@ namespace Java.Util.Zip
 
 namespace Java.Util.Concurrent
 {
-    public partial class TimeUnit : Java.Lang.Object
-    {
-        readonly long nanos;
-        TimeUnit(long nanos) { this.nanos = nanos; }
-        public static readonly TimeUnit Seconds = new TimeUnit(1000000000);
-        public long ToMillis(long d) { return d * nanos / 1000000; }
-        public void Sleep(long timeout) { Java.Lang.Thread.Sleep(ToMillis(timeout)); }
-    }
-
-    public partial class TimeoutException : Java.Lang.Exception
-    {
-        public TimeoutException() { }
-        public TimeoutException(string message) : base(message) { }
-    }
-
-    public partial class ExecutionException : Java.Lang.Exception
-    {
-        public ExecutionException(string message, System.Exception cause) : base(message, cause) { }
-    }
-
-    public partial class CancellationException : Java.Lang.IllegalStateException
-    {
-        public CancellationException() { }
-        public CancellationException(string message) : base(message) { }
-    }
-
+    /// <summary>Time units (a file imports this namespace; nothing in it is called).</summary>
+    public partial class TimeUnit : Java.Lang.Object { }
 }

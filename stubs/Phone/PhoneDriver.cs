@@ -73,6 +73,16 @@ namespace Phone
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryBattery), "!OK,!BAT,80");
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngFirmwareList),
                 "!OK,!FW,2,Z30_FW_2_1.zip,1572864,01122026,120000,Z30_FW_2_0.zip,1048576,15092026,083000");
+            // It keeps the antennas it is sent (tag, name, heights) and lists their names.
+            string antennaSet = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaSet) + ",";
+            string antennaList = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaList);
+            string antennas = "!OK," + antennaList;
+            Receiver.SetReply(antennaList, antennas);
+            Receiver.CommandReceived += command =>
+            {
+                if (command.StartsWith(antennaSet))
+                    Receiver.SetReply(antennaList, antennas += "," + command.Split(',')[1]);
+            };
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 

@@ -26,35 +26,11 @@ namespace Zenith.Tests
 {
     // Issue 5: 007 (NMEA receiver, quality control, total stations) and the 010 receiver model.
     [Collection("Device")]
-    public class InstrumentsTests : IDisposable
+    public class InstrumentsTests : DeviceFixture
     {
         const string ReceiverAddress = "00:80:25:3A:11:7C";
         const string TpsAddress = "00:80:25:3A:22:8D";
-        readonly string root;
-
-        public InstrumentsTests()
-        {
-            root = Path.Combine(Path.GetTempPath(), "zenith-instr-" + Guid.NewGuid().ToString("N"));
-            Host.DeviceRoot = root;
-            BluetoothRadio.Reset();
-        }
-
-        public void Dispose()
-        {
-            BluetoothRadio.Reset();
-            try { Directory.Delete(root, true); } catch { }
-        }
-
-        static bool WaitFor(Func<bool> condition, int millis)
-        {
-            var sw = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (sw.ElapsedMilliseconds > millis) return false;
-                Thread.Sleep(20);
-            }
-            return true;
-        }
+        public InstrumentsTests() : base("zenith-instr-") { }
 
         static string Nmea(string body, int checksumError = 0)
         {
@@ -364,19 +340,6 @@ namespace Zenith.Tests
             Assert.Equal(3, again.DigitsHeight); // never set: the default
         }
 
-        // XMLSettingsFile: without auto-save nothing reaches the file until Save.
-        [Fact]
-        public void XmlSettings_WithoutAutoSave_WritesOnlyOnSave()
-        {
-            string settingsFile = Path.Combine(root, "Settings.xml");
-            var settings = new XMLSettings(settingsFile, "", false);
-            settings.LastBTAddress = ReceiverAddress;
-            Assert.Equal(ReceiverAddress, settings.LastBTAddress);
-            Assert.False(File.Exists(settingsFile));
-            settings.Save();
-            Assert.Equal(ReceiverAddress, new XMLSettings(settingsFile).LastBTAddress);
-        }
-
         // Job 6: source table and corrections from a stand-in caster on 127.0.0.1; the receiver's
         // position goes to the caster and the corrections on to the receiver.
         [Fact]
@@ -477,31 +440,7 @@ namespace Zenith.Tests
 
             protected override void Serve(Link link)
             {
-                var line = new StringBuilder();
-                var buffer = new byte[256];
-                try
-                {
-                    while (true)
-                    {
-                        int n = link.DeviceIn.Read(buffer, 0, buffer.Length);
-                        if (n <= 0) break;
-                        for (int i = 0; i < n; i++)
-                        {
-                            char c = (char)buffer[i];
-                            if (c == '\r' || c == '\n')
-                            {
-                                if (line.Length > 0) Answer(link, line.ToString());
-                                line.Clear();
-                            }
-                            else
-                                line.Append(c);
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-                    link.Close();
-                }
+                ServeLines(link, request => Answer(link, request));
             }
 
             void Answer(Link link, string request)

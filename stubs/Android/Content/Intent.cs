@@ -29,7 +29,6 @@ namespace Android.Content
         public Intent(string action) { Action = action; }
         public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
         public Intent(Context packageContext, global::System.Type type) { Component = type; }
-        public Intent(Context packageContext, Java.Lang.Class type) : this(packageContext, global::System.Type.GetType(type.Name)) { }
         public Intent(Intent o)
         {
             Action = o.Action; Data = o.Data; Component = o.Component; Flags = o.Flags; MimeType = o.MimeType;
@@ -114,8 +113,6 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
-        NoHistory = 0x40000000,
-        SingleTop = 0x20000000,
         NewTask = 0x10000000,
         ClearTop = 0x04000000,
         GrantReadUriPermission = 0x00000001,
