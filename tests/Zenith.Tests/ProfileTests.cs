@@ -47,7 +47,10 @@ namespace Zenith.Tests
             Assert.True(phone.Tap(PhoneDriver.RECEIVER_NAME));
             phone.Wait(1);
             Assert.True(phone.Tap(PhoneDriver.RECEIVER_NAME));
-            phone.Wait(4);
+            // Connected once the info is read: Connect reads as Disconnect (6691).
+            for (int i = 0; i < 20 && !phone.Screen().Contains("- #001A23"); i++)
+                phone.Wait(0.5);
+            Assert.True(Zenith_Manager_Android.MainActivity.AppActivity.ZenithReceiver.IsConnected);
             Assert.True(phone.Tap("tab:1"));
             return phone;
         }
@@ -278,6 +281,8 @@ namespace Zenith.Tests
             string root = NewRoot();
             using (PhoneDriver phone = ConnectedPhone(root, BASE, RADIO, "#00001C=>!OK,#00001C,2.000"))
             {
+                // The main screen's polling reads the position the receiver streams once a second.
+                phone.Wait(3);
                 Assert.True(phone.Tap("bottombar:0"));
                 Assert.True(phone.Tap("BASE"));
                 Assert.True(phone.Tap("newprofile_start_buttoncurrentposition"));
