@@ -53,16 +53,6 @@ namespace Phone
             // Its identity, answered in the form the receiver driver reads it (model, serial, firmware).
             Receiver.SetReply(Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngQueryReceiverInfo),
                 "!OK,!INFO,Zenith30,3000001,1.0");
-            // It keeps the antennas it is sent (tag, name, heights) and lists their names.
-            string antennaSet = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaSet) + ",";
-            string antennaList = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaList);
-            string antennas = "!OK," + antennaList;
-            Receiver.SetReply(antennaList, antennas);
-            Receiver.CommandReceived += command =>
-            {
-                if (command.StartsWith(antennaSet))
-                    Receiver.SetReply(antennaList, antennas += "," + command.Split(',')[1]);
-            };
             // It works as a rover (its mode field holds the tag the driver looks for), logs nothing
             // yet, and has an SD card of 1000000 KB with 250000 KB used.
             Func<Zenith_Manager_Android.GPS.TLngTags, string> tag = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag;
@@ -77,9 +67,20 @@ namespace Phone
                 "!OK,!LIST," + tag(Zenith_Manager_Android.GPS.TLngTags.lngOne) + ",2,1,SITE0001.DAT,11,13122026,093000,2,SITE0002.DAT,2048,13122026,101500");
             Receiver.SetReply(tag(Zenith_Manager_Android.GPS.TLngTags.lngPttGet) + data + comma + "SITE0001.DAT" + comma + "1800" + tag(Zenith_Manager_Android.GPS.TLngTags.lngTransferType),
                 "!OK,!GET,1,1,1,1,11,11" + comma + "Zenith data");
-            // Its SD card holds two firmware files.
+            // Its battery is at 80 %, and its SD card holds two firmware files.
+            Receiver.SetReply(tag(Zenith_Manager_Android.GPS.TLngTags.lngQueryBattery), "!OK,!BAT,80");
             Receiver.SetReply(tag(Zenith_Manager_Android.GPS.TLngTags.lngFirmwareList),
                 "!OK,!FW,2,Z30_FW_2_1.zip,1572864,01122026,120000,Z30_FW_2_0.zip,1048576,15092026,083000");
+            // It keeps the antennas it is sent (tag, name, heights) and lists their names.
+            string antennaSet = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaSet) + ",";
+            string antennaList = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(Zenith_Manager_Android.GPS.TLngTags.lngAntennaList);
+            string antennas = "!OK," + antennaList;
+            Receiver.SetReply(antennaList, antennas);
+            Receiver.CommandReceived += command =>
+            {
+                if (command.StartsWith(antennaSet))
+                    Receiver.SetReply(antennaList, antennas += "," + command.Split(',')[1]);
+            };
             Stubs.Devices.BluetoothRadio.Pair(RECEIVER_NAME, RECEIVER_ADDRESS, Receiver);
         }
 

@@ -255,14 +255,28 @@ namespace Zenith_Manager_Android.Configuration
                 if (server != null)
                     profile.RTKSettings.NTRIPServer = server;
                 profile.RTKSettings.CurrentMountpoint = gprsPage.edtMountpoint.EditComponent.Text;
-                profile.RTKSettings.NetworkType = (RTKNetworkType)gprsPage.cbNetworkType.ComboComponent.SelectedItemPosition;
+                profile.RTKSettings.NetworkType = gprsPage.RTKNetworkType;
+                profile.RTKSettings.MessageType = gprsPage.RTKMessageType;
                 profile.RTKSettings.SendGPUID = gprsPage.swSendGPUID.SwitchComponent.Checked;
                 profile.RTKSettings.GPUIDJobID = gprsPage.GetGPUIDJobID();
                 profile.RTKSettings.GPUIDUserID = gprsPage.GetGPUIDUserID();
             }
 
             if (rtkRadioPage != null && rtkRadioPage.view != null)
+            {
                 profile.RTKSettings.RadioChannel = (short)rtkRadioPage.cbRadioChannels.ComboComponent.SelectedItemPosition;
+                profile.RTKSettings.RadioFrequenceList = rtkRadioPage.radioFrequencies;
+                profile.RTKSettings.RadioMode = rtkRadioPage.RTKRadioMode;
+                profile.RTKSettings.RadioSpacing = rtkRadioPage.RTKRadioSpacing;
+                profile.RTKSettings.RadioPower = rtkRadioPage.RTKRadioPower;
+                profile.RTKSettings.MessageType = rtkRadioPage.RTKMessageType;
+                profile.RTKSettings.RadioFEC = rtkRadioPage.FecSwitch.SwitchComponent.Checked;
+                profile.RTKSettings.UseBaseID = rtkRadioPage.swSetBaseID.SwitchComponent.Checked;
+                profile.RTKSettings.BaseID = rtkRadioPage.edtBaseID.EditComponent.Value.ToString();
+                profile.RTKSettings.FCCUse = rtkRadioPage.swUseFCC.SwitchComponent.Checked;
+                profile.RTKSettings.FCCCallSignInterval = (short)rtkRadioPage.edtFCCCallSignInterval.EditComponent.Value;
+                profile.RTKSettings.FCCCallSignID = rtkRadioPage.edtFCCCallSignID.EditComponent.Text;
+            }
 
             if (M != null && M.view != null)
             {
@@ -302,8 +316,14 @@ namespace Zenith_Manager_Android.Configuration
                         gprsPage.SetMountPoint(mountpoint);
                     break;
                 case REQUEST_RADIOCHANNELS:
-                    if (rtkRadioPage != null && resultCode == Result.Ok)
+                    // RadioFrequences answers Canceled whichever button closes it: its list is
+                    // read from the extras.
+                    if (rtkRadioPage != null && data != null && data.GetStringExtra(RadioFrequences.PARAM_FREQ_LIST) != null)
+                    {
+                        rtkRadioPage.radioFrequencies = data.GetStringExtra(RadioFrequences.PARAM_FREQ_LIST);
+                        rtkRadioPage.radioSpacingIndex = data.GetIntExtra(RadioFrequences.PARAM_RADIOSPACING_INDEX, rtkRadioPage.radioSpacingIndex);
                         rtkRadioPage.LoadChannels(true);
+                    }
                     break;
             }
         }
