@@ -94,7 +94,8 @@ namespace Zenith.Tests
                 // 45.4642 N 9.19 E: 45 deg 27.852', 9 deg 11.4'; the four GPS satellites in use.
                 Assert.Contains("N 45°27'51.1200\"", screen);
                 Assert.Contains("E 9°11'24.0000\"", screen);
-                Assert.Contains("plTotalRecep (PanelIntegerInput)", screen);
+                int gps = screen.IndexOf("plRecepGPS");
+                Assert.Contains("(IntegerEdit): 4", screen.Substring(gps, screen.IndexOf("plRecepGlonass") - gps));
                 Assert.Contains(Tag(TLngTags.lngPntLogStart), phone.Receiver.ReceivedCommands);
                 string stat = Path.Combine(RawDataFolder(phone), MainActivity.LOG_STATIC_PARAMS + "3000001.stat");
                 string[] lines = File.ReadAllLines(stat);
@@ -106,7 +107,7 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("bottombar:3"));
                 Assert.True(phone.Tap("Yes"));
                 phone.Wait(3);
-                Assert.Contains(phone.Receiver.ReceivedCommands, c => c.StartsWith(Tag(TLngTags.lngPntLogEnd)));
+                Assert.Contains(phone.Receiver.ReceivedCommands, c => c.StartsWith(Tag(TLngTags.lngPntLogEnd) + "SITE_A"));
                 Assert.False(File.Exists(stat));
                 Assert.Contains("2:Content_Title_Start_Log", phone.Screen());
                 Assert.Empty(phone.Crashes);
