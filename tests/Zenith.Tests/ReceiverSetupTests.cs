@@ -73,7 +73,7 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.True(phone.Tap(SETTINGS));
                 Assert.IsType<Settings>(phone.Top);
-                Assert.Contains("Auto connect", phone.Screen());
+                Assert.Contains("AutoConnect", phone.Screen());
                 Assert.True(phone.Tap("swAutoConnect"));
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.IsType<MainActivity>(phone.Top);

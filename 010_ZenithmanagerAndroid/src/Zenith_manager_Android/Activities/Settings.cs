@@ -46,15 +46,15 @@ namespace Zenith_Manager_Android.Activities
             XMLSettings settings = MainActivity.AppActivity.XMLSettingsFile;
 
             swAutoConnect = FindViewById<PanelSwitchInput>(Resource.Id.swAutoConnect);
-            swAutoConnect.Caption = "Auto connect";
+            swAutoConnect.Caption = nameof(settings.AutoConnect);
             swAutoConnect.SwitchComponent.Checked = settings.AutoConnect;
 
             swNMEAFileWrite = FindViewById<PanelSwitchInput>(Resource.Id.swNMEAFileWrite);
-            swNMEAFileWrite.Caption = "NMEA log";
+            swNMEAFileWrite.Caption = nameof(settings.NMEAFileWrite);
             swNMEAFileWrite.SwitchComponent.Checked = settings.NMEAFileWrite;
 
             edtNMEAFileName = FindViewById<PanelTextInput>(Resource.Id.edtNMEAFileName);
-            edtNMEAFileName.Caption = "NMEA file";
+            edtNMEAFileName.Caption = nameof(settings.NMEAFileName);
             edtNMEAFileName.EditComponent.Text = settings.NMEAFileName;
 
             string[] unitNames = new string[Units.Length];
@@ -66,15 +66,15 @@ namespace Zenith_Manager_Android.Activities
                     unitIndex = i;
             }
             cbUnitsDistance = FindViewById<PanelComboInput>(Resource.Id.cbUnitsDistance);
-            cbUnitsDistance.Caption = "Units";
+            cbUnitsDistance.Caption = nameof(settings.UnitsDistance);
             cbUnitsDistance.ComboComponent.SetSpinner(cbUnitsDistance.Caption, unitNames, unitIndex);
 
             edtDigitsDistance = FindViewById<PanelIntegerInput>(Resource.Id.edtDigitsDistance);
-            edtDigitsDistance.Caption = "Distance decimals";
+            edtDigitsDistance.Caption = nameof(settings.DigitsDistance);
             edtDigitsDistance.EditComponent.Value = settings.DigitsDistance;
 
             edtDigitsHeight = FindViewById<PanelIntegerInput>(Resource.Id.edtDigitsHeight);
-            edtDigitsHeight.Caption = "Height decimals";
+            edtDigitsHeight.Caption = nameof(settings.DigitsHeight);
             edtDigitsHeight.EditComponent.Value = settings.DigitsHeight;
         }
 
