@@ -110,7 +110,7 @@ namespace Zenith_Manager_Android.Configuration
             m_bNew = Intent.GetBooleanExtra(ResourceStrings.ReadPrefixedString(5184), true);
             gpsModelInfo = new string[] { receiverInfo.ModelName, receiverInfo.SerialReceiver, receiverInfo.Firmware, receiverInfo.ModelName + " " + receiverInfo.Firmware };
 
-            AppBar.Title = m_bNew ? "New profile" : "Load profile";
+            AppBar.Title = ResourceStrings.ReadPrefixedString(m_bNew ? 6564 : 6583);
             AppBar.SetAppIcon();
             BottomBar.AddButton(BottomBarButton.Cancel);
             BottomBar.AddButton(BottomBarButton.OK);
