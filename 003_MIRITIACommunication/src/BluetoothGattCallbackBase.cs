@@ -69,9 +69,8 @@ namespace MIRITIA.Communication
                 return;
             }
 
-            // Only a successful disconnect is acted on. Other statuses leave the connection state
-            // unchanged.
-            if ((status == GattStatus.Success) && (newState == ProfileState.Disconnected))
+            // A disconnect with any status (a failed connect too) ends the wait as not connected.
+            if (newState == ProfileState.Disconnected)
             {
                 m_BluetoothLEManager.SetWaiting(false);
                 m_BluetoothLEManager.SetState(false);

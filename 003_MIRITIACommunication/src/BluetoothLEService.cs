@@ -25,7 +25,7 @@ namespace MIRITIA.Communication
 
         #region Private Members
 
-        private bool m_bWaiting;
+        private volatile bool m_bWaiting;
 
         #endregion
 

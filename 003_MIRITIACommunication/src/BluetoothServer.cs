@@ -240,9 +240,8 @@ namespace MIRITIA.Communication
                     case MESSAGE_READ:
                         // construct a string from the buffer
                         byte[] readBuf = (byte[])msg.Obj;
-                        // Decoded as UTF-16 little-endian, two bytes per character, for Arg1
-                        // bytes. Example: 41 00 42 00 gives "AB".
-                        string readMessage = System.Text.Encoding.Unicode.GetString(readBuf, 0, msg.Arg1);
+                        // Decoded as ASCII, as WriteData encodes, for Arg1 bytes.
+                        string readMessage = System.Text.Encoding.ASCII.GetString(readBuf, 0, msg.Arg1);
 
                         Log.Debug(BluetoothServer.TAG, "received: " + readMessage);
                         // Empty reads raise no event. Commands are handed on in upper case.

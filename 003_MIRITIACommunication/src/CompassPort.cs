@@ -133,9 +133,8 @@ namespace MIRITIA.Communication
                 // A fresh array is taken for each event, so a caller holding the old Values array
                 // sees a stable snapshot.
                 m_compass.m_Values = e.Values.ToArray();
-                // ToString on a float array gives the type name, not the readings, so the frame
-                // passed on holds no numbers.
-                byte[] btData = StringConverter.StringToByteArray(m_compass.m_Values.ToString());
+                // The frame passed on is azimuth, pitch and roll, comma-separated in the invariant format.
+                byte[] btData = StringConverter.StringToByteArray(string.Join(",", m_compass.m_Values.Select(v => v.ToString(System.Globalization.CultureInfo.InvariantCulture))));
                 m_compass.ProcessDataReceived(btData, btData.Length);
             }
         }

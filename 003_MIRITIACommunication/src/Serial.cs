@@ -92,7 +92,7 @@ namespace MIRITIA.Communication
         protected const bool Debug = false; 
 
         protected bool m_IsOpen;
-        protected bool m_bConnected;
+        protected volatile bool m_bConnected;
         protected bool m_bDisposed;
         protected bool m_bSendBusy;
         protected bool m_bWaitingAnswer;

@@ -6,8 +6,10 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using Android.Hardware;
 using MIRITIA.Communication;
 using MIRITIA.CoreAndroid;
 using Stubs.Devices;
@@ -108,6 +110,63 @@ namespace Zenith.Tests
             finally
             {
                 port.Close();
+            }
+        }
+
+        // Issue 14: the compass hands on its readings as invariant text; the server reads a client's ASCII line.
+        [Fact]
+        public void CompassAndServer_HandOnReadableText()
+        {
+            var compass = new CompassPort(Application.Context);
+            string frame = null;
+            compass.OnReceivedData += (data, len) => frame = Encoding.ASCII.GetString(data, 0, len);
+            Assert.True(compass.Open(new CommSettings()));
+            SensorManager.Instance.Push(SensorType.Orientation, 123.5f, -2.25f, 1f);
+            compass.Close();
+            Assert.Equal("123.5,-2.25,1", frame);
+
+            var server = new BluetoothServer(Application.Context);
+            var got = new StringBuilder();
+            server.OnReceiveCommand += c => { lock (got) got.Append(c); };
+            server.StartListening();
+            try
+            {
+                Link link = null;
+                Assert.True(WaitFor(() => (link = BluetoothRadio.ConnectToPhone(Address, "05f2934c-1e81-4554-bb08-44aa761afbfb")) != null, 5000));
+                link.DeviceOut.Write(Encoding.ASCII.GetBytes("measure pt17\r\n"), 0, 14);
+                Assert.True(WaitFor(() => { lock (got) return got.ToString() == "MEASURE PT17\r\n"; }, 5000));
+            }
+            finally
+            {
+                server.Close();
+            }
+        }
+
+        // Issue 14: Open to an LE device returns, twice to a present one (connected) and once to an absent one.
+        [Fact]
+        public void BluetoothLE_Open_ReturnsForPresentAndAbsentDevices()
+        {
+            var device = new GattStandIn();
+            device.AddService(BluetoothGattCallbackBase.BTLE_SERVICE.ToString(),
+                BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_1.ToString(), BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_2.ToString());
+            BluetoothRadio.AddNearby("LE 0042", Address, device);
+            var ports = new List<BluetoothLEService>();
+            try
+            {
+                foreach (var (address, connected) in new[] { (Address, true), (Address, true), ("00:80:25:3A:99:99", false) })
+                {
+                    var port = new BluetoothLEService(Application.Context);
+                    port.GattCallback = new BluetoothGattCallbackBase(port);
+                    ports.Add(port);
+                    Task<bool> open = Task.Run(() => port.Open(new CommSettings { BTAddress = address }));
+                    Assert.True(open.Wait(10000), "Open to " + address + " did not return");
+                    Assert.Equal(connected, open.Result);
+                    Assert.Equal(connected, port.IsOpen);
+                }
+            }
+            finally
+            {
+                ports.ForEach(p => p.Close());
             }
         }
 

@@ -96,6 +96,22 @@ namespace Zenith.Tests
             }
         }
 
+        // Issue 14: GGA's time fraction is a decimal fraction of a second; fix quality 2 is differential.
+        [Fact]
+        public void NmeaParser_Gga_ReadsTimeFractionAndDifferentialQuality()
+        {
+            var parser = new TNMEAParser();
+            GPSFixQuality quality = GPSFixQuality.fqUnknown;
+            DateTime time = default(DateTime);
+            parser.OnPosition += (lat, lon, h) => { };
+            parser.OnQuality += (q, age, dt) => { quality = q; time = dt; };
+            parser.OnUsedSatellites += n => { };
+            parser.OnBaseName += b => { };
+            parser.ParseGPGGA("$GPGGA,123519.50,4807.038,N,01131.000,E,2,08,0.9,545.4,M,46.9,M,,");
+            Assert.Equal(GPSFixQuality.fqDGPS, quality);
+            Assert.Equal(new TimeSpan(0, 12, 35, 19, 500), time.TimeOfDay);
+        }
+
         // Job 2: epochs that pass the limits are averaged; the measure ends at N epochs.
         [Fact]
         public void GpsData_MeasureOverEpochs_GivesTheMeanPosition()

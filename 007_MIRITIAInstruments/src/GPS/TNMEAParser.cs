@@ -481,14 +481,14 @@ namespace MIRITIA.Instruments.GPS
 					DateTime dt = System.DateTime.Now.ToUniversalTime();
 					if (vSentenceParts[1].Length > 0)
 					{
-						// Time is hhmmss[.sss]. The digits after the point are read as
-						// milliseconds as written, so ".5" gives 5 ms, not 500 ms.
+						// Time is hhmmss[.sss]. The digits after the point are a decimal
+						// fraction of a second, read to the millisecond: ".5" gives 500 ms.
 						int iHours = Convert.ToInt32(vSentenceParts[1].Substring(0, 2));
 						int iMinutes = Convert.ToInt32(vSentenceParts[1].Substring(2, 2));
 						int iSeconds = Convert.ToInt32(vSentenceParts[1].Substring(4, 2));
 						int iMiliSeconds = 0;
 						if (vSentenceParts[1].Length > 7)
-							iMiliSeconds = Convert.ToInt32(vSentenceParts[1].Substring(7));
+							iMiliSeconds = Convert.ToInt32(vSentenceParts[1].Substring(7).PadRight(3, '0').Substring(0, 3));
 						// A leap second such as 60 rolls over into the next minute, because
 						// DateTime does not accept 60. An hour of 23 that rolls into 24 would
 						// still throw.
@@ -581,10 +581,10 @@ namespace MIRITIA.Instruments.GPS
 							case '1':
 								eQuality = GPSFixQuality.fqAutonomous;
 								break;
-							// Fix code 5 maps to RTK float just as 2 does. Codes 3, 6 and above
+							// Fix code 2 is differential, 5 is RTK float. Codes 3, 6 and above
 							// stay as unknown.
 							case '2':
-								eQuality = GPSFixQuality.fqRTKFloat;
+								eQuality = GPSFixQuality.fqDGPS;
 								break;
 							case '4':
 								eQuality = GPSFixQuality.fqRTKFixed;
