@@ -657,9 +657,9 @@ namespace MIRITIA
                 // When the ring runs clockwise (negative signed area), positive-bulge arcs bulge
                 // inward, so the arc segment total is subtracted instead of added.
                 if (dSommaAB - dSommaBA < 0)
-                    dArea = Math.Abs((dSommaAB - dSommaBA) / 2) - Math.Abs(dSommaArea);
+                    dArea = Math.Abs((dSommaAB - dSommaBA) / 2) - dSommaArea;
                 else
-                    dArea = Math.Abs((dSommaAB - dSommaBA) / 2) + Math.Abs(dSommaArea);
+                    dArea = Math.Abs((dSommaAB - dSommaBA) / 2) + dSommaArea;
                 // Restores the caller's bulge list to its original length.
                 if (bClosed)
                 {
@@ -767,12 +767,12 @@ namespace MIRITIA
                 if (dSommaAB - dSommaBA < 0)
                 {
                     bClockwiseDirection = true;
-                    dArea = Math.Abs((dSommaAB - dSommaBA) / 2) - Math.Abs(dSommaArea);
+                    dArea = Math.Abs((dSommaAB - dSommaBA) / 2) - dSommaArea;
                 }
                 else
                 {
                     bClockwiseDirection = false;
-                    dArea = Math.Abs((dSommaAB - dSommaBA) / 2) + Math.Abs(dSommaArea);
+                    dArea = Math.Abs((dSommaAB - dSommaBA) / 2) + dSommaArea;
                 }
                 if (bClosed)
                 {

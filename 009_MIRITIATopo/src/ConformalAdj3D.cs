@@ -480,17 +480,17 @@ namespace MIRITIA.Topo
 				dScaleTemp = m_dScale;
 
 			arrMatrix[0] = dM11 * dScaleTemp;
-			arrMatrix[1] = -dM12 * dScaleTemp;
-			arrMatrix[2] = -dM13 * dScaleTemp;
+			arrMatrix[1] = dM21 * dScaleTemp;
+			arrMatrix[2] = dM31 * dScaleTemp;
 			arrMatrix[3] = m_dTx;
 			
-			arrMatrix[4] = -dM21 * dScaleTemp;
+			arrMatrix[4] = dM12 * dScaleTemp;
 			arrMatrix[5] = dM22 * dScaleTemp;
-			arrMatrix[6] = -dM23 * dScaleTemp;
+			arrMatrix[6] = dM32 * dScaleTemp;
 			arrMatrix[7] = m_dTy;
 			
-			arrMatrix[8] = -dM31 * dScaleTemp;
-			arrMatrix[9] = -dM32 * dScaleTemp;
+			arrMatrix[8] = dM13 * dScaleTemp;
+			arrMatrix[9] = dM23 * dScaleTemp;
 			arrMatrix[10] = dM33 * dScaleTemp;
 			arrMatrix[11] = m_dTz;
 			

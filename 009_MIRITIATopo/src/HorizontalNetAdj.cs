@@ -695,10 +695,8 @@ namespace MIRITIA.Topo
 					{
                         dAng = Math.Atan2(forepoint.m_dXAdjusted - point.m_dXAdjusted, forepoint.m_dYAdjusted - point.m_dYAdjusted);
                         dAng = Utility.AdjustAngle(dAng, AngleType.ANGLE_MINUSPI_PLUSPI);
-                        // The azimuth misclosure is not wrapped. An observed azimuth outside −π..π
-                        // against a computed value near the ±π seam gives a misclosure of about
-                        // 2π.
-                        mK.SetElement(i, 0, (obs.m_dObservation - dAng) * 206264.8);
+                        // The misclosure is wrapped into −π..π, the short way round.
+                        mK.SetElement(i, 0, Math.IEEERemainder(obs.m_dObservation - dAng, 2 * Math.PI) * 206264.8);
 					}
 					else
 					{

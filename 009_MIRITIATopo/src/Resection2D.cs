@@ -153,9 +153,7 @@ namespace MIRITIA.Topo
                     double dAngleCalc = Math.Atan2(m_dCoeffB, m_dCoeffA);
                     if (bConformal)
                     {
-                        // The scale is a / cos θ, which equals sqrt(a² + b²) except where cos θ =
-                        // 0. In that case, such as θ = 90°, the division yields infinity or NaN.
-                        m_dScale = m_dCoeffA / Math.Cos(dAngleCalc);
+                        m_dScale = Math.Sqrt(m_dCoeffA * m_dCoeffA + m_dCoeffB * m_dCoeffB);
                     }
                     else
                     {

@@ -39,6 +39,40 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void Area_KeepsTheSignOfTheBulge()
+        {
+            // The 10 x 10 square's edge on y = 0 with bulge -1: counter-clockwise ((0,0)->(10,0)) the
+            // semicircle of radius 5 bulges inward, 100 - 12.5pi; clockwise ((10,0)->(0,0)) outward, 100 + 12.5pi.
+            Assert.Equal(100 - 12.5 * Math.PI, Area(new double[] { 0, 10, 10, 0, 0 }, new double[] { 0, 0, 10, 10, 0 }, new List<double> { -1, 0, 0, 0, 0 }, false), 6);
+            Assert.Equal(100 + 12.5 * Math.PI, Area(new double[] { 0, 0, 10, 10, 0 }, new double[] { 0, 10, 10, 0, 0 }, new List<double> { 0, 0, 0, -1, 0 }, false), 6);
+            // Point3D overload: the diamond (0,0) (5,-5) (10,0) (5,5), area 50, with bulge -1 on its edge along
+            // x = y (chord sqrt50, half-disc 6.25pi): inward counter-clockwise, outward clockwise.
+            double[] xs = { 0, 5, 10, 5, 0 };
+            Assert.Equal(50 - 6.25 * Math.PI, Area(xs, new double[] { 0, -5, 0, 5, 0 }, new List<double> { 0, 0, 0, -1, 0 }, true), 6);
+            Assert.Equal(50 + 6.25 * Math.PI, Area(xs, new double[] { 0, 5, 0, -5, 0 }, new List<double> { -1, 0, 0, 0, 0 }, true), 6);
+        }
+
+        private static double Area(double[] xs, double[] ys, List<double> bulges, bool bPoint3D)
+        {
+            List<XYZPoint> pts = new List<XYZPoint>();
+            List<MIRITIA.Geometry.Point3D> pts3 = new List<MIRITIA.Geometry.Point3D>();
+            for (int i = 0; i < xs.Length; i++)
+            {
+                pts.Add(new XYZPoint(xs[i], ys[i], 0, true));
+                pts3.Add(new MIRITIA.Geometry.Point3D(xs[i], ys[i], 0));
+            }
+            double area, perimeter;
+            XDouble p3;
+            XYZPoint bar;
+            MIRITIA.Geometry.Point3D bar3;
+            if (bPoint3D)
+                Maths.CalcArea(pts3, bulges, true, out area, out perimeter, out p3, out bar3);
+            else
+                Maths.CalcArea(pts, bulges, true, out area, out perimeter, out p3, out bar);
+            return area;
+        }
+
+        [Fact]
         public void Intersections_CirclesAndPlanes()
         {
             // Segments (0,0)-(10,10) and (0,10)-(10,0) cross at (5,5).

@@ -35,6 +35,24 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void HorizontalNetwork_AzimuthDueNorthFromAStartJustWestOfNorth()
+        {
+            // The first test turned a quarter: A(0,0), C(0,200); AP = 100.02, PC = 100.00, azimuth A->P = 0.
+            // P starts at (-1, 100), computed azimuth near 2pi: P = (0, 100.01).
+            HorizontalNetAdj net = new HorizontalNetAdj();
+            HorizontalNetAdjNode p = net.AddNode(3, -1.0, 100.5);
+            net.AddControlNode(1, 0, 0);
+            net.AddControlNode(2, 0, 200);
+            net.AddDistanceObservation(1, 3, 100.02, 0.01);
+            net.AddDistanceObservation(3, 2, 100.00, 0.01);
+            net.AddAzimutObservation(1, 3, 0, 1);
+
+            Assert.True(net.Solve(false));
+            Assert.Equal(0.0, p.m_dXAdjusted, 4);
+            Assert.Equal(100.01, p.m_dYAdjusted, 4);
+        }
+
+        [Fact]
         public void HorizontalNetwork_FailsWhenANodeIsNotFixedByTheObservations()
         {
             // P starts on the line through A and C, so two distances along it say nothing about
@@ -101,6 +119,59 @@ namespace Zenith.Tests
             Assert.True(t.CalculatePoint(ref x, ref y));
             Assert.Equal(98, x, 6);   // 6 - 8 + 100
             Assert.Equal(214, y, 6);  // 6 + 8 + 200
+        }
+
+        [Fact]
+        public void Helmert2D_ScaleAtAQuarterTurn()
+        {
+            // x' = -2y + 100, y' = 2x + 200: a = 0, b = 2, so theta = 90° and scale sqrt(0 + 4) = 2.
+            ConformalAdj2D t = new ConformalAdj2D();
+            t.AddControlPoint(1, 0, 0, 100, 200);
+            t.AddControlPoint(2, 10, 0, 100, 220);
+            t.AddControlPoint(3, 0, 10, 80, 200);
+            Assert.True(t.Execute(true));
+            Assert.Equal(Math.PI / 2, t.GetTransformationParameters()[2], 9);
+            Assert.Equal(2, t.GetTransformationParameters()[3], 9);
+        }
+
+        [Fact]
+        public void Inverse_OfWidelyScaledMatricesAndSevenParametersAtUtmSizedPoints()
+        {
+            // diag(1e8, 1e-6) inverts to diag(1e-8, 1e6).
+            MIRITIA.Matrix.GeneralMatrix m = new MIRITIA.Matrix.GeneralMatrix(2, 2);
+            m.SetElement(0, 0, 1e8);
+            m.SetElement(1, 1, 1e-6);
+            MIRITIA.Matrix.GeneralMatrix inv = m.Inverse();
+            Assert.Equal(1, inv.GetElement(0, 0) * 1e8, 9);
+            Assert.Equal(1e6, inv.GetElement(1, 1), 6);
+
+            // UTM-sized points shifted by (100, 200, 50): no rotation, scale 1.
+            ConformalAdj3D t = new ConformalAdj3D();
+            t.AddControlPoint(1, 451000, 5001000, 100, 451100, 5001200, 150);
+            t.AddControlPoint(2, 451010, 5001000, 100, 451110, 5001200, 150);
+            t.AddControlPoint(3, 451000, 5001010, 100, 451100, 5001210, 150);
+            t.AddControlPoint(4, 451000, 5001000, 110, 451100, 5001200, 160);
+            int iIter;
+            Assert.Equal(ConformalAdj3D.NETADJ_SUCCESS, t.Execute(false, out iIter));
+            double x = 451005, y = 5001005, z = 105;
+            t.CalcPoint(ref x, ref y, ref z);
+            Assert.Equal(451105, x, 4);
+            Assert.Equal(5001205, y, 4);
+            Assert.Equal(155, z, 4);
+        }
+
+        [Fact]
+        public void SevenParameter3D_MatrixMapsPointsAsTheClassDoes()
+        {
+            // omega = phi = 90°, kappa = 0: M11..M33 = 0 1 0 / 0 0 1 / 1 0 0, and a point maps through the
+            // transpose: (10, 20, 30) -> (30, 10, 20); scale 2 and shift (100, 200, 300) give (160, 220, 340).
+            ConformalAdj3D t = new ConformalAdj3D();
+            t.SetParameters(100, 200, 300, Math.PI / 2, Math.PI / 2, 0, 2);
+            double[] m = t.GetTransformationMatrix();
+            double[] p = { 10, 20, 30, 1 };
+            double[] expected = { 160, 220, 340 };
+            for (int r = 0; r < 3; r++)
+                Assert.Equal(expected[r], m[r * 4] * p[0] + m[r * 4 + 1] * p[1] + m[r * 4 + 2] * p[2] + m[r * 4 + 3], 9);
         }
 
         [Fact]
@@ -239,6 +310,15 @@ namespace Zenith.Tests
             Assert.False(bError);
             // 1+000.000 in US survey feet: 1000 ft * 1200/3937 m.
             Assert.Equal(1000 * 1200.0 / 3937.0, TopoConverter.StringToStation("1+000.000", DistanceUnits.US_Foot, StationType.PK, out bError), 6);
+        }
+
+        [Fact]
+        public void Stationing_NegativeStationsReadBackWhole()
+        {
+            // "1-200.000" is -(1000 + 200) = -1200; "2-05.50" is -(2 * 20 + 5.5) = -45.5.
+            bool bError;
+            Assert.Equal(-1200, TopoConverter.StringToStation("1-200.000", DistanceUnits.Meters, StationType.PK, out bError), 6);
+            Assert.Equal(-45.5, TopoConverter.StringToStation("2-05.50", DistanceUnits.Meters, StationType.Progressiva, out bError), 6);
         }
 
         [Fact]

@@ -88,12 +88,9 @@ namespace MIRITIA.Matrix
                 throw new ArgumentException("Matrix must be square.");
             double[,] a = (double[,])m_A.Clone();
             GeneralMatrix inv = new GeneralMatrix(n, n);
-            double dMax = 0.0;
             for (int i = 0; i < n; i++)
             {
                 inv.m_A[i, i] = 1.0;
-                for (int j = 0; j < n; j++)
-                    dMax = Math.Max(dMax, Math.Abs(a[i, j]));
             }
             for (int c = 0; c < n; c++)
             {
@@ -101,7 +98,7 @@ namespace MIRITIA.Matrix
                 for (int r = c + 1; r < n; r++)
                     if (Math.Abs(a[r, c]) > Math.Abs(a[p, c]))
                         p = r;
-                if (Math.Abs(a[p, c]) <= dMax * 1e-13 || dMax == 0.0)
+                if (Math.Abs(a[p, c]) <= Math.Abs(m_A[c, c]) * 1e-13)
                     throw new InvalidOperationException("Matrix is singular.");
                 for (int j = 0; j < n; j++)
                 {

@@ -122,12 +122,11 @@ namespace MIRITIA.Topo.TPS
                 else
                 {
                     // '+' is searched first, so the '-' form is only used when no '+' is present.
-                    // For a negative station, only the count part is negated before the remainder
-                    // is added.
+                    // For a negative station, the whole value is negated.
                     iPos = sValue.IndexOf('-');
                     if (iPos >= 0)
-                        dValue = -1.0 * StringConverter.DistanceToMeter(StringConverter.StringToDouble(sValue.Substring(0, iPos)) * 1000.0, dstUnit)
-                        + StringConverter.StringToDistance(sValue.Substring(iPos + 1), dstUnit, out bError);
+                        dValue = -1.0 * (StringConverter.DistanceToMeter(StringConverter.StringToDouble(sValue.Substring(0, iPos)) * 1000.0, dstUnit)
+                        + StringConverter.StringToDistance(sValue.Substring(iPos + 1), dstUnit, out bError));
                     else
                         dValue = StringConverter.StringToDistance(sValue, dstUnit, out bError);
                 }
@@ -142,8 +141,8 @@ namespace MIRITIA.Topo.TPS
                 {
                     iPos = sValue.IndexOf('-');
                     if (iPos >= 0)
-                        dValue = -1.0 * StringConverter.DistanceToMeter(StringConverter.StringToDouble(sValue.Substring(0, iPos)) * 20.0, dstUnit)
-                            + StringConverter.StringToDistance(sValue.Substring(iPos + 1), dstUnit, out bError);
+                        dValue = -1.0 * (StringConverter.DistanceToMeter(StringConverter.StringToDouble(sValue.Substring(0, iPos)) * 20.0, dstUnit)
+                            + StringConverter.StringToDistance(sValue.Substring(iPos + 1), dstUnit, out bError));
                     else
                         dValue = StringConverter.StringToDistance(sValue, dstUnit, out bError);
                 }
