@@ -158,6 +158,17 @@ namespace Zenith.Tests
             Assert.Equal(451105, x, 4);
             Assert.Equal(5001205, y, 4);
             Assert.Equal(155, z, 4);
+
+            // The 2D fit on UTM-sized points 1 km apart, shifted by (100, 200), is solved, not refused.
+            ConformalAdj2D h = new ConformalAdj2D();
+            h.AddControlPoint(1, 451000, 5001000, 451100, 5001200);
+            h.AddControlPoint(2, 452000, 5001000, 452100, 5001200);
+            h.AddControlPoint(3, 451000, 5002000, 451100, 5002200);
+            Assert.True(h.Execute(true));
+            x = 451500; y = 5001500;
+            Assert.True(h.CalculatePoint(ref x, ref y));
+            Assert.Equal(451600, x, 1);
+            Assert.Equal(5001700, y, 1);
         }
 
         [Fact]
