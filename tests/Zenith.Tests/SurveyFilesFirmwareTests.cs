@@ -60,13 +60,13 @@ namespace Zenith.Tests
         }
 
         [Fact]
-        public void StaticSurvey_HeightFromTheSlant_LogsOnTheReceiver_KeepsTheResumeFile_AndStops()
+        public void StaticSurvey_HeightFromTheSlantThenTyped_LogsOnTheReceiver_KeepsTheResumeFile_AndStops()
         {
             using (PhoneDriver phone = StartConnected())
             {
-                // A rover (its mode holds the rover tag), 1.5 m antenna, not logging, card 25 % used.
+                // A rover (its mode holds the rover tag) that does not answer its antenna height, not
+                // logging, card 25 % used.
                 phone.Receiver.SetReply(App.Gps.Settings.ResourceStrings.ReadPrefixedString(26121), "!OK,MODE," + App.Gps.Settings.ResourceStrings.ReadPrefixedString(26154));
-                phone.Receiver.SetReply(Tag(TLngTags.lngQueryAntennaHeight), "!OK,!HEIGHT,1.500");
                 phone.Receiver.SetReply(Tag(TLngTags.lngQueryLog), "!OK,!LOG," + Tag(TLngTags.lngZero));
                 phone.Receiver.SetReply(Tag(TLngTags.lngMedia), "!OK,!MEDIA,16,1000000,250000");
                 Assert.True(phone.Tap(STATIC_SURVEY));
@@ -83,6 +83,8 @@ namespace Zenith.Tests
                 Assert.IsType<StaticSurveyData>(phone.Top);
                 Assert.Contains("0.360m", phone.Screen());
                 Assert.True(phone.Type("tvLogFile", "SITE_A"));
+                // Then 1.8 m typed: sent once on Start, with the logging rate (1 Hz) and the file's stream start.
+                Assert.True(phone.Type("tvHeight", "1.8"));
 
                 Assert.True(phone.Tap("bottombar:2"));
                 Assert.IsType<StaticSurveyWork>(phone.Top);
@@ -97,6 +99,10 @@ namespace Zenith.Tests
                 int gps = screen.IndexOf("plRecepGPS");
                 Assert.Contains("(IntegerEdit): 4", screen.Substring(gps, screen.IndexOf("plRecepGlonass") - gps));
                 Assert.Contains(Tag(TLngTags.lngPntLogStart), phone.Receiver.ReceivedCommands);
+                Assert.Single(phone.Receiver.ReceivedCommands, c => c.StartsWith(App.Gps.Settings.ResourceStrings.ReadPrefixedString(21293) +
+                    1.8.ToString(App.Gps.Settings.ResourceStrings.ReadPrefixedString(2140), MIRITIA.Core.StringConverter.nfs.nfi)));
+                Assert.Contains(Tag(TLngTags.lngLoggingRate) + "1", phone.Receiver.ReceivedCommands);
+                Assert.Contains(Tag(TLngTags.lngStreamStart) + "SITE_A", phone.Receiver.ReceivedCommands);
                 string stat = Path.Combine(RawDataFolder(phone), MainActivity.LOG_STATIC_PARAMS + "3000001.stat");
                 string[] lines = File.ReadAllLines(stat);
                 Assert.Equal(4, lines.Length);
@@ -108,6 +114,7 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("Yes"));
                 phone.Wait(3);
                 Assert.Contains(phone.Receiver.ReceivedCommands, c => c.StartsWith(Tag(TLngTags.lngPntLogEnd) + "SITE_A"));
+                Assert.Contains(Tag(TLngTags.lngStreamStopRinex) + "SITE_A" + Tag(TLngTags.lngStreamStopRinex2), phone.Receiver.ReceivedCommands);
                 Assert.False(File.Exists(stat));
                 Assert.Contains("2:Content_Title_Start_Log", phone.Screen());
                 Assert.Empty(phone.Crashes);

@@ -265,8 +265,8 @@ namespace Zenith_Manager_Android.Activities
                 Intent extras = intent.PutExtra(CalcHeightGPSBase.PARAM_HEIGHT, tvAntennaHeight.EditComponent.Value);
                 StartActivityForResult(intent, RC_CALC_HANTENNA);
             };
-            // Each edit writes the height to GPSData straight away. The calculator result, by
-            // contrast, is written to gpsReceiver.AntennaHeight.
+            // Each edit writes the height to GPSData straight away; Start sends it to the receiver
+            // through gpsReceiver.AntennaHeight, as the calculator result is.
             tvAntennaHeight.EditComponent.AfterTextChanged += delegate (object sender, Android.Text.AfterTextChangedEventArgs e)
             {
                 gpsReceiver.GPSData.AntennaHeight = tvAntennaHeight.EditComponent.Value;
@@ -509,6 +509,7 @@ namespace Zenith_Manager_Android.Activities
                 // Sends the rate chosen above to the receiver. This must follow the LoggingRate
                 // switch so the new value is sent.
                 gpsReceiver.SetLoggingRate(gpsReceiver.profileGPS.GPSSettings.LoggingRate);
+                gpsReceiver.AntennaHeight = tvAntennaHeight.EditComponent.Value;
                 bReturn = true;
             }
 

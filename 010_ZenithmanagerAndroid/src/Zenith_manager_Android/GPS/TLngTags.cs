@@ -41,6 +41,8 @@ namespace Zenith_Manager_Android.GPS
         lngFirmwareList,
         lngFirmwareUpload,
         lngQueryBattery,
+        lngStreamStart,
+        lngLoggingRate,
     }
 
     public static class Utils

@@ -263,9 +263,11 @@ namespace Zenith_Manager_Android.GPS
             return false;
         }
 
+        private double? sentAntennaHeight;
+
         /// <summary>
-        /// Read from the receiver; a new value is sent with the two antenna-height settings that
-        /// StartBaseLegacy uses.
+        /// Read from the receiver, else the height last sent in this connection; a new value is sent
+        /// with the two antenna-height settings that StartBaseLegacy uses.
         /// </summary>
         public override double? AntennaHeight
         {
@@ -274,7 +276,7 @@ namespace Zenith_Manager_Android.GPS
                 double dHeight;
                 if (GetAntennaHeight(out dHeight))
                     return dHeight;
-                return null;
+                return sentAntennaHeight;
             }
             set
             {
@@ -284,8 +286,28 @@ namespace Zenith_Manager_Android.GPS
                     SendSetting(ResourceStrings.ReadPrefixedString(21293) + sHeight + ResourceStrings.ReadPrefixedString(21320));
                     SendSetting(ResourceStrings.ReadPrefixedString(21325) + sHeight + ResourceStrings.ReadPrefixedString(21320));
                     m_GPSData.AntennaHeight = value.Value;
+                    sentAntennaHeight = value;
                 }
             }
+        }
+
+        #endregion
+
+        #region Logging
+
+        /// <summary>
+        /// Starts the receiver's data stream into that file (StopFileLogging stops it by name).
+        /// </summary>
+        public override void StartFileLogging(bool bStatic, string sFileName, out bool bErrorOnPPData)
+        {
+            base.StartFileLogging(bStatic, sFileName, out bErrorOnPPData);
+            logFileName = sFileName;
+            bErrorOnPPData = !SendSetting(Utils.GetPlatformLanguageTag(TLngTags.lngStreamStart) + sFileName);
+        }
+
+        public override void SetLoggingRate(short iRate)
+        {
+            SendSetting(Utils.GetPlatformLanguageTag(TLngTags.lngLoggingRate) + iRate.ToString());
         }
 
         #endregion
