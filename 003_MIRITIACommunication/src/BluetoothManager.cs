@@ -1033,6 +1033,8 @@ namespace MIRITIA.Communication
                 try
                 {
 
+                    // Set before the streams close, so the read that fails then is no lost connection.
+                    m_Close = true;
                     if (m_InStream != null)
                     {
                         try
@@ -1054,7 +1056,6 @@ namespace MIRITIA.Communication
 
 
                     // Cancelar thread
-                    m_Close = true;
                     m_Run = false;
 
                     if (m_Socket != null)

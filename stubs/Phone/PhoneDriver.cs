@@ -113,7 +113,8 @@ namespace Phone
         }
 
         /// <summary>
-        /// Closes the app: every activity is finished as the system would on leaving it.
+        /// Closes the app: every activity is finished as the system would on leaving it, and its
+        /// receiver link ends with its process, unheard (the next phone's radio drops no live link).
         /// </summary>
         public void Dispose()
         {
@@ -123,6 +124,9 @@ namespace Phone
                 Host.Invoke(() => top.FinishAffinity());
                 Host.WaitIdle();
             }
+            Zenith_Manager_Android.MainActivity app = Zenith_Manager_Android.MainActivity.AppActivity;
+            if (app != null && app.ZenithReceiver != null)
+                app.ZenithReceiver.DisconnectDevice(false);
         }
 
         #region Screen

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Phone;
 using Stubs.Devices;
 using Xunit;
@@ -14,8 +15,8 @@ namespace Zenith.Tests
     // (licence accepted). Hidden strings read as "#" + index in hex: the drawer's Connect 5230,
     // Disconnect 6691, Connect QR 5263, Tools' raw data 5333, Exit 5476; the connected toast 6652,
     // the disconnected toast's end 6619, the not-possible-to-connect toast 51286, the not-connected
-    // toast 51121, the battery toast 6766 + level + 6797; the exit menu 6187 with switch off 6097
-    // and disconnect 6158; the saved list's edit 39233 and delete 39180.
+    // toast 51121, the lost-connection toast 51251, the battery toast 6766 + level + 6797; the exit
+    // menu 6187 with switch off 6097 and disconnect 6158; the saved list's edit 39233 and delete 39180.
     [Collection("Phone")]
     public class ConnectTests
     {
@@ -25,6 +26,7 @@ namespace Zenith.Tests
         private const string RAW_DATA = "#0014D5";
         private static readonly string EXIT = "#001564" + MainActivity.APPLICATION_NAME;
         private const string CANNOT_CONNECT = "#00C856";
+        private const string CONNECTION_LOST = "#00C833";
 
         private static string NewRoot()
         {
@@ -173,7 +175,7 @@ namespace Zenith.Tests
         }
 
         [Fact]
-        public void Disconnect_StopsPolling_HidesTheTools_AndClearsTheTabs()
+        public void Disconnect_OrTheReceiverTakenAway_StopsPolling_HidesTheTools_AndClearsTheTabs()
         {
             using (PhoneDriver phone = new PhoneDriver(NewRoot()))
             {
@@ -191,7 +193,20 @@ namespace Zenith.Tests
                 Assert.DoesNotContain("- " + RAW_DATA, screen);
                 Assert.DoesNotContain("3000042", screen);
                 Assert.True(phone.Tap("bottombar:0"));
-                Assert.Contains("#00C7B1", phone.TakeToasts());
+                screen += string.Join(",", phone.TakeToasts());
+                Assert.Contains("#00C7B1", screen);
+                // The user's own disconnect is no lost connection.
+                Assert.DoesNotContain(CONNECTION_LOST, screen);
+
+                // Taken away while connected: the lost-connection toast, and Connect is back.
+                Assert.True(phone.Tap(CONNECT));
+                Assert.True(phone.Tap(PhoneDriver.RECEIVER_NAME));
+                Assert.True(MainActivity.AppActivity.ZenithReceiver.IsConnected);
+                BluetoothRadio.Remove(PhoneDriver.RECEIVER_ADDRESS);
+                Assert.True(SpinWait.SpinUntil(() => phone.TakeToasts().Contains(CONNECTION_LOST), 5000));
+                screen = phone.Screen();
+                Assert.Contains("txt_pageTitle (TextView): " + MainActivity.APPLICATION_NAME, screen);
+                Assert.Contains("- " + CONNECT + Environment.NewLine, screen);
             }
         }
 
@@ -270,16 +285,28 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap(DISCONNECT));
                 Assert.True(phone.Tap(CONNECT));
                 Assert.Contains("lblInstrument (TextView): Zenith30 Rover", phone.Screen());
+
+                // The saved list's own QR button saves the code's name too (a second receiver, answering as the first).
+                BluetoothRadio.Pair("Z30", "00:1A:7D:DA:71:20", phone.Receiver);
+                Camera.ImageFile = QRCodeImage(root, "Zenith30 Base 00:1A:7D:DA:71:20");
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.True(MainActivity.AppActivity.ZenithReceiver.IsConnected);
+                Assert.Contains("Name=\"Zenith30 Base\"", SavedList(root));
             }
         }
 
         [Fact]
-        public void Battery_ShowsTheLevel_AndExitSwitchesTheReceiverOffAndCloses()
+        public void Battery_ShowsTheLevel_OrNoneUnanswered_AndExitSwitchesTheReceiverOffAndCloses()
         {
             using (PhoneDriver phone = new PhoneDriver(NewRoot()))
             {
+                string battery = Zenith_Manager_Android.GPS.Utils.GetPlatformLanguageTag(TLngTags.lngQueryBattery);
+                phone.Receiver.SetReply(battery, battery + ",FAILED");
                 StartConnected(phone);
+                Assert.True(phone.Tap("appbar:0"));
+                Assert.DoesNotContain(phone.TakeToasts(), t => t.StartsWith("#001A6E"));
                 // The phone's receiver answers the battery query with 80 %.
+                phone.Receiver.SetReply(battery, "!OK,!BAT,80");
                 Assert.True(phone.Tap("appbar:0"));
                 Assert.Contains("#001A6E80#001A8D", phone.TakeToasts());
 

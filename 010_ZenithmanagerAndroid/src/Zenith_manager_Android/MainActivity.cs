@@ -451,6 +451,7 @@ namespace Zenith_Manager_Android
                         {
                             BTDevice BTDev = (BTDevice) BTManagerActivity.SelectedDevice[0];
                             selectedFromQR = BTDev.FromQRCode;
+                            qrDeviceName = BTDev.Name;
                             _xmlSettingsFile.LastConnection = PortType.PortBT;
                             _xmlSettingsFile.LastBTAddress = BTDev.BTAddress;
 

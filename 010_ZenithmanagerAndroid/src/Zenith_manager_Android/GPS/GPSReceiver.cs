@@ -50,6 +50,7 @@ namespace Zenith_Manager_Android.GPS
         protected DateTime m_StartLoggingTime;
         protected short m_iOccupationTime;
         private StreamWriter m_NMEAFile;
+        private bool m_bBatteryReported;
 
         public event OnGPSConnectedEventHandler OnGPSConnected;
         public event OnGPSImpossibleToConnectEventHandler OnGPSImpossibleToConnect;
@@ -483,6 +484,7 @@ namespace Zenith_Manager_Android.GPS
         protected void SetBatteryLevel(int iLevelA, int iLevelB)
         {
             m_GPSData.BatteryALevel = iLevelA;
+            m_bBatteryReported = true;
             m_GPSData.BatteryBLevel = iLevelB;
             if (OnGPSGetBatteryLevel != null)
                 OnGPSGetBatteryLevel(iLevelA);
@@ -517,7 +519,7 @@ namespace Zenith_Manager_Android.GPS
         public virtual bool GetBatteryLevel(out byte iLevel)
         {
             iLevel = (byte)m_GPSData.BatteryALevel;
-            return m_bConnected;
+            return m_bConnected && m_bBatteryReported;
         }
 
         public virtual void GetBatteryLevels()

@@ -49,6 +49,7 @@ namespace Zenith_Manager_Android.GPS
             m_bOpenPort = OpenPort();
             if (m_bOpenPort)
             {
+                m_Port.AutoReconnect = true;
                 m_bConnected = true;
                 GetModelSerialAndFirmware();
                 GPSConnected(ModelName);
