@@ -340,6 +340,37 @@ namespace Zenith.Tests
             Assert.Equal(3, again.DigitsHeight); // never set: the default
         }
 
+        // Issue 16: the base position and the NMEA simulation's coordinates read back on a phone
+        // whose decimal separator is a comma.
+        [Fact]
+        public void BasePosition_IsReadBack_UnderADecimalCommaCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("0,5", 0.5.ToString());
+                string folder = Path.Combine(GNSSUtils.GetPersonalFolderPath(), ApplicationDocument.APP_DATA_SETTINGS);
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "Instruments.xml"), "<Profiles><Instruments /></Profiles>");
+                var basis = new InstrumentProfileGPS(false) { Name = "Base", IDInstrument = InstrumentsProfiles.ID_GPS_NMEA_SIMULATION };
+                basis.BaseGPSPosition = new GPSPosition(0.7934, 0.1604, 122.5);
+                basis.GPSSettings.Latitude = 0.7934;
+                basis.GPSSettings.Longitude = 0.1604;
+                new InstrumentsProfiles().SaveProfilesList(new List<InstrumentProfile> { basis });
+
+                var loaded = new List<InstrumentProfile>();
+                new InstrumentsProfiles().LoadProfilesList(loaded);
+                var b = (InstrumentProfileGPS)Assert.Single(loaded);
+                Assert.Equal(new GPSPosition(0.7934, 0.1604, 122.5), b.BaseGPSPosition);
+                Assert.Equal(new[] { 0.7934, 0.1604 }, new[] { b.GPSSettings.Latitude, b.GPSSettings.Longitude });
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         // Job 6: source table and corrections from a stand-in caster on 127.0.0.1; the receiver's
         // position goes to the caster and the corrections on to the receiver.
         [Fact]

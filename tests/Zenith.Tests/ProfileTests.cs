@@ -30,6 +30,7 @@ namespace Zenith.Tests
         // cut-off command is 22006 followed by the angle; applied 5992, saved 5017, name missing
         // 5106 and 5127.
         private const string CUTOFF = "#0055F6";
+        private const string APPLIED = "message (TextView): #001768";
 
         private static PhoneDriver ConnectedPhone(string root, params string[] replies)
         {
@@ -66,7 +67,7 @@ namespace Zenith.Tests
         }
 
         [Fact]
-        public void NewProfile_ShowsTheRadioPage_KeepsTheValues_SavesAndApplies_CancelChangesNothing()
+        public void NewProfile_ShowsTheRadioPage_KeepsTheValues_SavesAndApplies_CancelChangesNothing_TwoKeepTheirOwnCutOff()
         {
             string root = NewRoot();
             using (PhoneDriver phone = ConnectedPhone(root, ROVER, RADIO))
@@ -86,7 +87,15 @@ namespace Zenith.Tests
                 Assert.Contains("Name=\"Rover 12\"", MyInstruments(root));
                 Assert.Contains("CutOffAngle=\"12\"", MyInstruments(root));
                 Assert.Contains(CUTOFF + "12", phone.Receiver.ReceivedCommands);
-                Assert.Contains("message (TextView): #001768", phone.Screen());
+                Assert.Contains(APPLIED, phone.Screen());
+
+                Assert.True(phone.Tap("OK"));
+                Assert.True(phone.Tap("bottombar:0"));
+                Assert.True(phone.Type("edtProfileName", "Rover 7"));
+                Assert.True(phone.Type("edtCutOffAngle", "7"));
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.Contains("CutOffAngle=\"12\"", MyInstruments(root));
+                Assert.Contains("CutOffAngle=\"7\"", MyInstruments(root));
             }
         }
 
@@ -129,10 +138,11 @@ namespace Zenith.Tests
         }
 
         [Fact]
-        public void Providers_AddEditDelete_AndThePickedProviderGoesIntoTheProfile()
+        public void Providers_AddEditDelete_AndThePickedProviderGoesIntoTheProfile_TheMountpointIsConnected()
         {
             string root = NewRoot();
-            using (PhoneDriver phone = ConnectedPhone(root, ROVER, GPRS))
+            // The modem reports itself running (flags 1), so the GPRS switch after the apply hangs up.
+            using (PhoneDriver phone = ConnectedPhone(root, ROVER, GPRS, "$EUSET,2162=>$EUSET,2162,OK,1"))
             {
                 Assert.True(phone.Tap("bottombar:0"));
                 Assert.True(phone.Tap("GPRS"));
@@ -169,10 +179,15 @@ namespace Zenith.Tests
 
                 Assert.True(phone.Tap("cbRTKProvider"));
                 Assert.True(phone.Tap("TIM"));
+                Assert.True(phone.Type("edtMountpoint", "MILANO3"));
                 Assert.True(phone.Type("edtProfileName", "GSM"));
                 Assert.True(phone.Tap("bottombar:1"));
-                phone.Wait(2);
                 Assert.Contains("ProviderName=\"TIM\" APN=\"ibox.tim.it\"", MyInstruments(root));
+                // After the dial, the mount point command 22881 with the mount point (the driver
+                // then waits 30 s).
+                for (int i = 0; i < 20 && !phone.Screen().Contains(APPLIED); i++)
+                    phone.Wait(1);
+                Assert.Contains(phone.Receiver.ReceivedCommands, command => command.StartsWith("#005961MILANO3"));
             }
         }
 
@@ -261,7 +276,7 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("ac_radiofreq_cmb_frequences"));
                 Assert.True(phone.Tap("New..."));
                 Assert.True(phone.Type("ac_radiofreq_edt_frequences", "438.125"));
-                Assert.True(phone.Tap("bottombar:1"));
+                Assert.True(phone.Tap("bottombar:0"));
 
                 Assert.IsType<NewInstrumentProfile>(phone.Top);
                 Assert.Contains("(ComboInput): 00 - 438.1250 MHz", phone.Screen());
@@ -275,8 +290,9 @@ namespace Zenith.Tests
         // A base profile takes the receiver's current position (45.4642 N 9.19 E, 122.5 m as the
         // phone's receiver streams it) and, with the antenna height the receiver reports (query
         // 28: "!OK,tag,height"), is started as a base: the start command is 23896 and its fields.
+        // Loaded, it shows and keeps its own position.
         [Fact]
-        public void NewBaseProfile_TakesTheCurrentPosition_AndStartsTheBase()
+        public void NewBaseProfile_TakesTheCurrentPosition_AndStartsTheBase_LoadedShowsItsOwn()
         {
             string root = NewRoot();
             using (PhoneDriver phone = ConnectedPhone(root, BASE, RADIO, "#00001C=>!OK,#00001C,2.000"))
@@ -288,13 +304,22 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("newprofile_start_buttoncurrentposition"));
                 phone.Wait(2);
                 Assert.Contains("(DistanceEdit): 122.500m", phone.Screen());
+                Assert.True(phone.Type("newprofile_start_gpsbaseheight", "100"));
                 Assert.True(phone.Type("edtProfileName", "Base"));
                 Assert.True(phone.Tap("bottombar:1"));
                 phone.Wait(2);
 
                 Assert.Contains("<BaseGPSPosition Latitude=\"0.7934", MyInstruments(root));
-                Assert.Contains("Height=\"122.5\"", MyInstruments(root));
+                Assert.Contains("Height=\"100\"", MyInstruments(root));
                 Assert.Contains(phone.Receiver.ReceivedCommands, command => command.StartsWith("#005D58"));
+
+                Assert.True(phone.Tap("OK"));
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.True(phone.Tap("BASE"));
+                Assert.Contains("(DistanceEdit): 100.000m", phone.Screen());
+                Assert.True(phone.Tap("bottombar:1"));
+                Assert.Contains("<BaseGPSPosition Latitude=\"0.7934", MyInstruments(root));
+                Assert.Contains("Height=\"100\"", MyInstruments(root));
             }
         }
     }

@@ -249,7 +249,8 @@ namespace Zenith.Tests
                 Assert.Contains("1:#00C8D4", phone.Screen());
 
                 Assert.True(phone.Tap("bottombar:1"));
-                phone.Wait(1);
+                // The dial is followed by the mount point command and the driver's 30 s wait.
+                Assert.True(Android.App.Host.WaitIdle(60000));
                 string screen = phone.Screen();
                 Assert.Contains("1:#00C8B5", screen);
                 Assert.Contains("toast: #00C8ED", screen);

@@ -78,6 +78,17 @@ namespace MIRITIA.Instruments.GPS
             UseGPSL2CSignal = true;
             PPMemoryType = PPMemoryType.Internal;
         }
+
+        public GPSSettings Clone()
+        {
+            return new GPSSettings
+            {
+                UpdateFrequency = UpdateFrequency, CutOffAngle = CutOffAngle, DOPThresold = DOPThresold,
+                UseGlonass = UseGlonass, UseBeiDou = UseBeiDou, UseGalileo = UseGalileo, UseSBAS = UseSBAS,
+                LogDataPP = LogDataPP, LoggingRate = LoggingRate, PPFileType = PPFileType, Latitude = Latitude,
+                Longitude = Longitude, SettedCoords = SettedCoords, UseGPSL2CSignal = UseGPSL2CSignal, PPMemoryType = PPMemoryType
+            };
+        }
         
 
         [Java.Interop.Export("readObject", Throws = new[] { typeof(Java.IO.IOException), typeof(Java.Lang.ClassNotFoundException) })]
@@ -454,10 +465,6 @@ namespace MIRITIA.Instruments.GPS
             BaseGPSPosition = new MIRITIA.Topo.GPS.GPSPosition();
         }
 
-        /// <summary>
-        /// Only ComSettings and RTKSettings are copied. GPSSettings, AntennaSettings and
-        /// BaseGPSPosition are shared with the source, so changes to them show in both profiles.
-        /// </summary>
         public InstrumentProfileGPS Clone()
         {
 
@@ -468,9 +475,9 @@ namespace MIRITIA.Instruments.GPS
                 IDInstrument = IDInstrument,
                 IntrumentType = IntrumentType,
                 Name = Name,
-                GPSSettings = GPSSettings,
+                GPSSettings = GPSSettings.Clone(),
                 RTKSettings = RTKSettings.Clone(),
-                AntennaSettings = AntennaSettings,
+                AntennaSettings = AntennaSettings.Clone(),
                 BaseGPSPosition = BaseGPSPosition
             };
         }

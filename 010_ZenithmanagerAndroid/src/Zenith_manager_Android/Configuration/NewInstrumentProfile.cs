@@ -122,6 +122,11 @@ namespace Zenith_Manager_Android.Configuration
             cbProfiles.Caption = "Profile";
             viewPager = FindViewById<AdvanceViewPager>(Resource.Id.vpNewProfile);
             tabLayout = FindViewById<TabLayout>(Resource.Id.tabsNewProfile);
+            viewPager.PageSelected += (sender, e) =>
+            {
+                if (M != null && e.Position == viewPager.Adapter.Count - 1)
+                    M.FillBaseCoordinates();
+            };
 
             if (m_bNew)
             {

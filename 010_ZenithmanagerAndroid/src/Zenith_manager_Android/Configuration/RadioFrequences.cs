@@ -110,9 +110,8 @@ namespace Zenith_Manager_Android.Configuration
         {
             if (sender == BottomBar)
             {
-                // Position 0 returns the incoming list string unchanged, so edits made on this
-                // screen are not included.
-                if (position == 0) //save
+                // Undo and Back return the incoming list string unchanged, Save the edited one.
+                if (position != 0) //undo, back
                 {
                     Intent result = new Intent();
                     result.PutExtra(RadioFrequences.PARAM_FREQ_LIST, sFrequenceList);
@@ -122,7 +121,7 @@ namespace Zenith_Manager_Android.Configuration
                     SetResult(Result.Canceled, result);
                     Finish();
                 }
-                else if (position == 1)
+                else
                 {
                     Intent result = new Intent();
                     string sRadioFreq = "";

@@ -362,7 +362,7 @@ namespace Zenith_Manager_Android.GPS
                     bOk = SendSetting(sInit2);
                 if (bOk && sDial.Length > 0)
                     bOk = SendSetting(sDial);
-                return bOk;
+                return bOk && ConnectMountpoint(false);
             }
             return false;
         }

@@ -445,9 +445,6 @@ namespace Zenith_Manager_Android.Instruments
             {
                 if (item.Attributes.GetNamedItem("Longitude") != null)
                 {
-                    // The coordinates are read through StringConverter but written with a plain
-                    // ToString at line 584. Whether the round trip holds depends on the current
-                    // culture's number format.
                     settings.Latitude = StringConverter.StringToDouble(item.Attributes.GetNamedItem("Latitude").Value);
 		            settings.Longitude = StringConverter.StringToDouble(item.Attributes.GetNamedItem("Longitude").Value);
                     if (settings.Latitude != 0.0 || settings.Longitude != 0.0)
@@ -635,10 +632,10 @@ namespace Zenith_Manager_Android.Instruments
             if (IsNMEASimulation)
             {
                 att = doc.CreateAttribute("Latitude");
-                att.Value = settings.Latitude.ToString();
+                att.Value = settings.Latitude.ToString(StringConverter.nfs.nfi);
                 elem.Attributes.Append(att);
                 att = doc.CreateAttribute("Longitude");
-                att.Value = settings.Longitude.ToString();
+                att.Value = settings.Longitude.ToString(StringConverter.nfs.nfi);
                 elem.Attributes.Append(att);
             }
             att = doc.CreateAttribute("PPMemoryType");
@@ -842,14 +839,13 @@ namespace Zenith_Manager_Android.Instruments
 		{
 			XmlElement elem = doc.CreateElement("BaseGPSPosition");
 			XmlAttribute att = doc.CreateAttribute("Latitude");
-			// Base position values use the current culture's format, unlike the antenna values.
-			att.Value = position.Latitude.ToString();
+			att.Value = position.Latitude.ToString(StringConverter.nfs.nfi);
 			elem.Attributes.Append(att);
 			att = doc.CreateAttribute("Longitude");
-			att.Value = position.Longitude.ToString();
+			att.Value = position.Longitude.ToString(StringConverter.nfs.nfi);
 			elem.Attributes.Append(att);
 			att = doc.CreateAttribute("Height");
-			att.Value = position.Height.ToString();
+			att.Value = position.Height.ToString(StringConverter.nfs.nfi);
 			elem.Attributes.Append(att);
 			XmlNode item = root.AppendChild(elem);
 		}

@@ -39,6 +39,11 @@ namespace Zenith_manager_Android.Profile
       FModified = false;
     }
 
+    public GPSAntenna Clone()
+    {
+      return new GPSAntenna { Model = Model, OffsetL1 = OffsetL1, OffsetL2 = OffsetL2, FHeight = FHeight, FPoleType = FPoleType, FModified = FModified };
+    }
+
 
 
     //Métodos sobreescritos para permitir serialización de los datos de la clase
