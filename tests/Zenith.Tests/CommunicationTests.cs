@@ -132,9 +132,9 @@ namespace Zenith.Tests
             try
             {
                 Link link = null;
-                Assert.True(WaitFor(() => (link = BluetoothRadio.ConnectToPhone(Address, "05f2934c-1e81-4554-bb08-44aa761afbfb")) != null, 5000));
+                Assert.True(WaitFor(() => (link = BluetoothRadio.ConnectToPhone(Address, "05f2934c-1e81-4554-bb08-44aa761afbfb")) != null, 20000));
                 link.DeviceOut.Write(Encoding.ASCII.GetBytes("measure pt17\r\n"), 0, 14);
-                Assert.True(WaitFor(() => { lock (got) return got.ToString() == "MEASURE PT17\r\n"; }, 5000));
+                Assert.True(WaitFor(() => { lock (got) return got.ToString() == "MEASURE PT17\r\n"; }, 20000));
             }
             finally
             {

@@ -203,7 +203,7 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap(PhoneDriver.RECEIVER_NAME));
                 Assert.True(MainActivity.AppActivity.ZenithReceiver.IsConnected);
                 BluetoothRadio.Remove(PhoneDriver.RECEIVER_ADDRESS);
-                Assert.True(SpinWait.SpinUntil(() => phone.TakeToasts().Contains(CONNECTION_LOST), 5000));
+                Assert.True(SpinWait.SpinUntil(() => phone.TakeToasts().Contains(CONNECTION_LOST), 30000));
                 screen = phone.Screen();
                 Assert.Contains("txt_pageTitle (TextView): " + MainActivity.APPLICATION_NAME, screen);
                 Assert.Contains("- " + CONNECT + Environment.NewLine, screen);

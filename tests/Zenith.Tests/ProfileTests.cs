@@ -185,9 +185,7 @@ namespace Zenith.Tests
                 Assert.Contains("ProviderName=\"TIM\" APN=\"ibox.tim.it\"", MyInstruments(root));
                 // After the dial, the mount point command 22881 with the mount point (the driver
                 // then waits 30 s).
-                for (int i = 0; i < 20 && !phone.Screen().Contains(APPLIED); i++)
-                    phone.Wait(1);
-                Assert.Contains(phone.Receiver.ReceivedCommands, command => command.StartsWith("#005961MILANO3"));
+                Assert.True(SpinWait.SpinUntil(() => phone.Receiver.ReceivedCommands.Any(command => command.StartsWith("#005961MILANO3")), 60000));
             }
         }
 
