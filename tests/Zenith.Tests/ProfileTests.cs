@@ -52,6 +52,8 @@ namespace Zenith.Tests
             for (int i = 0; i < 20 && !phone.Screen().Contains("- #001A23"); i++)
                 phone.Wait(0.5);
             Assert.True(Zenith_Manager_Android.MainActivity.AppActivity.ZenithReceiver.IsConnected);
+            // The receiver's settings (its RTK device) are read after Connect turns to Disconnect.
+            Assert.True(Android.App.Host.WaitIdle(60000));
             Assert.True(phone.Tap("tab:1"));
             return phone;
         }

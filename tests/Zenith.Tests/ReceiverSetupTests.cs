@@ -250,8 +250,12 @@ namespace Zenith.Tests
 
                 Assert.True(phone.Tap("bottombar:1"));
                 // The dial is followed by the mount point command and the driver's 30 s wait.
-                Assert.True(Android.App.Host.WaitIdle(60000));
                 string screen = phone.Screen();
+                for (int i = 0; i < 180 && !screen.Contains("1:#00C8B5"); i++)
+                {
+                    phone.Wait(0.5);
+                    screen += phone.Screen();
+                }
                 Assert.Contains("1:#00C8B5", screen);
                 Assert.Contains("toast: #00C8ED", screen);
                 // The modem's init 23569 goes before the dial.

@@ -45,6 +45,7 @@ namespace Zenith_Manager_Android.GPS
         {
             m_bConnecting = true;
             m_bConnected = false;
+            sentAntennaHeight = null;
             m_communicationTypeUsed = m_gpsProfile.ComSettings.PortType;
             m_bOpenPort = OpenPort();
             if (m_bOpenPort)
