@@ -83,36 +83,45 @@ namespace Zenith_Manager_Android.GPS
             return SendQuery(sCommand, out sAnswer, out data);
         }
 
+        private readonly object m_QueryLock = new object();
+
+        /// <summary>
+        /// One query at a time: the timer's checks and the screens' tasks share the link, whose port
+        /// refuses a second waiting command.
+        /// </summary>
         private bool SendQuery(string sCommand, out string sAnswer, out byte[] data)
         {
-            sAnswer = "";
-            data = new byte[0];
-            if (m_Port == null || !m_Port.IsOpen)
-                return false;
-
-            m_sPendingCommand = sCommand;
-            SendMessagge(sCommand, false);
-            string sReceived;
-            bool bOk = m_Port.SendCommand(sCommand + Common.CR, out sReceived, out data);
-            if (bOk)
+            lock (m_QueryLock)
             {
-                int iStart = FindAnswerLine(sReceived);
-                if (iStart >= 0)
+                sAnswer = "";
+                data = new byte[0];
+                if (m_Port == null || !m_Port.IsOpen)
+                    return false;
+
+                m_sPendingCommand = sCommand;
+                SendMessagge(sCommand, false);
+                string sReceived;
+                bool bOk = m_Port.SendCommand(sCommand + Common.CR, out sReceived, out data);
+                if (bOk)
                 {
-                    int iEnd = sReceived.IndexOfAny(new char[] { '\r', '\n' }, iStart);
-                    sAnswer = iEnd >= 0 ? sReceived.Substring(iStart, iEnd - iStart) : sReceived.Substring(iStart);
-                    // The binary part of a file transfer is taken from the answer's first byte.
-                    byte[] payload = new byte[data.Length - iStart];
-                    Array.Copy(data, iStart, payload, 0, payload.Length);
-                    data = payload;
+                    int iStart = FindAnswerLine(sReceived);
+                    if (iStart >= 0)
+                    {
+                        int iEnd = sReceived.IndexOfAny(new char[] { '\r', '\n' }, iStart);
+                        sAnswer = iEnd >= 0 ? sReceived.Substring(iStart, iEnd - iStart) : sReceived.Substring(iStart);
+                        // The binary part of a file transfer is taken from the answer's first byte.
+                        byte[] payload = new byte[data.Length - iStart];
+                        Array.Copy(data, iStart, payload, 0, payload.Length);
+                        data = payload;
+                    }
+                    else
+                    {
+                        bOk = false;
+                    }
                 }
-                else
-                {
-                    bOk = false;
-                }
+                ReceiveMessagge(sAnswer, !bOk || sAnswer.IndexOf("FAILED") >= 0);
+                return bOk;
             }
-            ReceiveMessagge(sAnswer, !bOk || sAnswer.IndexOf("FAILED") >= 0);
-            return bOk;
         }
 
         /// <summary>
