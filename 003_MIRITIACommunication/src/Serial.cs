@@ -433,14 +433,14 @@ namespace MIRITIA.Communication
 
                     try
                     {
+                        // The input length is reset before the wait starts, so a reply chunk
+                        // handled while WriteData is still running is kept.
+                        m_iInputLength = 0;
                         IsWaitingAnswer = true;
                         // IsWaitingAnswer is set before writing, so a reply that arrives during
                         // WriteData is already stored in m_btInput and not passed to
                         // OnReceivedData.
                         WriteData(sendData, IsWaitingAnswer);
-                        // The input length is reset after the write. A reply chunk handled while
-                        // WriteData is still running would be dropped from the count.
-                        m_iInputLength = 0;
                         StartTimeout();
 
                         // The loop ends when ProcessDataReceived clears IsWaitingAnswer, the link
