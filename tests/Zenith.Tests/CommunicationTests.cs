@@ -113,6 +113,25 @@ namespace Zenith.Tests
             }
         }
 
+        // A device that answers within the write itself, as a fast link may.
+        private class InstantAnswerPort : Serial
+        {
+            public InstantAnswerPort() : base(Application.Context) { Connected = true; }
+            public override void WriteData(byte[] sendData, bool bWaitResponse) { ProcessDataReceived(sendData, sendData.Length); }
+            public override bool Open(CommSettings comm) { return true; }
+            public override void Close() { }
+            public override PortType Port { get { return PortType.PortBT; } }
+            public override bool IsOpen { get { return true; } }
+        }
+
+        [Fact]
+        public void Serial_AnAnswerArrivingDuringTheWrite_IsKept()
+        {
+            string answer;
+            Assert.True(new InstantAnswerPort().SendCommand("GET,GPS.STATUS\r\n", out answer));
+            Assert.Equal("GET,GPS.STATUS\r\n", answer);
+        }
+
         // Issue 14: the compass hands on its readings as invariant text; the server reads a client's ASCII line.
         [Fact]
         public void CompassAndServer_HandOnReadableText()
