@@ -717,7 +717,7 @@ namespace MIRITIA
                 double dSommaAB = 0;
                 double dSommaBA = 0;
                 double dSommaArea = 0;
-                double dPa, dR, dAng1, dAng2, dFreccia, dCorda;
+                double dXc, dYc, dR, dAng1, dAng2, dFreccia, dCorda;
                 bool bOra;
                 Geometry.Point3D pP2 = new Geometry.Point3D();
                 for (int i = 0; i < lstPnt.Count; i++)
@@ -739,9 +739,7 @@ namespace MIRITIA
                         }
                         else
                         {
-                            // Only the radius and the angles are needed here, so both centre
-                            // outputs are written into the same scratch variable.
-                            if (BulgeToArc(pP2.X, pP2.Y, pP1.X, pP1.Y, dBulge, out dPa, out dPa, out dR, out dAng1, out dAng2, out bOra))
+                            if (BulgeToArc(pP2.X, pP2.Y, pP1.X, pP1.Y, dBulge, out dXc, out dYc, out dR, out dAng1, out dAng2, out bOra))
                             {
                                 if (!bLastPnt)
                                 {

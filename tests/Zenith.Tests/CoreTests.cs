@@ -50,6 +50,18 @@ namespace Zenith.Tests
             double[] xs = { 0, 5, 10, 5, 0 };
             Assert.Equal(50 - 6.25 * Math.PI, Area(xs, new double[] { 0, -5, 0, 5, 0 }, new List<double> { 0, 0, 0, -1, 0 }, true), 6);
             Assert.Equal(50 + 6.25 * Math.PI, Area(xs, new double[] { 0, 5, 0, -5, 0 }, new List<double> { -1, 0, 0, 0, 0 }, true), 6);
+            // Point3D overload, the square with its inward semicircle: the same area, perimeter 30 + 5pi.
+            List<MIRITIA.Geometry.Point3D> square = new List<MIRITIA.Geometry.Point3D>
+            {
+                new MIRITIA.Geometry.Point3D(0, 0, 0), new MIRITIA.Geometry.Point3D(10, 0, 0), new MIRITIA.Geometry.Point3D(10, 10, 0),
+                new MIRITIA.Geometry.Point3D(0, 10, 0), new MIRITIA.Geometry.Point3D(0, 0, 0)
+            };
+            double area, perimeter;
+            XDouble perimeter3D;
+            MIRITIA.Geometry.Point3D bar;
+            Maths.CalcArea(square, new List<double> { -1, 0, 0, 0, 0 }, true, out area, out perimeter, out perimeter3D, out bar);
+            Assert.Equal(100 - 12.5 * Math.PI, area, 6);
+            Assert.Equal(30 + 5 * Math.PI, perimeter, 6);
         }
 
         private static double Area(double[] xs, double[] ys, List<double> bulges, bool bPoint3D)

@@ -259,31 +259,41 @@ namespace Zenith.Tests
         public void RadioFrequencies_AWrongPasswordIsRefused_TheRightOneOpensTheList_AndAnAddedFrequencyComesBack()
         {
             string root = NewRoot();
-            using (PhoneDriver phone = ConnectedPhone(root, BASE, RADIO))
+            // A phone set to a comma-decimal locale: the list still comes back in the invariant format.
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
             {
-                Assert.True(phone.Tap("bottombar:0"));
-                Assert.True(phone.Tap("RADIO"));
-                Assert.True(phone.TapEditButton("cbRadioChannels"));
-                Assert.True(phone.Type("Edit_Password", "wrong"));
-                Assert.True(phone.Tap("accept"));
-                Assert.IsType<NewInstrumentProfile>(phone.Top);
-                Assert.Contains("toast: settings_astech_fixed_radiochannels_message", phone.Screen());
+                using (PhoneDriver phone = ConnectedPhone(root, BASE, RADIO))
+                {
+                    Assert.True(phone.Tap("bottombar:0"));
+                    Assert.True(phone.Tap("RADIO"));
+                    Assert.True(phone.TapEditButton("cbRadioChannels"));
+                    Assert.True(phone.Type("Edit_Password", "wrong"));
+                    Assert.True(phone.Tap("accept"));
+                    Assert.IsType<NewInstrumentProfile>(phone.Top);
+                    Assert.Contains("toast: settings_astech_fixed_radiochannels_message", phone.Screen());
 
-                Assert.True(phone.TapEditButton("cbRadioChannels"));
-                Assert.True(phone.Type("Edit_Password", "<CHANNEL_UNLOCK_PASSWORD>"));
-                Assert.True(phone.Tap("accept"));
-                Assert.IsType<RadioFrequences>(phone.Top);
-                Assert.True(phone.Tap("ac_radiofreq_cmb_frequences"));
-                Assert.True(phone.Tap("New..."));
-                Assert.True(phone.Type("ac_radiofreq_edt_frequences", "438.125"));
-                Assert.True(phone.Tap("bottombar:0"));
+                    Assert.True(phone.TapEditButton("cbRadioChannels"));
+                    Assert.True(phone.Type("Edit_Password", "<CHANNEL_UNLOCK_PASSWORD>"));
+                    Assert.True(phone.Tap("accept"));
+                    Assert.IsType<RadioFrequences>(phone.Top);
+                    Assert.True(phone.Tap("ac_radiofreq_cmb_frequences"));
+                    Assert.True(phone.Tap("New..."));
+                    Assert.True(phone.Type("ac_radiofreq_edt_frequences", "438.125"));
+                    Assert.True(phone.Tap("bottombar:0"));
 
-                Assert.IsType<NewInstrumentProfile>(phone.Top);
-                Assert.Contains("(ComboInput): 00 - 438.1250 MHz", phone.Screen());
-                Assert.True(phone.Type("edtProfileName", "Radio base"));
-                Assert.True(phone.Tap("bottombar:1"));
-                phone.Wait(2);
-                Assert.Contains("RadioFrequencyList=\"438.125\"", MyInstruments(root));
+                    Assert.IsType<NewInstrumentProfile>(phone.Top);
+                    Assert.Contains("(ComboInput): 00 - 438.1250 MHz", phone.Screen());
+                    Assert.True(phone.Type("edtProfileName", "Radio base"));
+                    Assert.True(phone.Tap("bottombar:1"));
+                    phone.Wait(2);
+                    Assert.Contains("RadioFrequencyList=\"438.125\"", MyInstruments(root));
+                }
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Phone;
 using Xunit;
 using Zenith_Manager_Android;
@@ -140,6 +141,15 @@ namespace Zenith.Tests
                 Assert.True(MainActivity.AppActivity.ZenithReceiver.IsPointLogging);
                 Assert.InRange(MainActivity.AppActivity.ZenithReceiver.LoggingTimeSeconds(), 20, 40);
                 Assert.Contains("3:Content_Title_Abort_Log", phone.Screen());
+
+                // Its Stop ends the stream of the file the resume file names, as an uninterrupted survey's does
+                // (the point log ends with the height the receiver reports).
+                phone.Receiver.SetReply(Tag(TLngTags.lngQueryAntennaHeight), "!OK," + Tag(TLngTags.lngQueryAntennaHeight) + ",2.000");
+                Assert.True(phone.Tap("bottombar:3"));
+                Assert.True(phone.Tap("Yes"));
+                Assert.True(SpinWait.SpinUntil(() => phone.Receiver.ReceivedCommands.Contains(
+                    Tag(TLngTags.lngStreamStopRinex) + "SITE_B" + Tag(TLngTags.lngStreamStopRinex2)), 60000));
+                Assert.Empty(phone.Crashes);
             }
         }
 

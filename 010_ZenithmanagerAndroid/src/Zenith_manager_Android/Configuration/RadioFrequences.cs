@@ -132,10 +132,7 @@ namespace Zenith_Manager_Android.Configuration
                     {
                         if (m_freqList[index].Frequency != 0.0)
                         {
-                            // ToString with no format uses the current culture, so in a culture
-                            // whose decimal separator is a comma the value would read wrongly on
-                            // the caller's side.
-                            sRadioFreq += m_freqList[index].Frequency.ToString();
+                            sRadioFreq += m_freqList[index].Frequency.ToString(CultureInfo.InvariantCulture);
                             if (index < m_freqList.Count - 1)
                             {
                                 sRadioFreq += "|";

@@ -751,10 +751,12 @@ namespace Zenith_Manager_Android.GPS
         }
 
         /// <summary>
-        /// Takes up a static session that was running before the app restarted.
+        /// Takes up a static session that was running before the app restarted, with the file
+        /// logging it runs inside.
         /// </summary>
-        public void RestartStaticLogData(string sFileName, DateTime startTime, short iOccupationTime)
+        public virtual void RestartStaticLogData(string sFileName, DateTime startTime, short iOccupationTime)
         {
+            m_bFileLogging = true;
             m_bPointLogging = true;
             m_StartLoggingTime = startTime;
             m_iOccupationTime = iOccupationTime;

@@ -316,6 +316,12 @@ namespace Zenith_Manager_Android.GPS
             bErrorOnPPData = !SendSetting(Utils.GetPlatformLanguageTag(TLngTags.lngStreamStart) + sFileName);
         }
 
+        public override void RestartStaticLogData(string sFileName, DateTime startTime, short iOccupationTime)
+        {
+            base.RestartStaticLogData(sFileName, startTime, iOccupationTime);
+            logFileName = sFileName;
+        }
+
         public override void SetLoggingRate(short iRate)
         {
             SendSetting(Utils.GetPlatformLanguageTag(TLngTags.lngLoggingRate) + iRate.ToString());
