@@ -224,6 +224,7 @@ namespace MIRITIA.Communication
 
                             if (m_BTManager.GetState() == STATE_CONNECTED || m_BTManager.GetState() == STATE_NONE)
                             {
+                                bResult = m_BTManager.GetState() == STATE_CONNECTED;
                                 break;
                             }
 
@@ -285,7 +286,7 @@ namespace MIRITIA.Communication
                     if (!m_bAutoReconnect && !m_BTManager.m_bIsReconnecting)
                     {
                         WriteLogFile("Bluetooth -->Reconnect 1");
-                        if (m_BTManager.Open(m_BTManager.BTAddress))
+                        if (m_BTManager.Open(m_BTManager.BTAddress) && WaitForConnected())
                         {
                             Connected = true;
                             WriteLogFile("Bluetooth -->Reconnect 1 OK");
@@ -325,6 +326,15 @@ namespace MIRITIA.Communication
                     }
                 }
             }
+        }
+
+        private bool WaitForConnected()
+        {
+            while (m_BTManager.GetState() == STATE_CONNECTING)
+            {
+                Thread.Sleep(10);
+            }
+            return m_BTManager.GetState() == STATE_CONNECTED;
         }
 
         public override bool IsOpen
