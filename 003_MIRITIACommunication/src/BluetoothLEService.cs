@@ -72,8 +72,8 @@ namespace MIRITIA.Communication
             {
                 // GattCallback must be assigned before Open. The connection events that end the
                 // wait below arrive only through it.
-                BTGatt = btDevice.ConnectGatt(Android.App.Application.Context, false, GattCallback);
                 m_bWaiting = true;
+                BTGatt = btDevice.ConnectGatt(Android.App.Application.Context, false, GattCallback);
                 // Spins until the callback clears m_bWaiting. Open returns only after that.
                 do
                 {
@@ -95,6 +95,8 @@ namespace MIRITIA.Communication
             {
                 BTGatt.Disconnect();
                 BTGatt.Close();
+                BTGatt = null;
+                m_bConnected = false;
 
                 // The callback is disposed only when a GATT connection object exists.
                 if (GattCallback != null)
