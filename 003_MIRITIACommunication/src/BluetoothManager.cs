@@ -755,6 +755,24 @@ namespace MIRITIA.Communication
                     }
 
 
+                    if (!bContine)
+                    {
+                        if (m_BTManager != null)
+                        {
+                            m_BTManager.ConnectionFailed();
+                            try
+                            {
+                                m_Socket.Close();
+                            }
+                            catch (IOException ex)
+                            {
+                                Log.Error(TAG, "unable to close() socket during connection failure", ex);
+                            }
+                            m_BTManager.Init();
+                        }
+                        return;
+                    }
+
                     // Reset the ConnectThread because we're done
                     lock (this)
                     {
