@@ -103,21 +103,22 @@ namespace MIRITIA.Communication
         }
 
         /// <summary>
-        /// Cancels the first existing thread and returns. A new accept thread starts only when
-        /// neither thread exists. Cancelling the connected thread posts READY_TO_CONN, which calls
-        /// this again.
+        /// Cancels any existing accept thread, then cancels the connected thread and returns if one
+        /// exists. A new accept thread starts only when no connected thread exists. Cancelling the
+        /// connected thread posts READY_TO_CONN, which calls this again.
         /// </summary>
         public void StartListening()
         {
             if (accThread != null)
             {
                 accThread.Cancel();
-                return;
+                accThread = null;
             }
 
             if (mConnectedThread != null)
             {
                 mConnectedThread.Cancel();
+                mConnectedThread = null;
                 return;
             }
 
@@ -182,7 +183,7 @@ namespace MIRITIA.Communication
             lock (this)
             {
                 // Data sent while disconnected is discarded without an error.
-                if (!m_Connected)
+                if (!m_Connected || mConnectedThread == null)
                     return;
 
                 r = mConnectedThread;
@@ -277,6 +278,8 @@ namespace MIRITIA.Communication
             {
                 Log.Error(TAG, "Running?");
                 BluetoothSocket socket = null;
+                if (mmServerSocket == null)
+                    return;
                 while (true)
                 {
                     try
@@ -355,7 +358,7 @@ namespace MIRITIA.Communication
             public override void Run()
             {
                 Log.Info(TAG, "BEGIN mConnectedThread");
-                // One buffer is reused for every read and passed to the handler as is.
+                // One buffer is reused for every read; a copy is passed to the handler.
                 byte[] buffer = new byte[1024];
                 int bytes;
 
@@ -367,7 +370,7 @@ namespace MIRITIA.Communication
                         // Read from the InputStream
                         bytes = mmInStream.Read(buffer, 0, buffer.Length);
                         // Send the obtained bytes to the UI Activity
-                        m_BTManager.handle.ObtainMessage(MESSAGE_READ, bytes, -1, buffer).SendToTarget();
+                        m_BTManager.handle.ObtainMessage(MESSAGE_READ, bytes, -1, (byte[])buffer.Clone()).SendToTarget();
                     }
                     catch (System.Exception e)
                     {
@@ -405,6 +408,11 @@ namespace MIRITIA.Communication
                 {
                     Log.Error(TAG, "Exception during write", new object[] { e });
                     // A write error reports the loss but does not stop the read loop.
+                    ConnectionLost();
+                }
+                catch (System.IO.IOException e)
+                {
+                    Log.Error(TAG, "Exception during write", new object[] { e });
                     ConnectionLost();
                 }
             }
