@@ -260,7 +260,7 @@ namespace MIRITIA.Communication
         {
             get
             {
-                return (m_locMgr.GetLastKnownLocation(LocationManager.GpsProvider));
+                return (GetLocationManager()?.GetLastKnownLocation(LocationManager.GpsProvider));
             }
         }
     }
