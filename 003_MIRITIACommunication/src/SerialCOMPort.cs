@@ -104,20 +104,22 @@ namespace MIRITIA.Communication
             // Open Port
             if (m_port == null)
             {
-                // The first Open creates the port and its reader; later Opens reuse this port
-                // object.
+                // The first Open creates the port and its reader; later Opens close the port and
+                // create a new port object and reader.
                 m_port = new SerialPort(new Java.IO.File(port), baudrate, 0);
                 m_SerialReadThread = new SerialReadThread(this);
             }
             else
             {
-                // Cancel has an empty body, so on reopen nothing stops the running reader before
+                // Cancel has an empty body, so on reopen the running reader is interrupted before
                 // the port is closed.
                 m_SerialReadThread.Cancel();
+                m_SerialReadThread.Interrupt();
                 m_port.ClosePort();
+                m_port = new SerialPort(new Java.IO.File(port), baudrate, 0);
+                m_SerialReadThread = new SerialReadThread(this);
             }
-            // A Java thread can be started only once, so this call on an already started reader
-            // throws.
+            // A Java thread can be started only once, so each Open starts a newly created reader.
             m_SerialReadThread.Start();
             
             // Half a second is given for the reader to start before writes are allowed.
