@@ -25,6 +25,7 @@ namespace MIRITIA.Components.UI
         private TextView m_label;
         private TextView m_labelMinMax;
         private bool m_bCancelable;
+        private bool m_bHorizontal;
 
         /// <summary>
         /// Cancel event
@@ -46,6 +47,7 @@ namespace MIRITIA.Components.UI
         {
             m_context = context;
             m_bCancelable = cancelable;
+            m_bHorizontal = horizontal;
 
             LayoutInflater inflater;
             View v;
@@ -190,7 +192,10 @@ namespace MIRITIA.Components.UI
             else
             {
                 TextView msgView = dialog.FindViewById<TextView>(Android.Resource.Id.Message);
-                msgView.SetTextAppearance(m_context, StyleManager.NormalFont);
+                if (msgView != null)
+                {
+                    msgView.SetTextAppearance(m_context, StyleManager.NormalFont);
+                }
                 Messages.SetDialogButtonStyle(dialog);
             }
         }
@@ -225,7 +230,15 @@ namespace MIRITIA.Components.UI
         /// <param name="message">New message.</param>
         public void SetMessage(String message)
         {
-            if (m_label != null)
+            if (m_bHorizontal)
+            {
+                builder.SetMessage(message);
+                if (dialog != null)
+                {
+                    dialog.SetMessage(message);
+                }
+            }
+            else if (m_label != null)
             {
                 m_label.Text = message;
             }
