@@ -181,6 +181,9 @@ namespace MIRITIA.Components.UI
                 if (m_btnAction != null)
                     m_btnAction.Click += ContextMenuClick;
 
+                if (m_chDelete != null)
+                    m_chDelete.CheckedChange += DeleteCheckChange;
+
                 if (m_btnDelete != null)
                 {
                     m_btnDelete.Text =  Components.strList[(int)Components.delalistviewadapter.Delete];
@@ -254,10 +257,16 @@ namespace MIRITIA.Components.UI
 
         private void DeleteCheckChange(object sender, CheckBox.CheckedChangeEventArgs e)
         {
-            // Relies on GetView having stored the boxed int position in Tag.
+            // GetView stores the boxed int position in Tag in the multi modes only. Setting the
+            // box in GetView raises this again, with the state already kept.
+            if (((CheckBox)sender).Tag == null)
+                return;
             int iPos = (int)((CheckBox)sender).Tag;
-            m_CheckIdState.Put(iPos, e.IsChecked);
-            NotifyDataSetChanged();
+            if (m_CheckIdState.Get(iPos) != e.IsChecked)
+            {
+                m_CheckIdState.Put(iPos, e.IsChecked);
+                NotifyDataSetChanged();
+            }
         }
 
 
