@@ -275,7 +275,7 @@ namespace MIRITIA.Components.UI
             {
                 if ((int)m_Items[i].Tag == tag)
                 {
-                    m_btnAppIco.SetImageResource(id_image);
+                    ((ImageView)m_Items[i]).SetImageResource(id_image);
                     SetButtonVisibility(i, visibility);
                     break;
                 }
