@@ -58,6 +58,8 @@ namespace MIRITIA.Components.UI
 		private int m_iWeatherRequest;
 		private BroadcastReceiver m_NotifyReceiver;
 		private BluetoothInfoReceiver m_BTReceiver;
+		private bool m_bBTReceiverRegistered;
+		private static Thread.IUncaughtExceptionHandler m_PreviousExceptionHandler;
 
 		private bool m_bVoiceCommandActive;
 		private SpeechRecognizerManager m_SpeechRecognizer;
@@ -225,6 +227,8 @@ namespace MIRITIA.Components.UI
 
 			// This activity becomes the process-wide Java handler; the latest created activity
 			// replaces any earlier one, and it is never restored.
+			if (!(Thread.DefaultUncaughtExceptionHandler is BaseActivity))
+				m_PreviousExceptionHandler = Thread.DefaultUncaughtExceptionHandler;
 			Thread.DefaultUncaughtExceptionHandler = this;
 			EnabledExceptionEventHandler();
 		}
@@ -367,6 +371,7 @@ namespace MIRITIA.Components.UI
 					filter.AddAction(BluetoothDevice.ActionFound);
 					filter.AddAction(BluetoothDevice.ActionBondStateChanged);
 					RegisterReceiver(m_BTReceiver, filter);
+					m_bBTReceiverRegistered = true;
 					if (m_tmUpdateBTRSSI != null)
 						m_tmUpdateBTRSSI.Start();
 				}
@@ -397,8 +402,11 @@ namespace MIRITIA.Components.UI
 				if (m_tmUpdateBTRSSI != null)
 					m_tmUpdateBTRSSI.Stop();
 				
-				if (m_BTReceiver != null)
+				if (m_BTReceiver != null && m_bBTReceiverRegistered)
+				{
+					m_bBTReceiverRegistered = false;
 					UnregisterReceiver(m_BTReceiver);
+				}
 			}
 
 			if (this.AppBar != null)
@@ -543,7 +551,7 @@ namespace MIRITIA.Components.UI
 		}
 
 		/// <summary>
-		/// Everything is in try/catch with an empty catch so a failure while logging cannot throw
+		/// The logging is in try/catch with an empty catch so a failure while logging cannot throw
 		/// again from inside the crash handler. LogManager is forced active so the report is
 		/// written even when logging is off.
 		/// </summary>
@@ -591,6 +599,9 @@ namespace MIRITIA.Components.UI
 			}
 			catch
 			{ }
+
+			if (m_PreviousExceptionHandler != null)
+				m_PreviousExceptionHandler.UncaughtException(thread, ex);
 		}
 
 		private void ExceptionEventHandler(object sender, UnhandledExceptionEventArgs e)
@@ -931,7 +942,8 @@ namespace MIRITIA.Components.UI
 			{
 				if (m_bVoiceCommandActive)
 				{
-					MIRITIA.CoreAndroid.Sound.PlaySound(VoiceCommandManager.Manager.SoundPath + "OK-XPAD.wav", null);
+					if (VoiceCommandManager.Manager != null)
+						MIRITIA.CoreAndroid.Sound.PlaySound(VoiceCommandManager.Manager.SoundPath + "OK-XPAD.wav", null);
 					m_imgVoiceCommand.SetImageResource(Resource.Drawable.ic_audio);
 					m_SpeechRecognizer.StartListening();
 				}
@@ -953,8 +965,10 @@ namespace MIRITIA.Components.UI
 		/// </summary>
 		private bool SpeechRecognizer_OnVoiceCommand(string command)
 		{
-			string value;
-			ActionCommand oCommand = VoiceCommandManager.Manager.FindActionFromText(command, out value);
+			string value = null;
+			ActionCommand oCommand = null;
+			if (VoiceCommandManager.Manager != null)
+				oCommand = VoiceCommandManager.Manager.FindActionFromText(command, out value);
 			if (oCommand != null)
 				OnVoiceCommand(oCommand, value);
 			else

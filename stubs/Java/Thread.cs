@@ -12,7 +12,17 @@ namespace Java.Lang
         }
 
         [ThreadStatic] static Thread current;
-        static IUncaughtExceptionHandler defaultHandler;
+        static IUncaughtExceptionHandler defaultHandler = new PlatformHandler();
+
+        /// <summary>The handler the platform sets first: on a device it ends the app; here the host
+        /// records the crash.</summary>
+        sealed class PlatformHandler : Object, IUncaughtExceptionHandler
+        {
+            public void UncaughtException(Thread t, Throwable e)
+            {
+                Android.App.Host.ReportUnhandled(e.GetType() == typeof(Throwable) && e.InnerException != null ? e.InnerException : e);
+            }
+        }
 
         readonly IRunnable target;
         readonly Action action;
