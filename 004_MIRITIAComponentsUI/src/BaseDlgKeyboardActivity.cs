@@ -623,12 +623,14 @@ namespace MIRITIA.Components.UI
             btnDistanceUnits.Text = sUnits;
 
             // Known unit suffixes are stripped before the new one is appended, e.g. "12.5ft"
-            // becomes "12.5" plus the new suffix. "m" is removed first, so "cm" and "m" also go.
+            // becomes "12.5" plus the new suffix. "cm" is removed before "m", so both go.
             sUnits = m_KeyEditInput.Text;
+            sUnits = sUnits.Replace("cm", "");
             sUnits = sUnits.Replace("m", "");
             sUnits = sUnits.Replace("if", "");
             sUnits = sUnits.Replace("ft", "");
             sUnits = sUnits.Replace("in", "");
+            sUnits = sUnits.Replace("yd", "");
             sUnits += StringConverter.DistanceUnitToString(m_LastDistanceUnits);
             m_KeyEditInput.Text = sUnits;
             m_KeyEditInput.SelectAll();
@@ -677,7 +679,7 @@ namespace MIRITIA.Components.UI
 
 
             // Edit types with text
-            if (m_KeyEditInput.GetType() == typeof(TextEdit) ||
+            if ((m_KeyEditInput.GetType() == typeof(TextEdit) && !(m_EditOwner is StationEdit)) ||
                 m_KeyEditInput.GetType() == typeof(EditText) ||
                 m_KeyEditInput.GetType() == typeof(TextEditButton) ||
                 m_KeyEditInput.GetType() == typeof(PhoneEdit) ||
@@ -759,7 +761,7 @@ namespace MIRITIA.Components.UI
                 ((SlopeEdit)m_EditOwner).Value = ((SlopeEdit)m_KeyEditInput).Value;
             }
             // Station edits
-            else if (m_KeyEditInput.GetType() == typeof(StationEdit))
+            else if (m_EditOwner is StationEdit)
             {
                 // Station text is parsed with the owner's distance and station types, since the
                 // inner edit is a plain TextEdit.
