@@ -117,7 +117,8 @@ namespace MIRITIA.Components.UI
 		{
 			base.OnPause ();
 			HideDefaultKeyboard ();
-			m_KeyEditInput.ClearFocus();
+			if (m_KeyEditInput != null)
+				m_KeyEditInput.ClearFocus();
 		}
 
 		public override void OnAttachedToWindow ()
@@ -285,7 +286,8 @@ namespace MIRITIA.Components.UI
 					m_KeyEditInput.Click += m_KeyEditInput_Click;
 				}
 			}
-			Set_btnDistanceUnits ();
+			if (m_KeyEditInput != null)
+				Set_btnDistanceUnits ();
 		}
 
 		void Set_btnDistanceUnits()
