@@ -438,11 +438,11 @@ namespace MIRITIA.Components.UI
 			if (keyTag != -1) {
 				int cursorPos = m_KeyEditInput.SelectionStart;
 				// With the cursor strictly inside the text, the character is inserted and the
-				// cursor is put back at its old position. For example, "12" with the cursor at 1
-				// and key '5' gives "152" with the cursor still at 1.
+				// cursor is put just after it. For example, "12" with the cursor at 1 and key '5'
+				// gives "152" with the cursor at 2.
 				if (m_KeyEditInput.SelectionStart > 0 && m_KeyEditInput.SelectionStart < m_KeyEditInput.Text.Length) {
 					m_KeyEditInput.Text = m_KeyEditInput.Text.Insert (m_KeyEditInput.SelectionStart, ((char)keyTag).ToString ());
-					m_KeyEditInput.SetSelection(cursorPos);
+					m_KeyEditInput.SetSelection(cursorPos + 1);
 				} else if (cursorPos == 0 && m_KeyEditInput.SelectionEnd > 0) { //first selected
 					//change value
 					m_KeyEditInput.Text = "";

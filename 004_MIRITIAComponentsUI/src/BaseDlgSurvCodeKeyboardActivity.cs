@@ -305,12 +305,11 @@ namespace MIRITIA.Components.UI
             {
                 int nSel = m_KeyEditInput.SelectionStart;
                 // With the caret inside the text, the char is inserted there and the caret is put
-                // back at its old index. The caret therefore stays in place and does not move past
-                // the new char.
+                // just after the new char, so further keys follow it in order.
                 if (m_KeyEditInput.SelectionStart > 0 && m_KeyEditInput.SelectionStart < m_KeyEditInput.Text.Length)
                 {
                     m_KeyEditInput.Text = m_KeyEditInput.Text.Insert(m_KeyEditInput.SelectionStart, ((char)key).ToString());
-                    m_KeyEditInput.SetSelection(nSel);
+                    m_KeyEditInput.SetSelection(nSel + 1);
                 }
                 else
                 {
