@@ -225,9 +225,10 @@ namespace MIRITIA.Components.UI
                     if (type == BottomBarButton.Back)
                         this.m_ButtonBackIndex = this.m_Items.Count - 1;
                 }
-                // This runs after the Space branch, so the caller's visibility replaces Invisible
-                // for a space as well.
-                v.Visibility = visible;
+                // A space keeps Invisible when the caller asks for Visible; any other state the
+                // caller passes is applied as given.
+                if (type != BottomBarButton.Space || visible != ViewStates.Visible)
+                    v.Visibility = visible;
                 // Every button becomes a layout child, but only non-space buttons are in m_Items,
                 // so child index and item position can differ.
                 this.AddView(v);
