@@ -185,8 +185,8 @@ namespace MIRITIA.Components.UI
                         e.Action = MotionEventActions.Cancel;
                         return false;
                     }
-                    else
-                        base.OnClick(v);
+                    // A tap outside the icon reaches OnClick through the click that
+                    // base.OnTouchEvent performs.
                 }
             }
             else
