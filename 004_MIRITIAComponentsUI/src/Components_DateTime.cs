@@ -303,9 +303,9 @@ namespace MIRITIA.Components.UI
 			base.InitControl() ; 
             SetMaxLines(1);
             this.Gravity = GravityFlags.CenterVertical | GravityFlags.Left;
-            // The input type is plain text, so masking comes only from the transformation method
-            // below.
-            this.InputType = InputTypes.ClassText;
+            // The password variation keeps the keyboard from learning or suggesting the text, and
+            // masking also comes from the transformation method below.
+            this.InputType = InputTypes.ClassText | InputTypes.TextVariationPassword;
             
             
             TransformationMethod = PasswordTransformationMethod.Instance;

@@ -1246,6 +1246,7 @@ namespace MIRITIA.Components.UI
             // Only the display is masked. The text passed to proc is the plain input, and no
             // default value is set here.
             editinput.TransformationMethod = Android.Text.Method.PasswordTransformationMethod.Instance;
+            editinput.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationPassword;
 
             //设置处理方法
             builder.SetPositiveButton(Common.strList[0], delegate(object sender, DialogClickEventArgs e)
