@@ -396,7 +396,7 @@ namespace MIRITIA.Components.UI
             set
             {
                 m_DType = value;
-                this.Text = StringConverter.DistanceToString(m_Value, m_DType, m_DecDigits, true);
+                this.Text = StringConverter.DistanceToString(m_Value + m_deltaCoords.Delta, m_DType, m_DecDigits, true);
             }
         }
 
