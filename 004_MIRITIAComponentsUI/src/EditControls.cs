@@ -4,6 +4,7 @@ using Android.Content;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Text;
+using Android.Text.Method;
 using Android.Util;
 using Android.Widget;
 using Android.Graphics;
@@ -337,8 +338,9 @@ namespace MIRITIA.Components.UI
 			base.InitControl();
 
 			this.SetMaxLines(1);
-			// Decimal number input allows digits and a decimal point.
+			// Numeric keyboard; the key listener accepts digits and any number of dots.
 			this.InputType = InputTypes.ClassNumber | InputTypes.NumberFlagDecimal;
+			this.KeyListener = DigitsKeyListener.GetInstance("0123456789.");
 			this.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
 			this.SetLenght(25);
 		}

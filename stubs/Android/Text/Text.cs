@@ -114,6 +114,14 @@ namespace Android.Text.Method
 
 	public partial interface ITransformationMethod : IJavaObject { }
 	public partial interface IMovementMethod : IJavaObject { }
+	public partial interface IKeyListener : IJavaObject { }
+
+	/// <summary>Holds the characters a field accepts from the keyboard; nothing is typed on a key here.</summary>
+	public partial class DigitsKeyListener : Java.Lang.Object, IKeyListener
+	{
+		public string Accepted { get; private set; }
+		public static DigitsKeyListener GetInstance(string accepted) { return new DigitsKeyListener { Accepted = accepted }; }
+	}
 
 	public partial class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod
 	{

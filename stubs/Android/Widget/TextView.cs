@@ -121,6 +121,7 @@ namespace Android.Widget
 		public float TextSize { get; set; } = 14f;
 		public Typeface Typeface { get; set; }
 		public IMovementMethod MovementMethod { get; set; }
+		public IKeyListener KeyListener { get; set; }
 		public ITransformationMethod TransformationMethod { get; set; }
 		public TextUtils.TruncateAt Ellipsize { get; set; }
 		public int CompoundDrawablePadding { get; set; }
