@@ -34,11 +34,12 @@ namespace MIRITIA.Components.UI
         }
 
         /// <summary>
-        /// JNI constructor: m_context and bounds stay null, and OnLayout needs both.
+        /// JNI constructor: m_context and bounds are set here, as OnLayout needs both.
         /// </summary>
         public IconButton(System.IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
-
+            this.m_context = this.Context;
+            bounds = new Rect();
         }
 
         public IconButton(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -142,6 +143,11 @@ namespace MIRITIA.Components.UI
 
             }
 
+            if (!AutoCenter)
+            {
+                return;
+            }
+
             switch (this.drawablePosition)
             {
                 case DrawablePositions.LEFT:
@@ -153,7 +159,7 @@ namespace MIRITIA.Components.UI
 
 
                 case DrawablePositions.RIGHT:
-                    // RIGHT and TOP set padding even without AutoCenter; only LEFT checks it.
+                    // Padding is set here only when AutoCenter is on.
                     this.SetPadding(0, 0, paddingleft, 0);
                     break;
 
