@@ -114,7 +114,7 @@ namespace MIRITIA.Components.UI
             }
             set
             {
-                if (Checked != value)
+                if (Checked == value)
                     Checked = !value;
             }
         }
