@@ -438,8 +438,9 @@ namespace MIRITIA.Components
 
                         if (data != null)
                         {
+                            if (data != m_WeatherAPI.m_LastWeatherdata)
+                                m_WeatherAPI.m_LastUpdate = DateTime.Now;
                             m_WeatherAPI.m_LastWeatherdata = data;
-                            m_WeatherAPI.m_LastUpdate = DateTime.Now;
                             weather.IDCity = data.Id;
                             weather.Type = WeatherType.Anvailable;
                             if (data.Weather.Count > 0)
