@@ -831,7 +831,7 @@ namespace MIRITIA.Components.UI
 								int height = (int)(context.Resources.DisplayMetrics.HeightPixels - context.Resources.DisplayMetrics.HeightPixels * 0.3);
 								dialog.Window.SetLayout(width, height);
 								dialog.FindViewById<TextView>(Android.Resource.Id.Message)
-									.SetTextAppearance(context, StyleManager.NormalFont);
+									?.SetTextAppearance(context, StyleManager.NormalFont);
 								SetDivider(dialog);
 								SetDialogButtonStyle(dialog);
 							});
@@ -1435,10 +1435,10 @@ namespace MIRITIA.Components.UI
             None = 0,
             Ok = 1,
             Yes = 2,
-            No = 3,
-            Cancel = 4,
-            Overwrite = 5,
-            Rename = 6,
+            No = 4,
+            Cancel = 8,
+            Overwrite = 16,
+            Rename = 32,
             Positive = Yes, POS = Yes, btYes = Yes, yesButton = Yes
         }
 
