@@ -412,8 +412,8 @@ namespace MIRITIA.Components.UI
 
         public bool CaptionSingleLine {
             // This checks the label's multi-line input flag, so the result is true when the flag
-            // is set.
-            get { return (m_lbCaption.InputType & Android.Text.InputTypes.TextFlagMultiLine) == Android.Text.InputTypes.TextFlagMultiLine; }
+            // is clear.
+            get { return (m_lbCaption.InputType & Android.Text.InputTypes.TextFlagMultiLine) != Android.Text.InputTypes.TextFlagMultiLine; }
             set {
                 m_lbCaption.SetSingleLine(value);
             }
