@@ -307,7 +307,7 @@ namespace MIRITIA.Components.UI
                 btnPen.Selected = false;
                 OnGetCoordsName.Invoke(out x, out y, out z);
                 string sDataToWrite;
-                if (CleanStringForDrawText(strPointInfo, out sDataToWrite))
+                if (strPointInfo != null && CleanStringForDrawText(strPointInfo, out sDataToWrite))
                     pnlBrush.DrawText(sDataToWrite, x, y, z);
             }
         }
@@ -705,8 +705,8 @@ namespace MIRITIA.Components.UI
                     {
                         try
                         {
-                            FileStream image = new FileStream(strFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
-                            mergedImages.Compress(Bitmap.CompressFormat.Jpeg, 100, image);
+                            using (FileStream image = new FileStream(strFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                                mergedImages.Compress(Bitmap.CompressFormat.Jpeg, 100, image);
                             // The footer image is written only when the option is on or a footer
                             // image existed before. This keeps an earlier footer copy up to date.
                             if (CreateSketchWithFooter || bPointInfoFileExists)
@@ -981,8 +981,8 @@ namespace MIRITIA.Components.UI
                             {
                                 try
                                 {
-                                    FileStream image = new FileStream(sFileNameFooter, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
-                                    bmFooter.Compress(Bitmap.CompressFormat.Jpeg, 100, image);
+                                    using (FileStream image = new FileStream(sFileNameFooter, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                                        bmFooter.Compress(Bitmap.CompressFormat.Jpeg, 100, image);
                                     bmFooter.Dispose();
                                 }
                                 catch
