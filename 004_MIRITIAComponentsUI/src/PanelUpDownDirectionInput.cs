@@ -62,7 +62,7 @@ namespace MIRITIA.Components.UI
 
                 btnUpDown = new UpDowntDirectionButton(context);
 
-                if (btnWidth != "")
+                if (!string.IsNullOrEmpty(btnWidth))
                 {
                     width = DimensionConverter.StringToDimensionPixelSize(btnWidth, Resources.DisplayMetrics);
                 }
