@@ -62,7 +62,7 @@ namespace MIRITIA.Components.UI
                m_speech.Destroy();
                m_speech = SpeechRecognizer.CreateSpeechRecognizer(m_context);
                m_speech.SetRecognitionListener(this);
-               m_speechIntent = new Intent(RecognizerIntent.ActionRecognizeSpeech);
+               m_speechIntent = new Intent(m_speechIntent);
             }
             StartListening();
          }
@@ -74,6 +74,7 @@ namespace MIRITIA.Components.UI
          // listening.
          m_bDestroyed = true;
          StopListening();
+         m_speech.Destroy();
       }
 
       public void StartListening()
