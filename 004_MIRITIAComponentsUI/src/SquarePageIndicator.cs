@@ -578,7 +578,7 @@ namespace MIRITIA.Components.UI
 				//Calculate the width according the views count
 				int count = mViewPager.Adapter.Count;
 				//Caculates the widht including the padding
-				result = (int)(PaddingLeft + PaddingRight + (2 * count * mSquareSize) + ((count - 1) * mSquareSize) + 1);
+				result = (int)(PaddingLeft + PaddingRight + (2 * mSquareSize) + ((count - 1) * 5 * mSquareSize) + 1);
 
 				//Respect AT_MOST value if that was what is called for by measureSpec
 				if (specMode == MeasureSpecMode.AtMost)
