@@ -63,11 +63,11 @@ namespace MIRITIA.Components.UI
 			// null.
 			LayoutInflater.From(context).Inflate(MIRITIAComponents.Resource.Layout.StkArrow, this);
 			
-			float iTextSize = 0;
+			float iTextSize = DimensionConverter.StringToDimensionPixelSize("14sp", this.Resources.DisplayMetrics);
 			if (attrs != null) 
 			{
 				TypedArray attrArray = context.ObtainStyledAttributes(attrs, MIRITIAComponents.Resource.Styleable.StakeoutArrow);  
-				// Both label sizes read this one attribute; with no attributes the size stays 0.
+				// Both label sizes read this one attribute; with no attributes the size is 14sp.
 				iTextSize = attrArray.GetDimension(MIRITIAComponents.Resource.Styleable.StakeoutArrow_labelsize, DimensionConverter.StringToDimensionPixelSize("14sp", this.Resources.DisplayMetrics));
 				// This value is never applied; the title label gets the same size as the value
 				// label.
@@ -79,9 +79,9 @@ namespace MIRITIA.Components.UI
 			m_image = this.FindViewById<ImageView>(MIRITIAComponents.Resource.Id.imgValue);
 			m_imgState = this.FindViewById<ImageView>(MIRITIAComponents.Resource.Id.imgState);
 			m_label = this.FindViewById<TextView>(MIRITIAComponents.Resource.Id.lblValue);
-			m_label.TextSize = iTextSize;
+			m_label.SetTextSize(ComplexUnitType.Px, iTextSize);
 			m_labelTitle = this.FindViewById<TextView>(MIRITIAComponents.Resource.Id.lblTitle);
-			m_labelTitle.TextSize = iTextSize;
+			m_labelTitle.SetTextSize(ComplexUnitType.Px, iTextSize);
 			
 			m_imgState.SetBackgroundColor(Color.Transparent);
 			Click += OnClick;
@@ -235,9 +235,9 @@ namespace MIRITIA.Components.UI
 			}
 			else if (mode == StakeoutArrowMode.UpDownBIM)
 			{
-				m_iIDNegative = MIRITIAComponents.Resource.Drawable.ic_objectoffset_right; 
-				m_iIDPositive = MIRITIAComponents.Resource.Drawable.ic_objectoffset_left;
-				m_iIDZero = MIRITIAComponents.Resource.Drawable.ic_refline_on;
+				m_iIDNegative = MIRITIAComponents.Resource.Drawable.ic_stakeDown; 
+				m_iIDPositive = MIRITIAComponents.Resource.Drawable.ic_stakeUp;
+				m_iIDZero = MIRITIAComponents.Resource.Drawable.ic_stakeOnZ;
 			}
 			else
 			{

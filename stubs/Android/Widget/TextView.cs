@@ -119,6 +119,8 @@ namespace Android.Widget
 		public GravityFlags Gravity { get; set; }
 		public InputTypes InputType { get; set; } = InputTypes.ClassText;
 		public float TextSize { get; set; } = 14f;
+		/// <summary>TextSize holds scaled points; a size in pixels is turned into them.</summary>
+		public void SetTextSize(ComplexUnitType unit, float size) { TextSize = unit == ComplexUnitType.Px ? size / Resources.DisplayMetrics.ScaledDensity : size; }
 		public Typeface Typeface { get; set; }
 		public IMovementMethod MovementMethod { get; set; }
 		public IKeyListener KeyListener { get; set; }

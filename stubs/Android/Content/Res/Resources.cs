@@ -507,7 +507,7 @@ namespace Android.Util
         public float Ydpi;
     }
 
-    public enum ComplexUnitType { In = 4 }
+    public enum ComplexUnitType { Px = 0, In = 4 }
 
 
     public enum DisplayMetricsDensity { Low = 120, Medium = 160, Tv = 213, High = 240, Xhigh = 320, Xxhigh = 480, Xxxhigh = 640, Default = 160 }
