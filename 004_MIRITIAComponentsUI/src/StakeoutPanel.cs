@@ -450,7 +450,7 @@ namespace MIRITIA.Components.UI {
 		/// <param name="attrs">Attribute set</param>
 		private void Initialize(Context context, IAttributeSet attrs) {
 
-			float fTextSize = 0;
+			float fTextSize = DimensionConverter.StringToDimensionPixelSize("12sp", Resources.DisplayMetrics);
 
 			m_bDisposed = false;
 			m_iSaveWidth = 0;
@@ -465,7 +465,7 @@ namespace MIRITIA.Components.UI {
 			LayoutInflater inflater = LayoutInflater.From(context);
 			inflater.Inflate(Resource.Layout.StkPanel, this);
 			if (attrs != null) {
-				// With no attributes the text size stays 0, and that size is applied to the labels
+				// With no attributes the default 12sp size in pixels is applied to the labels
 				// and paints.
 				Android.Content.Res.TypedArray obtainStyledAttributes = context.ObtainStyledAttributes(attrs, Resource.Styleable.StakeoutPanel);
 				fTextSize = obtainStyledAttributes.GetDimension(
@@ -478,10 +478,10 @@ namespace MIRITIA.Components.UI {
 
 			m_labelLeft = base.FindViewById<TextView>(Resource.Id.lblValueLeft);
 			m_labelLeft.Text = "--";
-			m_labelLeft.TextSize = fTextSize;
+			m_labelLeft.SetTextSize(ComplexUnitType.Px, fTextSize);
 			m_labelRight = base.FindViewById<TextView>(Resource.Id.lblValueRight);
 			m_labelRight.Text = "--";
-			m_labelRight.TextSize = fTextSize;
+			m_labelRight.SetTextSize(ComplexUnitType.Px, fTextSize);
 
 			m_viewCanvas = new StakeCanvas(context);
 			// The overlay canvas draws the arrow and the marker, while OnDraw paints the static
@@ -1157,11 +1157,12 @@ namespace MIRITIA.Components.UI {
 					m_dReferenceDir.IsValue = true;
 					bDraw = true;
 				} 
-				// The status is already set to compass before the next test, so that test redraws
-				// the canvas only when bDraw is set or the conditions flag has changed.
+				// Entering compass status redraws the panel and the canvas; afterwards the next
+				// test redraws the canvas only when bDraw is set or the conditions flag has changed.
 				if (m_iStatus != STATUS_COMPASS) {
 					m_iStatus = STATUS_COMPASS;
 					Invalidate();
+					m_viewCanvas.Invalidate();
 				}
 				// m_bConditionsOK still holds the previous value at this point and is updated only
 				// at the end of the method, so this comparison detects a change in colour.
