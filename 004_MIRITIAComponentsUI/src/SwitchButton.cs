@@ -96,12 +96,15 @@ namespace MIRITIA.Components.UI
 						}
 						break;						
 					}
-				case (int)MotionEventActions.Up:
 				case (int)MotionEventActions.Cancel:
+					mIsDragging = false;
+					mActivePointerId = INVALID_POINTER;
+					break;
+				case (int)MotionEventActions.Up:
                     
 					if (mIsDragging)
 					{
-                        // Release or cancel flips the state once, whether or not the gesture
+                        // Release flips the state once, whether or not the gesture
                         // became a drag.
                         Checked = !Checked;
 					}
