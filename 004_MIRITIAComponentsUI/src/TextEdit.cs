@@ -326,7 +326,7 @@ namespace MIRITIA.Components.UI
             {
                 // The Null input type keeps the system keyboard from opening for this view, and
                 // any keyboard already shown is then hidden.
-                m_inputType = InputType;
+                if (InputType != InputTypes.Null) m_inputType = InputType;
                 InputType = InputTypes.Null;
                 InputMethodManager imm = (InputMethodManager)Context.GetSystemService(Context.InputMethodService);
                 imm.HideSoftInputFromWindow(WindowToken, HideSoftInputFlags.ImplicitOnly);
