@@ -215,6 +215,10 @@ namespace MIRITIA.Components.UI
                             else
                             {
                                 Value = Value + m_StepIncrease;
+                                if (OnUpButtonClick != null)
+                                {
+                                    OnUpButtonClick(this, EventArgs.Empty);
+                                }
                             }
                         }
                     e.Action = MotionEventActions.Cancel;
