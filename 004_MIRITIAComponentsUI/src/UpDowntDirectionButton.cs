@@ -113,7 +113,7 @@ namespace MIRITIA.Components.UI
             }
             set
             {
-                if (Checked != value)
+                if (Checked == value)
                     Checked = !value;
             }
         }
