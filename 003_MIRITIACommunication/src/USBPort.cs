@@ -39,15 +39,14 @@ namespace MIRITIA.Communication
                 usbManager = context.GetSystemService(Android.Content.Context.UsbService) as UsbManager;
                 usbReciever = new UsbReciever(this);
 
-                IntentFilter end = new IntentFilter(USBPort.ACTION_USB_PERMISSION);
-                // The receiver unregisters itself on its first broadcast, so only one permission
-                // reply is ever handled.
-                m_context.RegisterReceiver(usbReciever, end);
-    
                 IList<IUsbSerialDriver> drivers = UsbSerialProber.DefaultProber.FindAllDrivers(usbManager);
 
                 if (drivers.Count > 0)
                 {
+                    IntentFilter end = new IntentFilter(USBPort.ACTION_USB_PERMISSION);
+                    // Registered only when a permission request is made. The receiver unregisters
+                    // itself on its first broadcast, so only one permission reply is ever handled.
+                    m_context.RegisterReceiver(usbReciever, end);
                     // Only the first found driver is used, for permission here and for opening
                     // later.
                     IUsbSerialDriver driver = drivers[0];

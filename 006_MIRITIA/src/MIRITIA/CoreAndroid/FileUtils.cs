@@ -55,7 +55,7 @@ namespace MIRITIA.CoreAndroid
             string result = string.Empty;
 
             if (fullPath.StartsWith(workingDirectory))
-                return fullPath.Substring(workingDirectory.Length + 1);
+                return fullPath.Substring(System.Math.Min(workingDirectory.Length + 1, fullPath.Length));
 
             // Splitting on ':', '\\' and '/' makes the first element the drive letter or, for
             // absolute Unix paths, an empty string. Different first elements mean no common root,
@@ -67,10 +67,9 @@ namespace MIRITIA.CoreAndroid
                 return fullPath;
 
             int i = 1;
-            for (; i < aWorkDir.Length; i++)
+            for (; i < aWorkDir.Length && i < afullPath.Length; i++)
             {
-                // The index is taken from the working-directory parts only. A working directory
-                // with more parts than fullPath throws IndexOutOfRangeException here.
+                // The loop stops at the end of the shorter of the two part lists.
                 if (aWorkDir[i] != afullPath[i])
                     break;
             }
@@ -83,7 +82,8 @@ namespace MIRITIA.CoreAndroid
             for (int cnt = i; cnt < afullPath.Length - 1; cnt++)
                 result += afullPath[cnt] + "//";
 
-            result += afullPath[afullPath.Length - 1];
+            if (i < afullPath.Length)
+                result += afullPath[afullPath.Length - 1];
 
             return result;
         }
@@ -97,13 +97,15 @@ namespace MIRITIA.CoreAndroid
         { 
            // Files without a recognised byte order mark get Encoding.Default.
            Encoding result = Encoding.Default;
-           //打开文件
-           System.IO.FileStream fs = new System.IO.FileStream(srcFile, System.IO.FileMode.Open);
-           //初始化二进制读写
            byte[] ss = new byte[5];
-           // Files shorter than 5 bytes leave the rest of ss as zero, so they match no mark.
-           fs.Read(ss, 0, 5);
-           fs.Close();
+           //打开文件
+           using (System.IO.FileStream fs = new System.IO.FileStream(srcFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+           {
+              //初始化二进制读写
+              // Files shorter than 5 bytes leave the rest of ss as zero, so they match no mark.
+              fs.Read(ss, 0, 5);
+              fs.Close();
+           }
            // Detect the encoding from the byte order mark
            if (ss[0] == 0xEF && ss[1] == 0xBB && ss[2] == 0xBF)
            {
@@ -111,8 +113,8 @@ namespace MIRITIA.CoreAndroid
            }
            else if (ss[0] == 0xFE && ss[1] == 0xFF)
            { 
-              // FE FF is the big-endian UTF-16 mark; Encoding.Unicode is little-endian UTF-16.
-              result = Encoding.Unicode;
+              // FE FF is the big-endian UTF-16 mark.
+              result = Encoding.BigEndianUnicode;
            }
            else if (ss[0] == 0X2B && ss[1] == 0X2F && ss[2] == 0X76)
            { 
@@ -385,6 +387,7 @@ namespace MIRITIA.CoreAndroid
             UsbReciever m_usbReceiver;
             string m_sourceFileName;
             string m_destFileName;
+            bool m_receiverRegistered;
 
             /// <summary>
             /// Instance field set in the constructor; the receiver compares incoming actions
@@ -403,11 +406,9 @@ namespace MIRITIA.CoreAndroid
                 Result = false;
 
                 ACTION_USB_PERMISSION = context.PackageName + ".USB_PERMISSION";
-                IntentFilter filter = new IntentFilter(ACTION_USB_PERMISSION);
                 m_usbReceiver = new UsbReciever(this);
-                // Registered on construction. The receiver unregisters itself after its first
-                // broadcast, so a second permission request in the same instance gets no callback.
-                context.RegisterReceiver(m_usbReceiver, filter);
+                // Registered only when a permission request is made. The receiver unregisters
+                // itself after its first broadcast.
             }
 
             public void Dispose()
@@ -486,6 +487,11 @@ namespace MIRITIA.CoreAndroid
                     DoCopyFileToUSBStorage(false);
                 else
                 {
+                    if (!m_receiverRegistered)
+                    {
+                        context.RegisterReceiver(m_usbReceiver, new IntentFilter(ACTION_USB_PERMISSION));
+                        m_receiverRegistered = true;
+                    }
                     PendingIntent permissionIntent = PendingIntent.GetBroadcast(context, 0, new Intent(ACTION_USB_PERMISSION), 0);
 
                     usbManager.RequestPermission(device.UsbDevice, permissionIntent);
@@ -601,6 +607,7 @@ namespace MIRITIA.CoreAndroid
                     }
                     // Runs after any broadcast, matching or not, so the receiver handles at most
                     // one event.
+                    m_UsbStorage.m_receiverRegistered = false;
                     context.UnregisterReceiver(this);
                 }
             }
