@@ -33,8 +33,9 @@ namespace Sensorfilter.filter.averaging
             timestamp = Java.Lang.JavaSystem.NanoTime();
             // Average sample period is elapsed seconds divided by samples counted so far. Example:
             // 50 samples over 1 s gives 1/(50/1) = 0.02 s. On the first call count and elapsed
-            // time are both 0, so the value is not a finite number.
-            float sampleTime = 1 / ((float)(count++) / ((timestamp - startTime) / 1E9f));
+            // time are both 0, so the period is taken as infinite and the first sample passes through.
+            float sampleTime = count == 0 ? float.PositiveInfinity : 1 / ((float)count / ((timestamp - startTime) / 1E9f));
+            count++;
             // Alpha approaches 1 as the sample period shrinks. Example: 0.18 / (0.18 + 0.02) =
             // 0.9, so each output keeps 90% of its previous value.
             float lowPassAlpha = timeConstant / (timeConstant + sampleTime);
