@@ -399,6 +399,7 @@ namespace MIRITIA.Instruments.GPS
                 }
 
                 RadioFrequenceList = Result;
+                return true;
             }
 
             return false;
