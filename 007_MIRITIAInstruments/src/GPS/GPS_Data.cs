@@ -316,7 +316,8 @@ namespace MIRITIA.Instruments.GPS
                         m_CurrentGPSPosition.m_bValidDirection = true;
                         // Initial bearing on the sphere from the stored point to the new one, in
                         // radians, measured from north towards east.
-                        m_CurrentGPSPosition.m_dDirection = System.Math.Atan2(System.Math.Sin(dx) * System.Math.Cos(dLat), System.Math.Cos(m_CurrentGPSPosition.m_gpsPosition4Dir.Latitude) * System.Math.Sin(dLat) - System.Math.Sin(m_CurrentGPSPosition.m_gpsPosition4Dir.Latitude) * System.Math.Cos(dLat) * System.Math.Cos(dx));
+                        double dLon = dLong - m_CurrentGPSPosition.m_gpsPosition4Dir.Longitude;
+                        m_CurrentGPSPosition.m_dDirection = System.Math.Atan2(System.Math.Sin(dLon) * System.Math.Cos(dLat), System.Math.Cos(m_CurrentGPSPosition.m_gpsPosition4Dir.Latitude) * System.Math.Sin(dLat) - System.Math.Sin(m_CurrentGPSPosition.m_gpsPosition4Dir.Latitude) * System.Math.Cos(dLat) * System.Math.Cos(dLon));
                         // The gap between receiver direction and controller direction is kept so
                         // that, when stationary, Direction can follow the controller rotated by
                         // this offset.
