@@ -186,8 +186,9 @@ namespace MIRITIA.Components.UI
 		{
 			m_bDisposed = false;
 			
-			// Without attributes, dimTextSat and dimTextCoord stay 0, so both text paints get a
-			// zero text size.
+			// Without attributes, dimTextSat and dimTextCoord keep these default sizes.
+			dimTextSat = DimensionConverter.StringToDimensionPixelSize ((string)("14sp"), Resources.DisplayMetrics);
+			dimTextCoord = DimensionConverter.StringToDimensionPixelSize ((string)("18sp"), Resources.DisplayMetrics);
 			if (attrs != null) 
 	    	{
 				TypedArray a = context.ObtainStyledAttributes (attrs, MIRITIA.Instruments.Resource.Styleable.SkyPlot);
@@ -370,6 +371,7 @@ namespace MIRITIA.Components.UI
 				}
 				
 				m_bDisposed = true;
+				base.Dispose (disposing);
 			}
 		}		
 		
