@@ -174,6 +174,8 @@ namespace MIRITIA.Instruments.TPS
                 CheckBubbleLevelContinuosly = source.ReadBoolean();
                 ATRSearchingMode = (TPSATRSearchingMode) source.ReadShort();
                 InvertVA = source.ReadBoolean();
+                MicroMovementsDistance = source.ReadFloat();
+                MicroMovementsShift = source.ReadFloat();
 
 
 
