@@ -21,6 +21,7 @@ namespace MIRITIA.Instruments.TPS
 	public class TPS_AlrinorGSIOnLine : TPSInstrument
 	{
 		private System.Timers.Timer m_Timer = null;
+		private int m_iPollBusy = 0;
 
 		#region Construction, destruction and connection to TPS
 		public TPS_AlrinorGSIOnLine(Context context, InstrumentProfileTPS profile)
@@ -532,6 +533,13 @@ namespace MIRITIA.Instruments.TPS
 
 		private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
+			// A tick that arrives while the previous poll is still running is skipped.
+			if (Interlocked.CompareExchange(ref m_iPollBusy, 1, 0) != 0)
+			{
+				return;
+			}
+			try
+			{
 			string sCommand;
 			string sAns = "";
 
@@ -595,6 +603,11 @@ namespace MIRITIA.Instruments.TPS
 					m_dLastSD.Value = 0;
 					m_dLastSD.IsValue = false;;
 				}
+			}
+			}
+			finally
+			{
+				Interlocked.Exchange(ref m_iPollBusy, 0);
 			}
 		}
 		#endregion
