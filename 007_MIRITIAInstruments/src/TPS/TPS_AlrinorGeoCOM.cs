@@ -858,6 +858,7 @@ namespace MIRITIA.Instruments.TPS
           lstInfo.Add("Serial Number|" + sParts[3]);
         if (SendCommand("%R1Q,5034:" + Common.CR, out iRC, out sParts) && iRC == 0 && sParts.Length >= 6)
           lstInfo.Add("Firmware vers.|" + sParts[3] + "." + sParts[4] + "." + sParts[5]);
+        bResult = lstInfo.Count > 0;
       }
       finally
       {

@@ -746,6 +746,7 @@ namespace MIRITIA.Instruments.TPS
 
                     lstInfo.Add("Firmware vers.|||" + sVer);
                 }
+                bResult = lstInfo.Count > 0;
             }
             finally
             {

@@ -1384,6 +1384,7 @@ namespace MIRITIA.Instruments.TPS
 
                 // The firmware fields may still hold -99999 if they were never read.
                 lstInfo.Add("Firmware vers.|" + m_iF1.ToString() + "." + m_iF2.ToString() + "." + m_iF3.ToString());
+                bRC = lstInfo.Count > 0;
             }
             finally
             {
