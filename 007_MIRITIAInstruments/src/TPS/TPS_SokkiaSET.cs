@@ -240,7 +240,7 @@ namespace MIRITIA.Instruments.TPS
 
     /// <summary>
     /// Gathers stream fragments until a CR arrives, then parses one record. Text after the first CR
-    /// in the buffer is dropped.
+    /// in the buffer is kept for the next record.
     /// </summary>
     protected override void ReadContinuosMeasureData(string sData)
     {
@@ -249,7 +249,7 @@ namespace MIRITIA.Instruments.TPS
       if (nInd >= 0)
       {
         sData = m_sPrevMeasureData.Substring(0, nInd).Trim();
-        m_sPrevMeasureData = "";
+        m_sPrevMeasureData = m_sPrevMeasureData.Substring(nInd + Common.CR.Length);
         bool bValue;
         string[] tokens = sData.Split(' ');
         if (tokens.Length == 3)
