@@ -24,6 +24,7 @@ namespace MIRITIA.Instruments.TPS
       {
         m_Timer = new System.Timers.Timer();
         m_Timer.Interval = profile.TPSSettings.UpdateFrequency;
+        m_Timer.Elapsed += Timer_Elapsed;
       }
       else
         m_Timer = null;
@@ -238,7 +239,7 @@ namespace MIRITIA.Instruments.TPS
 
     /// <summary>
     /// Returns a parsed reply as OK only if both angles are valid. When HA or VA is missing, the
-    /// status from the previous call is kept. On failure both angles are cleared, and the last SD
+    /// call fails. On failure both angles are cleared, and the last SD
     /// is cleared too in continuous EDM mode.
     /// </summary>
     private TPSMeasureResult GetHAVA(bool bAccurate)
@@ -253,6 +254,8 @@ namespace MIRITIA.Instruments.TPS
           m_dCurrentVA = dVA;
           if (m_dCurrentHA.IsValue && m_dCurrentVA.IsValue)
             m_currentAngleStatus = TPSMeasureResult.OK;
+          else
+            m_currentAngleStatus = TPSMeasureResult.LevelError;
         }
         else
           m_currentAngleStatus = TPSMeasureResult.LevelError;
@@ -414,7 +417,9 @@ namespace MIRITIA.Instruments.TPS
     /// </summary>
     private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
     {
-      GetHAVA(false);
+      // A tick that arrives while the port still waits for an answer is skipped.
+      if (!m_port.IsBusy)
+        GetHAVA(false);
     }
 
     #region Positioning
@@ -536,10 +541,11 @@ namespace MIRITIA.Instruments.TPS
 
       if (m_bMotorized && GetHAVA(true) == TPSMeasureResult.OK)
       {
-        // Face change turns both HA and VA by pi (200 gon) from the freshly read position.
+        // Face change turns HA by pi (200 gon) and sets VA to a full turn minus VA, from the freshly
+        // read position.
         double d = Utility.AdjustAngle(m_dCurrentHA.Value + Math.PI, AngleType.Cc) * 200 / Math.PI;
         string HA = d.ToString("F4", StringConverter.nfs.nfi);
-        d = Utility.AdjustAngle(m_dCurrentVA.Value + Math.PI, AngleType.Cc) * 200 / Math.PI;
+        d = Utility.AdjustAngle(2.0 * Math.PI - m_dCurrentVA.Value, AngleType.Cc) * 200 / Math.PI;
         string VA = d.ToString("F4", StringConverter.nfs.nfi);
         string sAnswer;
         if (m_port.SendCommand("WG,27=" + HA + Common.CR, out sAnswer))
