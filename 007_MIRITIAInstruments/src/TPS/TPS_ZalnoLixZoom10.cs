@@ -536,11 +536,11 @@ namespace MIRITIA.Instruments.TPS
                 {
                     if (m_port.SendCommand("C067\x03", out sAnswer) == true)
                     {
-                        // Text up to and including the 7-character ACK frame is skipped, so any
+                        // Text up to and including the 5-character ACK frame is skipped, so any
                         // ACK echo is dropped before the '<' angle frame.
                         int iNext = sAnswer.IndexOf("\x06" + "006\x03");
                         if (iNext >= 0)
-                            sAnswer = sAnswer.Substring(iNext + 7);
+                            sAnswer = sAnswer.Substring(iNext + 5);
 
                         // The angle frame starts with '<', has its unit at offset 21, the V angle
                         // at offset 1 and the H angle at offset 9.
