@@ -2259,7 +2259,7 @@ namespace MIRITIA.Instruments.TPS
 
                 // The loop repeats while a lock is found but DoCheckFixedTarget asks to keep
                 // searching. The loop ends on a real target, on no fixed-target check, or on a
-                // stop request. A failed send without a stop request sends the command again.
+                // failed send, with or without a stop request.
                 while (IsSearching && !IsChecked)
                 {
                     if (m_sKey.Length > 0)
@@ -2293,7 +2293,7 @@ namespace MIRITIA.Instruments.TPS
                         }
 
                     }
-                    else if (this.m_bStopOperation == true)
+                    else
                     {
                         GetLockStatus();
                         PrismNotFound();
