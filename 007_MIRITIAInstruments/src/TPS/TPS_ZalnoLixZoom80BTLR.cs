@@ -98,6 +98,7 @@ namespace MIRITIA.Instruments.TPS
 		private void StartDeviceConnectionNautizX8()
 		{
 			m_bConnecting = true;
+			m_bConnected = false;
 			m_bOpenPort = OpenPort();
 			if (m_bOpenPort)
 			{
