@@ -462,7 +462,7 @@ namespace MIRITIA
                         }
                     }
                 }
-                if (bInt)
+                if (bInt && bIntersect)
                     break;
             }
             return bInt && bIntersect;
@@ -508,7 +508,7 @@ namespace MIRITIA
                         }
                     }
                 }
-                if (bInt)
+                if (bInt && bIntersect)
                     break;
             }
             return bInt && bIntersect;
@@ -747,6 +747,19 @@ namespace MIRITIA
                                 }
                                 dFreccia = BulgeToFreccia(pP2.X, pP2.Y, pP1.X, pP1.Y, dBulge, out bOra);
                                 dSommaArea += (CalcArcArea(dAng1, dAng2, dR, bOra) - (dR - Math.Abs(dFreccia)) * dCorda / 2) * Math.Sign(dBulge);
+                                if (!bLastPnt)
+                                {
+                                    double dXm, dYm, dDxm, dDym, dRc;
+                                    DistSq2XY(pP2.X, pP2.Y, pP1.X, pP1.Y, dCorda / 2, dFreccia, out dXm, out dYm, out dDxm, out dDym);
+                                    Geometry.Point3D pM = new Geometry.Point3D(dXm, dYm, Interpolate(0, pP2.Z, dCorda, pP1.Z, dCorda / 2));
+                                    Geometry.Plane plane = new Geometry.Plane(Geometry.Utility.Point3D2XYZPoint(pP2), Geometry.Utility.Point3D2XYZPoint(pM), Geometry.Utility.Point3D2XYZPoint(pP1));
+                                    Geometry.Point2D p2DC = plane.Project(pP2);
+                                    Geometry.Point2D p2DM = plane.Project(pM);
+                                    Geometry.Point2D p2DP = plane.Project(pP1);
+                                    Points2Circle(p2DC.X, p2DC.Y, p2DM.X, p2DM.Y, p2DP.X, p2DP.Y, out dXc, out dYc, out dRc);
+                                    bool bOra3D = Maths.CheckClockwise(p2DC.X, p2DC.Y, p2DM.X, p2DM.Y, p2DP.X, p2DP.Y);
+                                    dPerimeter3D.Value += Maths.CalcArcLength(dXc, dYc, p2DC.X, p2DC.Y, p2DP.X, p2DP.Y, dRc, bOra3D);
+                                }
                             }
                         }
                         pPntBar.X += pP1.X;
