@@ -428,7 +428,7 @@ namespace MIRITIA.Topo
                     {
                         // mZero holds the normal matrix N, and its inverse provides the cofactors
                         // used for the standard deviations and the ellipses.
-                        bRet = CalculateStandardDeviations(mJ, mX, mK, mW, mZero);
+                        bRet = CalculateStandardDeviations(mJ, mX, mK, bWeighted ? mW : null, mZero);
                         m_iIterations = i + 1;
                         break;
                     }
@@ -820,7 +820,9 @@ namespace MIRITIA.Topo
                     node2 = m_lstNodes[j];
                     if (node1.m_bControlPoint == true && node2.m_bControlPoint == false)
                     {
-                        SwapNodes(node1, node2);
+                        m_lstNodes[i] = node2;
+                        m_lstNodes[j] = node1;
+                        node1 = node2;
                     }
                 }
             }
