@@ -302,7 +302,7 @@ namespace MIRITIA.Topo.TPS
 
             // Coincident controls (closer than 1e-5) give no direction, so the method returns
             // false.
-            if (!Utility.IsZero(dDistC1C2, 1e-05))
+            if (dD1.IsValue && !Utility.IsZero(dDistC1C2, 1e-05))
             {
                 // The half-angle form 2*atan2(dx, dy + d) gives the control 1 to control 2
                 // azimuth.
