@@ -139,14 +139,16 @@ namespace MIRITIA.Topo
         {
             bool bRes = true;
             HorizontalNetAdjNode tPoint;
+            HorizontalNetAdjNode tLine;
 
             for (int i = 0; i < m_lstPoints.Count; i++)
             {
                 tPoint = m_lstPoints[i];
+                int iLine = FindVertex(tPoint.m_IDpoint, out tLine);
                 // The partial derivatives of the residual with respect to m and b are -x and -1.
-                // Only the first line's two columns are filled.
-                mJ.SetElement(i, 0, -1.0 * tPoint.m_dX);
-                mJ.SetElement(i, 1, -1.0);
+                // Only the two columns of the point's own line are filled.
+                mJ.SetElement(i, iLine * 2, -1.0 * tPoint.m_dX);
+                mJ.SetElement(i, iLine * 2 + 1, -1.0);
             }
 
             return (bRes);
