@@ -217,7 +217,7 @@ namespace MIRITIA.Topo
 							SetAdjustedElevations(mN);
 							// mTJ here is the normal matrix AᵀWA, or AᵀA without weights; its
 							// inverse gives the cofactors.
-							CalculateStandardDeviations(mJ, mN, mL, mW, mTJ);
+							CalculateStandardDeviations(mJ, mN, mL, bWeighted ? mW : null, mTJ);
 							
 							bOk = true;
 						}
@@ -405,7 +405,7 @@ namespace MIRITIA.Topo
 
 		/// <summary>
 		/// After sorting, the unknown nodes come first. This is not a stable order. The node
-		/// objects returned by AddNode keep their references, but their contents are swapped.
+		/// objects returned by AddNode keep their references and their contents.
 		/// </summary>
 		private void SortNodes()
 		{
@@ -422,7 +422,9 @@ namespace MIRITIA.Topo
 					// se posicao fixa
 					if (node1.m_bControlElevation && !node2.m_bControlElevation)
 					{
-						Swap(node1, node2);
+						m_lstNodes[i] = node2;
+						m_lstNodes[j] = node1;
+						node1 = node2;
 					}
 				}
 			}
