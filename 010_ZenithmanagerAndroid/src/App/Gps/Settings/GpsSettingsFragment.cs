@@ -87,6 +87,9 @@ namespace App.Gps.Settings {
       Android.OS.Bundle savedInstanceState) {
       // The adapter is created before the layout is inflated and is recreated on every view
       // creation, so rows set before this point are lost.
+      if (this.activity == null) {
+        this.activity = this.Activity;
+      }
       this.adapter = new ColorItemAdapter(
         this.activity, this.activity, 
         ColorItemAdapter.ColorKind.Secondary

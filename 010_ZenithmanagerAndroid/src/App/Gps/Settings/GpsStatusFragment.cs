@@ -75,6 +75,10 @@ namespace App.Gps.Settings
 		{
 			// The adapter is rebuilt on every view creation, so entries loaded before a view is
 			// recreated are lost until LoadReceiverInfo runs again.
+			if (activity == null)
+			{
+				activity = Activity;
+			}
 			adapter = new ColorItemAdapter(activity, activity, ColorItemAdapter.ColorKind.Primary);
 			RootView = inflater.Inflate(2131361860, container, false);
 			listView = RootView.FindViewById<ListView>(2131231002);
@@ -361,7 +365,7 @@ namespace App.Gps.Settings
 
 			// Building the list does not touch any views; only the swap into the adapter is
 			// marshalled to the UI thread, so this method may be called from a background thread.
-			// The activity must be set, which only the MainActivity constructor does.
+			// The activity must be set, either by the MainActivity constructor or by OnCreateView.
 			activity.RunOnUiThread(new Action(state.ApplyEntries));
 		}
 

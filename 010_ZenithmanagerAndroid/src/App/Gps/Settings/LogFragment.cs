@@ -62,6 +62,10 @@ namespace App.Gps.Settings
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
+			if (activity == null)
+			{
+				activity = Activity;
+			}
 			adapter = new ColorItemAdapter(activity, activity, ColorItemAdapter.ColorKind.Tertiary);
 			RootView = inflater.Inflate(Resource.Layout.Content_Log, container, false);
 			listView = RootView.FindViewById<ListView>(Resource.Id.lvLog);
