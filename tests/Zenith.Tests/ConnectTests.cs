@@ -87,7 +87,8 @@ namespace Zenith.Tests
                 BluetoothRadio.AddNearby("Headset", "00:1A:7D:DA:71:30", null);
                 StartAndScan(phone);
                 string screen = phone.Screen();
-                Assert.Contains("TextView1 (TextView): " + PhoneDriver.RECEIVER_NAME, screen);
+                // The paired receiver, also found by the scan, is listed once.
+                Assert.Equal(2, screen.Split("TextView1 (TextView): " + PhoneDriver.RECEIVER_NAME).Length);
                 Assert.Contains("TextView1 (TextView): Z30 Base", screen);
                 Assert.DoesNotContain("Headset", screen);
 

@@ -54,7 +54,7 @@ namespace Zenith_Manager_Android.Activities
         private TextView _SpecialMessageId;
         private TextView _SpecialMsgDeviceNotFoundId;
 
-        internal bool isScanning;
+        internal volatile bool isScanning;
 
         internal BluetoothLEScanListener leScanListener;
 
@@ -89,7 +89,7 @@ namespace Zenith_Manager_Android.Activities
             ListedDevices = new ArrayList();
 
 			ScannedDevices = new ArrayList();
-			DeviceAdapter = new DeviceListAdapter(this, this, ScannedDevices);
+			DeviceAdapter = new DeviceListAdapter(this, this, ListedDevices);
 
 			_DeviceListSelected = FindViewById<ListView>(Resource.Id.DeviceRadioList);
 			_DeviceListSelected.Adapter = DeviceAdapter;
@@ -249,12 +249,16 @@ namespace Zenith_Manager_Android.Activities
                 {
                     M_bluetoothadapter.CancelDiscovery();
                 }
-                M_bluetoothadapter.StartDiscovery();
+                if (!M_bluetoothadapter.StartDiscovery())
+                {
+                    isScanning = false;
+                }
             }
 
             // Spins until isScanning turns false, which happens when the discovery-finished
-            // broadcast arrives or after the serial scan command returns. If neither happens, this
-            // worker thread never leaves the loop.
+            // broadcast arrives, discovery fails to start, the activity is destroyed, or after the
+            // serial scan command returns. If none of these happens, this worker thread never
+            // leaves the loop.
             while (isScanning)
             {
 
@@ -277,12 +281,11 @@ namespace Zenith_Manager_Android.Activities
 
         private void _threadComplete(Context context, bool update, object cookies = null)
         {
-            // Like UpdateScanUI, this appends ScannedDevices again, so the same devices can appear
-            // twice in ListedDevices after one scan.
-            foreach (var litem in ScannedDevices)
+            // Like UpdateScanUI, this appends the scanned devices not listed yet.
+            foreach (BTDevice litem in ScannedDevices)
             {
-
-                ListedDevices.Add(litem);
+                if (!ContainsListedMac(litem.Mac))
+                    ListedDevices.Add(litem);
             }
 
             DeviceAdapter.NotifyDataSetChanged();
@@ -597,6 +600,7 @@ namespace Zenith_Manager_Android.Activities
             // Discovery is cancelled and the receiver is unregistered when the activity ends, so
             // broadcasts do not reach a destroyed activity.
             _UnRegisterBluetoothReceivers();
+            isScanning = false;
 
         }
         #endregion
@@ -608,12 +612,12 @@ namespace Zenith_Manager_Android.Activities
         /// </summary>
         internal void UpdateScanUI()
         {
-            // Copies every scanned device into ListedDevices. The adapter is bound to
-            // ScannedDevices, though, so the "none found" message depends only on what was
-            // scanned.
-            foreach (var item in ScannedDevices)
+            // Copies the scanned devices not listed yet into ListedDevices. The adapter is bound
+            // to ListedDevices, so the "none found" message also counts paired devices.
+            foreach (BTDevice item in ScannedDevices)
             {
-                int nRet = ListedDevices.Add(item);
+                if (!ContainsListedMac(item.Mac))
+                    ListedDevices.Add(item);
             }
 
             DeviceAdapter.NotifyDataSetChanged();
@@ -625,6 +629,14 @@ namespace Zenith_Manager_Android.Activities
             {
                 _SpecialMsgDeviceNotFoundId.Visibility = ViewStates.Visible;
             }
+        }
+
+        internal bool ContainsListedMac(string mac)
+        {
+            foreach (BTDevice item in ListedDevices)
+                if (item.Mac == mac)
+                    return true;
+            return false;
         }
 
         /// <summary>
@@ -856,8 +868,8 @@ namespace Zenith_Manager_Android.Activities
                             _activity.RunOnUiThread(() => {
                                 _activity.ListedDevices.Add(NewDevice);
                                 _activity.DeviceAdapter.NotifyDataSetChanged();
-                                // The adapter has just had a device added, so this check only
-                                // triggers if ScannedDevices is otherwise empty.
+                                // The adapter has just had a device added, so this check does
+                                // not trigger here.
                                 if (_activity.DeviceAdapter.Count == 0)
                                 {
                                     _activity._SpecialMsgDeviceNotFoundId.Visibility = ViewStates.Visible;
