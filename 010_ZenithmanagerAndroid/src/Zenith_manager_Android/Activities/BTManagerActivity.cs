@@ -149,9 +149,10 @@ namespace Zenith_Manager_Android.Activities
                 cc8b536d14001854a910605c485b0d1af = text,
                 cfb0e408482e3d2c140f0dc716b694744 = true
             };
-            // A QR-scanned receiver is returned to the caller but is not added to the saved list,
-            // and pending edits are not saved on this path.
+            // A QR-scanned receiver is returned to the caller but is not added to the saved list.
+            // Pending edits are saved before leaving.
             _ = selectedDevices.Add(device);
+            SaveIfChanged();
             SetResult(Result.Ok);
             Finish();
         }
@@ -206,10 +207,10 @@ namespace Zenith_Manager_Android.Activities
                         AddDevices(BTDeviceScanActivity.SelectedDevice);
                     }
                     // This also covers a cancelled first scan. An empty list is never kept open,
-                    // and changed is cleared so nothing is saved.
+                    // and pending changes are saved before closing.
                     if (devices.Count == 0)
                     {
-                        changed = false;
+                        SaveIfChanged();
                         SetResult(Result.Canceled);
                         Finish();
                     }
