@@ -256,6 +256,9 @@ namespace Zenith.Tests
                 Assert.True(phone.Tap("OK"));
                 phone.Wait(3);
                 Assert.Contains(Tag(TLngTags.lngFirmwareUpload) + "Z30_3_0.zip", phone.Receiver.ReceivedCommands);
+                // The outcome stays on screen until it is closed.
+                Assert.True(SpinWait.SpinUntil(() => phone.Screen().Contains("UPLOADING_FIRMWARE_COMPLETE"), 60000));
+                Assert.True(phone.Tap("OK"));
                 Assert.IsType<MainActivity>(phone.Top);
                 // Back on the main screen the app connects again: a second identity query.
                 Assert.Equal(2, phone.Receiver.ReceivedCommands.Count(c => c == Tag(TLngTags.lngQueryReceiverInfo)));

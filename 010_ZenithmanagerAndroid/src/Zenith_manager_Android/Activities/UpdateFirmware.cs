@@ -200,15 +200,18 @@ namespace Zenith_Manager_Android.Activities
 
             if (result == true)
             {
-                Messages.MessageInformationOK(this, MainActivity.APPLICATION_NAME, Texts.GetString("UPLOADING_FIRMWARE_COMPLETE"));
+                Messages.MessageInformationOK(this, MainActivity.APPLICATION_NAME, Texts.GetString("UPLOADING_FIRMWARE_COMPLETE"), UploadFirmwareResultClosed);
             }
             else
             {
-                Messages.MessageError(this, Texts.GetString("MUST_BE_ZIP_FILE") + Common.CRCR + Texts.GetString("BASE_STATION_UNREACHABLE"));
+                Messages.MessageWarningOK(this, MainActivity.APPLICATION_NAME, Texts.GetString("MUST_BE_ZIP_FILE") + Common.CRCR + Texts.GetString("BASE_STATION_UNREACHABLE"), UploadFirmwareResultClosed);
             }
+        }
 
+        private void UploadFirmwareResultClosed(Context context, Messages.DialogButton button, int id)
+        {
             // Returns Ok whether the upload succeeded or failed; the caller only learns that an
-            // attempt was made. Finish runs right after the message is shown.
+            // attempt was made. Finish runs once the message is closed.
             SetResult(Result.Ok);
             Finish();
         }
