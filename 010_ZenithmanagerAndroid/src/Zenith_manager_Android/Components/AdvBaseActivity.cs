@@ -140,7 +140,10 @@ namespace Zenith_Manager_Android.Components
                         menuTemp.SetShowAsAction(ShowAsAction.Never);
                     }
 
-                    IMenuItem menuItemTemp = menuTemp.SetIcon(menuItem.Icon);
+                    if (menuItem.Icon != -1)
+                    {
+                        IMenuItem menuItemTemp = menuTemp.SetIcon(menuItem.Icon);
+                    }
                 }
             }
 
