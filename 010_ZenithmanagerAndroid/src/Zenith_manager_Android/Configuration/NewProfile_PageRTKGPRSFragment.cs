@@ -166,6 +166,10 @@ namespace Zenith_Manager_Android.Configuration
 		public override void OnPause()
 		{
 			base.OnPause();
+			if (edtGPUIDUserID == null || providerNames == null)
+			{
+				return;
+			}
 			// The last entry of each list is the "Go to ..." item, not a real entry, so a
 			// selection on it is not saved as the index.
 			if (cbProvider.ComboComponent.SelectedItemPosition < providerNames.Count - 1)
