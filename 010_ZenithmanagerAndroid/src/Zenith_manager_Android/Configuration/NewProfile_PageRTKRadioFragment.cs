@@ -189,6 +189,10 @@ namespace Zenith_Manager_Android.Configuration
         public override void OnPause()
         {
             base.OnPause();
+            if (edtFCCCallSignID == null)
+            {
+                return;
+            }
 
             // Save Internally
             _pRTKRadioMode = cbRadioProtocol.ComboComponent.SelectedItemPosition;
@@ -490,6 +494,8 @@ namespace Zenith_Manager_Android.Configuration
                     short _mode; bool _FEC; double _freq; double _datalink; short _spacing; short _power;
                     if (((Zenith_Manager_Android.GPS.ZalnolixZenithReceiver)newInstrumentProfile.gpsModelFirmware).GetRadioSettings(true, LastPreferenceChannel, out _mode, out _FEC, out _freq, out _datalink, out _spacing, out _power, out radioFrequencies))
                     {
+                        _pRTKRadioChannel = LastPreferenceChannel;
+
                         // For these two models the condition is always true here, so frequencies
                         // are always printed.
                         LoadChannels((newInstrumentProfile.gpsModelFirmware.ModelID == GNSSModel.ZalnolixZenith16) || (newInstrumentProfile.gpsModelFirmware.ModelID == GNSSModel.ZalnolixZenith40));
