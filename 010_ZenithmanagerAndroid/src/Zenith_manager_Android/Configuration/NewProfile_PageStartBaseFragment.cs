@@ -449,7 +449,7 @@ namespace App.Gps.Settings
                     android.M.memoryStatus = 1;
                     android.RunOnUiThread(() =>
                     {
-                        (android.M.memoryInput.EditComponent).Text = "1.11 GB";
+                        (android.M.memoryInput.EditComponent).Text = "";
                     });
                 }
 
