@@ -171,7 +171,7 @@ namespace Zenith.Tests
                 Assert.True(phone.Type("providerpin", "1234"));
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.True(phone.Tap("btnAction"));
-                Assert.True(phone.Tap("edit"));
+                Assert.True(phone.Tap("delete"));
                 Assert.True(phone.Tap("Yes"));
                 Assert.True(phone.Tap("bottombar:0"));
 

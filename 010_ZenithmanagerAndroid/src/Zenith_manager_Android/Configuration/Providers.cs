@@ -124,8 +124,8 @@ namespace Zenith_Manager_Android.Configuration
 			// create popup
 			this.PopupCMD = new PopupMenu(this, PopupMenu.PopupAnchor.Bottom);
 
-			this.PopupCMD.AddPopupItem(new PopupItem(1, Resources.GetString(Resource.String.options), Resources.GetDrawable(Resource.Drawable.dlg_star)));
-			this.PopupCMD.AddPopupItem(new PopupItem(2, Resources.GetString(Resource.String.edit), Resources.GetDrawable(Resource.Drawable.dlg_edit)));
+			this.PopupCMD.AddPopupItem(new PopupItem(1, Resources.GetString(Resource.String.edit), Resources.GetDrawable(Resource.Drawable.dlg_edit)));
+			this.PopupCMD.AddPopupItem(new PopupItem(2, Resources.GetString(Resource.String.delete), Resources.GetDrawable(Resource.Drawable.popup_delete)));
 
 			this.PopupCMD.SetOnActionItemClickListener(this);
 			this.PopupCMD.SetOnDismissListener(this);
