@@ -200,6 +200,9 @@ namespace Zenith.Tests
                 Assert.Contains("textViewListRowTitle (TextView): A0410001", screen);
                 Assert.Contains("textViewListRowDate (TextView): 05/10 16:00:00", screen);
 
+                // A longer file of the same name from an earlier download is replaced whole.
+                Directory.CreateDirectory(RawDataFolder(phone));
+                File.WriteAllText(Path.Combine(RawDataFolder(phone), "A0410001.DAT"), "AN OLDER, LONGER FILE");
                 // Options, then the entry that shows the save-to-device button.
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.True(phone.Tap("MenuDeleteMulti"));

@@ -374,7 +374,7 @@ namespace Zenith_Manager_Android.GPS
                     //Read file in chuncks of 1800 bytes
                     int iTotalFragments = Convert.ToInt32(arrData[2]);
                     using (FileStream fs = new FileStream(sLocalFile,
-                                                         FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                                                         FileMode.Create, FileAccess.ReadWrite))
                     {
                         BinaryWriter bnWriter = new BinaryWriter(fs);
                         bnWriter.Write(arrBData, iStartPos, Convert.ToInt32(arrData[6]));
@@ -404,6 +404,11 @@ namespace Zenith_Manager_Android.GPS
                                     iStartPos = sData.IndexOf(strSearchPattern) + strSearchPattern.Length;
 
                                     bnWriter.Write(arrBData, iStartPos, Convert.ToInt32(arrData[6]));
+                                }
+                                else
+                                {
+                                    m_bAbort = true;
+                                    break;
                                 }
 
                             }
