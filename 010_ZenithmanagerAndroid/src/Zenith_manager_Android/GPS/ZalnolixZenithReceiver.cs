@@ -166,18 +166,16 @@ namespace Zenith_Manager_Android.GPS
                             // Lire les parémètres radio
                             if (ModelID == GNSSModel.ZalnolixZenith16 || ModelID == GNSSModel.ZalnolixZenith40)
                             {
-                                // Radio fields here are written through m_gpsProfile, not
-                                // profileGPS; they land in the passed profile only when both refer
-                                // to the same object.
-                                m_gpsProfile.RTKSettings.RadioSpacing = 3;
+                                // Radio fields here are written to the passed profile.
+                                profileGPS.RTKSettings.RadioSpacing = 3;
                                 if (GetRadioSettings(false, channel, out short mode, out bool fec, out double frequency, out double spacing, out short radioSpacing, out short power, out string frequencyList))
                                 {
-                                    m_gpsProfile.RTKSettings.RadioMode = mode;
-                                    m_gpsProfile.RTKSettings.RadioFEC = fec;
-                                    m_gpsProfile.RTKSettings.SetChannelFrequency(channel, frequency);
-                                    m_gpsProfile.RTKSettings.RadioSpacing = radioSpacing;
-                                    m_gpsProfile.RTKSettings.RadioPower = power;
-                                    m_gpsProfile.RTKSettings.RadioFrequenceList = frequencyList;
+                                    profileGPS.RTKSettings.RadioMode = mode;
+                                    profileGPS.RTKSettings.RadioFEC = fec;
+                                    profileGPS.RTKSettings.SetChannelFrequency(channel, frequency);
+                                    profileGPS.RTKSettings.RadioSpacing = radioSpacing;
+                                    profileGPS.RTKSettings.RadioPower = power;
+                                    profileGPS.RTKSettings.RadioFrequenceList = frequencyList;
                                 }
                                 else
                                 {
@@ -217,9 +215,9 @@ namespace Zenith_Manager_Android.GPS
                                 // Lire les paramètres de la FCC
                                 if (GetRtkOutputStatus(out bool fccUse, out short fccInterval, out string fccID))
                                 {
-                                    m_gpsProfile.RTKSettings.FCCUse = fccUse;
-                                    m_gpsProfile.RTKSettings.FCCCallSignInterval = fccInterval;
-                                    m_gpsProfile.RTKSettings.FCCCallSignID = fccID;
+                                    profileGPS.RTKSettings.FCCUse = fccUse;
+                                    profileGPS.RTKSettings.FCCCallSignInterval = fccInterval;
+                                    profileGPS.RTKSettings.FCCCallSignID = fccID;
                                 }
                             }
 
@@ -246,15 +244,13 @@ namespace Zenith_Manager_Android.GPS
                     // Lecture de l'utilisation du signal L2C
                     if (GetAntennaStatus(out GL2))
                     {
-                        // Like the radio values, the L2C flag and update rate go to m_gpsProfile
-                        // and not to profileGPS.
-                        m_gpsProfile.GPSSettings.UseGPSL2CSignal = GL2;
+                        profileGPS.GPSSettings.UseGPSL2CSignal = GL2;
                     }
 
                     // The enum value is stored directly as a short in the profile.
                     if (GetUpdateFrequency(out tempUpdateFrequency))
                     {
-                        m_gpsProfile.GPSSettings.UpdateFrequency = (short)tempUpdateFrequency;
+                        profileGPS.GPSSettings.UpdateFrequency = (short)tempUpdateFrequency;
                     }
                 }
                 catch
