@@ -59,6 +59,14 @@ namespace Zenith_manager_Android.Profile
       // Goes through the Height setter. Any stored height other than the default 2 sets Modified,
       // for example reading 1.8 leaves Modified true.
       Height = stream.ReadDouble();
+      try
+      {
+        PoleType = (TPoleType)stream.ReadInt();
+      }
+      catch (Java.IO.EOFException)
+      {
+        // Data written without the pole type keeps the default from InitAntena.
+      }
     }
     //--------------------------------------------------------------------------
     [Java.Interop.Export("writeObject", Throws = new System.Type[] { typeof(Java.IO.IOException), typeof(Java.Lang.ClassNotFoundException) })]
@@ -70,6 +78,7 @@ namespace Zenith_manager_Android.Profile
       stream.WriteDouble(OffsetL1);
       stream.WriteDouble(OffsetL2);
       stream.WriteDouble(Height);
+      stream.WriteInt((int)PoleType);
     }
 
 
