@@ -241,6 +241,8 @@ namespace Zenith_manager_Android.Profile
 				}
 
 				RadioFrequenceList = freqs;
+
+				return true;
 			}
 
 			return false;
