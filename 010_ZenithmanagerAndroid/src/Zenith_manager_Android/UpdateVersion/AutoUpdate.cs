@@ -154,8 +154,12 @@ namespace Zenith_Manager_Android.UpdateVersion
 
                 if (File.Exists(update_path + updapk))
                 {
-                    File.Copy(update_path + updapk, Path.ChangeExtension(update_path + updapk, ".apk"), true);
-                    File.Delete(update_path + updapk);
+                    var apkPath = Path.ChangeExtension(update_path + updapk, ".apk");
+                    if (apkPath != update_path + updapk)
+                    {
+                        File.Copy(update_path + updapk, apkPath, true);
+                        File.Delete(update_path + updapk);
+                    }
 
                     return true;
                 }
@@ -225,7 +229,7 @@ namespace Zenith_Manager_Android.UpdateVersion
         /// <param name="apkFileName"></param>
         public static void InstallUpdate(string apkFileName)
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 29)
+            if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
             {
                 var apkUri = FileProvider.GetUriForFile(pContext, packageName + ".provider", new Java.IO.File(apkFileName));
 
