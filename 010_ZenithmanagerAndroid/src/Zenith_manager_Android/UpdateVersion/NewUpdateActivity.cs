@@ -56,7 +56,7 @@ namespace Zenith_Manager_Android.UpdateVersion
         public void OnBarItemClicked(ToolBar sender, int position)
         {
             if (sender != this.BottomBar) return;
-            if (position == BOTTOM_BUT_OK)
+            if (position == BOTTOM_BUT_OK || curOrNewNewsVer)
             {
                 this.SetResult(Result.Canceled);
                 this.Finish();
@@ -74,7 +74,6 @@ namespace Zenith_Manager_Android.UpdateVersion
             this.AppBar.Title = AutoUpdate.strList[(int)AutoUpdate.Strings.check_update];
 
             this.BottomBar.AddButton(BottomBarButton.Ok);
-            this.BottomBar.AddButton(BottomBarButton.Close);
             if (curOrNewNewsVer)
             { // Версия обновлениия уже загружена
                 this.BottomBar.AddButton(BottomBarButton.Close);
