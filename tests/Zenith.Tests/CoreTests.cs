@@ -36,6 +36,12 @@ namespace Zenith.Tests
             Assert.Equal(5, bar.X, 9);
             Assert.Equal(5, bar.Y, 9);
             Assert.Equal(5, bar.Z.Value, 9);
+
+            // The Point3D overload adds the same arc to its 3D perimeter.
+            List<MIRITIA.Geometry.Point3D> pts3 = pts.ConvertAll(p => new MIRITIA.Geometry.Point3D(p.X, p.Y, p.Z.Value));
+            MIRITIA.Geometry.Point3D bar3;
+            Maths.CalcArea(pts3, new List<double> { 1, 0, 0, 0, 0 }, true, out area, out perimeter, out perimeter3D, out bar3);
+            Assert.Equal(15 * Math.Acos(1 / 3.0) + 20 + 10 * Math.Sqrt(2), perimeter3D.Value, 6);
         }
 
         [Fact]
@@ -94,6 +100,19 @@ namespace Zenith.Tests
             Assert.Equal(5, x, 9);
             Assert.Equal(5, y, 9);
             Assert.True(b1 && b2);
+
+            // (0,0) (10,0) (10,10) (14,8) (6,2): the last edge crosses (10,0)-(10,10) at (10,5),
+            // found although the first edge's scan meets no crossing.
+            double[] px = { 0, 10, 10, 14, 6 }, py = { 0, 0, 10, 8, 2 };
+            List<XYZPoint> line = new List<XYZPoint>();
+            List<MIRITIA.Geometry.Point3D> line3 = new List<MIRITIA.Geometry.Point3D>();
+            for (int i = 0; i < px.Length; i++)
+            {
+                line.Add(new XYZPoint(px[i], py[i], 0, true));
+                line3.Add(new MIRITIA.Geometry.Point3D(px[i], py[i], 0));
+            }
+            Assert.True(Maths.CheckIntersections(line));
+            Assert.True(Maths.CheckIntersections(line3));
 
             // The circle through (0,0), (10,0), (0,10) has centre (5,5), radius sqrt(50).
             double xc, yc, r;

@@ -356,6 +356,22 @@ namespace Zenith.Tests
             Assert.Equal(3, again.DigitsHeight); // never set: the default
         }
 
+        // The antenna's pole type and the total station's micro-movement values survive a copy
+        // through writeObject/readObject, as Intent extras are copied.
+        [Fact]
+        public void AntennaAndTotalStationSettings_KeepTheirValuesThroughSerialization()
+        {
+            var antenna = new GPSAntenna { Height = 1.8, PoleType = TPoleType.Prims360_GRZ122 };
+            var antennaCopy = (GPSAntenna)Java.IO.Serialization.Copy(antenna);
+            Assert.Equal(1.8, antennaCopy.Height, 6);
+            Assert.Equal(TPoleType.Prims360_GRZ122, antennaCopy.PoleType);
+
+            var tps = new TPSSettings { MicroMovementsDistance = 25, MicroMovementsShift = 0.05f };
+            var tpsCopy = (TPSSettings)Java.IO.Serialization.Copy(tps);
+            Assert.Equal(25f, tpsCopy.MicroMovementsDistance);
+            Assert.Equal(0.05f, tpsCopy.MicroMovementsShift);
+        }
+
         // Issue 16: the base position and the NMEA simulation's coordinates read back on a phone
         // whose decimal separator is a comma.
         [Fact]

@@ -101,6 +101,34 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void Networks_NodeReturnedByAddNodeKeepsItsPointWhenControlsComeFirst()
+        {
+            // Controls added before the free node: sorting puts the free node first, and the object
+            // AddNode gave back still describes point 3 (same lines as the tests above).
+            VerticalNetAdj level = new VerticalNetAdj();
+            level.AddControlNode(1, 100.0);
+            level.AddControlNode(2, 110.0);
+            VerticalNetAdjNode p = level.AddNode(3, 0);
+            level.AddObservation(1, 3, 5.010, 1);
+            level.AddObservation(3, 2, 5.000, 1);
+            Assert.True(level.Solve(false));
+            Assert.Equal(3, p.m_IDpoint);
+            Assert.Equal(105.005, p.m_dElevationAdjusted, 6);
+
+            HorizontalNetAdj net = new HorizontalNetAdj();
+            net.AddControlNode(1, 0, 0);
+            net.AddControlNode(2, 200, 0);
+            HorizontalNetAdjNode q = net.AddNode(3, 100.5, 1.0);
+            net.AddDistanceObservation(1, 3, 100.02, 0.01);
+            net.AddDistanceObservation(3, 2, 100.00, 0.01);
+            net.AddAzimutObservation(1, 3, Math.PI / 2, 1);
+            Assert.True(net.Solve(false));
+            Assert.Equal(3, q.m_IDpoint);
+            Assert.Equal(100.01, q.m_dXAdjusted, 4);
+            Assert.Equal(0.0, q.m_dYAdjusted, 4);
+        }
+
+        [Fact]
         public void Helmert2D_FindsShiftRotationAndScale()
         {
             // x' = 1.2x - 1.6y + 100, y' = 1.2y + 1.6x + 200: scale 2, rotation atan2(1.6, 1.2).
