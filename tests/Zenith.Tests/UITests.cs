@@ -86,6 +86,14 @@ namespace Zenith.Tests
 
         public void Dispose()
         {
+            // A failed test may leave a dialog or the keyboard open (BaseDlgKeyboardActivity.Active);
+            // the tests after it expect neither.
+            foreach (Dialog d in Host.Dialogs)
+                Host.Invoke(() => d.Dismiss());
+            BaseDlgKeyboardActivity keyboard = Host.Top as BaseDlgKeyboardActivity;
+            if (keyboard != null)
+                Host.Invoke(() => keyboard.Finish());
+            Host.WaitIdle();
             try { Directory.Delete(root, true); } catch { }
         }
 
@@ -177,6 +185,22 @@ namespace Zenith.Tests
             Host.Tap(Button(keyboard.BottomBar, 0));
             Assert.Equal(Result.Canceled, screen.Results.Last().Item2);
             Assert.Equal(2.25, screen.HeightEdit.Value, 9);
+
+            // The units button cycles cm, if, in, yd: the text stays the number plus one unit, which OK reads.
+            Host.Invoke(() => screen.AskWithKeyboard("Height", screen.HeightEdit));
+            Host.WaitIdle();
+            edit = KeyboardEdit(out keyboard);
+            View units = Host.Walk(keyboard.FindViewById<LinearLayout>(Resource.Id.panelEdit)).OfType<IconButton>().Single();
+            for (int i = 0; i < 4; i++)
+            {
+                Host.Tap(units);
+                Assert.Equal("2.250" + Host.TextOf(units), edit.Text);
+            }
+            var metres = new Dictionary<string, double> { { "cm", 0.01 }, { "if", 0.3048 }, { "in", 0.0254 }, { "yd", 0.9144 } };
+            double expected = 2.25 * metres[Host.TextOf(units)];
+            Host.Tap(Button(keyboard.BottomBar, 3));   // OK
+            Assert.Equal(expected, screen.HeightEdit.Value, 0.001);   // the owner keeps millimetres
+            Assert.False(BaseDlgKeyboardActivity.Active);
         }
 
         [Fact]
@@ -240,6 +264,19 @@ namespace Zenith.Tests
             Assert.Empty(Host.Dialogs);
         }
 
+        [Fact]
+        public void ListPromptWithYesAndNoShowsYesAndNoButtons()
+        {
+            var pressed = new List<Tuple<Messages.DialogButton, int>>();
+            Host.Invoke(() => Messages.MessagePrompt_List(screen, Messages.DialogButton.Yes | Messages.DialogButton.No, "Port", new[] { "Bluetooth", "Serial" }, 1, (b, i) => pressed.Add(Tuple.Create(b, i))));
+            Host.WaitIdle();
+            Android.App.AlertDialog d = TopDialog();
+            Assert.Equal("Yes", Host.TextOf(d.GetButton((int)DialogButtonType.Positive)));
+            Assert.Equal("No", Host.TextOf(d.GetButton((int)DialogButtonType.Negative)));
+            Host.PressDialogButton(DialogButtonType.Positive);
+            Assert.Equal(new[] { Tuple.Create(Messages.DialogButton.Ok, 1) }, pressed);
+        }
+
         // ---- job 4: panels inflated from layout XML ----
 
         const string PanelsXml =
@@ -278,6 +315,49 @@ namespace Zenith.Tests
             Assert.True(sw.SwitchComponent.Checked);
         }
 
+        [Fact]
+        public void SwitchTogglesOnATapButNotOnACancelledTouch()
+        {
+            SwitchButton sw = Host.Invoke(() => new SwitchButton(screen));
+            int changes = 0;
+            sw.OnChangedValue += (sender, e) => changes++;
+
+            // A touch taken away (e.g. by a scrolling parent) ends in Cancel, not Up.
+            Host.Invoke(() =>
+            {
+                long down = SystemClock.UptimeMillis();
+                sw.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, 1, 1, 0));
+                sw.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Cancel, 1, 1, 0));
+            });
+            Assert.False(sw.Checked);
+            Assert.Equal(0, changes);
+
+            Host.Tap(sw);
+            Assert.True(sw.Checked);
+            Assert.Equal(1, changes);
+        }
+
+        [Fact]
+        public void ComboInputOpensOneListOnATapBesideItsIconInComboModeAndNoneInActionMode()
+        {
+            ComboInput combo = Host.Invoke(() =>
+            {
+                var c = new ComboInput(screen);
+                c.ComboInputMode = ComboInputMode.Combo;
+                c.SetSpinner("Protocol", new[] { "CMR", "RTCM3" }, 0);
+                c.Layout(0, 0, 400, 60);   // laid out as on screen: its centre is left of the icon
+                return c;
+            });
+            Host.Tap(combo);
+            Assert.Single(Host.Dialogs);
+            Host.PressDialogButton(DialogButtonType.Negative);
+            Assert.Empty(Host.Dialogs);
+
+            Host.Invoke(() => combo.ComboInputMode = ComboInputMode.Action);
+            Host.Tap(combo);
+            Assert.Empty(Host.Dialogs);
+        }
+
         // ---- job 5: lists, popup menu, menu dialog ----
 
         [Fact]
@@ -288,7 +368,8 @@ namespace Zenith.Tests
             var states = new List<AdvanceListViewAdapter.AdapterState>();
             AdvanceListViewAdapter adapter = Host.Invoke(() =>
             {
-                var a = new AdvanceListViewAdapter(screen, screen, screen.List, items, Resource.Layout.Menu_Item);
+                // The provider row holds the check box (chDelete) the multi modes show.
+                var a = new AdvanceListViewAdapter(screen, screen, screen.List, items, Zenith_Manager_Android.Resource.Layout.list_item_provider);
                 a.OnItemClick += (sender, e) => clicked.Add(e.Position);
                 a.OnStateChange += state => states.Add(state);
                 screen.List.Adapter = a;
@@ -307,6 +388,11 @@ namespace Zenith.Tests
             Assert.Equal(new[] { 1 }, clicked);
             Assert.Equal(AdvanceListViewAdapter.AdapterState.MultiDelete, adapter.State);
             Assert.Equal(new object[] { items[0], items[2] }, adapter.CheckedItems.ToArray());
+
+            // Ticking a row's own check box counts as well.
+            Host.Tap(screen.List.GetChildAt(1).FindViewById<CheckBox>(Resource.Id.chDelete));
+            Assert.Equal(new object[] { items[0], items[1], items[2] }, adapter.CheckedItems.ToArray());
+            Assert.True(screen.List.GetChildAt(1).FindViewById<CheckBox>(Resource.Id.chDelete).Checked);
 
             Host.Invoke(() => adapter.ClearSelection());
             Assert.Empty(adapter.CheckedItems);
