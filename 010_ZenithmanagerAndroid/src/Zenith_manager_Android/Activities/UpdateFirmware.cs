@@ -322,7 +322,7 @@ namespace Zenith_Manager_Android.Activities
         {
             UpdateFirmware mParent;
             int mItemLayoutResource;
-            public FirmwareFileAdapter(UpdateFirmware parent, Context context, ListView listView, ArrayList properties, int itemLayoutResource) : base(parent, context, listView, properties, itemLayoutResource, 2131034256)
+            public FirmwareFileAdapter(UpdateFirmware parent, Context context, ListView listView, ArrayList properties, int itemLayoutResource) : base(parent, context, listView, properties, itemLayoutResource, Resource.Color.colorSelection)
             {
                 mParent = parent;
                 mItemLayoutResource = itemLayoutResource;

@@ -458,7 +458,7 @@ namespace Zenith_Manager_Android.Configuration
             private NTRIPServers owner;
 
             public NTRIPServerListAdapter(NTRIPServers owner, Context context, ListView listView, ArrayList items, int layoutId)
-                : base(owner, context, listView, items, layoutId, 2131034256)
+                : base(owner, context, listView, items, layoutId, Resource.Color.colorSelection)
             {
                 this.owner = owner;
             }
@@ -471,11 +471,11 @@ namespace Zenith_Manager_Android.Configuration
                 {
                     var ntrip = GetItem(position) as global::Zenith_manager_Android.Profile.NTRIPServer;
 
-                    ImageView icon = view.FindViewById<ImageView>(2131230913);
-                    icon.SetImageResource(2131165436);
+                    ImageView icon = view.FindViewById<ImageView>(Resource.Id.listitem_ntrip_logo);
+                    icon.SetImageResource(Resource.Drawable.Conf_NTRIPServer);
 
-                    TextView nameText = view.FindViewById<TextView>(2131230965);
-                    TextView detailText = view.FindViewById<TextView>(2131230962);
+                    TextView nameText = view.FindViewById<TextView>(Resource.Id.listitem_ntrip_name);
+                    TextView detailText = view.FindViewById<TextView>(Resource.Id.listitem_ntrip_detail);
 
                     // ntrip is used without a null check, so every item in the list is expected to
                     // be an NTRIPServer.

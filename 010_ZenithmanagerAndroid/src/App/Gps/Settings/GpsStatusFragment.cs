@@ -80,9 +80,9 @@ namespace App.Gps.Settings
 				activity = Activity;
 			}
 			adapter = new ColorItemAdapter(activity, activity, ColorItemAdapter.ColorKind.Primary);
-			RootView = inflater.Inflate(2131361860, container, false);
-			listView = RootView.FindViewById<ListView>(2131231002);
-			emptyTextView = RootView.FindViewById<TextView>(2131230945);
+			RootView = inflater.Inflate(Zenith_Manager_Android.Resource.Layout.Content_Status, container, false);
+			listView = RootView.FindViewById<ListView>(Zenith_Manager_Android.Resource.Id.lvStatus);
+			emptyTextView = RootView.FindViewById<TextView>(Zenith_Manager_Android.Resource.Id.lblStatusEmpty);
 
 			if (listView != null)
 			{
