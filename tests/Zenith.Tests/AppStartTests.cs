@@ -17,7 +17,7 @@ namespace Zenith.Tests
     {
     }
 
-    // Issue 6: the start, from the manifest's launcher through the licence to the main screen.
+    // The start, from the manifest's launcher through the licence to the main screen.
     [Collection("Phone")]
     public class AppStartTests
     {

@@ -20,7 +20,7 @@ namespace Zenith.Tests
     [CollectionDefinition("Communication", DisableParallelization = true)]
     public class CommunicationCollection { }
 
-    // Issue 3: the ports of 003 and the CoreAndroid helpers of 006, through their public calls.
+    // The ports of 003 and the CoreAndroid helpers of 006, through their public calls.
     [Collection("Communication")]
     public class CommunicationTests : DeviceFixture
     {
@@ -132,7 +132,7 @@ namespace Zenith.Tests
             Assert.Equal("GET,GPS.STATUS\r\n", answer);
         }
 
-        // Issue 14: the compass hands on its readings as invariant text; the server reads a client's ASCII line.
+        // The compass hands on its readings as invariant text; the server reads a client's ASCII line.
         [Fact]
         public void CompassAndServer_HandOnReadableText()
         {
@@ -161,7 +161,7 @@ namespace Zenith.Tests
             }
         }
 
-        // Issue 14: Open to an LE device returns, twice to a present one (connected) and once to an absent one.
+        // Open to an LE device returns, twice to a present one (connected) and once to an absent one.
         [Fact]
         public void BluetoothLE_Open_ReturnsForPresentAndAbsentDevices()
         {

@@ -11,7 +11,7 @@ using Zenith_Manager_Android.GPS;
 
 namespace Zenith.Tests
 {
-    // Issue 7: connecting to a receiver and seeing its status, each job from the app's start
+    // Connecting to a receiver and seeing its status, each job from the app's start
     // (licence accepted). Hidden strings read as "#" + index in hex: the drawer's Connect 5230,
     // Disconnect 6691, Connect QR 5263, Tools' raw data 5333, Exit 5476; the connected toast 6652,
     // the disconnected toast's end 6619, the not-possible-to-connect toast 51286, the not-connected

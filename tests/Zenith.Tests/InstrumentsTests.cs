@@ -24,7 +24,7 @@ using Zenith_Manager_Android.Utils;
 
 namespace Zenith.Tests
 {
-    // Issue 5: 007 (NMEA receiver, quality control, total stations) and the 010 receiver model.
+    // 007 (NMEA receiver, quality control, total stations) and the 010 receiver model.
     [Collection("Device")]
     public class InstrumentsTests : DeviceFixture
     {
@@ -96,7 +96,7 @@ namespace Zenith.Tests
             }
         }
 
-        // Issue 14: GGA's time fraction is a decimal fraction of a second; fix quality 2 is differential.
+        // GGA's time fraction is a decimal fraction of a second; fix quality 2 is differential.
         [Fact]
         public void NmeaParser_Gga_ReadsTimeFractionAndDifferentialQuality()
         {
@@ -372,7 +372,7 @@ namespace Zenith.Tests
             Assert.Equal(0.05f, tpsCopy.MicroMovementsShift);
         }
 
-        // Issue 16: the base position and the NMEA simulation's coordinates read back on a phone
+        // The base position and the NMEA simulation's coordinates read back on a phone
         // whose decimal separator is a comma.
         [Fact]
         public void BasePosition_IsReadBack_UnderADecimalCommaCulture()

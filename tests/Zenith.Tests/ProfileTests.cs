@@ -11,7 +11,7 @@ using Zenith_Manager_Android.Configuration;
 
 namespace Zenith.Tests
 {
-    // Issue 8: receiver profiles (new, load, save) and the wizard's screens, driven from the
+    // Receiver profiles (new, load, save) and the wizard's screens, driven from the
     // launcher with the licence accepted and the stand-in receiver connected.
     [Collection("Phone")]
     public class ProfileTests

@@ -11,7 +11,7 @@ using Zenith_Manager_Android.Utils;
 
 namespace Zenith.Tests
 {
-    // Issue 9: the receiver set-up screens and commands, each from the app's start (licence
+    // The receiver set-up screens and commands, each from the app's start (licence
     // accepted). Hidden strings read as "#" + index in hex: the drawer's Settings 4531, About 5465,
     // NMEA output 5377, antenna 5400; the configuration tab 4696; the antenna height button's
     // prefix 6730; the GPRS button's up 51381 and down 51412 texts, its up toast 51437; the antenna

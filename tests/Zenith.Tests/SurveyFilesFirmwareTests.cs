@@ -10,7 +10,7 @@ using Zenith_Manager_Android.GPS;
 
 namespace Zenith.Tests
 {
-    // Issue 10: the static survey, the receiver's raw data files and the firmware update, from the
+    // The static survey, the receiver's raw data files and the firmware update, from the
     // drawer's Tools (licence accepted, the paired receiver connected). Hidden strings read as "#" +
     // index in hex: the drawer's raw data 5333, static survey 5350 and firmware 5423 entries; the
     // base refusal 5489, 5564, 5631; the no SD card toast 51212. The receiver's answers are written

@@ -70,7 +70,7 @@ namespace Zenith.Tests
         }
     }
 
-    // Issue 4: the UI library (004) driven through the stand-in's host as a user does.
+    // The UI library (004) driven through the stand-in's host as a user does.
     public class UITests : IDisposable
     {
         readonly string root;
@@ -104,7 +104,7 @@ namespace Zenith.Tests
             return Host.Walk(root).OfType<TextView>().FirstOrDefault(t => t.Text == text);
         }
 
-        // ---- job 1: a BaseActivity screen with app bar and bottom bar ----
+        // ---- a BaseActivity screen with app bar and bottom bar ----
 
         [Fact]
         public void BottomBarButtonsReportTheirPositionAndBackActsAsTheBackButton()
@@ -130,7 +130,7 @@ namespace Zenith.Tests
             Assert.Equal(new[] { 2 }, screen.DoubleClicks);
         }
 
-        // ---- job 2: keyboard dialogs ----
+        // ---- keyboard dialogs ----
 
         static EditText KeyboardEdit(out BaseDlgKeyboardActivity keyboard)
         {
@@ -216,7 +216,7 @@ namespace Zenith.Tests
             Assert.Equal(Result.Ok, screen.Results.Last().Item2);
             Assert.Equal(0.0, screen.HeightEdit.Value, 9);
         }
-        // ---- job 3: messages ----
+        // ---- messages ----
 
         static Android.App.AlertDialog TopDialog() { return Host.Dialogs.OfType<Android.App.AlertDialog>().LastOrDefault(); }
 
@@ -277,7 +277,7 @@ namespace Zenith.Tests
             Assert.Equal(new[] { Tuple.Create(Messages.DialogButton.Ok, 1) }, pressed);
         }
 
-        // ---- job 4: panels inflated from layout XML ----
+        // ---- panels inflated from layout XML ----
 
         const string PanelsXml =
             "<LinearLayout xmlns:android=\"http://schemas.android.com/apk/res/android\" xmlns:app=\"http://schemas.android.com/apk/res-auto\" android:orientation=\"vertical\">" +
@@ -358,7 +358,7 @@ namespace Zenith.Tests
             Assert.Empty(Host.Dialogs);
         }
 
-        // ---- job 5: lists, popup menu, menu dialog ----
+        // ---- lists, popup menu, menu dialog ----
 
         [Fact]
         public void ListAdapterReportsItemClicksAndCollectsTheCheckedItemsInMultiDelete()
@@ -449,7 +449,7 @@ namespace Zenith.Tests
             Assert.Empty(Host.Dialogs);
         }
 
-        // ---- job 6: toast ----
+        // ---- toast ----
 
         [Fact]
         public void ToastTextReachesTheHost()
