@@ -321,13 +321,13 @@ namespace Zenith_Manager_Android.Activities
                 changed = true;
                 // The position comes from ShowContextMenu, set when the menu opened. It is assumed
                 // to still be valid when the dialog answers.
-                int num = (int)contextMenu.Tag;
-                BTDevice o = deviceListAdapter[num];
+                int position = (int)contextMenu.Tag;
+                BTDevice o = deviceListAdapter[position];
                 // The item is removed by reference from the backing list. The adapter reads that
                 // same list, so only a notify is needed.
                 devices.Remove(o);
                 deviceListAdapter.NotifyDataSetChanged();
-                ListViewUtils.EnsureVisible(listView, num);
+                ListViewUtils.EnsureVisible(listView, position);
             }
             else
             {
@@ -351,13 +351,13 @@ namespace Zenith_Manager_Android.Activities
                 {
                     return;
                 }
-                int num = (int)contextMenu.Tag;
-                DeleteDevice(num);
+                int position = (int)contextMenu.Tag;
+                DeleteDevice(position);
             }
             else
             {
-                int num2 = (int)contextMenu.Tag;
-                EditDevice(num2);
+                int position = (int)contextMenu.Tag;
+                EditDevice(position);
             }
         }
 
