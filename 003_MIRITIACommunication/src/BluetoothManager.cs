@@ -45,7 +45,7 @@ namespace MIRITIA.Communication
             m_context = context;
             m_BTPort = port;
             m_BTadapter = BluetoothAdapter.DefaultAdapter;
-            m_state = 0;
+            m_state = Bluetooth.STATE_NONE;
             m_handler = handler;
             m_ConnectedDevice = null;
         }
@@ -61,7 +61,7 @@ namespace MIRITIA.Communication
             try
             {
                 m_state = state;
-                m_handler.ObtainMessage(1, state, -1).SendToTarget();
+                m_handler.ObtainMessage(Bluetooth.MESSAGE_STATE_CHANGE, state, -1).SendToTarget();
             }
             catch
             {
@@ -103,7 +103,7 @@ namespace MIRITIA.Communication
                 acceptThread.Start();
             }
 
-            SetState(1);
+            SetState(Bluetooth.STATE_LISTEN);
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
@@ -134,7 +134,7 @@ namespace MIRITIA.Communication
                     acceptThread = null;
                 }
 
-                SetState(0);
+                SetState(Bluetooth.STATE_NONE);
 
             }
             catch
@@ -163,7 +163,7 @@ namespace MIRITIA.Communication
                 if (device != null)
                 {
                     // Cancel any thread attempting to make a connection
-                    if (m_state == 2 && connectThread != null)
+                    if (m_state == Bluetooth.STATE_CONNECTING && connectThread != null)
                     {
                         connectThread.Cancel();
                         connectThread = null;
@@ -182,7 +182,7 @@ namespace MIRITIA.Communication
                     if (connectThread.SocketAvailable)
                     {
                         connectThread.Start();
-                        SetState(2);
+                        SetState(Bluetooth.STATE_CONNECTING);
 
                         bRet = true;
                     }
@@ -232,13 +232,13 @@ namespace MIRITIA.Communication
             connectedThread.Start();
 
             // Send the name of the connected device back to the UI Activity
-            Message msg = m_handler.ObtainMessage(4);
+            Message msg = m_handler.ObtainMessage(Bluetooth.MESSAGE_DEVICE_NAME);
             Bundle bundle = new Bundle();
             bundle.PutString(BUNDLE_DEVICE_NAME, device.Name);
             msg.Data = bundle;
             m_handler.SendMessage(msg);
 
-            SetState(3);
+            SetState(Bluetooth.STATE_CONNECTED);
             m_bIsReconnecting = false;
             m_bAbortReconnect = false;
         }
@@ -251,10 +251,10 @@ namespace MIRITIA.Communication
         {
             try
             {
-                SetState(1);
+                SetState(Bluetooth.STATE_LISTEN);
 
                 // Send a failure message back to the Activity
-                Message msg = m_handler.ObtainMessage(5);
+                Message msg = m_handler.ObtainMessage(Bluetooth.MESSAGE_TOAST);
                 Bundle bundle = new Bundle();
                 bundle.PutString("msg", "Unable to connect device");
                 msg.Data = bundle;
@@ -276,7 +276,7 @@ namespace MIRITIA.Communication
             try
             {
                 // Send a failure message back to the Activity
-                Message msg = m_handler.ObtainMessage(5);
+                Message msg = m_handler.ObtainMessage(Bluetooth.MESSAGE_TOAST);
                 Bundle bundle = new Bundle();
                 bundle.PutString("msg", "Device connection was lost");
                 msg.Data = bundle;
@@ -303,7 +303,7 @@ namespace MIRITIA.Communication
                 if (reconnecting && m_BTPort.AutoReconnect)
                 {
 
-                    SetState(1);
+                    SetState(Bluetooth.STATE_LISTEN);
                     m_BTPort.WriteLogFile("Bluetooth: Reconnecting...");
                     Close();
                     if (!m_bIsReconnecting)
@@ -315,7 +315,7 @@ namespace MIRITIA.Communication
                 else
                 {
                     m_BTPort.Close();
-                    SetState(1);
+                    SetState(Bluetooth.STATE_LISTEN);
                 }
 
             }
@@ -340,7 +340,7 @@ namespace MIRITIA.Communication
             lock (this)
             {
 
-                if (m_state != 3) return;
+                if (m_state != Bluetooth.STATE_CONNECTED) return;
                 r = connectedThread;
             }
             // Perform the write unsynchronized
@@ -362,7 +362,7 @@ namespace MIRITIA.Communication
             lock (this)
             {
 
-                if (m_state != 3) return;
+                if (m_state != Bluetooth.STATE_CONNECTED) return;
                 r = connectedThread;
             }
             // Perform the write unsynchronized
@@ -496,7 +496,7 @@ namespace MIRITIA.Communication
                 }
 
                 // Listen to the server socket if we're not connected
-                while (m_BTManager.m_state != 3)
+                while (m_BTManager.m_state != Bluetooth.STATE_CONNECTED)
                 {
                     try
                     {
@@ -519,15 +519,15 @@ namespace MIRITIA.Communication
                         {
                             switch (m_BTManager.m_state)
                             {
-                                case 1:
+                                case Bluetooth.STATE_LISTEN:
 
-                                case 2:
+                                case Bluetooth.STATE_CONNECTING:
 
                                     // Situation normal. Start the connected thread.
                                     m_BTManager.Connected(socket, socket.RemoteDevice);
                                     break;
-                                case 0:
-                                case 3:
+                                case Bluetooth.STATE_NONE:
+                                case Bluetooth.STATE_CONNECTED:
                                     // Either not ready or already connected. Terminate new socket.
                                     try
                                     {
@@ -1000,7 +1000,7 @@ namespace MIRITIA.Communication
                     m_OutStream.Write(buffer, 0, buffer.Length);
 
                     // Share the sent message back to the UI Activity
-                    m_BTManager.m_handler.ObtainMessage(3, -1, -1, buffer).SendToTarget();
+                    m_BTManager.m_handler.ObtainMessage(Bluetooth.MESSAGE_WRITE, -1, -1, buffer).SendToTarget();
                 }
                 catch (IOException e)
                 {
