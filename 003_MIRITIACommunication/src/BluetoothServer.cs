@@ -216,7 +216,7 @@ namespace MIRITIA.Communication
 
             public override void HandleMessage(Message msg)
             {
-                switch ((int)msg.What)
+                switch (msg.What)
                 {
                     case STATE_CONNECTION_STARTED: // we are connected
                         m_BTManager.m_Connected = true;
