@@ -828,43 +828,6 @@ namespace MIRITIA.Topo
             }
         }
         /// <summary>
-        /// Swap two nodes content
-        /// </summary>
-        /// <param name="node1"></param>
-        /// <param name="node2"></param>
-		private void SwapNodes(HorizontalNetAdjNode node1, HorizontalNetAdjNode node2)
-		{
-            // The swap moves field contents between the two objects rather than exchanging their
-            // list slots. A node reference that a caller got back from AddNode can therefore end
-            // up describing a different point after Solve. Standard deviations and ellipse values
-            // are not moved.
-            HorizontalNetAdjNode aux = new HorizontalNetAdjNode();
-			aux.m_IDpoint = node1.m_IDpoint;
-			aux.m_sPointName = node1.m_sPointName;
-			aux.m_bControlPoint = node1.m_bControlPoint;
-			aux.m_dX = node1.m_dX;
-			aux.m_dY = node1.m_dY;
-			aux.m_dXAdjusted = node1.m_dXAdjusted;
-			aux.m_dYAdjusted = node1.m_dYAdjusted;
-			if (aux != null)
-            {
-                node1.m_IDpoint = node2.m_IDpoint;
-                node1.m_sPointName = node2.m_sPointName;
-                node1.m_bControlPoint = node2.m_bControlPoint;
-                node1.m_dX = node2.m_dX;
-                node1.m_dY = node2.m_dY;
-                node1.m_dXAdjusted = node2.m_dXAdjusted;
-                node1.m_dYAdjusted = node2.m_dYAdjusted;
-                node2.m_IDpoint = aux.m_IDpoint;
-                node2.m_sPointName = aux.m_sPointName;
-                node2.m_bControlPoint = aux.m_bControlPoint;
-                node2.m_dX = aux.m_dX;
-                node2.m_dY = aux.m_dY;
-                node2.m_dXAdjusted = aux.m_dXAdjusted;
-                node2.m_dYAdjusted = aux.m_dYAdjusted;
-            }
-        }
-        /// <summary>
         /// Sorting observations
         /// </summary>
         private void SortObservations()

@@ -429,38 +429,5 @@ namespace MIRITIA.Topo
 				}
 			}
 		}
-
-		/// <summary>
-		/// The field values are swapped, not the list entries, so a caller's reference ends up
-		/// pointing at a different point's data.
-		/// </summary>
-		private void Swap(VerticalNetAdjNode node1, VerticalNetAdjNode node2)
-		{
-			VerticalNetAdjNode nodeT = new VerticalNetAdjNode();
-
-			nodeT.m_bControlElevation= node1.m_bControlElevation;
-			nodeT.m_IDpoint			= node1.m_IDpoint;
-			nodeT.m_sPointName		= node1.m_sPointName;
-			nodeT.m_dElevation		= node1.m_dElevation;
-			nodeT.m_dElevationStdDev= node1.m_dElevationStdDev;
-			nodeT.m_dElevationAdjusted = node1.m_dElevationAdjusted;
-
-			if (nodeT != null)
-			{
-				node1.m_IDpoint			= node2.m_IDpoint;
-				node1.m_sPointName		= node2.m_sPointName;
-				node1.m_dElevation		= node2.m_dElevation;
-				node1.m_dElevationAdjusted = node2.m_dElevationAdjusted;
-				node1.m_bControlElevation= node2.m_bControlElevation;
-				node1.m_dElevationStdDev= node2.m_dElevationStdDev;
-				
-				node2.m_IDpoint			= nodeT.m_IDpoint;
-				node2.m_sPointName		= nodeT.m_sPointName;
-				node2.m_dElevation		= nodeT.m_dElevation;
-				node2.m_dElevationAdjusted = nodeT.m_dElevationAdjusted;
-				node2.m_bControlElevation= nodeT.m_bControlElevation;
-				node2.m_dElevationStdDev= nodeT.m_dElevationStdDev;
-			}
-		}
 	}
 }
