@@ -112,26 +112,10 @@ namespace MIRITIA.Communication
             {
                 if (m_BTManager.Open(comm.BTAddress))
                 {
-                    // Spins without sleeping or a timeout until the manager leaves
-                    // STATE_CONNECTING, so the calling thread stays blocked for the whole
-                    // connection attempt.
-                    while (m_BTManager.GetState() == STATE_CONNECTING)
-                    {
-                        if (m_BTManager.GetState() == STATE_CONNECTED || m_BTManager.GetState() == STATE_NONE)
-                        {
-                            break;
-                        }
-                    }
-                    // Only STATE_CONNECTED counts as success; ending in STATE_NONE or STATE_LISTEN
+                    // The calling thread stays blocked for the whole connection attempt. Only
+                    // STATE_CONNECTED counts as success; ending in STATE_NONE or STATE_LISTEN
                     // returns false.
-                    if (m_BTManager.GetState() == STATE_CONNECTED)
-                    {
-                        bResult = true;
-                    }
-                    else
-                    {
-                        bResult = false;
-                    }
+                    bResult = WaitForConnected();
                 }
                 else
                 {
