@@ -56,7 +56,6 @@ namespace Zenith_Manager_Android.Activities
             AppBar.SetAppIcon(0);
             BottomBar.AddButton(BottomBarButton.BackTransparent);
             BottomBar.AddButton(BottomBarButton.ConfirmTransparent);
-            // This Delete button is at position 2, which OnBarItemClicked does not handle.
             BottomBar.AddButton(BottomBarButton.Delete, ResourceStrings.ReadPrefixedString(9522));
             BottomBar.RegisterBarListener(this);
             inputName = FindViewById<PanelTextInput>(Resource.Id.inputName);
@@ -86,6 +85,15 @@ namespace Zenith_Manager_Android.Activities
                             _ = intent2.PutExtra(ResourceStrings.ReadPrefixedString(45605), inputName.EditComponent.Text);
                             _ = intent2.PutExtra(ResourceStrings.ReadPrefixedString(45616), inputPin.EditComponent.Text);
                             SetResult(Result.Ok, intent2);
+                            Finish();
+                            break;
+                        }
+                    case 2:
+                        {
+                            // The manager asks before it deletes the receiver at this index.
+                            Intent intent2 = new Intent();
+                            _ = intent2.PutExtra(ResourceStrings.ReadPrefixedString(5004), deviceIndex);
+                            SetResult(Result.FirstUser, intent2);
                             Finish();
                             break;
                         }

@@ -200,6 +200,8 @@ namespace Zenith_Manager_Android.Activities
                     // This runs for both Ok and Cancel, so the highlight from the context menu is
                     // always cleared.
                     deviceListAdapter.ClearSelection();
+                    if (resultCode == Result.FirstUser)
+                        DeleteDevice(data.GetIntExtra(ResourceStrings.ReadPrefixedString(5004), -1));
                     break;
                 case 2:
                     if (resultCode == Result.Ok && BTDeviceScanActivity.SelectedDevice.Count > 0)

@@ -139,6 +139,13 @@ namespace Zenith.Tests
                 Assert.True(phone.Type("inputPin", "4321"));
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.Contains("lblInstrument (TextView): Rover 7", phone.Screen());
+                // Delete on the edit screen asks on the list; No keeps the receiver.
+                Assert.True(phone.Tap("btnAction"));
+                Assert.True(phone.Tap("#009941"));
+                Assert.True(phone.Tap("bottombar:2"));
+                Assert.IsType<BTManagerActivity>(phone.Top);
+                Assert.True(phone.Tap("No"));
+                Assert.Contains("lblInstrument (TextView): Rover 7", phone.Screen());
                 // Back saves the list.
                 Assert.True(phone.Tap("bottombar:0"));
                 Assert.IsType<MainActivity>(phone.Top);

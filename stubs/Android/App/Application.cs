@@ -41,5 +41,6 @@ namespace Android.App
     {
         Canceled = 0,
         Ok = -1,
+        FirstUser = 1,
     }
 }
