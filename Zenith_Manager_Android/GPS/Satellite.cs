@@ -113,13 +113,13 @@ namespace Zenith_Manager_Android.GPS
 		internal static void LoadStrings ()
 		{
 			// Strings load only once. Setting the hook later has no effect. A replacement array
-			// must keep the same order and hold at least 31 entries, because index 30 is read.
+			// must keep the same order and hold at least 32 entries, because index 31 is read.
 			if (strList == null) {
 				if (ProcLanguageLoadStrings != null) {
 					strList = ProcLanguageLoadStrings ();
 				} else {
 					// Layout: 0-3 system names, 4-18 compass points, 19-23 elevation bands, 24-29
-					// signal bands, 30 BeiDou.
+					// signal bands, 30 BeiDou, 31 the compass point SW.
 					strList = new string[] {
 						"GPS",
 						"GLONASS",
@@ -155,7 +155,9 @@ namespace Zenith_Manager_Android.GPS
 						"GOOD",
 						"STRONG",
 
-						"BEIDOU"
+						"BEIDOU",
+
+						"SW"
 					};
 				}
 			}
@@ -214,7 +216,7 @@ namespace Zenith_Manager_Android.GPS
 			} else if (dAzimth >= 191.25 & dAzimth < 213.75) {
 				sRet = strList [13];
 			} else if (dAzimth >= 213.75 & dAzimth < 236.25) {
-				sRet = strList [12];
+				sRet = strList [31];
 			} else if (dAzimth >= 236.25 & dAzimth < 258.75) {
 				sRet = strList [14];
 			} else if (dAzimth >= 258.75 & dAzimth < 281.25) {

@@ -372,6 +372,14 @@ namespace Zenith.Tests
             Assert.Equal(0.05f, tpsCopy.MicroMovementsShift);
         }
 
+        // A satellite's azimuth is named by its compass sector; south-west has its own name.
+        [Fact]
+        public void Satellite_AzimuthText_NamesTheSouthWestSector()
+        {
+            Assert.Equal("SW", Satellite.GetAzimuthText((float)(225 * Math.PI / 180), false));
+            Assert.Equal("S", Satellite.GetAzimuthText((float)Math.PI, false));
+        }
+
         // The base position and the NMEA simulation's coordinates read back on a phone
         // whose decimal separator is a comma.
         [Fact]
