@@ -119,16 +119,17 @@ namespace MIRITIA.Communication
         }
 
         /// <summary>
-        /// This runs for every status. Each completed write starts the next queued one, so the
-        /// chain advances only while each step issues a descriptor write.
+        /// This runs for every status. Each completed write starts the next queued one; a queued
+        /// characteristic that issues no descriptor write (absent, or failing) is skipped.
         /// </summary>
         public override void OnDescriptorWrite(BluetoothGatt gatt, BluetoothGattDescriptor descriptor, GattStatus status)
         {
             // Remove from stack once the write operation is successfully acknowledged
-            if (m_BluetoothLEManager.notificationStack.Count > 0)
+            while (m_BluetoothLEManager.notificationStack.Count > 0)
             {
                 BluetoothGattCharacteristic service = m_BluetoothLEManager.notificationStack.Pop();
-                EnableNotification(service);
+                if (EnableNotification(service))
+                    break;
             }
         }
 
@@ -207,9 +208,9 @@ namespace MIRITIA.Communication
 
             global::Android.Util.Log.Debug("GattCallback", "enable notification");
             // 0x2902 is the standard Client Characteristic Configuration descriptor. The
-            // indication enable value is copied into a byte array for SetValue.
-            var value = new byte[BluetoothGattDescriptor.EnableIndicationValue.Count];
-            BluetoothGattDescriptor.EnableIndicationValue.CopyTo(value, 0);
+            // notification enable value is copied into a byte array for SetValue.
+            var value = new byte[BluetoothGattDescriptor.EnableNotificationValue.Count];
+            BluetoothGattDescriptor.EnableNotificationValue.CopyTo(value, 0);
             descriptor.SetValue(value);
 
             // True only means the write was queued. Completion arrives in OnDescriptorWrite.

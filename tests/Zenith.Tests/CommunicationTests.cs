@@ -169,10 +169,15 @@ namespace Zenith.Tests
             device.AddService(BluetoothGattCallbackBase.BTLE_SERVICE.ToString(),
                 BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_1.ToString(), BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_2.ToString());
             BluetoothRadio.AddNearby("LE 0042", Address, device);
+            // A device without the optional GENERIC_4 still ends its notification chain connected.
+            var device3 = new GattStandIn();
+            device3.AddService(BluetoothGattCallbackBase.BTLE_SERVICE.ToString(), BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_1.ToString(),
+                BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_2.ToString(), BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_3.ToString());
+            BluetoothRadio.AddNearby("LE 0043", "00:80:25:3A:11:7D", device3);
             var ports = new List<BluetoothLEService>();
             try
             {
-                foreach (var (address, connected) in new[] { (Address, true), (Address, true), ("00:80:25:3A:99:99", false) })
+                foreach (var (address, connected) in new[] { (Address, true), (Address, true), ("00:80:25:3A:99:99", false), ("00:80:25:3A:11:7D", true) })
                 {
                     var port = new BluetoothLEService(Application.Context);
                     port.GattCallback = new BluetoothGattCallbackBase(port);
@@ -182,6 +187,12 @@ namespace Zenith.Tests
                     Assert.Equal(connected, open.Result);
                     Assert.Equal(connected, port.IsOpen);
                 }
+                // The device notifies GENERIC_1 (a little-endian float) as the phone asked it to.
+                string got = null;
+                ports[0].OnReceivedData += (data, len) => got = Encoding.ASCII.GetString(data, 0, len);
+                device.Notify(BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_1.ToString(), BitConverter.GetBytes(1.5f));
+                Assert.True(WaitFor(() => got != null, 10000));
+                Assert.Equal(1.5f.ToString(), got);
             }
             finally
             {

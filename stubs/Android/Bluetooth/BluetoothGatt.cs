@@ -114,10 +114,13 @@ namespace Android.Bluetooth
             lock (open) open.Remove(this);
         }
 
-        /// <summary>The device side: a characteristic changed its value; connections that enabled notification hear it.</summary>
+        /// <summary>The device side: a characteristic changed its value; connections that enabled notification hear it.
+        /// The device notifies only while its configuration descriptor (0x2902) holds the notification bit.</summary>
         internal static void Notify(BluetoothGattCharacteristic characteristic, byte[] value)
         {
             characteristic.SetValue(value);
+            byte[] config = characteristic.GetDescriptor(Java.Util.UUID.FromString("00002902-0000-1000-8000-00805f9b34fb"))?.GetValue();
+            if (config == null || config.Length == 0 || (config[0] & 1) == 0) return;
             string id = characteristic.Uuid.ToString().ToLowerInvariant();
             List<BluetoothGatt> list;
             lock (open) list = new List<BluetoothGatt>(open);
