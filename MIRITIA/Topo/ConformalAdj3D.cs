@@ -115,6 +115,10 @@ namespace MIRITIA.Topo
 								mTJ = mT.Multiply(mWeight).Multiply(mJ);						
 							else
 								mTJ = mT.Multiply(mJ);
+							// In rigid mode the scale column of J is zero; a unit pivot keeps the
+							// scale increment 0, so the scale is held at 1 while the rest is fitted.
+							if(m_bRigidBody)
+								mTJ.SetElement(0, 0, 1);
 
 							mInv = mTJ.Inverse().Multiply(mT);
 							if(bWeighted)
@@ -132,11 +136,6 @@ namespace MIRITIA.Topo
 								iIterations--;
 								iError = NETADJ_SUCCESS;
 								m_bSolved = true;
-								// Scale was still estimated during the iterations; in rigid mode
-								// it is forced to 1 only after convergence.
-								if(m_bRigidBody)
-									m_dScale = 1;
-
 								break;
 							}
 						}
@@ -238,7 +237,7 @@ namespace MIRITIA.Topo
 
 		/// <summary>
 		/// Partial derivatives of the three observation equations. Column 1 is zero in the X row
-		/// because the X component does not depend on omega.
+		/// because the X component does not depend on omega; column 0 (scale) is zero in rigid mode.
 		/// </summary>
 		private bool BuildMatrixJ(GeneralMatrix mJ)
 		{
@@ -251,7 +250,7 @@ namespace MIRITIA.Topo
 				iPos = i * 3;
 
 				// First equation
-				mJ.SetElement(iPos, 0, dM11 * point.dXOr + dM21 * point.dYOr + dM31 * point.dZOr);
+				mJ.SetElement(iPos, 0, m_bRigidBody ? 0 : dM11 * point.dXOr + dM21 * point.dYOr + dM31 * point.dZOr);
 				mJ.SetElement(iPos, 1, 0);
 				mJ.SetElement(iPos, 2, m_dScale * (-Math.Sin(m_dPhi) * Math.Cos(m_dKappa) * point.dXOr + Math.Sin(m_dPhi) * Math.Sin(m_dKappa) * point.dYOr + Math.Cos(m_dPhi) * point.dZOr));
 				mJ.SetElement(iPos, 3, m_dScale * (dM21 * point.dXOr - dM11 * point.dYOr));
@@ -261,7 +260,7 @@ namespace MIRITIA.Topo
 
 				// Second equation
 				iPos = i * 3 + 1;
-				mJ.SetElement(iPos, 0, dM12 * point.dXOr + dM22 * point.dYOr + dM32 * point.dZOr);
+				mJ.SetElement(iPos, 0, m_bRigidBody ? 0 : dM12 * point.dXOr + dM22 * point.dYOr + dM32 * point.dZOr);
 				mJ.SetElement(iPos, 1, -m_dScale * (dM13 * point.dXOr + dM23 * point.dYOr + dM33 * point.dZOr));
 				mJ.SetElement(iPos, 2, m_dScale * (Math.Sin(m_dOmega) * Math.Cos(m_dPhi) * Math.Cos(m_dKappa) * point.dXOr - Math.Sin(m_dOmega) * Math.Cos(m_dPhi) * Math.Sin(m_dKappa) * point.dYOr + Math.Sin(m_dOmega) * Math.Sin(m_dPhi) * point.dZOr));
 				mJ.SetElement(iPos, 3, m_dScale * (dM22 * point.dXOr - dM12 * point.dYOr));
@@ -271,7 +270,7 @@ namespace MIRITIA.Topo
 
 				// Third equation
 				iPos = i * 3 + 2;
-				mJ.SetElement(iPos, 0, (dM13 * point.dXOr + dM23 * point.dYOr + dM33 * point.dZOr));
+				mJ.SetElement(iPos, 0, m_bRigidBody ? 0 : (dM13 * point.dXOr + dM23 * point.dYOr + dM33 * point.dZOr));
 				mJ.SetElement(iPos, 1, (m_dScale * (dM12 * point.dXOr + dM22 * point.dYOr + dM32 * point.dZOr)));
 				mJ.SetElement(iPos, 2, (m_dScale * (-Math.Cos(m_dOmega) * Math.Cos(m_dPhi) * Math.Cos(m_dKappa) * point.dXOr + Math.Cos(m_dOmega) * Math.Cos(m_dPhi) * Math.Sin(m_dKappa) * point.dYOr - Math.Cos(m_dOmega) * Math.Sin(m_dPhi) * point.dZOr)));
 				mJ.SetElement(iPos, 3, m_dScale * (dM23 * point.dXOr - dM13 * point.dYOr));

@@ -239,6 +239,22 @@ namespace Zenith.Tests
             Assert.Equal(990, x, 6);
             Assert.Equal(2010, y, 6);
             Assert.Equal(60, z, 6);
+
+            // Rigid: the scale stays 1 while the rest is fitted, so the shift matches the centroids,
+            // (995, 2005, 55) - R(2.5, 2.5, 2.5) = (997.5, 2002.5, 52.5), and (5, 5, 5) goes to (992.5, 2007.5, 57.5).
+            ConformalAdj3D r = new ConformalAdj3D();
+            r.RigidBody = true;
+            r.AddControlPoint(1, 0, 0, 0, 1000, 2000, 50);
+            r.AddControlPoint(2, 10, 0, 0, 1000, 2020, 50);
+            r.AddControlPoint(3, 0, 10, 0, 980, 2000, 50);
+            r.AddControlPoint(4, 0, 0, 10, 1000, 2000, 70);
+            Assert.Equal(ConformalAdj3D.NETADJ_SUCCESS, r.Execute(false, out iIter));
+            Assert.Equal(1, r.Scale);
+            x = 5; y = 5; z = 5;
+            r.CalcPoint(ref x, ref y, ref z);
+            Assert.Equal(992.5, x, 6);
+            Assert.Equal(2007.5, y, 6);
+            Assert.Equal(57.5, z, 6);
         }
 
         [Fact]
