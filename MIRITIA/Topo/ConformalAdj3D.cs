@@ -78,7 +78,10 @@ namespace MIRITIA.Topo
 			//////// Corrected coordinates calculation ///////////
 			if(lstControlPoints.Count >= 3)
 			{
-				// Calculate approximation values of Scale and Angles
+				// Calculate approximation values of Scale and Angles; where it fails, the
+				// iteration starts from scale 1, no rotation and no shift.
+				m_dScale = 1;
+				CalcMCoeff(m_dOmega, m_dPhi, m_dKappa);
 				CalcAproximation();
 				
 				// Three rows per control point (X, Y, Z) and seven columns, in the order scale,
@@ -358,7 +361,7 @@ namespace MIRITIA.Topo
 				
 				// A pair with almost equal Y in either system is replaced by another pair from the
 				// first three points. If all fail, the method returns false and the iteration
-				// starts from the values Execute zeroed.
+				// starts from the scale 1 and zero angles and shifts Execute set.
 				if(Math.Abs(topoPoint1.dYOr - topoPoint2.dYOr) <= 1E-4 ||
 				   Math.Abs(topoPoint1.dYDest - topoPoint2.dYDest) <= 1E-4)
 					topoPoint2 = (ControlPoint3D)lstControlPoints[2];

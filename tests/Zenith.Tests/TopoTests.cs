@@ -255,6 +255,21 @@ namespace Zenith.Tests
             Assert.Equal(992.5, x, 6);
             Assert.Equal(2007.5, y, 6);
             Assert.Equal(57.5, z, 6);
+
+            // The first three points share Y = 0, so no starting values are found; the iteration
+            // starts from scale 1 and no rotation. Scale 5, cos/sin of kappa 0.8/0.6 (36.87°):
+            // X' = 4X - 3Y + 1000, Y' = 3X + 4Y + 2000, Z' = 5Z + 50, so (5, 5, 5) goes to (1005, 2035, 75).
+            ConformalAdj3D f = new ConformalAdj3D();
+            f.AddControlPoint(1, 0, 0, 0, 1000, 2000, 50);
+            f.AddControlPoint(2, 10, 0, 0, 1040, 2030, 50);
+            f.AddControlPoint(3, 0, 0, 10, 1000, 2000, 100);
+            f.AddControlPoint(4, 0, 10, 0, 970, 2040, 50);
+            Assert.Equal(ConformalAdj3D.NETADJ_SUCCESS, f.Execute(false, out iIter));
+            x = 5; y = 5; z = 5;
+            f.CalcPoint(ref x, ref y, ref z);
+            Assert.Equal(1005, x, 4);
+            Assert.Equal(2035, y, 4);
+            Assert.Equal(75, z, 4);
         }
 
         [Fact]
