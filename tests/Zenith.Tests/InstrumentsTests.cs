@@ -292,6 +292,17 @@ namespace Zenith.Tests
             }
         }
 
+        // Job 4: a Zipp20 whose profile asks for no polling still lets the bubble polling be switched.
+        [Fact]
+        public void Zipp20_WithoutUpdateFrequency_SwitchesBubblePolling()
+        {
+            var profile = new InstrumentProfileTPS();
+            profile.TPSSettings.UpdateFrequency = 0;
+            TPSInstrument instrument = new TPS_ZalnoLixZipp20(Application.Context, profile);
+            instrument.PollingEBubble = true;
+            Assert.True(instrument.PollingEBubble);
+        }
+
         // Job 5: the instruments file (profiles, Bluetooth devices, providers, NTRIP servers) and XMLSettings.
         [Fact]
         public void ProfilesAndSettingsFiles_AreSavedAndReadBack()

@@ -560,10 +560,13 @@ namespace MIRITIA.Instruments.TPS
             set
             {
                 base.PollingEBubble = value;
-                if (value == true)
-                    m_Timer.Interval = 200.0d;
-                else
-                    m_Timer.Interval = 500.0d;
+                if (m_Timer != null)
+                {
+                    if (value == true)
+                        m_Timer.Interval = 200.0d;
+                    else
+                        m_Timer.Interval = 500.0d;
+                }
             }
         }
 
