@@ -303,6 +303,35 @@ namespace Zenith.Tests
             Assert.True(instrument.PollingEBubble);
         }
 
+        // Job 4: GSI OnLine in continuous EDM mode: the start of tracking is asked once and not
+        // reported as a measurement with zero angles.
+        [Fact]
+        public void GsiOnLine_ContinuousMeasure_StartsTrackingOnceWithoutAMeasurement()
+        {
+            var tps = new ReplyingInstrument(request => request == "BEEP/2" ? null : "?");
+            BluetoothRadio.Pair("TS 1201", TpsAddress, tps);
+            var profile = new InstrumentProfileTPS();
+            profile.ComSettings.PortType = PortType.PORT_TYPE_BLUETOOTH;
+            profile.ComSettings.BTAddress = TpsAddress;
+            profile.TPSSettings.EDMMode = TPSEDMMode.Continuous;
+            TPSInstrument instrument = new TPS_AlrinorGSIOnLine(Application.Context, profile);
+            instrument.ConnectDevice(false);
+            try
+            {
+                Assert.True(instrument.IsConnected);
+                double ha, va;
+                XDouble sd;
+                Assert.False(instrument.ReadTPSData(true, false, 1, out ha, out va, out sd));
+                Assert.False(instrument.CurrentHA.IsValue);
+                Assert.Single(tps.Received, r => r == "GET/M/WI31/WI21/WI22");
+            }
+            finally
+            {
+                instrument.DisconnectDevice();
+                instrument.DisposeDevice(true);
+            }
+        }
+
         // Job 5: the instruments file (profiles, Bluetooth devices, providers, NTRIP servers) and XMLSettings.
         [Fact]
         public void ProfilesAndSettingsFiles_AreSavedAndReadBack()
@@ -542,6 +571,56 @@ namespace Zenith.Tests
                     reply = "%R1P,0,0:0";
                 byte[] b = Encoding.ASCII.GetBytes(reply + "\r\n");
                 link.DeviceOut.Write(b, 0, b.Length);
+            }
+        }
+
+        /// <summary>
+        /// An instrument that answers each CR-ended request, empty ones too, with the reply the
+        /// test gives for it plus CR LF (none for null). It keeps the requests it is sent.
+        /// </summary>
+        class ReplyingInstrument : StandInDevice
+        {
+            readonly Func<string, string> reply;
+            readonly List<string> received = new List<string>();
+
+            public ReplyingInstrument(Func<string, string> reply) { this.reply = reply; }
+
+            public List<string> Received { get { lock (received) return new List<string>(received); } }
+
+            protected override void Serve(Link link)
+            {
+                var line = new StringBuilder();
+                var buffer = new byte[256];
+                try
+                {
+                    while (true)
+                    {
+                        int n = link.DeviceIn.Read(buffer, 0, buffer.Length);
+                        for (int i = 0; i < n; i++)
+                        {
+                            char c = (char)buffer[i];
+                            if (c == '\n')
+                                continue;
+                            if (c != '\r')
+                            {
+                                line.Append(c);
+                                continue;
+                            }
+                            string request = line.ToString();
+                            line.Clear();
+                            lock (received) received.Add(request);
+                            string answer = reply(request);
+                            if (answer == null)
+                                continue;
+                            byte[] b = Encoding.ASCII.GetBytes(answer + "\r\n");
+                            link.DeviceOut.Write(b, 0, b.Length);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    link.Close();
+                }
             }
         }
 

@@ -346,11 +346,13 @@ namespace MIRITIA.Instruments.TPS
 								SendConfigurationCommand("SET/161/5" + Common.CR);
 							}
 
-							// In continuous mode the reply is read but not parsed, so the method
-							// returns OK with angles and distance left at zero.
+							// In continuous mode the reply is read but not parsed: the readings come
+							// through polling, so this start is not reported as a measurement.
 							if (m_port.SendCommand("GET/M/WI31/WI21/WI22" + Common.CR, out sAns))
 							{
 							}
+							eRes = TPSMeasureResult.CommunicationError;
+							break;
 						}
 						else
 						{
