@@ -332,6 +332,32 @@ namespace Zenith.Tests
             }
         }
 
+        // Job 4: a Nikon reply whose horizontal angle does not parse is no measurement.
+        [Fact]
+        public void Nikon_UnparsableAngle_IsNoMeasurement()
+        {
+            var tps = new ReplyingInstrument(request => "HA=---------\r\nVA=100000000");
+            BluetoothRadio.Pair("NPL 362", TpsAddress, tps);
+            var profile = new InstrumentProfileTPS();
+            profile.ComSettings.PortType = PortType.PORT_TYPE_BLUETOOTH;
+            profile.ComSettings.BTAddress = TpsAddress;
+            TPSInstrument instrument = new TPS_Nikkon(Application.Context, profile);
+            instrument.ConnectDevice(false);
+            try
+            {
+                Assert.True(instrument.IsConnected);
+                double ha, va;
+                XDouble sd;
+                Assert.False(instrument.ReadTPSData(false, false, 1, out ha, out va, out sd));
+                Assert.Equal(TPSMeasureResult.CommunicationError, instrument.CurrentStatus);
+            }
+            finally
+            {
+                instrument.DisconnectDevice();
+                instrument.DisposeDevice(true);
+            }
+        }
+
         // Job 5: the instruments file (profiles, Bluetooth devices, providers, NTRIP servers) and XMLSettings.
         [Fact]
         public void ProfilesAndSettingsFiles_AreSavedAndReadBack()

@@ -249,7 +249,10 @@ namespace MIRITIA.Instruments.TPS
                             bool bParsingError2;
                             m_dCurrentVA.Value = Utility.AngleTypeToRadians(StringConverter.StringToDouble(sVal, out bParsingError2) / 100000.0d, AngleType.Gon);
                             m_dCurrentVA.IsValue = (bParsingError2 == false);
-                            m_currentAngleStatus = TPSMeasureResult.OK;
+                            if (m_dCurrentHA.IsValue && m_dCurrentVA.IsValue)
+                                m_currentAngleStatus = TPSMeasureResult.OK;
+                            else
+                                m_currentAngleStatus = TPSMeasureResult.CommunicationError;
                         }
                         else
                         {
