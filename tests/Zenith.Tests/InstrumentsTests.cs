@@ -112,6 +112,23 @@ namespace Zenith.Tests
             Assert.Equal(new TimeSpan(0, 12, 35, 19, 500), time.TimeOfDay);
         }
 
+        // A sentence whose handling throws is passed over, and the sentences after it are still read.
+        [Fact]
+        public void NmeaParser_ASentenceThatThrows_DoesNotBlockTheRest()
+        {
+            var parser = new TNMEAParser();
+            int fixes = 0;
+            parser.OnPosition += (lat, lon, h) => { };
+            parser.OnQuality += (q, age, dt) => fixes++;
+            parser.OnUsedSatellites += n => { };
+            parser.OnBaseName += b => { };
+            string gga = Nmea("GPGGA,123519.50,4807.038,N,01131.000,E,2,08,0.9,545.4,M,46.9,M,,") + "\r\n";
+            // "$GPX" is too short to hold an identifier.
+            parser.ParseBasic(Nmea("GPX") + "\r\n" + gga);
+            parser.ParseBasic(gga);
+            Assert.Equal(2, fixes);
+        }
+
         // Job 2: epochs that pass the limits are averaged; the measure ends at N epochs.
         [Fact]
         public void GpsData_MeasureOverEpochs_GivesTheMeanPosition()

@@ -82,6 +82,7 @@ namespace MIRITIA.Instruments.GPS
     
 		public void ParseBasic(string sentence)
 		{
+			int iPos = -1;
 			try
 			{
 				// Text left over from the previous call comes first, so this method must be called
@@ -94,7 +95,7 @@ namespace MIRITIA.Instruments.GPS
 					
 				// ParseBasic ends a sentence at the first CR or LF, unlike Parse and ParseAlrinor,
 				// which wait for a CR that follows "*hh".
-				int iPos = sPrevSentence.IndexOfAny(m_vEOL);
+				iPos = sPrevSentence.IndexOfAny(m_vEOL);
 				while (iPos >= 0)
 				{
 					sentence = sPrevSentence.Substring(0, iPos);
@@ -110,8 +111,8 @@ namespace MIRITIA.Instruments.GPS
 						if (OnNMEASentence != null)
 							OnNMEASentence(sentence);
 						// Substring(0, 6) throws when the cut sentence is shorter than six
-						// characters. The catch below then drops the whole rest of the buffered
-						// chunk for this call.
+						// characters. The catch below then drops that sentence, and the rest of
+						// the buffer waits for the next call.
 						string sIdentifier = sentence.Substring(0, 6);
 						if (sIdentifier == "$GPGGA" || sIdentifier == "$GNGGA")
 							ParseGPGGA(sentence);
@@ -158,7 +159,11 @@ namespace MIRITIA.Instruments.GPS
 				}
 			}
 			catch 
-			{ }
+			{
+				// The sentence that threw is passed over, so it does not block the ones after it.
+				if (iPos >= 0)
+					sPrevSentence = (sPrevSentence.Length > iPos + 2) ? sPrevSentence.Substring(iPos + 2) : "";
+			}
 		}
 
 		public void Parse(string sentence)
