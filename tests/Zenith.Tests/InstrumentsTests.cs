@@ -127,6 +127,13 @@ namespace Zenith.Tests
             parser.ParseBasic(Nmea("GPX") + "\r\n" + gga);
             parser.ParseBasic(gga);
             Assert.Equal(2, fixes);
+
+            // Parse (its checksum reads code page 437, as on the phone): "@GERTCM10" is too short
+            // for the 11-character @GERTC identifier.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            parser.Parse("@" + Nmea("GERTCM10").Substring(1) + "\r\n" + gga);
+            parser.Parse(gga);
+            Assert.Equal(4, fixes);
         }
 
         // Job 2: epochs that pass the limits are averaged; the measure ends at N epochs.

@@ -168,6 +168,7 @@ namespace MIRITIA.Instruments.GPS
 
 		public void Parse(string sentence)
 		{
+			int iPos = -1;
 			try
 			{
 				if (sPrevSentence.Length > 0)
@@ -175,7 +176,7 @@ namespace MIRITIA.Instruments.GPS
 				else
 					sPrevSentence = sentence;
 
-				int iPos = sPrevSentence.IndexOf(MIRITIA.Core.Common.CR);
+				iPos = sPrevSentence.IndexOf(MIRITIA.Core.Common.CR);
 				// Skip any CR not preceded by "*hh", so a carriage return inside a vendor payload
 				// such as RTCM data does not cut the sentence short. The search goes on from the
 				// next index until a CR with '*' three places before it is found, or none remains.
@@ -259,6 +260,9 @@ namespace MIRITIA.Instruments.GPS
 			catch(Exception ex)
 			{
 				MIRITIA.CoreAndroid.LogManager.WriteLogFile("NMEA Error:" + ex.Message);
+				// The sentence that threw is passed over, so it does not block the ones after it.
+				if (iPos >= 0)
+					sPrevSentence = (sPrevSentence.Length > iPos + 2) ? sPrevSentence.Substring(iPos + 2) : "";
 			}
 		}
 
