@@ -406,9 +406,13 @@ namespace MIRITIA.Communication
                 {
                     // IsBusy is cleared before the write so that any reply to a send without a
                     // wait is passed to OnReceivedData instead of being gathered as an answer.
-                    IsBusy = false;
+                    // While another thread waits for an answer, IsBusy and the input are left
+                    // to that wait.
+                    if (!IsWaitingAnswer)
+                        IsBusy = false;
                     WriteData(sendData, false);
-                    m_iInputLength = 0;
+                    if (!IsBusy)
+                        m_iInputLength = 0;
                     bRet = true;
                 }
                 catch (SystemException ex)

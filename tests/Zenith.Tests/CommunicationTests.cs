@@ -132,6 +132,28 @@ namespace Zenith.Tests
             Assert.Equal("GET,GPS.STATUS\r\n", answer);
         }
 
+        // A device that answers later, when the test hands it the reply.
+        private class LaterAnswerPort : InstantAnswerPort
+        {
+            public override void WriteData(byte[] sendData, bool bWaitResponse) { }
+        }
+
+        // A send without a wait, made while another thread waits for an answer, leaves that answer to it.
+        [Fact]
+        public void Serial_ASendWithoutWait_DoesNotTakeAnotherThreadsAnswer()
+        {
+            var port = new LaterAnswerPort();
+            port.TimeoutLength = 2;
+            string answer = null;
+            var waiting = Task.Run(() => port.SendCommand("GET,GPS.STATUS\r\n", out answer));
+            Assert.True(SpinWait.SpinUntil(() => port.IsWaitingAnswer, 5000));
+            Assert.True(port.SendData(Encoding.ASCII.GetBytes("RTCM")));
+            byte[] reply = Encoding.ASCII.GetBytes("@GNSS,GET,GPS.STATUS,OK\r\n");
+            port.ProcessDataReceived(reply, reply.Length);
+            Assert.True(waiting.Result);
+            Assert.Equal("@GNSS,GET,GPS.STATUS,OK\r\n", answer);
+        }
+
         // The compass hands on its readings as invariant text; the server reads a client's ASCII line.
         [Fact]
         public void CompassAndServer_HandOnReadableText()
