@@ -154,6 +154,16 @@ namespace Zenith.Tests
             Assert.Equal("@GNSS,GET,GPS.STATUS,OK\r\n", answer);
         }
 
+        // A reset through the BaseFilter interface clears the low-pass output, here a NaN reading.
+        [Fact]
+        public void LowPassFilter_ResetThroughBaseFilter_ClearsTheOutput()
+        {
+            Sensorfilter.filter.BaseFilter filter = new Sensorfilter.filter.averaging.LowPassFilter();
+            filter.Filter(new[] { float.NaN, 2f, 3f });
+            filter.reset();
+            Assert.Equal(new[] { 4f, 5f, 6f }, filter.Filter(new[] { 4f, 5f, 6f }));
+        }
+
         // The compass hands on its readings as invariant text; the server reads a client's ASCII line.
         [Fact]
         public void CompassAndServer_HandOnReadableText()

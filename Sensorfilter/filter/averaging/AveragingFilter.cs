@@ -45,7 +45,7 @@ namespace Sensorfilter.filter.averaging
         /// Zeroing startTime makes the next Filter call restart its own sample-rate measurement
         /// from that call.
         /// </summary>
-        public void reset()
+        public virtual void reset()
         {
             startTime = 0;
             timestamp = 0;

@@ -61,11 +61,10 @@ namespace Sensorfilter.filter.averaging
         }
 
         /// <summary>
-        /// Declared without override, so this runs only when called through LowPassFilter; the base
-        /// constructor calls AveragingFilter.reset, which is why both constructors call it again to
-        /// allocate output.
+        /// Overrides AveragingFilter.reset, so a reset through BaseFilter or AveragingFilter also
+        /// clears output; the base constructor already runs it, and both constructors call it again.
         /// </summary>
-        public void reset()
+        public override void reset()
         {
              base.reset();
              output = new float[3];
