@@ -134,6 +134,13 @@ namespace Zenith.Tests
             parser.Parse("@" + Nmea("GERTCM10").Substring(1) + "\r\n" + gga);
             parser.Parse(gga);
             Assert.Equal(4, fixes);
+
+            // ParseAlrinor, which the NMEA receiver reads with, passes over "$GPX" the same way.
+            int counts = 0;
+            parser.OnUsedSatellites += n => counts++;
+            parser.ParseAlrinor(Nmea("GPX") + "\r\n" + gga);
+            parser.ParseAlrinor(gga);
+            Assert.Equal(2, counts);
         }
 
         // Job 2: epochs that pass the limits are averaged; the measure ends at N epochs.

@@ -268,6 +268,7 @@ namespace MIRITIA.Instruments.GPS
 
 		public void ParseAlrinor(string sentence)
 		{
+			int iPos = -1;
 			try
 			{
 				if (sPrevSentence.Length > 0)
@@ -275,7 +276,7 @@ namespace MIRITIA.Instruments.GPS
 				else
 					sPrevSentence = sentence;
 
-				int iPos = sPrevSentence.IndexOf(MIRITIA.Core.Common.CR);
+				iPos = sPrevSentence.IndexOf(MIRITIA.Core.Common.CR);
 				while(iPos >= 3 && sPrevSentence[iPos - 3] != '*')
 					iPos = sPrevSentence.IndexOf(MIRITIA.Core.Common.CR, iPos + 1);
 			
@@ -317,7 +318,7 @@ namespace MIRITIA.Instruments.GPS
 						{
 							// Any identifier not matched above is compared against 11-character
 							// $PLEIR,xxx, prefixes. A sentence shorter than 11 characters throws
-							// here and ends this call.
+							// here; the catch passes over it and the rest waits for the next call.
 							sIdentifier = sentence.Substring(0, 11);
 							if (sIdentifier == "$PLEIR,POS,")
 								ParseAlrinorPOS(sentence);
@@ -352,7 +353,11 @@ namespace MIRITIA.Instruments.GPS
 				}
 			}
 			catch 
-			{ }
+			{
+				// The sentence that threw is passed over, so it does not block the ones after it.
+				if (iPos >= 0)
+					sPrevSentence = (sPrevSentence.Length > iPos + 2) ? sPrevSentence.Substring(iPos + 2) : "";
+			}
 		}
 		
 		public bool AllGGA
