@@ -38,8 +38,8 @@ namespace MIRITIA.Communication
         public void Reset()
         {
             LocationManager lm = (LocationManager)ctx.GetSystemService(Context.LocationService);
-            lm.AddTestProvider(this.providerName, false, false, false, false, true, false, true, Power.NoRequirement, SensorStatus.AccuracyHigh);
             lm.RemoveTestProvider(this.providerName);
+            lm.AddTestProvider(this.providerName, false, false, false, false, true, false, true, Power.NoRequirement, SensorStatus.AccuracyHigh);
             lm.SetTestProviderEnabled(providerName, true);
         }
 

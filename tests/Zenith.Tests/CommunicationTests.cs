@@ -255,6 +255,24 @@ namespace Zenith.Tests
             }
         }
 
+        // Reset of an existing mock provider leaves it in place and enabled, taking new locations.
+        [Fact]
+        public void MockLocationProvider_Reset_KeepsTheProvider()
+        {
+            var mock = new MockLocationProvider("zenith-mock", Application.Context);
+            try
+            {
+                Assert.True(mock.Available);
+                mock.Reset();
+                mock.SetLocation(45.5, 11.25, 100, 0.02, 90);
+                Assert.Equal(45.5, Android.Locations.LocationManager.Instance.GetLastKnownLocation("zenith-mock").Latitude, 9);
+            }
+            finally
+            {
+                mock.Close();
+            }
+        }
+
         [Fact]
         public void FileUtils_ZipFile_PacksTheFilesThatExist()
         {
