@@ -216,6 +216,19 @@ namespace Zenith.Tests
             Assert.Equal(Result.Ok, screen.Results.Last().Item2);
             Assert.Equal(0.0, screen.HeightEdit.Value, 9);
         }
+        [Fact]
+        public void KeyboardDialogEditHandlesTheBackKeyItsDialogTakes()
+        {
+            Host.Invoke(() => screen.AskWithKeyboard("Name", screen.NameEdit));
+            Host.WaitIdle();
+            BaseDlgKeyboardActivity keyboard;
+            TextEdit edit = Assert.IsType<TextEdit>(KeyboardEdit(out keyboard));
+            Assert.True(Host.Invoke(() => edit.OnKeyPreIme(Keycode.Back, new KeyEvent(KeyEventActions.Up, Keycode.Back))));
+            Host.WaitIdle();
+            Assert.Same(screen, Host.Top);
+            Assert.Equal(Result.Canceled, screen.Results.Last().Item2);
+        }
+
         // ---- messages ----
 
         static Android.App.AlertDialog TopDialog() { return Host.Dialogs.OfType<Android.App.AlertDialog>().LastOrDefault(); }

@@ -242,7 +242,7 @@ namespace MIRITIA.Components.UI
         public override bool OnKeyPreIme(Keycode keyCode, KeyEvent e)
         {
             // Only key-up is checked, so one press calls the listener once. If the listener
-            // returns true, base is skipped and false is returned.
+            // returns true, base is skipped and true is returned: the key is handled.
             if (e.Action == KeyEventActions.Up)
             {
                 if (keyCode == Keycode.Back &&
@@ -250,7 +250,7 @@ namespace MIRITIA.Components.UI
                 {
                     if (m_BackButtonListener.OnBackButton())
                     {
-                        return false;
+                        return true;
                     }
                 }
             }
