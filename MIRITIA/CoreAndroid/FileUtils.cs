@@ -388,6 +388,8 @@ namespace MIRITIA.CoreAndroid
             string m_sourceFileName;
             string m_destFileName;
             bool m_receiverRegistered;
+            // Source and destination of each file whose copy waits for the permission.
+            System.Collections.Generic.List<string[]> m_pendingFiles = new System.Collections.Generic.List<string[]>();
 
             /// <summary>
             /// Instance field set in the constructor; the receiver compares incoming actions
@@ -434,7 +436,6 @@ namespace MIRITIA.CoreAndroid
             public void CopyDirectoryToUSBStorage(Context context, string sourceDirectory, string targetDirectoryUSB)
             {
                 // Files in each directory are copied one at a time through CopyFileToUSBStorage.
-                // Each call overwrites the shared source and destination fields.
                 void CopyAll(System.IO.DirectoryInfo source, string targetUSB)
                 {
                     foreach (System.IO.FileInfo fi in source.GetFiles())
@@ -492,6 +493,7 @@ namespace MIRITIA.CoreAndroid
                         context.RegisterReceiver(m_usbReceiver, new IntentFilter(ACTION_USB_PERMISSION));
                         m_receiverRegistered = true;
                     }
+                    m_pendingFiles.Add(new string[] { sourceFileName, destFileName });
                     PendingIntent permissionIntent = PendingIntent.GetBroadcast(context, 0, new Intent(ACTION_USB_PERMISSION), 0);
 
                     usbManager.RequestPermission(device.UsbDevice, permissionIntent);
@@ -600,13 +602,19 @@ namespace MIRITIA.CoreAndroid
                             {
                                 if (device != null)
                                 {
-                                    m_UsbStorage.DoCopyFileToUSBStorage(true);
+                                    foreach (string[] pending in m_UsbStorage.m_pendingFiles)
+                                    {
+                                        m_UsbStorage.m_sourceFileName = pending[0];
+                                        m_UsbStorage.m_destFileName = pending[1];
+                                        m_UsbStorage.DoCopyFileToUSBStorage(true);
+                                    }
                                 }
                             }
                         }
                     }
                     // Runs after any broadcast, matching or not, so the receiver handles at most
                     // one event.
+                    m_UsbStorage.m_pendingFiles.Clear();
                     m_UsbStorage.m_receiverRegistered = false;
                     context.UnregisterReceiver(this);
                 }

@@ -295,6 +295,29 @@ namespace Zenith.Tests
             }
         }
 
+        // A folder copied to a USB drive whose permission is still being asked keeps every file.
+        [Fact]
+        public void FileUtils_CopyDirectoryToUSBStorage_CopiesEveryFileWhilePermissionIsAsked()
+        {
+            string src = Path.Combine(root, "export");
+            Directory.CreateDirectory(src);
+            foreach (string n in new[] { "a.txt", "b.txt", "c.txt" })
+                File.WriteAllText(Path.Combine(src, n), n);
+            var drive = new Android.Hardware.Usb.UsbDevice("/dev/bus/usb/001/002", 0x0781, 0x5567) { StorageFolder = Path.Combine(root, "usb") };
+            Android.Hardware.Usb.UsbManager.Instance.Attach(drive);
+            try
+            {
+                Host.Invoke(() => new FileUtils.UsbStorage(Application.Context).CopyDirectoryToUSBStorage(Application.Context, src, "Export"));
+                string dest = Path.Combine(root, "usb", "Export");
+                Assert.True(SpinWait.SpinUntil(() => Directory.Exists(dest) && Directory.GetFiles(dest).Length == 3, 10000));
+                Assert.Equal("a.txt", File.ReadAllText(Path.Combine(dest, "a.txt")));
+            }
+            finally
+            {
+                Android.Hardware.Usb.UsbManager.Instance.Detach(drive);
+            }
+        }
+
         [Theory]
         [InlineData("Zenith30 00:80:25:39:ab:01", "00:80:25:39:AB:01")]
         [InlineData("0080253aab01", "00:80:25:3A:AB:01")]
