@@ -412,6 +412,43 @@ namespace Zenith.Tests
             Assert.Equal(AdvanceListViewAdapter.AdapterState.Normal, states.Last());
         }
 
+        [Fact]
+        public void ListAdapterWithDeleteWithSwipeShowsTheDeleteButtonOfTheSwipedRow()
+        {
+            ArrayList items = new ArrayList { new Java.Lang.String("Base"), new Java.Lang.String("Rover") };
+            var deletes = new List<object>();
+            AdvanceListViewAdapter adapter = Host.Invoke(() =>
+            {
+                var a = new AdvanceListViewAdapter(screen, screen, screen.List, items, Zenith_Manager_Android.Resource.Layout.list_item_provider);
+                a.OnDeleteButtonClick += (sender, e) => deletes.Add(sender);
+                screen.List.Adapter = a;
+                a.DeleteWithSwipe = true;
+                // Rows 60 px high that take no touch themselves, so a drag on them reaches the list.
+                for (int i = 0; i < 2; i++)
+                {
+                    screen.List.GetChildAt(i).Layout(0, 60 * i, 400, 60 * (i + 1));
+                    screen.List.GetChildAt(i).Enabled = false;
+                }
+                return a;
+            });
+
+            // A quick drag right to left along row 1.
+            Host.Invoke(() =>
+            {
+                long t = SystemClock.UptimeMillis();
+                screen.List.DispatchTouchEvent(MotionEvent.Obtain(t, t, MotionEventActions.Down, 300, 90, 0));
+                screen.List.DispatchTouchEvent(MotionEvent.Obtain(t, t + 50, MotionEventActions.Move, 200, 90, 0));
+                screen.List.DispatchTouchEvent(MotionEvent.Obtain(t, t + 100, MotionEventActions.Up, 100, 90, 0));
+            });
+            Host.WaitIdle();
+            Assert.Equal(AdvanceListViewAdapter.AdapterState.Delete, adapter.State);
+            Button delete = screen.List.GetChildAt(1).FindViewById<Button>(Resource.Id.btnDelete);
+            Assert.Equal(ViewStates.Visible, delete.Visibility);
+            Assert.Equal(ViewStates.Gone, screen.List.GetChildAt(0).FindViewById<Button>(Resource.Id.btnDelete).Visibility);
+            Host.Tap(delete);
+            Assert.Equal(new object[] { delete }, deletes);
+        }
+
         class MenuListener : Java.Lang.Object, PopupWindows.IActionItemClickListener, PopupWindows.IPopupDismissListener
         {
             public readonly List<Tuple<int, int>> Clicks = new List<Tuple<int, int>>();

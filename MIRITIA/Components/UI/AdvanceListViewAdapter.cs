@@ -96,6 +96,9 @@ namespace MIRITIA.Components.UI
             m_SwipeDeleteIdState = new SparseBooleanArray();
             m_SelectIdState = new SparseBooleanArray();
             m_CheckIdState = new SparseBooleanArray();
+            SwipeTouchListener = new IOnSwipeTouchListener();
+            SwipeTouchListener.OnSwipeLeft += (x, y) => OnSwipeItem(m_listView.PointToPosition(x, y));
+            SwipeTouchListener.OnSwipeRight += (x, y) => OnSwipeItem(m_listView.PointToPosition(x, y));
             // Row clicks drive checking and swipe dismissal, so this adapter must be attached to
             // this same ListView.
             m_listView.ItemClick += ListItemClick;
@@ -113,6 +116,9 @@ namespace MIRITIA.Components.UI
             m_SwipeDeleteIdState = new SparseBooleanArray();
             m_SelectIdState = new SparseBooleanArray();
             m_CheckIdState = new SparseBooleanArray();
+            SwipeTouchListener = new IOnSwipeTouchListener();
+            SwipeTouchListener.OnSwipeLeft += (x, y) => OnSwipeItem(m_listView.PointToPosition(x, y));
+            SwipeTouchListener.OnSwipeRight += (x, y) => OnSwipeItem(m_listView.PointToPosition(x, y));
             m_listView.ItemClick += ListItemClick;
         }
 

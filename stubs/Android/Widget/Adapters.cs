@@ -258,6 +258,18 @@ namespace Android.Widget
 
 		public Drawable Selector { get; set; }
 		public void SetSelector(int resId) { Selector = new Drawable { ResourceId = resId }; }
+
+		/// <summary>The position of the item whose view holds the point (in the list's coordinates), or InvalidPosition.</summary>
+		public int PointToPosition(int x, int y)
+		{
+			for (int i = ChildCount - 1; i >= 0; i--)
+			{
+				View c = GetChildAt(i);
+				if (c.Visibility == ViewStates.Visible && x >= c.Left && x < c.Right && y >= c.Top && y < c.Bottom)
+					return FirstVisiblePosition + i;
+			}
+			return InvalidPosition;
+		}
 	}
 
 	public partial class ListView : AbsListView
