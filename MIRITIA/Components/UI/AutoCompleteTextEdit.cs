@@ -91,7 +91,7 @@ namespace MIRITIA.Components.UI
 		public void RegisterBackButtonListener(IOnBackButtonListener listener)
 		{
 			// The listener is consulted only when Back is released. If it returns true,
-			// OnKeyPreIme reports the key as unhandled; the press and all other keys get the
+			// OnKeyPreIme reports the key as handled; the press and all other keys get the
 			// default handling.
 			m_BackButtonListener = listener;
 		}
@@ -113,9 +113,9 @@ namespace MIRITIA.Components.UI
 		/// <returns></returns>
 		public override bool OnKeyPreIme(Keycode keyCode, KeyEvent e)
 		{
-			// return false when listener handles back button
+			// return true when listener handles back button
 			if (e.Action == KeyEventActions.Up && keyCode == Keycode.Back && m_BackButtonListener != null && m_BackButtonListener.OnBackButton())
-				return false;
+				return true;
 
 			// otherwise use the default handling
 			return base.OnKeyPreIme(keyCode, e);
