@@ -337,7 +337,7 @@ namespace Zenith.Tests
         // Job 4: GSI OnLine in continuous EDM mode: the start of tracking is asked once and not
         // reported as a measurement with zero angles.
         [Fact]
-        public void GsiOnLine_ContinuousMeasure_StartsTrackingOnceWithoutAMeasurement()
+        public void GsiOnLine_ContinuousStartOrAReplyThatIsNoMeasurement_IsNoMeasurement()
         {
             var tps = new ReplyingInstrument(request => request == "BEEP/2" ? null : "?");
             BluetoothRadio.Pair("TS 1201", TpsAddress, tps);
@@ -355,6 +355,11 @@ namespace Zenith.Tests
                 Assert.False(instrument.ReadTPSData(true, false, 1, out ha, out va, out sd));
                 Assert.False(instrument.CurrentHA.IsValue);
                 Assert.Single(tps.Received, r => r == "GET/M/WI31/WI21/WI22");
+
+                // In single-shot mode a reply that is no measurement ("?") is no measurement either.
+                profile.TPSSettings.EDMMode = TPSEDMMode.Standard;
+                Assert.False(instrument.ReadTPSData(true, false, 1, out ha, out va, out sd));
+                Assert.False(instrument.CurrentHA.IsValue);
             }
             finally
             {

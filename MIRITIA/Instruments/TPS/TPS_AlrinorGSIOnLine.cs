@@ -393,6 +393,7 @@ namespace MIRITIA.Instruments.TPS
 								}
 								else
 								{
+									eRes = TPSMeasureResult.CommunicationError;
 									break;
 								}
 							}
