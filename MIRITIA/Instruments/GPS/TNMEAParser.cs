@@ -160,10 +160,18 @@ namespace MIRITIA.Instruments.GPS
 			}
 			catch 
 			{
-				// The sentence that threw is passed over, so it does not block the ones after it.
-				if (iPos >= 0)
-					sPrevSentence = (sPrevSentence.Length > iPos + 2) ? sPrevSentence.Substring(iPos + 2) : "";
+				PassOverSentence(iPos);
 			}
+		}
+
+		/// <summary>
+		/// Drops the buffered sentence that ends at iPos (and its two-character line end), so a
+		/// sentence whose handling threw does not block the ones after it.
+		/// </summary>
+		private void PassOverSentence(int iPos)
+		{
+			if (iPos >= 0)
+				sPrevSentence = (sPrevSentence.Length > iPos + 2) ? sPrevSentence.Substring(iPos + 2) : "";
 		}
 
 		public void Parse(string sentence)
@@ -260,9 +268,7 @@ namespace MIRITIA.Instruments.GPS
 			catch(Exception ex)
 			{
 				MIRITIA.CoreAndroid.LogManager.WriteLogFile("NMEA Error:" + ex.Message);
-				// The sentence that threw is passed over, so it does not block the ones after it.
-				if (iPos >= 0)
-					sPrevSentence = (sPrevSentence.Length > iPos + 2) ? sPrevSentence.Substring(iPos + 2) : "";
+				PassOverSentence(iPos);
 			}
 		}
 
@@ -354,9 +360,7 @@ namespace MIRITIA.Instruments.GPS
 			}
 			catch 
 			{
-				// The sentence that threw is passed over, so it does not block the ones after it.
-				if (iPos >= 0)
-					sPrevSentence = (sPrevSentence.Length > iPos + 2) ? sPrevSentence.Substring(iPos + 2) : "";
+				PassOverSentence(iPos);
 			}
 		}
 		
