@@ -20,8 +20,9 @@ namespace Stubs.Devices
         /// <summary>Called on a thread of the radio when a phone socket connects; the device serves the link.</summary>
         protected abstract void Serve(Link link);
 
-        /// <summary>Reads the link line by line (CR or LF ends a line, empty lines are skipped) and hands each on; a lost link is closed.</summary>
-        protected static void ServeLines(Link link, Action<string> onLine)
+        /// <summary>Reads the link line by line (CR or LF ends a line, empty lines are skipped) and hands each on; a lost link is closed.
+        /// With emptyLines, CR alone ends a line, LF is skipped and empty lines are handed on too.</summary>
+        protected static void ServeLines(Link link, Action<string> onLine, bool emptyLines = false)
         {
             var line = new System.Text.StringBuilder();
             var buffer = new byte[256];
@@ -33,9 +34,11 @@ namespace Stubs.Devices
                     for (int i = 0; i < n; i++)
                     {
                         char c = (char)buffer[i];
+                        if (c == '\n' && emptyLines)
+                            continue;
                         if (c == '\r' || c == '\n')
                         {
-                            if (line.Length > 0) onLine(line.ToString());
+                            if (line.Length > 0 || emptyLines) onLine(line.ToString());
                             line.Clear();
                         }
                         else

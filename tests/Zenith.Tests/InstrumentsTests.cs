@@ -651,38 +651,15 @@ namespace Zenith.Tests
 
             protected override void Serve(Link link)
             {
-                var line = new StringBuilder();
-                var buffer = new byte[256];
-                try
+                ServeLines(link, request =>
                 {
-                    while (true)
-                    {
-                        int n = link.DeviceIn.Read(buffer, 0, buffer.Length);
-                        for (int i = 0; i < n; i++)
-                        {
-                            char c = (char)buffer[i];
-                            if (c == '\n')
-                                continue;
-                            if (c != '\r')
-                            {
-                                line.Append(c);
-                                continue;
-                            }
-                            string request = line.ToString();
-                            line.Clear();
-                            lock (received) received.Add(request);
-                            string answer = reply(request);
-                            if (answer == null)
-                                continue;
-                            byte[] b = Encoding.ASCII.GetBytes(answer + "\r\n");
-                            link.DeviceOut.Write(b, 0, b.Length);
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-                    link.Close();
-                }
+                    lock (received) received.Add(request);
+                    string answer = reply(request);
+                    if (answer == null)
+                        return;
+                    byte[] b = Encoding.ASCII.GetBytes(answer + "\r\n");
+                    link.DeviceOut.Write(b, 0, b.Length);
+                }, true);
             }
         }
 
