@@ -94,6 +94,7 @@ namespace Zenith_Manager_Android
         private XMLSettings _xmlSettingsFile;
         private GPSReceiver _zenithReceiver;
         private System.Timers.Timer TimerPolling;
+        private bool timerPollingActive;
         private string gpsName;
         private GNSSModel zenithType;
         private bool showDeviceList;
@@ -777,7 +778,7 @@ namespace Zenith_Manager_Android
             {
                 GNSSModel model = GNSSModel.ZalnolixZenith40;
                 if (GNSSUtils.IsZenith25DeviceName(result))
-                    model = GNSSModel.ZalnolixZenith40;
+                    model = GNSSModel.ZalnolixZenith25;
                 else if (GNSSUtils.IsZenith06DeviceName(result))
                     model = GNSSModel.ZalnolixZenith06;
 
@@ -1202,7 +1203,7 @@ namespace Zenith_Manager_Android
             // Disabling here also cancels pending ticks, so every activity launched from this
             // screen first calls this with false to keep the timer from touching the receiver
             // while another screen uses it.
-            TimerPolling.Enabled = active && _zenithReceiver != null && _zenithReceiver.IsConnected;
+            TimerPolling.Enabled = timerPollingActive = active && _zenithReceiver != null && _zenithReceiver.IsConnected;
 
             if (withPolling && _zenithReceiver != null && _zenithReceiver.IsConnected)
             {
@@ -1408,7 +1409,8 @@ namespace Zenith_Manager_Android
         /// <summary>
         /// Runs on a thread-pool thread every TIMER_POLLING_INTERVAL ms. The timer is stopped on
         /// entry and restarted in finally, so a slow tick (a battery query or GPRS status read over
-        /// Bluetooth) never overlaps the next one, and an exception still leaves the timer running.
+        /// Bluetooth) never overlaps the next one, and an exception still leaves the timer running,
+        /// unless SetPollingAndTimer switched it off meanwhile.
         /// </summary>
         private void OnTimedEvent(object sender, ElapsedEventArgs e)
         {
@@ -1443,7 +1445,8 @@ namespace Zenith_Manager_Android
             }
             finally
             {
-                TimerPolling.Start();
+                if (timerPollingActive)
+                    TimerPolling.Start();
             }
         }
         #endregion

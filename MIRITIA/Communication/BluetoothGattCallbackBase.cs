@@ -161,7 +161,7 @@ namespace MIRITIA.Communication
                 return;
 
             byte[] data = characteristic.GetValue();
-            if (data == null)
+            if (data == null || data.Length < 4)
                 return;
 
             // parse the characteristic data
@@ -172,7 +172,7 @@ namespace MIRITIA.Communication
             {
                 // The first four bytes are read as a little-endian float and forwarded as its
                 // text. Example: 00 00 80 3F is 1.0f, which becomes "1". Values shorter than four
-                // bytes throw.
+                // bytes are dropped above.
                 byte[] res = MIRITIA.Core.StringConverter.StringToByteArray(buffer.GetFloat(0).ToString());
                 m_BluetoothLEManager.ProcessDataReceived(res, res.Length);
             }

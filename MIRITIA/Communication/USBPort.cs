@@ -274,8 +274,9 @@ namespace MIRITIA.Communication
                 {
                     try
                     {
-                        // Write errors are only logged; the caller gets no failure.
-                        port.Write(sendData, sendData.Length);
+                        // Write errors are only logged; the caller gets no failure. The write may
+                        // take up to 2 s.
+                        port.Write(sendData, 2000);
 
                         SendOutCallback();
                     }

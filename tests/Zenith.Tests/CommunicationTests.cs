@@ -222,6 +222,8 @@ namespace Zenith.Tests
                 // The device notifies GENERIC_1 (a little-endian float) as the phone asked it to.
                 string got = null;
                 ports[0].OnReceivedData += (data, len) => got = Encoding.ASCII.GetString(data, 0, len);
+                // A value shorter than a float is dropped.
+                device.Notify(BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_1.ToString(), new byte[] { 1, 2 });
                 device.Notify(BluetoothGattCallbackBase.BTLE_CHARACTERISTIC_GENERIC_1.ToString(), BitConverter.GetBytes(1.5f));
                 Assert.True(WaitFor(() => got != null, 10000));
                 Assert.Equal(1.5f.ToString(), got);

@@ -282,17 +282,18 @@ namespace Zenith.Tests
             using (PhoneDriver phone = new PhoneDriver(root))
             {
                 TellIdentity(phone);
-                Camera.ImageFile = QRCodeImage(root, "Zenith30 Rover " + PhoneDriver.RECEIVER_ADDRESS);
+                Camera.ImageFile = QRCodeImage(root, "Zenith25 Rover " + PhoneDriver.RECEIVER_ADDRESS);
                 phone.Start();
                 Assert.True(phone.Tap("bottombar:1"));
                 Assert.True(phone.Tap(CONNECT_QR));
                 Assert.True(MainActivity.AppActivity.ZenithReceiver.IsConnected);
+                Assert.Equal(GNSSModel.ZalnolixZenith25, MainActivity.AppActivity.ZenithReceiver.ModelID);
                 Assert.Equal(PhoneDriver.RECEIVER_ADDRESS, MainActivity.AppActivity.XMLSettingsFile.LastBTAddress);
-                Assert.Contains("Name=\"Zenith30 Rover\"", SavedList(root));
+                Assert.Contains("Name=\"Zenith25 Rover\"", SavedList(root));
 
                 Assert.True(phone.Tap(DISCONNECT));
                 Assert.True(phone.Tap(CONNECT));
-                Assert.Contains("lblInstrument (TextView): Zenith30 Rover", phone.Screen());
+                Assert.Contains("lblInstrument (TextView): Zenith25 Rover", phone.Screen());
 
                 // The saved list's own QR button saves the code's name too (a second receiver, answering as the first).
                 BluetoothRadio.Pair("Z30", "00:1A:7D:DA:71:20", phone.Receiver);

@@ -143,6 +143,47 @@ namespace Zenith.Tests
             Assert.Equal(2, counts);
         }
 
+        // A consumer that takes only positions reads GGA, GLL and the POS and TPV records without
+        // the events it left unsubscribed.
+        [Fact]
+        public void NmeaParser_OnlyOnPositionSubscribed_ReadsEachSentence()
+        {
+            var parser = new TNMEAParser();
+            int positions = 0;
+            parser.OnPosition += (lat, lon, h) => positions++;
+            parser.ParseGPGGA("$GPGGA,123519.50,4807.038,N,01131.000,E,2,08,0.9,545.4,M,46.9,M,,");
+            parser.ParseGPGLL("$GPGLL,4807.038,N,01131.000,E");
+            parser.ParseAlrinorPOS("$PLEIR,POS,120000.00,171226,0,8,0,254,0,0,5,0,0,1,0,0,1,0,1,4530.0000,01115.0000,100.0,0.01,0.01,0.02");
+            parser.ParseAlrinorTPV("$PLEIR,TPV" + string.Concat(System.Linq.Enumerable.Repeat(",0.03", 24)));
+            Assert.Equal(2, positions);
+        }
+
+        // A line end split between two reads (CR at the end of one, LF at the start of the next)
+        // keeps the sentence after it.
+        [Fact]
+        public void NmeaParser_LineEndSplitBetweenReads_KeepsTheNextSentence()
+        {
+            var parser = new TNMEAParser();
+            int fixes = 0;
+            parser.OnPosition += (lat, lon, h) => fixes++;
+            string gga = Nmea("GPGGA,123519.50,4807.038,N,01131.000,E,2,08,0.9,545.4,M,46.9,M,,");
+            parser.ParseBasic(gga + "\r");
+            parser.ParseBasic("\n" + gga + "\r\n");
+            Assert.Equal(2, fixes);
+        }
+
+        // GLONASS, BeiDou and Galileo numbers get their offset; empty slots of a short GSV stay 0.
+        [Fact]
+        public void NmeaParser_GsvWithFewerThanFourSatellites_LeavesEmptySlotsEmpty()
+        {
+            var parser = new TNMEAParser();
+            var numbers = new List<int>();
+            parser.OnSatellites += (type, sv1, az1, el1, snr1, sv2, az2, el2, snr2, sv3, az3, el3, snr3, sv4, az4, el4, snr4, first, last) =>
+                numbers.AddRange(new[] { sv1, sv2, sv3, sv4 });
+            parser.ParseGPGSV("$GLGSV,1,1,02,01,40,120,44,02,30,200,38", SatelliteType.stGLONASS);
+            Assert.Equal(new[] { 65, 66, 0, 0 }, numbers);
+        }
+
         // Job 2: epochs that pass the limits are averaged; the measure ends at N epochs.
         [Fact]
         public void GpsData_MeasureOverEpochs_GivesTheMeanPosition()
@@ -366,6 +407,54 @@ namespace Zenith.Tests
                 instrument.DisconnectDevice();
                 instrument.DisposeDevice(true);
             }
+        }
+
+        // Job 4: each driver reads angles in the unit it writes them in: the Sokkia SET sets its
+        // horizontal angle in degrees, and the Trimble 5600 reads the gons it writes.
+        [Fact]
+        public void SokkiaSetAndTrimble5600_ReadAndWriteAnglesInOneUnit()
+        {
+            var sokkia = new ReplyingInstrument(request => request == "A" ? "0" : null);
+            var trimble = new ReplyingInstrument(request => request == "RG" ? "0\r7=100.0000\r8=300.0000\r>" : ">");
+            foreach (var (device, id) in new[] { (sokkia, 0), (trimble, 1) })
+            {
+                BluetoothRadio.Pair("TS " + id, TpsAddress, device);
+                var profile = new InstrumentProfileTPS();
+                profile.ComSettings.PortType = PortType.PORT_TYPE_BLUETOOTH;
+                profile.ComSettings.BTAddress = TpsAddress;
+                TPSInstrument instrument = id == 0 ? (TPSInstrument)new TPS_SokkiaSET(Application.Context, profile) : new TPS_Trimble5600(Application.Context, profile);
+                instrument.ConnectDevice(false);
+                try
+                {
+                    Assert.True(instrument.IsConnected);
+                    if (id == 0)
+                    {
+                        Assert.True(instrument.SetHorizontalAngle(Math.PI / 2));
+                        Assert.True(WaitFor(() => sokkia.Received.Contains("/Dc 90.0000"), 5000));
+                        continue;
+                    }
+                    double ha, va;
+                    XDouble sd;
+                    Assert.True(instrument.ReadTPSData(false, false, 1, out ha, out va, out sd));
+                    Assert.Equal(Math.PI / 2, ha, 9);
+                    Assert.Equal(3 * Math.PI / 2, va, 9);
+                }
+                finally
+                {
+                    instrument.DisconnectDevice();
+                    instrument.DisposeDevice(true);
+                }
+            }
+        }
+
+        // Job 4: the lock status changes into and out of LockedIn when no lock handler is attached.
+        [Fact]
+        public void TotalStation_LockStatus_ChangesWithoutLockHandlers()
+        {
+            TPSInstrument instrument = new TPS_ZalnoLixZipp20(Application.Context, new InstrumentProfileTPS());
+            instrument.CurrentLockStatus = TPSLockStatus.LockedIn;
+            instrument.CurrentLockStatus = TPSLockStatus.LockedOut;
+            Assert.Equal(TPSLockStatus.LockedOut, instrument.CurrentLockStatus);
         }
 
         // Job 4: a Nikon reply whose horizontal angle does not parse is no measurement.

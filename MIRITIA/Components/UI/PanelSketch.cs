@@ -808,9 +808,8 @@ namespace MIRITIA.Components.UI
                     ExifInterface exif = new ExifInterface(sPath);
                     string sOrientation = exif.GetAttribute(ExifInterface.TagOrientation);
 
-                    // Only EXIF orientation "1" is left as is. Every other value, including a
-                    // missing tag (null), is rotated by 90°, so "3" and "8" come out differently
-                    // than in LoadAndResizeBitmap.
+                    // EXIF orientations "6", "3" and "8" are turned by 90°, 180° and 270°, as in
+                    // LoadAndResizeBitmap; any other value, or a missing tag (null), is left as is.
                     switch (sOrientation)
                     {
                         case "6":
@@ -819,10 +818,11 @@ namespace MIRITIA.Components.UI
                             matrix.Dispose();
                             matrix = null;
                             break;
-                        case "1":
-                            break;
                         default:
-                            matrix.PreRotate(90);
+                            break;
+                        case "3":
+                        case "8":
+                            matrix.PreRotate(sOrientation == "3" ? 180 : 270);
                             bmpPhotoHR = Bitmap.CreateBitmap(bmpPhotoHR, 0, 0, bmpPhotoHR.Width, bmpPhotoHR.Height, matrix, false);
                             matrix.Dispose();
                             matrix = null;

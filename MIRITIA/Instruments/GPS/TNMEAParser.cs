@@ -142,10 +142,11 @@ namespace MIRITIA.Instruments.GPS
 					else if (OnGenericSentence != null)
 						OnGenericSentence(sentence);
 
-					// This step assumes each sentence ends with a two-character terminator such as
-					// CRLF. A lone LF would make the next sentence lose its first character.
-					if (sPrevSentence.Length > iPos + 2)
-						sPrevSentence = sPrevSentence.Substring(iPos + 2);
+					// The terminator is a CRLF pair or a lone CR or LF; an LF that arrives at the start
+					// of the next chunk after its CR ends an empty line.
+					int iEOL = (sPrevSentence[iPos] == '\r' && sPrevSentence.Length > iPos + 1 && sPrevSentence[iPos + 1] == '\n') ? 2 : 1;
+					if (sPrevSentence.Length > iPos + iEOL)
+						sPrevSentence = sPrevSentence.Substring(iPos + iEOL);
 					else
 					{
 						// The tail after the last terminator is kept in sPrevSentence and joined
@@ -628,19 +629,16 @@ namespace MIRITIA.Instruments.GPS
 						if (!m_bUseCompassPosition)
 							OnPosition(dLat, dLon, dH);
 
-						// OnQuality, OnUsedSatellites and OnBaseName are invoked without null
-						// checks. A missing subscriber throws, and the calling Parse method
-						// catches it.
-						OnQuality(eQuality, iAge, dt);
-						OnUsedSatellites(iUsedSatellites);
-						OnBaseName(sBase);
+						OnQuality?.Invoke(eQuality, iAge, dt);
+						OnUsedSatellites?.Invoke(iUsedSatellites);
+						OnBaseName?.Invoke(sBase);
 					}
 					else if (OnInvalidPosition != null)
 					{
 						OnInvalidPosition();
-						OnQuality(eQuality, iAge, dt);
-						OnUsedSatellites(iUsedSatellites);
-						OnBaseName(sBase);
+						OnQuality?.Invoke(eQuality, iAge, dt);
+						OnUsedSatellites?.Invoke(iUsedSatellites);
+						OnBaseName?.Invoke(sBase);
 					}
 				}
 			}
@@ -682,7 +680,7 @@ namespace MIRITIA.Instruments.GPS
 					}
 
 					if (isValidPosition)
-						OnPosition2D(dLat, dLon);
+						OnPosition2D?.Invoke(dLat, dLon);
 					else if (OnInvalidPosition != null)
 						OnInvalidPosition();
 				}
@@ -761,7 +759,7 @@ namespace MIRITIA.Instruments.GPS
 
 				// These offsets move small PRNs into separate ranges for each constellation. For
 				// example, GLONASS 1 becomes 65, BeiDou 5 becomes 195 and Galileo 12 becomes 262.
-				// Empty slots (0) are shifted as well.
+				// Empty slots stay 0.
 				if (satType == SatelliteType.stGLONASS && iSV1 < 65)
 					iModOrder = 64;
 				if (satType == SatelliteType.stBEIDOU && iSV1 < 191)
@@ -770,8 +768,8 @@ namespace MIRITIA.Instruments.GPS
 					iModOrder = 250;
 
 				// pass info off to delegates
-				OnSatellites(satType, iSV1 + iModOrder, dAz1, dElev1, iSNR1, iSV2 + iModOrder, dAz2, dElev2, iSNR2, iSV3 + iModOrder, dAz3, dElev3, iSNR3,
-					iSV4 + iModOrder, dAz4, dElev4, iSNR4, bFirstGSVSentence, bLastGSVSentence);
+				OnSatellites(satType, iSV1 + iModOrder, dAz1, dElev1, iSNR1, iSV2 > 0 ? iSV2 + iModOrder : 0, dAz2, dElev2, iSNR2, iSV3 > 0 ? iSV3 + iModOrder : 0, dAz3, dElev3, iSNR3,
+					iSV4 > 0 ? iSV4 + iModOrder : 0, dAz4, dElev4, iSNR4, bFirstGSVSentence, bLastGSVSentence);
 			}
 		}
 
@@ -839,7 +837,7 @@ namespace MIRITIA.Instruments.GPS
 						double dLon = MIRITIA.Core.StringConverter.StringToDouble(vSentenceParts[4]) * Math.PI / 180.0;
 						double dH = MIRITIA.Core.StringConverter.StringToDouble(vSentenceParts[5]);
 
-						OnPositionGround(dLat, dLon, dH);
+						OnPositionGround?.Invoke(dLat, dLon, dH);
 					}
 					else if (OnInvalidPosition != null)
 						OnInvalidPosition();
@@ -971,8 +969,8 @@ namespace MIRITIA.Instruments.GPS
 				else
 					m_iAGE = -1;
 
-				OnUsedSatellites(iUsedSatellites);
-				OnBaseName(sBase);
+				OnUsedSatellites?.Invoke(iUsedSatellites);
+				OnBaseName?.Invoke(sBase);
 			}
 		}
 
@@ -1057,7 +1055,7 @@ namespace MIRITIA.Instruments.GPS
 							double dCovYZ = MIRITIA.Core.StringConverter.StringToDouble(vSentenceParts[17]);
 							double dCovZZ = MIRITIA.Core.StringConverter.StringToDouble(vSentenceParts[18]);
 
-							OnCovarianceFactors(dCovXX, dCovXY, dCovXZ, dCovYY, dCovYZ, dCovZZ);
+							OnCovarianceFactors?.Invoke(dCovXX, dCovXY, dCovXZ, dCovYY, dCovYZ, dCovZZ);
 						}
 						
 						double dLat, dLon, dH;
@@ -1100,16 +1098,16 @@ namespace MIRITIA.Instruments.GPS
 							// AlrinorPOSPositionGround sends the position to OnPositionGround
 							// instead of OnPosition.
 							if (m_bAlrinorPOSPositionGround)
-								OnPositionGround(dLat, dLon, dH); 
+								OnPositionGround?.Invoke(dLat, dLon, dH);
 							else
 								OnPosition(dLat, dLon, dH);
 
-							OnQuality(eQuality, iUsedSatellites, dt);
+							OnQuality?.Invoke(eQuality, iUsedSatellites, dt);
 						}
 						else if (OnInvalidPosition != null)
 						{
 							OnInvalidPosition();
-							OnQuality(eQuality, iUsedSatellites, dt);
+							OnQuality?.Invoke(eQuality, iUsedSatellites, dt);
 						}
 
 						double dxRMS = MIRITIA.Core.StringConverter.StringToDouble(vSentenceParts[22]);
@@ -1117,7 +1115,7 @@ namespace MIRITIA.Instruments.GPS
 						float dHRMS = (float) Math.Max(dxRMS, dyRMS);
 						float dvRMS = (float) MIRITIA.Core.StringConverter.StringToDouble(vSentenceParts[24]);
 						
-						OnRMS((float) dxRMS, (float) dyRMS, dHRMS, dvRMS);
+						OnRMS?.Invoke((float) dxRMS, (float) dyRMS, dHRMS, dvRMS);
 
 					}
 					else if (vSentenceParts[10] == "7")	// Alrinor RTKFIXED solutions
@@ -1133,7 +1131,7 @@ namespace MIRITIA.Instruments.GPS
 							double dCovYZ = MIRITIA.Core.StringConverter.StringToDouble(vSentenceParts[17]);
 							double dCovZZ = MIRITIA.Core.StringConverter.StringToDouble(vSentenceParts[18]);
 
-							OnCovarianceFactors(dCovXX, dCovXY, dCovXZ, dCovYY, dCovYZ, dCovZZ);
+							OnCovarianceFactors?.Invoke(dCovXX, dCovXY, dCovXZ, dCovYY, dCovYZ, dCovZZ);
 						}
 					}
 				}
@@ -1160,7 +1158,7 @@ namespace MIRITIA.Instruments.GPS
 					// The arguments are given in a different order from the names in OnDOP. The
 					// horizontal sigma goes in the PDOP slot, x and y go in the HDOP and VDOP
 					// slots, and the 3D sigma goes in the GDOP slot.
-					OnDOP(dhSigma, dxSigma, dySigma, true, dpSigma);
+					OnDOP?.Invoke(dhSigma, dxSigma, dySigma, true, dpSigma);
 				}
 			}
 		}

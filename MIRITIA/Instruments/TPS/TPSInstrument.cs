@@ -746,19 +746,18 @@ namespace MIRITIA.Instruments.TPS
                 return m_currentLockStatus;
             }
             // Lock and unlock events fire only on a change into or out of LockedIn. Setting the
-            // same value again raises nothing. Both handlers need to be attached before the status
-            // can change.
+            // same value again raises nothing.
             set
             {
                 if (m_currentLockStatus != value)
                 {
                     if (m_currentLockStatus == TPSLockStatus.LockedIn)
                     {
-                        OnUnlock(this);
+                        OnUnlock?.Invoke(this);
                     }
                     else if (value == TPSLockStatus.LockedIn)
                     {
-                        OnLock(this);
+                        OnLock?.Invoke(this);
                     }
                     m_currentLockStatus = value;
                 }

@@ -94,9 +94,9 @@ namespace MIRITIA.Instruments.TPS
 
     protected override bool SetHA(double dHorizAngle)
     {
-      // The angle is sent in grads. No reply is read, and the fixed 500 ms pause gives the
-      // instrument time to apply it; the method always reports success.
-      m_port.SendCommand("/Dc " + Utility.RadiansToGrads(dHorizAngle).ToString("F4", StringConverter.nfs.nfi) + Common.CR);
+      // The angle is sent in degrees, the unit its replies are read in. No reply is read, and the
+      // fixed 500 ms pause gives the instrument time to apply it; the method always reports success.
+      m_port.SendCommand("/Dc " + Utility.RadiansToAngleType(dHorizAngle, AngleType.Dd).ToString("F4", StringConverter.nfs.nfi) + Common.CR);
       System.Threading.Thread.Sleep(500);
       return true;
     }

@@ -280,7 +280,7 @@ namespace MIRITIA.Instruments.TPS
     /// <summary>
     /// Returns true for any reply of at least three CR-separated lines whose first line is "0" or
     /// "3", even when no tagged field parsed. Callers must check IsValue on each field. The 7= and
-    /// 8= fields are read as Dd-type angles.
+    /// 8= fields are read in gons, the unit the driver writes.
     /// </summary>
     private bool ReadHAVASD(string sAnswer, bool bDist, out XDouble dHA, out XDouble dVA, out XDouble dSD)
     {
@@ -311,7 +311,7 @@ namespace MIRITIA.Instruments.TPS
               s = tokens[i].Substring(nInd + 2);
               if (s.Length > 0)
               {
-                dHA.Value = Utility.AngleTypeToRadians(StringConverter.StringToDouble(s, out bValue), AngleType.Dd);
+                dHA.Value = Utility.AngleTypeToRadians(StringConverter.StringToDouble(s, out bValue), AngleType.Gon);
                 // StringToDouble's flag is inverted here, so a true flag means the parse failed.
                 dHA.IsValue = !bValue;
               }
@@ -323,7 +323,7 @@ namespace MIRITIA.Instruments.TPS
               s = tokens[i].Substring(nInd + 2);
               if (s.Length > 0)
               {
-                dVA.Value = Utility.AngleTypeToRadians(StringConverter.StringToDouble(s, out bValue), AngleType.Dd);
+                dVA.Value = Utility.AngleTypeToRadians(StringConverter.StringToDouble(s, out bValue), AngleType.Gon);
                 dVA.IsValue = !bValue;
               }
             }
